@@ -1,0 +1,200 @@
+using System;
+using System.Windows.Forms;
+using MbxMigLib;
+using Newtonsoft.Json;
+
+namespace MbxMigConf
+{
+    public partial class Form1 : Form
+    {
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void operationsListView_MouseMove(object sender, MouseEventArgs e)
+        {
+            ListViewHitTestInfo hitTest = E15XwKIfAF.HitTest(e.Location);
+            bool showHand = false;
+            // Only column 5 and column 8 can show the hand. Column 5 shows it for any of the
+            // listed action texts. Column 8 shows it only while column 5 reads MsgDetails.
+            if (hitTest.SubItem != null && hitTest.SubItem == hitTest.Item.SubItems[5])
+            {
+                string text = hitTest.Item.SubItems[5].Text;
+                showHand = text == Resources.Main.Strings.MsgFallbackSelect
+                    || text == Resources.Main.Strings.MsgCertify
+                    || text == Resources.Main.Strings.MsgIdentify
+                    || text == Resources.Main.Strings.MsgFallback
+                    || text == Resources.Main.Strings.MsgVerify
+                    || text == Resources.Main.Strings.MsgDetails;
+            }
+            else if (hitTest.SubItem != null && hitTest.SubItem == hitTest.Item.SubItems[8])
+            {
+                showHand = hitTest.Item.SubItems[5].Text == Resources.Main.Strings.MsgDetails;
+            }
+
+            if (showHand)
+            {
+                try
+                {
+                    // If building this cursor throws, the catch falls back to the stock hand
+                    // cursor.
+                    E15XwKIfAF.Cursor = new System.Windows.Forms.Cursor(zRCN2P5xu(IntPtr.Zero, 32649));
+                }
+                catch (Exception)
+                {
+                    E15XwKIfAF.Cursor = System.Windows.Forms.Cursors.Hand;
+                }
+            }
+            else
+            {
+                E15XwKIfAF.Cursor = System.Windows.Forms.Cursors.Default;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void cloudConfigOption_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                // The placeholder MsgSelect in the first row's second column counts as no
+                // selection and is passed as "".
+                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+            }
+            catch (Exception)
+            {
+                // Reading the first row can throw, for example when the list is empty; the view is
+                // then refreshed with no selection.
+                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void cloudConfigText_TextChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                // Text of one to three characters skips the refresh; an empty box still refreshes,
+                // so clearing the field updates the view.
+                if (vnXXypCUte.Text.Length <= 3 && vnXXypCUte.Text.Length != 0)
+                {
+                    return;
+                }
+                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+            }
+            catch (Exception)
+            {
+                // Same length rule as above, so a failed read of the first row never refreshes for
+                // one to three characters.
+                if (vnXXypCUte.Text.Length > 3 || vnXXypCUte.Text.Length == 0)
+                {
+                    updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
+                }
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void profileOption_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // Exceptions below are swallowed, so the wait cursor is always reset after the catch.
+            Cursor.Current = Cursors.WaitCursor;
+            try
+            {
+                SQLite sqlite = new SQLite(a1qX5elFMq.DataPath, a1qX5elFMq.DataSource, a1qX5elFMq.SQLiteTableName);
+                sqlite.UpdateProfileValue(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString());
+                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                sqlite.Close();
+            }
+            catch (Exception)
+            {
+            }
+            Cursor.Current = Cursors.Default;
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void batchType_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            Cursor.Current = Cursors.WaitCursor;
+            try
+            {
+                SQLite sqlite = new SQLite(a1qX5elFMq.DataPath, a1qX5elFMq.DataSource, a1qX5elFMq.SQLiteTableName);
+
+                // The stored profile JSON is loaded and only BatchType is changed before it is
+                // written back, so the other saved parameters are kept.
+                BatchParameters pbp = JsonConvert.DeserializeObject<BatchParameters>(sqlite.GetProfileJSON(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
+                BatchParameters p = new BatchParameters();
+                p = pbp;
+
+                // Entry 0 is read through its display text rather than as a ComboBoxItem; every
+                // other entry stores its Value.
+                if (esgMj0LXBC.SelectedIndex == 0)
+                {
+                    p.BatchType = esgMj0LXBC.SelectedItem.ToString();
+                }
+                else
+                {
+                    p.BatchType = ((ComboBoxItem)esgMj0LXBC.SelectedItem).Value.ToString();
+                }
+
+                sqlite.UpdateProfileJSON(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(p));
+
+                sqlite.Close();
+            }
+            catch (Exception)
+            { }
+            Cursor.Current = Cursors.Default;
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void editProfileLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            // A placeholder or empty profile name is passed as "". The fifth argument is true only
+            // while the link reads LinkPrev. The focused row of the operations list must exist.
+            Form7 form7 = new Form7(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), E15XwKIfAF.FocusedItem.SubItems[1].Text, tEGM26ddfu.Text == Resources.Main.Strings.MsgSelect || tEGM26ddfu.Text == "" ? "" : tEGM26ddfu.Text, mB8MMlc8fy.Text == Resources.Main.Strings.LinkPrev ? true : false, false);
+            form7.ShowInTaskbar = false;
+            form7.StartPosition = FormStartPosition.CenterParent;
+            if (form7.ShowDialog() == DialogResult.OK)
+            {
+                // The views are refreshed only when the dialog returns OK.
+                updateCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                refreshMainView();
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void extraOperationLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            Cursor.Current = Cursors.WaitCursor;
+            SQLite sqlite = new SQLite(a1qX5elFMq.DataPath, a1qX5elFMq.DataSource, a1qX5elFMq.SQLiteTableName);
+
+            MbxMigOperations OptsM = new MbxMigOperations(a1qX5elFMq);
+
+            bool performed = false;
+            // Only types 0 and 1 run an operation; any other type leaves performed false, which
+            // shows the error box.
+            if (a1qX5elFMq.ExtraOperationType == 0)
+            {
+                // The option flag applies only when the mode is nonzero; with mode 0 both flags
+                // are false.
+                performed = OptsM.ExecuteExtraOperation(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ExtraOperationMode != 0, a1qX5elFMq.ExtraOperationMode != 0 && Convert.ToBoolean(a1qX5elFMq.ExtraOperationOption));
+            }
+            else if (a1qX5elFMq.ExtraOperationType == 1)
+            {
+                performed = OptsM.ExecuteExtraOperationAlternate(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.ExtraOperationAlternateOption));
+            }
+
+            if (performed)
+            {
+                sqlite.AddLogEntry(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, Resources.Main.Strings.MsgExtraOpPerformed);
+                // This needs at least one selected item in the list, or the index throws.
+                setStatusMessage(true, NX5XHVHSHd.SelectedItems[0]);
+                refreshMainView();
+            }
+            else
+            {
+                MessageBox.Show(OptsM.ErrorMessage, Resources.Main.Strings.MsgErrPerformExtraOp, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+            }
+
+            // Dispose and Close run only when no earlier call throws.
+            OptsM.Dispose();
+            sqlite.Close();
+            Cursor.Current = Cursors.Default;
+        }
+    }
+}

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using MbxMigLib;
+using Newtonsoft.Json;
+
+namespace MbxMigConf
+{
+    public partial class Form1 : Form
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void StartBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            Cursor.Current = Cursors.WaitCursor;
+            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            // Batch parameters are stored as JSON in the database, keyed by batch name and the
+            // selected domain. The same object is passed to both the prepare and start calls.
+            BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>((string)database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
+            MbxMigOperations mbxMigOperations = new MbxMigOperations(a1qX5elFMq);
+            bool prepared = false;
+            if (a1qX5elFMq.MigrationMethod == 0)
+            {
+                // The on-premises path passes true as the first flag only for connection mode 0.
+                // SSL is taken into account only when the mode is nonzero, so UseSsl is ignored in
+                // mode 0.
+                prepared = mbxMigOperations.PrepareOnPremisesBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+            }
+            else if (a1qX5elFMq.MigrationMethod == 1)
+            {
+                // The cloud path always passes true for the first flag and uses UseModernAuth in
+                // place of the SSL setting.
+                prepared = mbxMigOperations.PrepareCloudBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+            }
+
+            // Starting is attempted only after preparation succeeds. Either failure shows the
+            // LastError text from the operations object.
+            if (prepared)
+            {
+                List<string> list = new List<string>();
+                list.Add("");
+                for (int i = 0; i < E15XwKIfAF.Items.Count; i++)
+                {
+                    list.Add(E15XwKIfAF.Items[i].SubItems[1].Text);
+                }
+
+                string mailboxCsv = string.Join("", list);
+                bool flag = false;
+                if (a1qX5elFMq.MigrationMethod == 0)
+                {
+                    // The server argument is ExchangeServer in connection mode 0. In any other
+                    // mode the selected domain name is passed instead.
+                    flag = mbxMigOperations.StartOnPremisesBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.ExchangeServer : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+                }
+                else if (a1qX5elFMq.MigrationMethod == 1)
+                {
+                    flag = mbxMigOperations.StartCloudBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.ExchangeServer : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+                }
+
+                if (flag)
+                {
+                    // The stored batch record is updated before the screen is refreshed, so the
+                    // refresh reads the new state.
+                    database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
+                    PRPOFJ5ei(true, NX5XHVHSHd.SelectedItems[0]);
+                    QidLRSqBn();
+                }
+                else
+                {
+                    MessageBox.Show(mbxMigOperations.LastError, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+            }
+            else
+            {
+                MessageBox.Show(mbxMigOperations.LastError, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+
+            // Both the operations object and the database connection are released on the success
+            // and failure paths alike.
+            mbxMigOperations.Dispose();
+            database.Close();
+            Cursor.Current = Cursors.Default;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void StopBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            Cursor.Current = Cursors.WaitCursor;
+            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            MbxMigOperations mbxMigOperations = new MbxMigOperations(a1qX5elFMq);
+            bool flag = false;
+            if (a1qX5elFMq.MigrationMethod == 0)
+            {
+                flag = mbxMigOperations.StopOnPremisesBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+            }
+            else if (a1qX5elFMq.MigrationMethod == 1)
+            {
+                flag = mbxMigOperations.StopCloudBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+            }
+
+            if (flag)
+            {
+                // This follows the same order as starting a batch: update the record, then refresh
+                // the selected row and the view.
+                database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
+                PRPOFJ5ei(true, NX5XHVHSHd.SelectedItems[0]);
+                QidLRSqBn();
+            }
+            else
+            {
+                MessageBox.Show(mbxMigOperations.LastError, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+
+            mbxMigOperations.Dispose();
+            database.Close();
+            Cursor.Current = Cursors.Default;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LicenseCombo_Leave(object sender, EventArgs e)
+        {
+            // The database is written only when the chosen licence differs from the row's sixth
+            // subitem. Leave and SelectedIndexChanged both copy the value into that subitem, so
+            // whichever fires second finds them equal and skips a repeat write.
+            if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
+            {
+                SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+                database.UpdateMailboxLicense(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
+                database.Close();
+            }
+
+            // The row is updated even when nothing changed, which keeps the list and the combo in
+            // step before the combo is hidden.
+            w1ZXsTlhcP.SubItems[6].Text = x3WM0nP3Mf.Text;
+            x3WM0nP3Mf.Visible = false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LicenseCombo_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // Same rule as the Leave handler. After this runs, the row already holds the new
+            // value, so the following Leave does nothing more than hide the combo.
+            if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
+            {
+                SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+                database.UpdateMailboxLicense(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
+                database.Close();
+            }
+
+            w1ZXsTlhcP.SubItems[6].Text = x3WM0nP3Mf.Text;
+            x3WM0nP3Mf.Visible = false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void LicenseCombo_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            char key = e.KeyChar;
+            // Enter only hides the combo. The write happens in the Leave or SelectedIndexChanged
+            // handlers.
+            if (key == '\r')
+            {
+                x3WM0nP3Mf.Visible = false;
+            }
+            else if (key == (char)27)
+            {
+                x3WM0nP3Mf.Text = w1ZXsTlhcP.Text;
+                x3WM0nP3Mf.Visible = false;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DomainSettingsLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            string domainDetail = (string)database.GetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString());
+            Form2 domainForm = new Form2(DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq, JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDetail));
+            domainForm.ShowInTaskbar = false;
+            domainForm.StartPosition = FormStartPosition.CenterParent;
+            // err is checked before ShowDialog, so the dialog is never shown if Form2 reported an
+            // error while loading the domain detail.
+            if (!domainForm.err && domainForm.ShowDialog() == DialogResult.OK)
+            {
+                // A fresh detail object is saved, so only the usage location and default licence
+                // are written, replacing what was stored for the domain.
+                AcceptedDomainDetailItem detail = new AcceptedDomainDetailItem();
+                detail.UsageLocation = domainForm.usageLocation;
+                detail.DefaultLicense = domainForm.defaultLicense;
+                database.SaveAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(detail));
+            }
+
+            database.Close();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void AddMailboxesLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            Form9 addForm = new Form9(DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            addForm.ShowInTaskbar = false;
+            addForm.StartPosition = FormStartPosition.CenterParent;
+            // On cancel the method returns before any database connection is opened.
+            if (addForm.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+
+            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            // New mailboxes are inserted as Queued, with the value of the selected combo item and
+            // the batch from the selected row.
+            database.AddMailboxes(addForm.toBeAdd, DX3Xp2fehh.SelectedItem.ToString(), GetComboValue(qTjMrD9IcY.SelectedIndex), _MoveStatus.Queued, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            database.Close();
+            // The mailbox list is reloaded after the insert so the added mailboxes appear.
+            cxYFZCFlV(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, (NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == "") ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            YkVXdmcmKF.UpdateStatus("", false, sJrXTJpBKD, "");
+        }
+
+        /// <summary>
+        /// Returns the Value of the item at the given position. If the index matches no item, for
+        /// example -1 with no selection or 5 with three items, the loop runs to the end and the
+        /// last item's Value is returned. With an empty combo the result is "".
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string GetComboValue(int index)
+        {
+            int position = 0;
+            string value = "";
+            foreach (object item in qTjMrD9IcY.Items)
+            {
+                value = (string)((ComboBoxItem)item).Value;
+                if (position == index)
+                {
+                    break;
+                }
+
+                position++;
+            }
+
+            return value;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace MbxMigConf {
+  using System.Runtime.CompilerServices;
+  using System.Windows.Forms;
+  public partial class Form1: Form {
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    protected override void Dispose(bool disposing) {
+      if (disposing && this.mlDXmf4ojy != null) {
+        this.mlDXmf4ojy.Dispose();
+      }
+
+      base.Dispose(disposing);
+    }
+  }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Util;
+
+namespace MbxMigConf
+{
+	public partial class Form3 : Form
+	{
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void LoadMailboxesButton_Click(object sender, EventArgs e)
+		{
+			MbxMigLib.MbxMigOperations operations;
+			// Text holding a backslash or a comma skips the directory lookup. A comma list is
+			// queued as it stands. Text with a backslash only moves the caret.
+			if (YFHYIj1WMVm25V01V9k(E1KjegUpDM) != 0)
+			{
+				if (Enumerable.Contains((IEnumerable<char>)jBLjZjoDj8.Text, '\\'))
+				{
+					G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, 0);
+					nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
+					ihl8SyeNDR8Ymx2iO9o(jBLjZjoDj8);
+					return;
+				}
+				if (Enumerable.Contains((IEnumerable<char>)jBLjZjoDj8.Text, ','))
+				{
+					RefreshMailboxQueue();
+					return;
+				}
+			}
+			BapIggm8uM1Yk57Aoc7(uMwEw1mKkqIIugirgcN());
+			operations = new MbxMigLib.MbxMigOperations(E1KjegUpDM.GoogleClientID, E1KjegUpDM.GoogleClientSecret, E1KjegUpDM.GoogleCustomerId, E1KjegUpDM.GoogleAdminAccount, E1KjegUpDM.GoogleAdminPassword);
+			int mailboxCount = 0;
+			List<string> mailboxes = new List<string>();
+			bool found = operations.GetAllMailboxes(jBLjZjoDj8.Text, uZrA4dGi9e.Text, ref mailboxCount, ref mailboxes, SepPBWeAd0hsrG8K86N(rYFloveRlurjhFbeL3r(E1KjegUpDM)));
+			BapIggm8uM1Yk57Aoc7(FFmmUheFBPPv4j28PCg());
+			if (found && mailboxCount > 0)
+			{
+				try
+				{
+					if (!hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+					{
+						voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+					}
+				}
+				catch (Exception)
+				{
+				}
+				tIQ0GpmJZmC9RDu7VwK(cijAGDI5OA, mailboxes);
+				U4WEJ71zVtlJJfSJw9g(cijAGDI5OA, 0);
+				ihl8SyeNDR8Ymx2iO9o(cijAGDI5OA);
+				// Multi-select and the add button are offered only when the flag is set and the
+				// list is showing.
+				if (XhRjQol4JG && hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				{
+					cijAGDI5OA.SelectionMode = SelectionMode.MultiExtended;
+					Rqf7xg1ce14ZeGHq2d7(qiBAxyPGxd, true);
+				}
+			}
+			qrijXhJP3I8dCZ1GW7J(operations);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void MailboxList_ItemChosen(object sender, EventArgs e)
+		{
+			I9neVp1fHnaGGiPDhlm(jBLjZjoDj8, eTHN0ummKkddnWeLxL3(cijAGDI5OA).ToString());
+			G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
+			nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, 0);
+			try
+			{
+				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				{
+					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+				}
+			}
+			catch (Exception)
+			{
+			}
+			Rqf7xg1ce14ZeGHq2d7(qiBAxyPGxd, false);
+			// A single pick queues at once only under the same flag that enables multi-select.
+			if (XhRjQol4JG)
+			{
+				RefreshMailboxQueue();
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void HideMailboxListOnClick(object sender, EventArgs e)
+		{
+			try
+			{
+				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				{
+					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void HideMailboxListOnFocus(object sender, EventArgs e)
+		{
+			try
+			{
+				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				{
+					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void AddSelectedMailboxes_Click(object sender, EventArgs e)
+		{
+			List<string> selected = new List<string>();
+			// SelectedIndices come in ascending order, so names are joined in list order, not
+			// click order.
+			foreach (int index in cijAGDI5OA.SelectedIndices)
+			{
+				string value = cijAGDI5OA.Items[index] as string;
+				selected.Add(value);
+			}
+			// Must join with the same separator that RefreshMailboxQueue splits on, or the names
+			// will not round-trip.
+			string text = string.Join((string)bpALam1Ge2oTBHpoDln(13006), selected);
+			I9neVp1fHnaGGiPDhlm(jBLjZjoDj8, text);
+			G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
+			nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, 0);
+			try
+			{
+				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				{
+					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+				}
+			}
+			catch (Exception)
+			{
+			}
+			Rqf7xg1ce14ZeGHq2d7(qiBAxyPGxd, false);
+			RefreshMailboxQueue();
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void RefreshMailboxQueue()
+		{
+			// Split with StringSplitOptions.None, so an empty box yields one empty name. That
+			// empty name still counts against the limit and still gets a row.
+			string[] names = jBLjZjoDj8.Text.Split(new string[1] { (string)bpALam1Ge2oTBHpoDln(13006) }, StringSplitOptions.None);
+			MbxMigLib.SQLite sQLite = new MbxMigLib.SQLite((string)b0Ch7o1o7qW3a52cj0B(E1KjegUpDM), E1KjegUpDM.GoogleAdminAccount, E1KjegUpDM.GoogleAdminPassword);
+			// The count of mailboxes already migrated is read and the connection is closed before
+			// the licence check. An early return below therefore leaves nothing open.
+			int existingCount = JoCg3Wms906Ahf2hkM1(sQLite);
+			sQLite.CloseConnection();
+			try
+			{
+				ElvoTra.Licensing licensing = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid((string)bpALam1Ge2oTBHpoDln(34))));
+				if (M4J2aTmNa93BhVihmor(licensing.CheckLicenseKey((string)KWGDXomVtqlCEo5dUX3(E1KjegUpDM))))
+				{
+					// The limit stays 0 unless the licence reports one. With a limit of 0 the
+					// check below refuses every queue, because the sum is always at least 1.
+					int limit = 0;
+					bool isTrial = M4J2aTmNa93BhVihmor(zxAOA8mispEuNyy3SNL(licensing));
+					bool isExpired = M4J2aTmNa93BhVihmor(Y2JvC8m5iXOy1EhTYse(licensing));
+					enqtx3mOUysNnj1hVZG(licensing);
+					bool isLicensed = M4J2aTmNa93BhVihmor(c3o27RmD1FJDvs959Nd(licensing));
+					if (M4J2aTmNa93BhVihmor(p1vMVemEugTZ3nFerSY(licensing)))
+					{
+						limit = Me8498mnCve3V0kfwYc(licensing);
+					}
+					// An expired trial is refused outright, before any limit is compared.
+					if (isTrial && isExpired)
+					{
+						MessageBox.Show((string)bpALam1Ge2oTBHpoDln(4670), (string)bpALam1Ge2oTBHpoDln(4856), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						return;
+					}
+					// A key that is neither trial nor licensed is held to a limit of 2, whatever
+					// limit the licence reported.
+					if (!isTrial && !isLicensed)
+					{
+						limit = 2;
+					}
+					// The cap is reached when the stored count plus the new names meets the limit,
+					// not only when it exceeds it. With 1 mailbox stored and a limit of 2, queuing
+					// one more name is refused.
+					if (existingCount + names.Length >= limit)
+					{
+						MessageBox.Show((string)bpALam1Ge2oTBHpoDln(4416), (string)bpALam1Ge2oTBHpoDln(4622), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						return;
+					}
+				}
+			}
+			catch (Exception)
+			{
+				// If the licence object cannot be created or queried, the same limit of 2 applies,
+				// so a failed check never lifts the cap.
+				if (existingCount + names.Length >= 2)
+				{
+					MessageBox.Show((string)bpALam1Ge2oTBHpoDln(4416), (string)bpALam1Ge2oTBHpoDln(4622), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					return;
+				}
+			}
+			// Rows are numbered from 1, so number - 1 is the row count after the loop. Three names
+			// give rows 1 to 3 and a count of 3.
+			int number = 1;
+			kyiABtRiao.Items.Clear();
+			foreach (string name in names)
+			{
+				ListViewItem item = new ListViewItem(new string[2]
+				{
+					number.ToString(),
+					name
+				});
+				YYJpicJwHQbf5ICpbMw(item, false);
+				kyiABtRiao.Items.Add(item);
+				number++;
+			}
+			bEJj5IX53C(true);
+			I9neVp1fHnaGGiPDhlm(NIcAKiw5Ng, string.Format((string)bpALam1Ge2oTBHpoDln(13012), number - 1));
+			if (SqQAqjKqVO.Checked)
+			{
+				A9yZ8Z1x12NSDn0yIvq(lJQAXFUpFs, true);
+			}
+			else if (jSaA0KtlC5.Checked)
+			{
+				A9yZ8Z1x12NSDn0yIvq(lJQAXFUpFs, true);
+			}
+			else
+			{
+				A9yZ8Z1x12NSDn0yIvq(lJQAXFUpFs, false);
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public string GetMoveOption()
+		{
+			// With both boxes checked the combined option is returned. With neither checked an
+			// empty string is returned.
+			if (SqQAqjKqVO.Checked && jSaA0KtlC5.Checked)
+			{
+				return (string)bpALam1Ge2oTBHpoDln(13054);
+			}
+			if (SqQAqjKqVO.Checked)
+			{
+				return (string)bpALam1Ge2oTBHpoDln(13090);
+			}
+			if (jSaA0KtlC5.Checked)
+			{
+				return (string)bpALam1Ge2oTBHpoDln(13118);
+			}
+			return string.Empty;
+		}
+	}
+}

@@ -1,0 +1,260 @@
+using MbxMigLib;
+using System;
+using System.Net;
+using System.Drawing;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace MbxMigConf
+{
+    public partial class Source : Form
+    {
+        #region Private Member Functions
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool InitPowerShellAndVerifyConnection(int account, bool savePassword)
+        {
+            bool connected = false;
+            int prefixIndex;
+            string sourceAdmin;
+            MbxMigOperations mbxMigOperations;
+
+
+            #region Initialize PowerShell And Verify Connection
+
+            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.sourceAdminEmail, iPQc0ui3K9.sourceAdminPass, iPQc0ui3K9.sourceImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+
+            if (account == (int)AdminAccount.Source)
+            {
+                connected = mbxMigOperations.TestSourceConnection();
+                if (connected)
+                {
+                    mbxMigOperations.Dispose();
+
+                    mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.targetAdminEmail, iPQc0ui3K9.targetAdminPass, iPQc0ui3K9.targetImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+
+                    connected = mbxMigOperations.TryConnectOutlookWebSession(false);
+                    if (connected == false)
+                        SetMouseEnterTxtToolTip(StringTable.Get(24278), i98cemavae, saucvoOZxT);
+                }
+                else if (mbxMigOperations.LastError != string.Empty)
+                    SetMouseEnterTxtToolTip(StringTable.Get(4018) + mbxMigOperations.LastError, i98cemavae, saucvoOZxT);
+                else
+                    SetMouseEnterTxtToolTip(StringTable.Get(24150), i98cemavae, saucvoOZxT);
+            }
+            else if (account == (int)AdminAccount.Target)
+            {
+                sourceAdmin = iPQc0ui3K9.sourceAdminEmail;
+
+                prefixIndex = iPQc0ui3K9.sourceAdminEmail.ToLower().IndexOf(StringTable.Get(24402));
+                if (prefixIndex != -1)
+                    sourceAdmin = iPQc0ui3K9.sourceAdminEmail.Substring(prefixIndex + 8, iPQc0ui3K9.sourceAdminEmail.Length - (prefixIndex + 8));
+                else
+                {
+                    prefixIndex = iPQc0ui3K9.sourceAdminEmail.ToLower().IndexOf(StringTable.Get(24422));
+                    if (prefixIndex != -1)
+                        sourceAdmin = iPQc0ui3K9.sourceAdminEmail.Substring(prefixIndex + 7, iPQc0ui3K9.sourceAdminEmail.Length - (prefixIndex + 7));
+                }
+
+                mbxMigOperations.Dispose();
+
+                mbxMigOperations = new MbxMigOperations(sourceAdmin, iPQc0ui3K9.sourceAdminPass, iPQc0ui3K9.sourceImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+
+                if (savePassword)
+                    connected = mbxMigOperations.TryConnectOffice365Session();
+                else
+                    connected = mbxMigOperations.TryConnectOutlookWebSession(true);
+
+                if (connected == false)
+                    SetMouseEnterTxtToolTip(StringTable.Get(24440), i98cemavae, saucvoOZxT);
+            }
+
+            #endregion
+
+            mbxMigOperations.Dispose();
+            return connected;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void CheckPreRequisites()
+        {
+            MbxMigOperations mbxMigOperations;
+            string ewsUrl;
+            bool reachable;
+            HttpWebRequest request;
+            string errorMessage;
+            int mrsProxyResult;
+            int lastSlash;
+
+            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.targetAdminEmail, iPQc0ui3K9.targetAdminPass, iPQc0ui3K9.targetImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+            Wait(1500);
+
+            bool exchangePreReqOk = mbxMigOperations.CheckExchangePreReqConn();
+            SetPictureBoxVisible(vaHcQKPA4j, true);
+            if (exchangePreReqOk)
+            {
+                SetPictureBoxImage(vaHcQKPA4j, Properties.Resources.GreenTick);
+
+                mrsProxyResult = 0;
+                if (mbxMigOperations.CheckSourceExchangePreReqMRSProxyConn(ref mrsProxyResult))
+                {
+                    UcKcIcJGrF.Text = StringTable.Get(24710) + mrsProxyResult.ToString();
+                    SetLabelVisible(UcKcIcJGrF, true);
+
+                    if (mrsProxyResult >= 320)
+                        UcKcIcJGrF.ForeColor = Color.Green;
+                    else
+                    {
+                        SetMouseEnterTxtToolTip(StringTable.Get(24762), i98cemavae, saucvoOZxT);
+                        UcKcIcJGrF.ForeColor = Color.Red;
+                    }
+                }
+                else
+                    SetLabelVisible(UcKcIcJGrF, false);
+            }
+            else
+            {
+                SetPictureBoxImage(vaHcQKPA4j, Properties.Resources.RedCross);
+                SetMouseEnterTxtToolTip(StringTable.Get(24560), i98cemavae, saucvoOZxT);
+            }
+
+            ewsUrl = mbxMigOperations.GetAutodiscoverUrl(iPQc0ui3K9.targetMailbox, "");
+            mbxMigOperations.Dispose();
+
+            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9);
+            Wait(1500);
+
+            bool permissionsPreReqOk = mbxMigOperations.CheckExchangePreReqPermissions();
+            SetPictureBoxVisible(msJcHrKjd4, true);
+            if (permissionsPreReqOk)
+                SetPictureBoxImage(msJcHrKjd4, Properties.Resources.GreenTick);
+            else
+            {
+                SetPictureBoxImage(msJcHrKjd4, Properties.Resources.RedCross);
+                SetMouseEnterTxtToolTip(StringTable.Get(24922), i98cemavae, saucvoOZxT);
+            }
+
+            mbxMigOperations.Dispose();
+            Wait(1500);
+
+            reachable = false;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+
+            try
+            {
+                lastSlash = ewsUrl.LastIndexOf('/');
+                ewsUrl = ewsUrl.Substring(0, lastSlash + 1);
+                ewsUrl = StringTable.Get(25082) + ewsUrl;
+            }
+            catch (Exception)
+            {
+                ewsUrl = StringTable.Get(25116) + iPQc0ui3K9.targetAdminEmail;
+            }
+
+            request = (HttpWebRequest)WebRequest.Create(ewsUrl);
+            request.ServerCertificateValidationCallback += CheckRemoteCertificate;
+            errorMessage = string.Empty;
+
+            try
+            {
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    reachable = true;
+                }
+            }
+            catch (WebException ex)
+            {
+                MbxMigLib.Logger.Error(ex);
+                errorMessage = ex.Message;
+                if (ex.Response != null)
+                {
+                    using (WebResponse exResponse = ex.Response)
+                    {
+                        if (((HttpWebResponse)exResponse).StatusCode == HttpStatusCode.Unauthorized)
+                            reachable = true;
+                    }
+                }
+            }
+
+            SetPictureBoxVisible(XndcZRp7Os, true);
+            if (reachable)
+                SetPictureBoxImage(XndcZRp7Os, Properties.Resources.GreenTick);
+            else
+            {
+                SetPictureBoxImage(XndcZRp7Os, Properties.Resources.RedCross);
+                if (errorMessage != string.Empty)
+                    SetMouseEnterTxtToolTip(errorMessage, i98cemavae, saucvoOZxT);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void MouseEnterTxt(TextBox key) { if (key.InvokeRequired) { MouseEnterTxtCallback d = new MouseEnterTxtCallback(MouseEnterTxt); this.Invoke(d, new object[] { key }); } else { key.Focus(); } }
+        private delegate void MouseEnterTxtCallback(TextBox key);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SetMouseEnterTxtToolTip(string toolTipText, ToolTip toolTip, Control ctrl)
+        {
+            if (ctrl.InvokeRequired)
+            {
+                SetMouseEnterTxtToolTipCallback d = new SetMouseEnterTxtToolTipCallback(SetMouseEnterTxtToolTip);
+                this.Invoke(d, new object[] { toolTipText, toolTip, ctrl });
+            }
+            else
+            {
+                if (!string.IsNullOrEmpty(toolTip.GetToolTip(ctrl)))
+                    toolTip.Hide(ctrl);
+                toolTip.Active = true;
+                toolTip.ShowAlways = true;
+                toolTip.AutoPopDelay = 5000;
+                toolTip.InitialDelay = 500;
+                toolTip.ReshowDelay = 500;
+                toolTip.ForeColor = Color.Red;
+                toolTip.BackColor = Color.White;
+                toolTip.IsBalloon = false;
+                toolTip.Show(toolTipText.ToString(), ctrl, 5, -10, 5000);
+            }
+        }
+        private delegate void SetMouseEnterTxtToolTipCallback(string toolTipText, ToolTip toolTip, Control ctrl);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SetMouseEnterTxtInfoToolTip(string toolTipText, ToolTip toolTip, Control ctrl)
+        {
+            if (ctrl.InvokeRequired)
+            {
+                SetMouseEnterTxtInfoToolTipCallback d = new SetMouseEnterTxtInfoToolTipCallback(SetMouseEnterTxtInfoToolTip);
+                this.Invoke(d, new object[] { toolTipText, toolTip, ctrl });
+            }
+            else
+            {
+                if (!string.IsNullOrEmpty(toolTip.GetToolTip(ctrl)))
+                    toolTip.Hide(ctrl);
+                toolTip.Active = true;
+                toolTip.ShowAlways = true;
+                toolTip.AutoPopDelay = 5000;
+                toolTip.InitialDelay = 500;
+                toolTip.ReshowDelay = 500;
+                toolTip.ForeColor = Color.Black;
+                toolTip.BackColor = Color.LightYellow;
+                toolTip.IsBalloon = false;
+                toolTip.Show(toolTipText.ToString(), ctrl, 5, -10, 5000);
+            }
+        }
+        private delegate void SetMouseEnterTxtInfoToolTipCallback(string toolTipText, ToolTip toolTip, Control ctrl);
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Wait(int milliseconds)
+        {
+            Application.DoEvents();
+            Thread.Sleep(milliseconds);
+        }
+        #endregion
+
+        #region !Callback Delegate Implementation! (Thread-Safeness)
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static bool CheckRemoteCertificate(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors) { return (sslPolicyErrors == System.Net.Security.SslPolicyErrors.None); }
+        #endregion
+    }
+}

@@ -1,0 +1,6 @@
+namespace MbxMigConf
+{
+    public partial class Source : System.Windows.Forms.Form
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MbxMigLib
+{
+    public partial class MbxMigOperations
+    {
+    }
+}
