@@ -258,7 +258,7 @@ namespace MbxMigLib
                     // The log folder comes from the "Path" value under HKLM\SOFTWARE plus the
                     // configured registry path. The key and the value must both exist, or this
                     // throws.
-                    RegistryKey HMIGKey = HKLM.OpenSubKey("SOFTWARE\\" + EffluxConfig.REGPATH);
+                    RegistryKey HMIGKey = HKLM.OpenSubKey(APPREG);
 
                     String szLogPath = HMIGKey.GetValue("Path").ToString();
                     HMIGKey.Close();

@@ -8,6 +8,10 @@ namespace MbxMigLib
         public MailboxJob CurrentJob { get; set; }
         public _JobStatus JobStatus { get; set; }
         public string JobStatusDetail { get; set; }
+        /// <summary>
+        /// The job's tag (the mailbox's source OU when the job is created).
+        /// </summary>
+        public string TagDetail { get; set; }
 
         /// <summary>
         /// Matches exact, case-sensitive names; any other value, including null or a different

@@ -20,5 +20,8 @@ namespace MbxMigLib
 
         private bool _fullAccess;
         public bool FullAccess { get => _fullAccess; set => _fullAccess = value; }
+
+        public enum DependencyType { MailboxDependency }
+        public DependencyType Type { get; set; }
     }
 }

@@ -28,6 +28,8 @@ namespace MbxMigLib
         private _JobStatus _JobStatus;
         private string _JobStatusDetail;
         private string _JobTagDetail;
+        private string _msEvent;
+        private string _Alias;
         #endregion
 
         #region | Public Properties |
@@ -71,6 +73,14 @@ namespace MbxMigLib
         /// Job status, detail and tag are stored as set and are not converted to or from text here.
         /// </summary>
         public string JobTagDetail { get => _JobTagDetail; set => _JobTagDetail = value; }
+        /// <summary>
+        /// The last event text stored for the mailbox's migration row.
+        /// </summary>
+        public string msEvent { get => _msEvent; set => _msEvent = value; }
+        /// <summary>
+        /// Exchange alias of the mailbox.
+        /// </summary>
+        public string Alias { get => _Alias; set => _Alias = value; }
         #endregion
 
         #region | Public Methods |

@@ -19,13 +19,13 @@ namespace MbxMigLib
             bool bRes = false;
             const int accountDisabledFlag = 2;
 
-            string[] sLdapDetails ={ registryValues.szLdapServer,registryValues.szLdapUser,registryValues.szLdapPassword };
+            string[] sLdapDetails ={ registryValues.SourceDC,registryValues.SourceDCadmin,registryValues.SourceDCadminPwd };
             statusMessage = string.Empty;
             DirectoryEntry deUserGUID = null;
             WriteLog(szDomainName);
             try
             {
-                deUserGUID = new DirectoryEntry("LDAP://" + registryValues.szLdapServer + "/<GUID=" + szGUID + ">",
+                deUserGUID = new DirectoryEntry("LDAP://" + registryValues.SourceDC + "/<GUID=" + szGUID + ">",
                 sLdapDetails[1].ToString(), sLdapDetails[2].ToString(), AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing);
                 // Each attribute read takes the first value; a missing attribute throws, and the
                 // catch then reports Disabled with the exception text in statusMessage.
@@ -38,7 +38,7 @@ namespace MbxMigLib
                 // 512 gives Enabled.
                 bRes = ((int)deUserGUID.Properties["userAccountControl"][0] & accountDisabledFlag) != accountDisabledFlag;
                 if (logger != null)
-                    logger.StoreLogDetails(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szGUID), Logging.resType.Success, bRes ? GlobalConstants.szEnabled : GlobalConstants.szDisabled);
+                    logger.Log(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szGUID), Logging.resType.Success, bRes ? GlobalConstants.szEnabled : GlobalConstants.szDisabled);
             }
             catch (Exception dex)
             {
@@ -47,7 +47,7 @@ namespace MbxMigLib
                 // underlying directory error.
                 statusMessage = (dex.InnerException==null)?dex.Message.ToString():dex.InnerException.Message.ToString();
                 if (logger != null)
-                    logger.StoreLogDetails(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szGUID), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szGUID), Logging.resType.Exception, statusMessage);
 
             }
             finally
@@ -63,7 +63,7 @@ namespace MbxMigLib
             // The log store is flushed once per lookup, after both the success and the failure
             // paths.
             if (logger != null)
-                logger.FlushSQLiteDB();
+                logger.Close();
             // Any failure, including a missing user, is reported as Disabled; callers tell the
             // cases apart through statusMessage.
             return bRes? _SystemStatus.Enabled : _SystemStatus.Disabled;
@@ -74,7 +74,7 @@ namespace MbxMigLib
         {
             bool bRes = false;
             const int accountDisabledFlag = 2;
-            string[] sLdapDetails = { registryValues.szLdapServer, registryValues.szLdapUser, registryValues.szLdapPassword };
+            string[] sLdapDetails = { registryValues.SourceDC, registryValues.SourceDCadmin, registryValues.SourceDCadminPwd };
             statusMessage = string.Empty;
 
             WriteLog(szDomainName);
@@ -99,7 +99,7 @@ namespace MbxMigLib
                 {
                     statusMessage = String.Format(GlobalConstants.szNoLdap_UPN_StatMsg, szMailbox);
                     if (logger != null)
-                        logger.StoreLogDetails(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szMailbox), Logging.resType.Information, GlobalConstants.szNotAvailable);
+                        logger.Log(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szMailbox), Logging.resType.Information, GlobalConstants.szNotAvailable);
 
                     bRes = false;
                 }
@@ -119,7 +119,7 @@ namespace MbxMigLib
                     // catch and reports Disabled.
                     bRes = ((int)de.Properties["userAccountControl"].Value & accountDisabledFlag) != accountDisabledFlag;
                     if (logger != null)
-                        logger.StoreLogDetails(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szMailbox), Logging.resType.Success, bRes ? GlobalConstants.szEnabled : GlobalConstants.szDisabled);
+                        logger.Log(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg, szMailbox), Logging.resType.Success, bRes ? GlobalConstants.szEnabled : GlobalConstants.szDisabled);
                 }
 
 
@@ -133,11 +133,11 @@ namespace MbxMigLib
                 bRes = false;
                 statusMessage = (dex.InnerException == null) ? dex.Message.ToString() : dex.InnerException.Message.ToString();
                 if (logger != null)
-                    logger.StoreLogDetails(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg,szMailbox), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, GlobalConstants.MBXPROC_TITLE, String.Format(GlobalConstants.szNoLdapAttrFetchStatMsg,szMailbox), Logging.resType.Exception, statusMessage);
 
             }
             if (logger != null)
-                logger.FlushSQLiteDB();
+                logger.Close();
             // Not found, disabled and failed all return Disabled; statusMessage is empty only when
             // the lookup itself completed.
             return bRes ? _SystemStatus.Enabled : _SystemStatus.Disabled;
@@ -155,7 +155,7 @@ namespace MbxMigLib
 
                 // Two sign-in modes: without MFA the msOnline choice is passed through, with MFA
                 // it is not used to open the session, though it still picks the command below.
-                if(!mfaEnabled?OpenRemoteRunspace(exgAdmin, exgPwd, exgServer,msOnline):OpenRemoteRunspaceMfa(exgAdmin, exgPwd, exgServer))
+                if(!mfaEnabled?OpenRemoteRunspace(exgAdmin, exgPwd, exgServer,msOnline):OpenMfaRemoteRunspace(exgAdmin, exgPwd, exgServer))
                 {
                     // msOnline selects which user command runs; szGUID is filled only by this
                     // method.
@@ -180,7 +180,7 @@ namespace MbxMigLib
                                 bRes = !Convert.ToBoolean(GetMemberString(record, rstrName_STAT));
                             }
                             if (logger != null)
-                                logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Success);
                         }
                         else
                         {
@@ -188,7 +188,7 @@ namespace MbxMigLib
                             // Disabled with this message.
                             statusMessage = string.Format("User details queried with UPN '{0}' returned no mailbox, mailuser data.", szMailbox);
                             if (logger != null)
-                                logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNotAvailable);
+                                logger.Log(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNotAvailable);
                         }
                     }
                     else
@@ -197,7 +197,7 @@ namespace MbxMigLib
                         // which case occurred.
                         statusMessage = string.Format("User details queried with UPN '{0}' returned NULL.", szMailbox);
                         if (logger != null)
-                            logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNullValue);
+                            logger.Log(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNullValue);
                     }
                 }
                 else
@@ -205,9 +205,9 @@ namespace MbxMigLib
                     bRes = false;
                     // When the session cannot be opened, the engine's own log becomes the status
                     // message so the caller sees why.
-                    statusMessage = powerShellEngine.GetPSLogEntries(true);
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.StoreLogDetails(Logging.actType.SystemOps, "Remote PS Engine initialization", registryValues.szSourceExchange, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Remote PS Engine initialization", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
                 }
 
             }
@@ -216,11 +216,11 @@ namespace MbxMigLib
                 bRes = false;
                 statusMessage = (dex.InnerException == null) ? dex.Message.ToString() : dex.InnerException.Message.ToString();
                 if (logger != null)
-                    logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, rkstrName_GetUser, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Exception, statusMessage);
 
             }
             if (logger != null)
-                logger.FlushSQLiteDB();
+                logger.Close();
 
             return bRes ? _SystemStatus.Enabled : _SystemStatus.Disabled;
         }
@@ -234,7 +234,7 @@ namespace MbxMigLib
             {                
                 // This variant always opens the non-MFA session with the online flag set to true.
                 if (!mfaEnabled ? OpenRemoteRunspace(exgAdmin, exgPwd, exgServer, true) :
-                    OpenRemoteRunspaceMfa(exgAdmin, exgPwd, exgServer))
+                    OpenMfaRemoteRunspace(exgAdmin, exgPwd, exgServer))
                 {
                     Command myCommand = new Command(rkstrName_GetUserForSA);
                     myCommand.Parameters.Add(rkstrName_UPN, szMailbox);
@@ -254,28 +254,28 @@ namespace MbxMigLib
                                 bRes = !Convert.ToBoolean(GetMemberString(record, rstrName_STAT));
                             }
                             if (logger != null)
-                                logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Success);
                         }
                         else
                         {
                             statusMessage = String.Format("User details queried with UPN {0} returned no mailbox, mailuser data.", szMailbox);
                             if (logger != null)
-                                logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNotAvailable);
+                                logger.Log(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNotAvailable);
                         }
                     }
                     else
                     {
                         statusMessage = String.Format("User details queried with UPN {0} returned NULL.", szMailbox);
                         if (logger != null)
-                            logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNullValue);
+                            logger.Log(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Information, GlobalConstants.szNullValue);
                     }
                 }
                 else
                 {
                     bRes = false;
-                    statusMessage = powerShellEngine.GetPSLogEntries(true);
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.StoreLogDetails(Logging.actType.SystemOps, "Remote PS Engine initialization", registryValues.szSourceExchange, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Remote PS Engine initialization", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
                 }
 
             }
@@ -284,17 +284,18 @@ namespace MbxMigLib
                 bRes = false;
                 statusMessage = (dex.InnerException == null) ? dex.Message.ToString() : dex.InnerException.Message.ToString();
                 if (logger != null)
-                    logger.StoreLogDetails(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, rkstrName_GetUserForSA, string.Format("User details queried with UPN {0}", szMailbox), Logging.resType.Exception, statusMessage);
 
             }
 
 
             if (logger != null)
-                logger.FlushSQLiteDB();
+                logger.Close();
 
             return bRes ? _SystemStatus.Enabled : _SystemStatus.Disabled;
         }
 
+#if DUP_REMOVED // built once, from MbxMigOperations.8.cs
         /// <summary>
         /// Escapes the characters that carry meaning in an LDAP search filter as a backslash plus
         /// two hex digits, so a name is matched literally. Example: "a*b" becomes "a\2ab". Null and
@@ -319,5 +320,6 @@ namespace MbxMigLib
             }
             return escaped.ToString();
         }
+#endif
     }
 }

@@ -19,7 +19,10 @@ namespace MbxMigLib
         Completed,
         New,
         Failed,
-        Synced
+        Synced,
+        Completing,
+        Syncing,
+        Moved
     }
 
     /// <summary>
@@ -53,6 +56,7 @@ namespace MbxMigLib
     public enum _SystemStatus
     {
         Enabled = 1,
-        Disabled
+        Disabled,
+        Unknown
     }
 }

@@ -60,11 +60,11 @@ namespace MbxMigLib
                                         SetMailbox(newItem, ToLowerText(szIdentity));
                                         SetAlreadyMoved(newItem, false);
                                         SetSendOnBehalf(newItem, false);
-                                        newItem.NeedsSendAs = true;
-                                        newItem.NeedsFullAccessPerms = false;
+                                        newItem.SendAs = true;
+                                        newItem.FullAccess = false;
 
-                                        if ((existingItem = mailboxList.Find(delegate (MailboxDependencyItem item) { return item.DistinguishedName == newItem.DistinguishedName && item.Type == MailboxDependencyItem.DependencyType.MailboxDependency; })) != null)
-                                            existingItem.NeedsSendAs = true;
+                                        if ((existingItem = mailboxList.Find(delegate (MailboxDependencyItem item) { return item.Mailbox == newItem.Mailbox && item.Type == MailboxDependencyItem.DependencyType.MailboxDependency; })) != null)
+                                            existingItem.SendAs = true;
                                         else
                                             mailboxList.Add(newItem);
                                     }
@@ -163,11 +163,11 @@ namespace MbxMigLib
                                                 SetMailbox(newItem, ToLowerText(szMbxAddress));
                                                 SetAlreadyMoved(newItem, false);
                                                 SetSendOnBehalf(newItem, false);
-                                                newItem.NeedsSendAs = false;
-                                                newItem.NeedsFullAccessPerms = true;
+                                                newItem.SendAs = false;
+                                                newItem.FullAccess = true;
 
-                                                if (mailboxList.Find(delegate (MailboxDependencyItem item) { return item.DistinguishedName == newItem.DistinguishedName && item.Type == MailboxDependencyItem.DependencyType.MailboxDependency; }) != null)
-                                                    mailboxList.Find(delegate (MailboxDependencyItem item) { return item.DistinguishedName == newItem.DistinguishedName && item.Type == MailboxDependencyItem.DependencyType.MailboxDependency; }).NeedsFullAccessPerms = true;
+                                                if (mailboxList.Find(delegate (MailboxDependencyItem item) { return item.Mailbox == newItem.Mailbox && item.Type == MailboxDependencyItem.DependencyType.MailboxDependency; }) != null)
+                                                    mailboxList.Find(delegate (MailboxDependencyItem item) { return item.Mailbox == newItem.Mailbox && item.Type == MailboxDependencyItem.DependencyType.MailboxDependency; }).FullAccess = true;
                                                 else
                                                     mailboxList.Add(newItem);
                                             }

@@ -29,7 +29,7 @@ namespace MbxMigLib
             {
                 // The MFA flag picks the connection path; both paths use the source-side admin
                 // credentials and server from the registry values.
-                if (!mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline) : ConnectToExchangeMFA((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
+                if (!mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline) : OpenMfaRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
                 {
                     Command cmd = new Command((string)GetResourceString(9784));
                     cmd.Parameters.Add((string)GetResourceString(4382), szMailbox);
@@ -193,7 +193,7 @@ namespace MbxMigLib
                 if (msOnline && connectOnline)
                 {
                     if (mfaEnabled)
-                        bConnected = ConnectToExchangeMFA((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues));
+                        bConnected = OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues));
                     else
                         bConnected = OpenRemoteRunspaceAndImport((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline, connectOnline);
                 }
@@ -341,6 +341,7 @@ namespace MbxMigLib
             return bRes;
         }
 
+#if DUP_REMOVED // built once, from MbxMigOperations.8.cs
         /// <summary>
         /// Escapes the characters that carry meaning inside an LDAP search filter so a mailbox name
         /// cannot widen or break the filter. Null or empty input is returned unchanged.
@@ -368,6 +369,7 @@ namespace MbxMigLib
             }
             return sb.ToString();
         }
+#endif
 
         #endregion
     }

@@ -48,7 +48,7 @@ namespace MbxMigLib
 		        if (SearchResult == null)
 		        {
                     statusMessage = String.Format("Cannot find user {0}", szMailbox);
-                    if (logger != null) logger.LogThis(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
+                    if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
 			        boolReturnCode = false;
 		        }
 		        else
@@ -71,7 +71,7 @@ namespace MbxMigLib
 		            UserDE.CommitChanges();
 
                     boolReturnCode = true;
-                    if (logger != null) logger.LogThis(Logging.actType.SystemOps, "Check mail NICK", String.Format("User {0} can be found As [{1}] - SMTP is [{2}]", szMailbox, szSAMaccount, newSMTP), Logging.resType.Success);
+                    if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("User {0} can be found As [{1}] - SMTP is [{2}]", szMailbox, szSAMaccount, newSMTP), Logging.resType.Success);
 		        }
 
                 searcher.Dispose();
@@ -83,7 +83,7 @@ namespace MbxMigLib
                 {
                     boolReturnCode = false;
                     statusMessage = caughtEx.Message;
-                    if (logger != null) logger.LogThis(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
+                    if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
                 }
 
             if (logger != null) CloseLog(logger);
@@ -126,7 +126,7 @@ namespace MbxMigLib
 		            if (ADsearchResult == null)
 		            {
                         statusMessage = String.Format("ERROR Cannot find source user {0}", szMailbox);
-                        if (logger != null) logger.LogThis(Logging.actType.SystemOps, "RemX500", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
+                        if (logger != null) logger.Log(Logging.actType.SystemOps, "RemX500", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
 			            boolReturnCode = false;
 		            }
 		            else
@@ -154,7 +154,7 @@ namespace MbxMigLib
 		                UserDE.CommitChanges();
 
 		                boolReturnCode = true;
-                        if (logger != null) logger.LogThis(Logging.actType.SystemOps, "RemX500", String.Format("Removed SMTP from Mailbox {0} was [{1}  ]", szMailbox, myAccount), Logging.resType.Success);
+                        if (logger != null) logger.Log(Logging.actType.SystemOps, "RemX500", String.Format("Removed SMTP from Mailbox {0} was [{1}  ]", szMailbox, myAccount), Logging.resType.Success);
 		            }
 
                     searcher.Dispose();
@@ -165,7 +165,7 @@ namespace MbxMigLib
                 {
                     boolReturnCode = false;
                     statusMessage = caughtEx.Message;
-                    if (logger != null) logger.LogThis(Logging.actType.SystemOps, "RemX500", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
+                    if (logger != null) logger.Log(Logging.actType.SystemOps, "RemX500", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
                 }
 
                 if (logger != null) CloseLog(logger);
@@ -207,7 +207,7 @@ namespace MbxMigLib
                 if (ADsearchResult == null)
                 {
                     statusMessage = String.Format("Cannot find user {0}", szMailbox);
-                    if (logger != null) logger.LogThis(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
+                    if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
                     boolReturnCode = false;
                 } else {
                     DirectoryEntry UserDE = (DirectoryEntry)ADsearchResult.GetDirectoryEntry();
@@ -222,7 +222,7 @@ namespace MbxMigLib
                     UserDE.CommitChanges();
 
                     boolReturnCode = true;
-                    if (logger != null) logger.LogThis(Logging.actType.SystemOps, "Check mail NICK", String.Format("User {0} can be found As [{1}] - SMTP is [{2}]", szMailbox, szMbxSAMaccount, szNewSMTP), Logging.resType.Success);
+                    if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("User {0} can be found As [{1}] - SMTP is [{2}]", szMailbox, szMbxSAMaccount, szNewSMTP), Logging.resType.Success);
                 }
                 searcher.Dispose();
                 ADentry.Close();
@@ -232,7 +232,7 @@ namespace MbxMigLib
             {
                 boolReturnCode = false;
                 statusMessage = caughtEx.Message;
-                if (logger != null) logger.LogThis(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
+                if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null) CloseLog(logger);
@@ -294,7 +294,7 @@ namespace MbxMigLib
                     result += myprocess.StandardOutput.ReadLine(); 
                 }
 
-                if (logger != null) logger.LogThis(Logging.actType.SystemOps, "ADMTv3", startInfo.Arguments, Logging.resType.Information);
+                if (logger != null) logger.Log(Logging.actType.SystemOps, "ADMTv3", startInfo.Arguments, Logging.resType.Information);
 
                 // only set the return code to true if we did not get araised an exception by starting the process -> this also means we do not get an exit code so we can not check 
                 boolReturnCode = true;
@@ -303,7 +303,7 @@ namespace MbxMigLib
             {
                 boolReturnCode = false;
                 statusMessage = caughtEx.Message;
-                if (logger != null) logger.LogThis(Logging.actType.SystemOps, "ADMTv3", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
+                if (logger != null) logger.Log(Logging.actType.SystemOps, "ADMTv3", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null) CloseLog(logger);

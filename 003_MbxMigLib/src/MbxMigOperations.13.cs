@@ -80,7 +80,7 @@ namespace MbxMigLib {
                 // Only the flag sourceExchange picks the admin, password and server, and it picks
                 // all three together, so credentials from one side are never paired with the other
                 // server. When mfaEnabled is set, msOnline is not passed on.
-                if (mfaEnabled ? OpenMfaRunspace((string)(sourceExchange ? GetSourceExchangeAdmin(registryValues) : GetTargetExchangeAdmin(registryValues)), (string)(sourceExchange ? GetSourceExchangeAdminPwd(registryValues) : GetTargetExchangeAdminPwd(registryValues)), (string)(sourceExchange ? GetSourceExchange(registryValues) : GetTargetExchange(registryValues))) : OpenRemoteRunspace((string)(sourceExchange ? GetSourceExchangeAdmin(registryValues) : GetTargetExchangeAdmin(registryValues)), (string)(sourceExchange ? GetSourceExchangeAdminPwd(registryValues) : GetTargetExchangeAdminPwd(registryValues)), (string)(sourceExchange ? GetSourceExchange(registryValues) : GetTargetExchange(registryValues)), msOnline)) {
+                if (mfaEnabled ? OpenMfaRemoteRunspace((string)(sourceExchange ? GetSourceExchangeAdmin(registryValues) : GetTargetExchangeAdmin(registryValues)), (string)(sourceExchange ? GetSourceExchangeAdminPwd(registryValues) : GetTargetExchangeAdminPwd(registryValues)), (string)(sourceExchange ? GetSourceExchange(registryValues) : GetTargetExchange(registryValues))) : OpenRemoteRunspace((string)(sourceExchange ? GetSourceExchangeAdmin(registryValues) : GetTargetExchangeAdmin(registryValues)), (string)(sourceExchange ? GetSourceExchangeAdminPwd(registryValues) : GetTargetExchangeAdminPwd(registryValues)), (string)(sourceExchange ? GetSourceExchange(registryValues) : GetTargetExchange(registryValues)), msOnline)) {
                     Command PScmd = new Command("Get-Mailbox");
                     ICollection<PSObject> PSOutput;
                     PScmd.Parameters.Add("Identity", szMailbox);
@@ -139,7 +139,7 @@ namespace MbxMigLib {
             try {
                 // Unlike MailboxExists, this always connects to the target server, so a user can
                 // only be checked on the target side.
-                if (mfaEnabled ? OpenMfaRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline)) {
+                if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline)) {
                     Command PScmd = new Command("Get-User");
                     ICollection<PSObject> PSOutput;
                     PScmd.Parameters.Add("Identity", szMailbox);
@@ -189,7 +189,7 @@ namespace MbxMigLib {
             WriteLog(szDomainName);
 
             try {
-                if (mfaEnabled ? OpenMfaRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline)) {
+                if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline)) {
                     Command PScmd = new Command("Get-Group");
                     ICollection<PSObject> PSOutput;
                     PScmd.Parameters.Add("Identity", szGroupName);

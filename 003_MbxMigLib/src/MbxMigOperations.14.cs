@@ -25,11 +25,11 @@ namespace MbxMigLib
                 statusMessage = string.Empty;
                 WriteLog(szDomainName);
                 // MFA chooses the connection path: an MFA session goes through OpenRemoteRunspace
-                // with its last flag set to true, otherwise loginHCPowershellSession is used. Both
+                // with its last flag set to true, otherwise the three-argument OpenRemoteRunspace is used. Both
                 // read the same stored admin name, password and source server from registryValues,
                 // so a false result from either ends up in the else branch with the engine's error
                 // text.
-                if (mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), true) : loginHCPowershellSession((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
+                if (mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), true) : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
                 {
                     move_request = new System.Management.Automation.Runspaces.Command("Set-MoveRequest");
                     move_request.Parameters.Add("Identity", szMailbox);
@@ -72,7 +72,7 @@ namespace MbxMigLib
                             statusMessage = "Failed move request for mailbox: " + szMailbox;
                             if (logger != null)
                             {
-                                logger.log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
                             }
                         }
                     }
@@ -81,7 +81,7 @@ namespace MbxMigLib
                         statusMessage = (string)GetResourceString(16842) + szMailbox;
                         if (logger != null)
                         {
-                            logger.log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
                         }
                     }
                 }
@@ -93,7 +93,7 @@ namespace MbxMigLib
                     statusMessage = (string)GetErrorMessage(powerShellEngine);
                     if (logger != null)
                     {
-                        logger.log(Logging.actType.SystemOps, "Error getting MoveRequest information", 
+                        logger.Log(Logging.actType.SystemOps, "Error getting MoveRequest information", 
                             (string)GetSourceExchange(registryValues), Logging.resType.Error, statusMessage);
                     }
                 }
@@ -106,7 +106,7 @@ namespace MbxMigLib
                 statusMessage = (string)GetExceptionMessage(ex);
                 if (logger != null)
                 {
-                    logger.log(Logging.actType.SystemOps, "Set-MoveRequest", "Mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Set-MoveRequest", "Mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
                 }
             }
             finally
@@ -138,7 +138,7 @@ namespace MbxMigLib
                 WriteLog(szDomainName);
                 // Same MFA-dependent choice of session as in SetMoveRequest, using the stored
                 // source admin credentials.
-                if (mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), true) : loginHCPowershellSession((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
+                if (mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), true) : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
                 {
                     move_request = new System.Management.Automation.Runspaces.Command("Resume-MoveRequest");
                     move_request.Parameters.Add("Identity", szMailbox);
@@ -169,7 +169,7 @@ namespace MbxMigLib
                             statusMessage = (string)GetResourceString(16946) + szMailbox;
                             if (logger != null)
                             {
-                                logger.log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
                             }
                         }
                     }
@@ -178,7 +178,7 @@ namespace MbxMigLib
                         statusMessage = (string)GetResourceString(17040) + szMailbox;
                         if (logger != null)
                         {
-                            logger.log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
                         }
                     }
                 }
@@ -188,7 +188,7 @@ namespace MbxMigLib
                     statusMessage = (string)GetErrorMessage(powerShellEngine);
                     if (logger != null)
                     {
-                        logger.log(Logging.actType.SystemOps, "Error getting MoveRequest information", 
+                        logger.Log(Logging.actType.SystemOps, "Error getting MoveRequest information", 
                             (string)GetSourceExchange(registryValues), Logging.resType.Error, statusMessage);
                     }
                 }
@@ -199,7 +199,7 @@ namespace MbxMigLib
                 statusMessage = (string)GetExceptionMessage(ex);
                 if (logger != null)
                 {
-                    logger.log(Logging.actType.SystemOps, "Resume-MoveRequest", "Mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Resume-MoveRequest", "Mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
                 }
             }
             finally
@@ -227,7 +227,7 @@ namespace MbxMigLib
             {
                 statusMessage = string.Empty;
                 WriteLog(szDomainName);
-                if (mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), true) : loginHCPowershellSession((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
+                if (mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), true) : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
                 {
                     move_request = new System.Management.Automation.Runspaces.Command("Suspend-MoveRequest");
                     move_request.Parameters.Add("Identity", szMailbox);
@@ -256,7 +256,7 @@ namespace MbxMigLib
                             statusMessage = (string)GetResourceString(17152) + szMailbox;
                             if (logger != null)
                             {
-                                logger.log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
                             }
                         }
                     }
@@ -265,7 +265,7 @@ namespace MbxMigLib
                         statusMessage = (string)GetResourceString(17248) + szMailbox;
                         if (logger != null)
                         {
-                            logger.log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
                         }
                     }
                 }
@@ -275,7 +275,7 @@ namespace MbxMigLib
                     statusMessage = (string)GetErrorMessage(powerShellEngine);
                     if (logger != null)
                     {
-                        logger.log(Logging.actType.SystemOps, "Error getting MoveRequest information", 
+                        logger.Log(Logging.actType.SystemOps, "Error getting MoveRequest information", 
                             (string)GetSourceExchange(registryValues), Logging.resType.Error, statusMessage);
                     }
                 }
@@ -286,7 +286,7 @@ namespace MbxMigLib
                 statusMessage = (string)GetExceptionMessage(ex);
                 if (logger != null)
                 {
-                    logger.log(Logging.actType.SystemOps, "Suspend-MoveRequest", "Mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Suspend-MoveRequest", "Mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
                 }
             }
             finally

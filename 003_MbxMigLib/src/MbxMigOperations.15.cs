@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Management.Automation.Runspaces;
 using System.Security;
 using System.Management.Automation;
-using StaticFunctions;
 
 namespace MbxMigLib
 {

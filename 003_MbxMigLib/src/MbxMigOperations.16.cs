@@ -35,7 +35,7 @@ namespace MbxMigLib
                 // With MFA a different runspace is opened and msOnline is not passed on; without
                 // MFA, msOnline goes to OpenRemoteRunspace. Either way the source Exchange admin
                 // credentials are used to connect.
-                if ((mfaEnabled == false ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline) : CreateRemoteRunspaceMFA((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues))))
+                if ((mfaEnabled == false ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline) : OpenMfaRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues))))
                 {
                     System.Security.SecureString secureStringPasword = (System.Security.SecureString)ToSecureString(GetTargetExchangeAdminPwd(registryValues));
 
@@ -185,7 +185,7 @@ namespace MbxMigLib
                     // records the values that were passed.
                     if (logger != null)
                     {
-                        logger.WriteLog(Logging.actType.SystemOps, "New-MoveRequest", (string)FormatWithArray(GetResourceString(18036), new object[] { szMailbox, targetMailboxDatabase, GetSourceDC(registryValues), targetDeliveryDomain, sourceHostName, domainController, bSimulate.ToString() }), Logging.resType.Information);
+                        logger.Log(Logging.actType.SystemOps, "New-MoveRequest", (string)FormatWithArray(GetResourceString(18036), new object[] { szMailbox, targetMailboxDatabase, GetSourceDC(registryValues), targetDeliveryDomain, sourceHostName, domainController, bSimulate.ToString() }), Logging.resType.Information);
                     }
 
                     // A null result and an empty result are handled differently. Only a non-empty
@@ -197,7 +197,7 @@ namespace MbxMigLib
                         {
                             if (logger != null)
                             {
-                                logger.WriteLog(Logging.actType.SystemOps, "New-MoveRequest", (string)FormatTwoValues(GetResourceString(15974), szMailbox, psResults.Count.ToString()), Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "New-MoveRequest", (string)FormatTwoValues(GetResourceString(15974), szMailbox, psResults.Count.ToString()), Logging.resType.Success);
                             }
                             m_bRet = true;
                         }
@@ -214,7 +214,7 @@ namespace MbxMigLib
 
                             if (logger != null)
                             {
-                                logger.WriteLog(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Information, bSimulate ? "SIMULATE" : "LIVE");
+                                logger.Log(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Information, bSimulate ? "SIMULATE" : "LIVE");
                             }
                         }
                     }
@@ -223,7 +223,7 @@ namespace MbxMigLib
                         statusMessage = (string)FormatOneValue(GetResourceString(18642), szMailbox);
                         if (logger != null)
                         {
-                            logger.WriteLog(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
                         }
                     }
                 }
@@ -234,7 +234,7 @@ namespace MbxMigLib
                     statusMessage = (string)GetErrorMessage(powerShellEngine);
                     if (logger != null)
                     {
-                        logger.WriteLog(Logging.actType.SystemOps, (string)GetResourceString(4620), (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, (string)GetResourceString(4620), (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace MbxMigLib
                 statusMessage = ex.Message;                
                 if (logger != null)
                 {
-                    logger.WriteLog(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Exception, statusMessage);
                 }
             }
 
@@ -252,7 +252,7 @@ namespace MbxMigLib
             // block lets execution fall through to here.
             if (logger != null)
             {
-                logger.CloseLog();
+                logger.Close();
             }           
 
             return m_bRet;

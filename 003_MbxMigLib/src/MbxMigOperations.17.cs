@@ -32,7 +32,7 @@ namespace MbxMigLib
             try
             {
                 // Connect PowerShell session to Exchange using service account or MFA
-                if (mfaEnabled ? ConnectExchangeMFA((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues))
+                if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues))
                     : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
                 {
                     // Create the migration batch
@@ -156,7 +156,7 @@ namespace MbxMigLib
             try
             {
                 // Connect PowerShell session to Exchange using service account or MFA
-                if (mfaEnabled ? ConnectExchangeMFA((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues))
+                if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues))
                     : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline))
                 {
                     // Create the migration batch

@@ -39,13 +39,13 @@ namespace MbxMigLib
                 // on-premises admin credentials and server.
                 if (!mfaEnabled)
                 {
-                    status = OpenRemoteRunspace(registryValues.szExtOnpremAdmin,
-                        registryValues.szExtOnpremPwd, registryValues.szExtOnpremServer, msOnline);
+                    status = OpenRemoteRunspace(registryValues.SourceExchangeAdmin,
+                        registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, msOnline);
                 }
                 else
                 {
-                    status = EstablishExchangeModernAuthConnection(registryValues.szExtOnpremAdmin,
-                        registryValues.szExtOnpremPwd, registryValues.szExtOnpremServer);
+                    status = OpenMfaRemoteRunspace(registryValues.SourceExchangeAdmin,
+                        registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange);
                 }
                 if (status)
                 {
@@ -63,14 +63,14 @@ namespace MbxMigLib
                         {
                             bResult = true; /* MailUser found */
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Success);
                         }
                         else
                         {
                             bResult = false;
                             statusMessage = "Account not found: " + szMailbox;
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Information, "Account not found");
+                                logger.Log(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Information, "Account not found");
                         }
                     }
                     else
@@ -78,7 +78,7 @@ namespace MbxMigLib
                         bResult = false;
                         statusMessage = "No accounts found: " + szMailbox;
                         if (logger != null)
-                            logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Information, "No accounts found");
+                            logger.Log(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Information, "No accounts found");
                     }
                 }
                 else
@@ -86,9 +86,9 @@ namespace MbxMigLib
                     bResult = false;
                     // When the connection fails, the status message comes from the engine's last
                     // error instead of an exception, so callers see the connection error text.
-                    statusMessage = powerShellEngine.GetLastErrorMessage();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Connect-Exchange", registryValues.szExtOnpremServer, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eMailUserExists)
@@ -96,13 +96,13 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = eMailUserExists.Message;
                 if (logger != null)
-                    logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Get-MailUser", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
             }
             // The log is closed on every path, including after an exception, because this runs
             // after the try/catch. Each call opens its log with WriteLog and closes it before
             // returning.
             if (logger != null)
-                logger.CloseLog();
+                logger.Close();
             return bResult;
         }
 
@@ -127,8 +127,8 @@ namespace MbxMigLib
             {
                 // This method always connects without the cloud option and without MFA, so it only
                 // targets the on-premises server from the stored values.
-                if (OpenRemoteRunspace(registryValues.szExtOnpremAdmin,
-                    registryValues.szExtOnpremPwd, registryValues.szExtOnpremServer, false) == true)
+                if (OpenRemoteRunspace(registryValues.SourceExchangeAdmin,
+                    registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, false) == true)
                 {
                     objCommand = new Command("Enable-Mailuser");
                     objCommand.Parameters.Add("Identity", szMailbox);
@@ -146,14 +146,14 @@ namespace MbxMigLib
                         {
                             bResult = true;
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Success);
                         }
                         else
                         {
                             bResult = false;
                             statusMessage = "No accounts found: " + szMailbox;
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Information, "Account not found");
+                                logger.Log(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Information, "Account not found");
                         }
                     }
                     else
@@ -161,16 +161,16 @@ namespace MbxMigLib
                         bResult = false;
                         statusMessage = "No result returned for: " + szMailbox;
                         if (logger != null)
-                            logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Information, "No accounts found");
+                            logger.Log(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Information, "No accounts found");
                     }
 
                 }
                 else
                 {
                     bResult = false;
-                    statusMessage = powerShellEngine.GetLastErrorMessage();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Connect-Exchange", registryValues.szExtOnpremServer, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eEnableMailUser)
@@ -178,10 +178,10 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = eEnableMailUser.Message;
                 if (logger != null)
-                    logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Enable-Mailuser", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
             }
             if (logger != null)
-                logger.CloseLog();
+                logger.Close();
             return bResult;
         }
 
@@ -205,8 +205,8 @@ namespace MbxMigLib
             {
                 // This uses the same on-premises-only connection as EnableMailUser, regardless of
                 // where the user lives.
-                if (OpenRemoteRunspace(registryValues.szExtOnpremAdmin,
-                    registryValues.szExtOnpremPwd, registryValues.szExtOnpremServer, false) == true)
+                if (OpenRemoteRunspace(registryValues.SourceExchangeAdmin,
+                    registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, false) == true)
                 {
                     objCommand = new Command("Set-User");
                     objCommand.Parameters.Add("Identity", szMailbox);
@@ -222,14 +222,14 @@ namespace MbxMigLib
                         {
                             bResult = true;
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Success);
                         }
                         else
                         {
                             bResult = false;
                             statusMessage = "No accounts found: " + szMailbox;
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Information, "Account not found");
+                                logger.Log(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Information, "Account not found");
                         }
                     }
                     else
@@ -237,16 +237,16 @@ namespace MbxMigLib
                         bResult = false;
                         statusMessage = "No result returned for: " + szMailbox;
                         if (logger != null)
-                            logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Information, "No accounts found");
+                            logger.Log(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Information, "No accounts found");
                     }
 
                 }
                 else
                 {
                     bResult = false;
-                    statusMessage = powerShellEngine.GetLastErrorMessage();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Connect-Exchange", registryValues.szExtOnpremServer, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eEnableMailUserEx)
@@ -254,10 +254,10 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = eEnableMailUserEx.Message;
                 if (logger != null)
-                    logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Set-User", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
             }
             if (logger != null)
-                logger.CloseLog();
+                logger.Close();
             return bResult;
         }
 
@@ -313,9 +313,9 @@ namespace MbxMigLib
                                     string szUserName;
 
                                     item = new MailboxItem();
-                                    item.SetmailboxName(
-                                        mr.Members[MbxMigAttrConstants.AttrDisPlayName].Value.ToString());
-                                    item.SetAlias(mr.Members[MbxMigAttrConstants.AttrAlias].Value.ToString());
+                                    item.DisplayName =
+                                        mr.Members[MbxMigAttrConstants.AttrDisPlayName].Value.ToString();
+                                    item.Alias = mr.Members[MbxMigAttrConstants.AttrAlias].Value.ToString();
                                     // Unlike display name and alias, the identity is not
                                     // null-checked. A move request without an identity throws here
                                     // and aborts the remaining items, and the catch then sets the
@@ -335,17 +335,17 @@ namespace MbxMigLib
                                     if (endindex != -1 && startindex != -1)
                                         szUserName = szUserName.Substring(startindex + 1, endindex - (startindex + 1));
 
-                                    item.SetUserName(szUserName);
+                                    item.SAMaccountName = szUserName;
                                     // The primary SMTP address is also read without a null check,
                                     // so the same abort applies to it.
-                                    item.SetPrimarySMTPAddress(mr.Members[MbxMigAttrConstants.AttrPrimSmtpAddr].Value.ToString());
+                                    item.Mailbox = mr.Members[MbxMigAttrConstants.AttrPrimSmtpAddr].Value.ToString();
                                     // Items are appended to the caller's list and the list is
                                     // never cleared, so reusing one list across calls accumulates
                                     // entries.
                                     mailboxList.Add(item);
                                     if (logger != null)
-                                        logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MoveRequest", String.Format("OrgUnit={0}, DisplayName={1}, PrimarySMTPAddr={2}, Alias={3}",
-                                            szOrgUnitName, item.GetDisplayName(), item.GetPrimarySMTPAddress(), item.GetAlias()),
+                                        logger.Log(Logging.actType.SystemOps, "Get-MoveRequest", String.Format("OrgUnit={0}, DisplayName={1}, PrimarySMTPAddr={2}, Alias={3}",
+                                            szOrgUnitName, item.DisplayName, item.Mailbox, item.Alias),
                                             Logging.resType.Success);
                                 }
                             }
@@ -361,22 +361,22 @@ namespace MbxMigLib
                             // empty success.
                             statusMessage = "No accounts found. OrgUnit: " + szOrgUnitName;
                             if (logger != null)
-                                logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MoveRequest", "OrgUnit" + szOrgUnitName, Logging.resType.Information, "Account not found");
+                                logger.Log(Logging.actType.SystemOps, "Get-MoveRequest", "OrgUnit" + szOrgUnitName, Logging.resType.Information, "Account not found");
                         }
                     }
                     else
                     {
                         statusMessage = "No accounts found for orgUnit:" + szOrgUnitName;
                         if (logger != null)
-                            logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MoveRequest", "OrgUnit" + szOrgUnitName, Logging.resType.Information, "No accounts found");
+                            logger.Log(Logging.actType.SystemOps, "Get-MoveRequest", "OrgUnit" + szOrgUnitName, Logging.resType.Information, "No accounts found");
                     }
                 }
                 else
                 {
                     bResult = false;
-                    statusMessage = powerShellEngine.GetLastErrorMessage();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Connect-Exchange", exgServer, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", exgServer, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eGetAllMoveMailboxes)
@@ -384,11 +384,11 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = eGetAllMoveMailboxes.Message;
                 if (logger != null)
-                    logger.GuiSetRichLogMsg(Logging.actType.SystemOps, "Get-MoveRequest", "OrgUnit" + szOrgUnitName, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Get-MoveRequest", "OrgUnit" + szOrgUnitName, Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null)
-                logger.CloseLog();
+                logger.Close();
             return bResult;
         }
 

@@ -158,7 +158,7 @@ namespace MbxMigLib
 
             try
             {
-                if (mfaEnabled ? ConnectMfaRemoteSession(userName, password, cloudUserName) : OpenRemoteRunspaceAndImport(userName, password, cloudUserName, true, true))
+                if (mfaEnabled ? OpenMfaRemoteRunspace(userName, password, cloudUserName) : OpenRemoteRunspaceAndImport(userName, password, cloudUserName, true, true))
                 {
                     modcmd = new Command((string)GetResourceString(15934));
                     modcmd.Parameters.Add("DomainName", szDomainName);

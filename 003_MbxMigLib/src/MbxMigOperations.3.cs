@@ -39,7 +39,7 @@ namespace MbxMigLib
                 // Connects through the MFA path when mfaEnabled is set, otherwise through a remote
                 // runspace that honours msOnline; MFA ignores msOnline here. A false result skips
                 // all querying and reports powerShellEngine.LastError.
-                if ((mfaEnabled ? ConnectToExchangeWithMfa(exgAdmin, exgPwd, exgServer) : OpenRemoteRunspace(exgAdmin, exgPwd, exgServer, msOnline)))
+                if ((mfaEnabled ? OpenMfaRemoteRunspace(exgAdmin, exgPwd, exgServer) : OpenRemoteRunspace(exgAdmin, exgPwd, exgServer, msOnline)))
                 {
                     ///Now execute the command                    
                     Command execCommand = new Command("Get-ADPermission");
@@ -99,7 +99,7 @@ namespace MbxMigLib
 
                                 if(logger!=null)
                                 {
-                                    logger.AddRecord(Logging.actType.SystemOps,"Get-ADPermission",string.Format("Loaded mailbox for account {0},{1},{2},{3}",szOrgUnitName,GetMailbox(mbxInfo),GetMailboxGuid(mbxInfo),GetMailboxMoveStatus(mbxInfo)),Logging.resType.Success);
+                                    logger.Log(Logging.actType.SystemOps,"Get-ADPermission",string.Format("Loaded mailbox for account {0},{1},{2},{3}",szOrgUnitName,GetMailbox(mbxInfo),GetMailboxGuid(mbxInfo),GetMailboxMoveStatus(mbxInfo)),Logging.resType.Success);
                                 }
 
                             }
@@ -114,22 +114,22 @@ namespace MbxMigLib
                             // with an informational log record, distinct from a null result below.
                             statusMessage = "There aren't any users with Full Access or Send As permissions to a mailbox in Organization Unit " + szOrgUnitName;
                             if (logger != null)
-                                logger.AddRecord(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Information, "No Records Found");
+                                logger.Log(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Information, "No Records Found");
                         }
                     }
                     else
                     {
                         statusMessage = (string)FormatOneValue(GetResourceString(5528), szOrgUnitName);
                         if (logger != null)
-                            logger.AddRecord(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Information, (string)GetResourceString(4608));
                     }
                 }
                 else
                 {
                     bResult = false;
-                    statusMessage = powerShellEngine.LastError;
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.AddRecord(Logging.actType.SystemOps, "PowerShell", exgServer, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "PowerShell", exgServer, Logging.resType.Error, statusMessage);
                 }
 
             }
@@ -138,14 +138,14 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = (string)GetExceptionMessage(ex);
                 if (logger != null)
-                    logger.AddRecord(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Exception, statusMessage);
             }
 
             // The log buffer is flushed on every path, including failures and exceptions, so
             // records added above are written before returning.
             if (logger != null)
             {
-                logger.FlushBuffer();
+                logger.Close();
             }
             return bResult;
         }
@@ -175,7 +175,7 @@ namespace MbxMigLib
             {
                 // Unlike GetAllMoveMailboxesEx, credentials and server come from registryValues
                 // rather than parameters.
-                if ((mfaEnabled ? ConnectToExchangeWithMfa(registryValues.AdminName,registryValues.AdminPwd,registryValues.ExchServer) : OpenRemoteRunspace(registryValues.AdminName, registryValues.AdminPwd, registryValues.ExchServer,msOnline)))
+                if ((mfaEnabled ? OpenMfaRemoteRunspace(registryValues.TargetExchangeAdmin,registryValues.TargetExchangeAdminPwd,registryValues.TargetExchange) : OpenRemoteRunspace(registryValues.TargetExchangeAdmin, registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange,msOnline)))
                 {
                     ///Now execute the command                    
                     Command execCommand = new Command("Get-ADGroup");
@@ -270,7 +270,7 @@ namespace MbxMigLib
 
                                 if (logger != null)
                                 {
-                                    logger.AddRecord(Logging.actType.SystemOps, "Get-ADGroup", string.Format("Loaded group for {0},{1}", szDomainName, GetGroupName(groupInfo)), Logging.resType.Success);
+                                    logger.Log(Logging.actType.SystemOps, "Get-ADGroup", string.Format("Loaded group for {0},{1}", szDomainName, GetGroupName(groupInfo)), Logging.resType.Success);
                                 }
 
                             }
@@ -280,23 +280,23 @@ namespace MbxMigLib
                         {
                             statusMessage = "There aren't any groups for " + szDomainName;
                             if (logger != null)
-                                logger.AddRecord(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Information, "No Records Found");
+                                logger.Log(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Information, "No Records Found");
                         }
                     }
                     else
                     {
                         statusMessage = "Unable to get Groups for  " + szDomainName;
                         if (logger != null)
-                            logger.AddRecord(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Information, (string)GetResourceString(4608));
                     }
 
                 }
                 else
                 {
                     bResult = false;
-                    statusMessage = powerShellEngine.LastError;
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.AddRecord(Logging.actType.SystemOps, "PowerShell", (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "PowerShell", (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
                 }
 
             }
@@ -305,12 +305,12 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = (string)GetExceptionMessage(ex);
                 if (logger != null)
-                    logger.AddRecord(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null)
             {
-                logger.FlushBuffer();
+                logger.Close();
             }
 
             return bResult;
@@ -340,7 +340,7 @@ namespace MbxMigLib
             {
                 // When alreadyConnected is true no connection is attempted and the caller's open
                 // session is assumed; msOnline and mfaEnabled then have no effect.
-                if (alreadyConnected ? true : (mfaEnabled ? ConnectToExchangeWithMfa(registryValues.AdminName, registryValues.AdminPwd, registryValues.ExchServer) : OpenRemoteRunspace(registryValues.AdminName, registryValues.AdminPwd, registryValues.ExchServer,msOnline)))
+                if (alreadyConnected ? true : (mfaEnabled ? OpenMfaRemoteRunspace(registryValues.TargetExchangeAdmin, registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange) : OpenRemoteRunspace(registryValues.TargetExchangeAdmin, registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange,msOnline)))
                 {
                     ///Now execute the command                    
                     Command execCommand = new Command("Get-ADGroupMember");
@@ -367,7 +367,7 @@ namespace MbxMigLib
 
                                 if (logger != null)
                                 {
-                                    logger.AddRecord(Logging.actType.SystemOps, "Get-ADGroupMember", (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Success);
+                                    logger.Log(Logging.actType.SystemOps, "Get-ADGroupMember", (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Success);
                                 }
 
                             }
@@ -379,23 +379,23 @@ namespace MbxMigLib
                             // then keep their own empty list rather than treating it as an error.
                             statusMessage = (string)FormatOneValue(GetResourceString(6226), szGroupName);
                             if (logger != null)
-                                logger.AddRecord(Logging.actType.SystemOps, (string)GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, (string)GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, (string)GetResourceString(4514));
                         }
                     }
                     else
                     {
                         statusMessage = (string)FormatOneValue(GetResourceString(6338), szGroupName);
                         if (logger != null)
-                            logger.AddRecord(Logging.actType.SystemOps, (string)GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, (string)GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, (string)GetResourceString(4608));
                     }
 
                 }
                 else
                 {
                     bResult = false;
-                    statusMessage = powerShellEngine.LastError;
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.AddRecord(Logging.actType.SystemOps, "PowerShell", (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "PowerShell", (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception ex)
@@ -403,12 +403,12 @@ namespace MbxMigLib
                 bResult = false;
                 statusMessage = (string)GetExceptionMessage(ex);
                 if (logger != null)
-                    logger.AddRecord(Logging.actType.SystemOps, "Get-ADGroupMember", (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Get-ADGroupMember", (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null)
             {
-                logger.FlushBuffer();
+                logger.Close();
             }
 
             return bResult;

@@ -23,7 +23,7 @@ namespace MbxMigLib
                 // MFA takes precedence over msOnline: when mfaEnabled is true, msOnline is not
                 // passed to the connection, though it still decides below whether parameters are
                 // added.
-                if ((mfaEnabled == true) ? OpenRemoteRunspaceWithMfa((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
+                if ((mfaEnabled == true) ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
                 {
                     Command command = new Command("New-DistributionGroup");
                     // With msOnline set, no parameters are added and the cmdlet runs bare; the
@@ -116,7 +116,7 @@ namespace MbxMigLib
             {
                 // Same connection choice as AddGroup: MFA first, otherwise a password session that
                 // honours msOnline.
-                if ((mfaEnabled == true) ? OpenRemoteRunspaceWithMfa((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
+                if ((mfaEnabled == true) ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
                 {
                     Command command = new Command("Add-DistributionGroupMember");
                     // With msOnline set, Add-DistributionGroupMember runs with no Identity or

@@ -29,7 +29,7 @@ namespace MbxMigLib
             {   //  Setup a command for getting batch info.
                 // When mfaEnabled is set, OpenRemoteRunspaceEx is used and msOnline is not passed
                 // on.
-                if ( !mfaEnabled ? OpenRemoteRunspace( registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, msOnline ) : OpenRemoteRunspaceEx( registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange ) )
+                if ( !mfaEnabled ? OpenRemoteRunspace( registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, msOnline ) : OpenMfaRemoteRunspace( registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange ) )
                 {
                     Command cmd = new Command( "Get-MigrationBatch" );
 
@@ -51,21 +51,21 @@ namespace MbxMigLib
 
                                 BatchItem batch = new BatchItem();
 
-                                batch.szIdentity = ( batchObject.Members[ "Identity" ].Value.ToString() );
+                                batch.BatchName = ( batchObject.Members[ "Identity" ].Value.ToString() );
 
-                                batch.szStatus = ( batchObject.Members[ (string)GetResourceString( 5258 ) ].Value.ToString() );
+                                batch.Status = ( batchObject.Members[ (string)GetResourceString( 5258 ) ].Value.ToString() );
 
                                 // int.Parse throws on a null value or non-numeric text. That
                                 // exception skips the rest of the loop and goes to the outer
                                 // catch, which sets the result to false while batchList keeps the
                                 // batches already added.
-                                batch.TotalCount = int.Parse( batchObject.Members[ (string)GetResourceString( 8134 ) ].Value.ToString() );
+                                batch.Total = int.Parse( batchObject.Members[ (string)GetResourceString( 8134 ) ].Value.ToString() );
 
-                                batch.SyncedCount = int.Parse( batchObject.Members[ (string)GetResourceString( 8158 ) ].Value.ToString() );
+                                batch.Synced = int.Parse( batchObject.Members[ (string)GetResourceString( 8158 ) ].Value.ToString() );
 
-                                batch.FinalizedCount = int.Parse( batchObject.Members[ (string)GetResourceString( 8184 ) ].Value.ToString() );
+                                batch.Finalized = int.Parse( batchObject.Members[ (string)GetResourceString( 8184 ) ].Value.ToString() );
 
-                                batch.FailedCount = int.Parse( batchObject.Members[ (string)GetResourceString( 8216 ) ].Value.ToString() );
+                                batch.Failed = int.Parse( batchObject.Members[ (string)GetResourceString( 8216 ) ].Value.ToString() );
 
                                 // New batches are appended to the caller's list, which is never
                                 // cleared, so calling this again with the same list adds the
@@ -73,7 +73,7 @@ namespace MbxMigLib
                                 batchList.Add( batch );
 
                                 if ( logger != null )
-                                    logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Success );
+                                    logger.Log( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Success );
                             }
                             // True is returned even when every batch was skipped by the null
                             // checks above, so the list may still be empty.
@@ -83,14 +83,14 @@ namespace MbxMigLib
                         {
                             statusMessage = "No Batches found.";
                             if ( logger != null )
-                                logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Information,"No results" );
+                                logger.Log( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Information,"No results" );
                         }
                     }
                     else
                     {
                         statusMessage = "No Batches found.";
                         if ( logger != null )
-                            logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Information,"No results" );
+                            logger.Log( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Information,"No results" );
                     }
                 }
                 else
@@ -101,7 +101,7 @@ namespace MbxMigLib
                     bRet = false;
                     statusMessage = powerShellEngine.ErrorMsg;
                     if ( logger != null )
-                        logger.WriteToLogFile( Logging.actType.SystemOps,"Target Exchange" , registryValues.TargetExchange, Logging.resType.Error, statusMessage );
+                        logger.Log( Logging.actType.SystemOps,"Target Exchange" , registryValues.TargetExchange, Logging.resType.Error, statusMessage );
                 }
             }
             catch ( Exception ex )
@@ -110,14 +110,14 @@ namespace MbxMigLib
                 statusMessage = ex.Message;
 
                 if ( logger != null )
-                    logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Exception, statusMessage );
+                    logger.Log( Logging.actType.SystemOps,"Get-MigrationBatch", "", Logging.resType.Exception, statusMessage );
             }
 
             if ( logger != null )
             {
                 // The log is closed on every path, including after an exception, because this runs
                 // after the try/catch.
-                logger.CloseLog();
+                logger.Close();
             }
 
             return bRet;
@@ -136,7 +136,7 @@ namespace MbxMigLib
 
             try
             {
-                if ( !mfaEnabled ? OpenRemoteRunspace( exgAdmin, exgPwd, exgServer, msOnline ) : OpenRemoteRunspaceEx( exgAdmin, exgPwd, exgServer ) )
+                if ( !mfaEnabled ? OpenRemoteRunspace( exgAdmin, exgPwd, exgServer, msOnline ) : OpenMfaRemoteRunspace( exgAdmin, exgPwd, exgServer ) )
                 {
                     Command cmd = new Command( "Get-MoveRequestStatistics" );
                     cmd.Parameters.Add( "Identity", szMailbox );
@@ -193,7 +193,7 @@ namespace MbxMigLib
 
                                 if ( logger != null )
                                 {
-                                    logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Success );
+                                    logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Success );
                                 }
                             }
                             bRet = true;
@@ -202,14 +202,14 @@ namespace MbxMigLib
                         {
                             statusMessage = string.Format( "No move results found for mailbox db {0}", szMailbox);
                             if ( logger != null )
-                                logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}",szMailbox), Logging.resType.Information,"No results" );
+                                logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}",szMailbox), Logging.resType.Information,"No results" );
                         }
                     }
                     else
                     {
                         statusMessage = string.Format( "No move results found for mailbox db {0}", szMailbox );
                         if ( logger != null )
-                            logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Information,"No results" );
+                            logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Information,"No results" );
                     }
                 }
                 else
@@ -217,7 +217,7 @@ namespace MbxMigLib
                     bRet = false;
                     statusMessage = powerShellEngine.ErrorMsg;
                     if ( logger != null )
-                        logger.WriteToLogFile( Logging.actType.SystemOps,"Target Exchange" , exgServer, Logging.resType.Error, statusMessage );
+                        logger.Log( Logging.actType.SystemOps,"Target Exchange" , exgServer, Logging.resType.Error, statusMessage );
                 }
             }
             catch ( Exception ex )
@@ -226,12 +226,12 @@ namespace MbxMigLib
                 statusMessage = ex.Message;
 
                 if ( logger != null )
-                    logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Exception, statusMessage );
+                    logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Exception, statusMessage );
             }
 
             if ( logger != null )
             {
-                logger.CloseLog();
+                logger.Close();
             }
 
             return bRet;
@@ -272,13 +272,13 @@ namespace MbxMigLib
                         if ( batchResult.Count > 0 )
                         {
                             if ( logger != null )
-                                logger.WriteToLogFile( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Success );
+                                logger.Log( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Success );
                         }
                         else
                         {
                             statusMessage = string.Format( "Unknown batch item: {0}", szMailbox );
                             if ( logger != null )
-                                logger.WriteToLogFile( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Information,"No results" );
+                                logger.Log( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Information,"No results" );
                         }
                     }
                     else
@@ -287,7 +287,7 @@ namespace MbxMigLib
                         // included in this message.
                         statusMessage = string.Format( "Unknown batch item: ", szMailbox );
                         if ( logger != null )
-                            logger.WriteToLogFile( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Information,"No results" );
+                            logger.Log( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Information,"No results" );
                     }
                 }
                 else
@@ -295,7 +295,7 @@ namespace MbxMigLib
                     bRet = false;
                     statusMessage = powerShellEngine.ErrorMsg;
                     if ( logger != null )
-                        logger.WriteToLogFile( Logging.actType.SystemOps,"Target Exchange" , registryValues.TargetExchange, Logging.resType.Error, statusMessage );
+                        logger.Log( Logging.actType.SystemOps,"Target Exchange" , registryValues.TargetExchange, Logging.resType.Error, statusMessage );
                 }
             }
             catch ( Exception ex )
@@ -304,12 +304,12 @@ namespace MbxMigLib
                 statusMessage = ex.Message;
 
                 if ( logger != null )
-                    logger.WriteToLogFile( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Exception, statusMessage );
+                    logger.Log( Logging.actType.SystemOps,"Remove-MoveRequest", string.Format( "Identity={0}", szMailbox), Logging.resType.Exception, statusMessage );
             }
 
             if ( logger != null )
             {
-                logger.CloseLog();
+                logger.Close();
             }
 
             return bRet;
@@ -350,28 +350,28 @@ namespace MbxMigLib
 
                             if ( logger != null )
                             {
-                                logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Success );
+                                logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Success );
                             }
                         }
                         else
                         {
                             statusMessage = string.Format( "No move results found for mailbox db {0}", szMailbox );
                             if ( logger != null )
-                                logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}",szMailbox), Logging.resType.Information,"No results" );
+                                logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}",szMailbox), Logging.resType.Information,"No results" );
                         }
                     }
                     else
                     {
                         statusMessage = string.Format( "No move results found for mailbox db {0}", szMailbox );
                         if ( logger != null )
-                            logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}",szMailbox), Logging.resType.Information,"No results" );
+                            logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}",szMailbox), Logging.resType.Information,"No results" );
                     }
                 }
                 else
                 {
                     statusMessage = powerShellEngine.ErrorMsg;
                     if ( logger != null )
-                        logger.WriteToLogFile( Logging.actType.SystemOps,"Target Exchange" , registryValues.TargetExchange, Logging.resType.Error, statusMessage );
+                        logger.Log( Logging.actType.SystemOps,"Target Exchange" , registryValues.TargetExchange, Logging.resType.Error, statusMessage );
                 }
             }
             catch ( Exception ex )
@@ -379,12 +379,12 @@ namespace MbxMigLib
                 statusMessage = ex.Message;
 
                 if ( logger != null )
-                    logger.WriteToLogFile( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Exception, statusMessage );
+                    logger.Log( Logging.actType.SystemOps,"Get-MoveRequestStatistics", string.Format( "Identity={0}", szMailbox), Logging.resType.Exception, statusMessage );
             }
 
             if ( logger != null )
             {
-                logger.CloseLog();
+                logger.Close();
             }
 
             // Callers must check statusMessage, because an empty return does not say whether the

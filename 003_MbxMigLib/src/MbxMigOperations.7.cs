@@ -72,7 +72,7 @@ namespace MbxMigLib
                             }
                             if (logger != null)
                             {
-                                this.logger.Write(Logging.actType.SystemOps,
+                                this.logger.Log(Logging.actType.SystemOps,
                                                     AppConstants.cmdGetAllMbxDbases,
                                                     String.Format(AppConstants.wrTotRecord, this.cloudUserName),
                                                     Logging.resType.Success);
@@ -86,7 +86,7 @@ namespace MbxMigLib
                             this.statusMessage = String.Format(AppConstants.errCmdRetNoRec);
                             if (logger != null)
                             {
-                                this.logger.Write(Logging.actType.SystemOps, AppConstants.cmdGetAllMbxDbases,
+                                this.logger.Log(Logging.actType.SystemOps, AppConstants.cmdGetAllMbxDbases,
                                                 this.cloudUserName,
                                                 Logging.resType.Information,
                                                 AppConstants.infoOpFailed);
@@ -99,7 +99,7 @@ namespace MbxMigLib
                         this.statusMessage = String.Format(AppConstants.errCmdRetNull);
                         if (logger != null)
                         {
-                            this.logger.Write(Logging.actType.SystemOps, AppConstants.cmdGetAllMbxDbases,
+                            this.logger.Log(Logging.actType.SystemOps, AppConstants.cmdGetAllMbxDbases,
                                                this.cloudUserName,
                                                Logging.resType.Information,
                                                AppConstants.infoOpFailed);
@@ -110,10 +110,10 @@ namespace MbxMigLib
                 {
                     //Failed to create Remote Powershell
                     bRetVal = false;
-                    this.statusMessage = this.powerShellEngine.GetLastErrorMessage();
+                    this.statusMessage = this.powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
-                        this.logger.Write(Logging.actType.SystemOps,
+                        this.logger.Log(Logging.actType.SystemOps,
                                             AppConstants.opCreateRemoteRS,
                                             this.cloudUserName,
                                             Logging.resType.Error,
@@ -124,10 +124,10 @@ namespace MbxMigLib
             catch (Exception e)
             {
                 bRetVal = false;
-                this.statusMessage = MigrationManager.GetFormattedExceptionMessage(e);
+                this.statusMessage = FormatExceptionDetails(e);
                 if (logger != null)
                 {
-                    this.logger.Write(Logging.actType.SystemOps,
+                    this.logger.Log(Logging.actType.SystemOps,
                                AppConstants.cmdGetAllMbxDbases,
                                this.cloudUserName,
                                Logging.resType.Exception,
@@ -160,7 +160,7 @@ namespace MbxMigLib
                 // With mfaEnabled the MFA session is used, otherwise the standard remote session.
                 // A failure on either one is reported the same way, through the engine's last
                 // error message.
-                if (!mfaEnabled ? ConnectRemoteSession(this.userName, this.password, this.cloudUserName) : ConnectMfaSession(this.userName, this.password, this.cloudUserName))
+                if (!mfaEnabled ? ConnectRemoteSession(this.userName, this.password, this.cloudUserName) : OpenMfaRemoteRunspace(this.userName, this.password, this.cloudUserName))
                 {
                     //call PowerShell Command
                     string szCmd = String.Format(AppConstants.cmdGetAllMbx, szMailbox, szDomainName);
@@ -190,7 +190,7 @@ namespace MbxMigLib
                             }
                             if (logger != null)
                             {
-                                this.logger.Write(Logging.actType.SystemOps,
+                                this.logger.Log(Logging.actType.SystemOps,
                                                     AppConstants.cmdGetAllMbx,
                                                     String.Format(AppConstants.wrTotRecord, this.cloudUserName),
                                                     Logging.resType.Success);
@@ -202,7 +202,7 @@ namespace MbxMigLib
                             this.statusMessage = String.Format(AppConstants.errCmdRetNoRec);
                             if (logger != null)
                             {
-                                this.logger.Write(Logging.actType.SystemOps, AppConstants.cmdGetAllMbx,
+                                this.logger.Log(Logging.actType.SystemOps, AppConstants.cmdGetAllMbx,
                                                 this.cloudUserName,
                                                 Logging.resType.Information,
                                                 AppConstants.infoOpFailed);
@@ -215,7 +215,7 @@ namespace MbxMigLib
                         this.statusMessage = String.Format(AppConstants.errCmdRetNull);
                         if (logger != null)
                         {
-                            this.logger.Write(Logging.actType.SystemOps, AppConstants.cmdGetAllMbx,
+                            this.logger.Log(Logging.actType.SystemOps, AppConstants.cmdGetAllMbx,
                                                this.cloudUserName,
                                                Logging.resType.Information,
                                                AppConstants.infoOpFailed);
@@ -226,10 +226,10 @@ namespace MbxMigLib
                 {
                     //Failed to create Remote Powershell
                     bRetVal = false;
-                    this.statusMessage = this.powerShellEngine.GetLastErrorMessage();
+                    this.statusMessage = this.powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
-                        this.logger.Write(Logging.actType.SystemOps,
+                        this.logger.Log(Logging.actType.SystemOps,
                                             AppConstants.opCreateRemoteRS,
                                             this.cloudUserName,
                                             Logging.resType.Error,
@@ -240,10 +240,10 @@ namespace MbxMigLib
             catch (Exception e)
             {
                 bRetVal = false;
-                this.statusMessage = MigrationManager.GetFormattedExceptionMessage(e);
+                this.statusMessage = FormatExceptionDetails(e);
                 if (logger != null)
                 {
-                    this.logger.Write(Logging.actType.SystemOps,
+                    this.logger.Log(Logging.actType.SystemOps,
                                AppConstants.cmdGetAllMbx,
                                this.cloudUserName,
                                Logging.resType.Exception,
@@ -282,7 +282,7 @@ namespace MbxMigLib
                     {
                         if (logger != null)
                         {
-                            this.logger.Write(Logging.actType.SystemOps,
+                            this.logger.Log(Logging.actType.SystemOps,
                                             AppConstants.opCreateRemoteRS,
                                             String.Format(AppConstants.wrConnected, this.cloudUserName),
                                             Logging.resType.Success);
@@ -299,7 +299,7 @@ namespace MbxMigLib
                             {
                                 if (logger != null)
                                 {
-                                    this.logger.Write(Logging.actType.SystemOps,
+                                    this.logger.Log(Logging.actType.SystemOps,
                                                     AppConstants.cmdGetAllMbxDbases,
                                                     String.Format(AppConstants.wrTotRecord, this.cloudUserName, results.Count.ToString()),
                                                     Logging.resType.Success);
@@ -311,7 +311,7 @@ namespace MbxMigLib
                                 this.statusMessage = String.Format(AppConstants.errNoRecordFound);
                                 if (logger != null)
                                 {
-                                    this.logger.Write(Logging.actType.SystemOps,
+                                    this.logger.Log(Logging.actType.SystemOps,
                                                     AppConstants.cmdGetAllMbxDbases,
                                                     this.cloudUserName,
                                                     Logging.resType.Information,
@@ -325,7 +325,7 @@ namespace MbxMigLib
                             this.statusMessage = String.Format(AppConstants.errCmdRetNull);
                             if (logger != null)
                             {
-                                this.logger.Write(Logging.actType.SystemOps,
+                                this.logger.Log(Logging.actType.SystemOps,
                                     AppConstants.cmdGetAllMbxDbases,
                                     this.cloudUserName,
                                     Logging.resType.Information,
@@ -337,10 +337,10 @@ namespace MbxMigLib
                 else
                 {
                      bRetVal = false;
-                     this.statusMessage = this.powerShellEngine.GetLastErrorMessage();
+                     this.statusMessage = this.powerShellEngine.ErrorMsg;
                      if (logger != null)
                      {
-                            this.logger.Write(Logging.actType.SystemOps,
+                            this.logger.Log(Logging.actType.SystemOps,
                                 AppConstants.opCreateRemoteRS,
                                 this.cloudUserName,
                                 Logging.resType.Error,
@@ -351,10 +351,10 @@ namespace MbxMigLib
             catch (Exception e)
             {
                 bRetVal = false;
-                this.statusMessage = MigrationManager.GetFormattedExceptionMessage(e);
+                this.statusMessage = FormatExceptionDetails(e);
                 if (logger != null)
                 {
-                    this.logger.Write(Logging.actType.SystemOps,
+                    this.logger.Log(Logging.actType.SystemOps,
                         AppConstants.cmdGetAllMbxDbases,
                         this.cloudUserName,
                         Logging.resType.Exception,
@@ -383,11 +383,11 @@ namespace MbxMigLib
             {                
                 // The connectivity check is done through the MFA session alone. A successful
                 // connection counts as success, and no command is run.
-                if (ConnectMfaSession(this.userName, this.password, this.cloudUserName) == true)
+                if (OpenMfaRemoteRunspace(this.userName, this.password, this.cloudUserName) == true)
                 {
                     if (logger != null)
                     {
-                        this.logger.Write(Logging.actType.SystemOps,
+                        this.logger.Log(Logging.actType.SystemOps,
                                     AppConstants.opCreateRemoteRS,
                                     null,
                                     Logging.resType.Success);
@@ -397,10 +397,10 @@ namespace MbxMigLib
                 else
                 {
                     bRetVal = false;
-                    this.statusMessage = this.powerShellEngine.GetLastErrorMessage();
+                    this.statusMessage = this.powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
-                        this.logger.Write(Logging.actType.SystemOps,
+                        this.logger.Log(Logging.actType.SystemOps,
                                     AppConstants.opCreateRemoteRS,
                                     null,
                                     Logging.resType.Error,
@@ -411,10 +411,10 @@ namespace MbxMigLib
             catch (Exception e)
             {
                 bRetVal = false;
-                this.statusMessage = MigrationManager.GetFormattedExceptionMessage(e);
+                this.statusMessage = FormatExceptionDetails(e);
                 if (logger != null)
                 {
-                    this.logger.Write(Logging.actType.SystemOps,
+                    this.logger.Log(Logging.actType.SystemOps,
                                     AppConstants.opCreateRemoteRS,
                                     null,
                                     Logging.resType.Exception,
@@ -441,9 +441,9 @@ namespace MbxMigLib
             try
             {
                 Runspace objRunspace = null;
-                // The runspace opened here is handed to the PowerShell instance. How it is
-                // released depends on CloseCommand. Exceptions leave through the catch without
-                // calling it.
+                // The runspace opened here is handed to the PowerShell instance and released when
+                // that instance is disposed. Exceptions leave through the catch without
+                // disposing it.
                 objRunspace = RunspaceFactory.CreateRunspace(InitialSessionState.CreateDefault());
                 objRunspace.Open();
                 string szCmdlet = string.Empty;
@@ -479,7 +479,7 @@ namespace MbxMigLib
                     if (objPowershell.Streams.Error.Count > 0)
                     {
                         this.statusMessage = objPowershell.Streams.Error[0].ToString();
-                        this.CloseCommand(objPowershell);
+                        objPowershell.Dispose();
                         return false;
                     }
                     else
@@ -492,14 +492,14 @@ namespace MbxMigLib
                             string.Equals(s.Members[AppConstants.pNameOutValue].Value.ToString(), AppConstants.color_green);
                         }
                         this.statusMessage = string.Empty;
-                        this.CloseCommand(objPowershell);
+                        objPowershell.Dispose();
                         return true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                this.statusMessage = MigrationManager.GetFormattedExceptionMessage(ex);
+                this.statusMessage = FormatExceptionDetails(ex);
                 return false;
             }
         }
@@ -527,7 +527,7 @@ namespace MbxMigLib
                     if (objPowershell.Streams.Error.Count > 0)
                     {
                         this.statusMessage = objPowershell.Streams.Error[0].ToString();
-                        this.CloseCommand(objPowershell);
+                        objPowershell.Dispose();
                         return false;
                     }
                     else
@@ -537,14 +537,14 @@ namespace MbxMigLib
                             string.Equals(s.Members[AppConstants.pNameOutValue].Value.ToString(), AppConstants.color_green);
                         }
                         this.statusMessage = string.Empty;
-                        this.CloseCommand(objPowershell);
+                        objPowershell.Dispose();
                         return true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                this.statusMessage = MigrationManager.GetFormattedExceptionMessage(ex);
+                this.statusMessage = FormatExceptionDetails(ex);
                 return false;
             }
         }

@@ -22,7 +22,7 @@ namespace MbxMigLib
             PSObject oReturn = null;
             statusMessage = "";
             bool bConnected = msOnline
-                ? OpenMfaRunspace(registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange)
+                ? OpenMfaRemoteRunspace(registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange)
                 : OpenRemoteRunspace(registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, false);
             // On connection failure statusMessage stays empty, because the connect call is outside
             // the try block.
@@ -81,12 +81,12 @@ namespace MbxMigLib
 
         protected DirectoryEntry BuildDirectoryEntry(string szDN)
         {
-            return BuildDirectoryEntry(szDN, registryValues.SourceDC, registryValues.SourceDCAdmin, registryValues.SourceDCAdminPwd);
+            return BuildDirectoryEntry(szDN, registryValues.SourceDC, registryValues.SourceDCadmin, registryValues.SourceDCadminPwd);
         }
 
         protected DirectoryEntry BuildDirectoryEntry(string szDN, string szADServer)
         {
-            return BuildDirectoryEntry(szDN, szADServer, registryValues.SourceDCAdmin, registryValues.SourceDCAdminPwd);
+            return BuildDirectoryEntry(szDN, szADServer, registryValues.SourceDCadmin, registryValues.SourceDCadminPwd);
         }
 
         protected DirectoryEntry BuildDirectoryEntry(string szDN, string szADServer, string szADAdmin, string szADPassword)
@@ -199,18 +199,18 @@ namespace MbxMigLib
                                 szReturn = oReturn.Members["UserPrincipalName"].Value.ToString();
                             }
                         }
-                        logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Success);
+                        logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Success);
                     }
                     else
                     {
                         statusMessage = "GetUPN(), user " + szMailbox + " not found";
-                        logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoUser");
+                        logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoUser");
                     }
                 }
                 else
                 {
                     statusMessage = "GetUPN(), user " + szMailbox + " is null";
-                    logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoData");
+                    logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoData");
                 }
             }
             catch (Exception e)
@@ -219,12 +219,12 @@ namespace MbxMigLib
                 // user is not found.
                 szReturn = string.Empty;
                 statusMessage = e.Message;
-                logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Exception, statusMessage);
+                logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "GetUPN(), Get-Mailbox for " + szMailbox, Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null)
             {
-                logger.CloseLog();
+                logger.Close();
             }
 
             return szReturn;
@@ -241,7 +241,7 @@ namespace MbxMigLib
                 // The mfaEnabled flag chooses the MFA runspace, which then ignores msOnline.
                 // Otherwise msOnline is passed on to the remote runspace.
                 if (mfaEnabled
-                    ? OpenMfaRunspace(registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange)
+                    ? OpenMfaRemoteRunspace(registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange)
                     : OpenRemoteRunspace(registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, msOnline))
                 {
                     Command oCommand = new Command("Get-Mailbox");
@@ -317,7 +317,7 @@ namespace MbxMigLib
                                     }
                                 }
                             }
-                            logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Success);
+                            logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Success);
                             // The result is true whenever Get-Mailbox returned at least one
                             // object, even when no delegates were added.
                             bReturn = true;
@@ -325,34 +325,34 @@ namespace MbxMigLib
                         else
                         {
                             statusMessage = "GetSendOnBehalfTo(), user " + szMailbox + " not found";
-                            logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoUser");
+                            logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoUser");
                         }
                     }
                     else
                     {
                         statusMessage = "GetSendOnBehalfTo(), user " + szMailbox + " is null";
-                        logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoData");
+                        logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Information, "NoData");
                     }
                 }
                 else
                 {
                     bReturn = false;
-                    statusMessage = powerShellEngine.ErrorMessage;
-                    logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "CheckSendOnBehalf", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
+                    statusMessage = powerShellEngine.ErrorMsg;
+                    logger?.Log(Logging.actType.SystemOps, "CheckSendOnBehalf", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception e)
             {
                 bReturn = false;
                 statusMessage = e.Message;
-                logger?.WriteToAPIInterfaceLog(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Exception, statusMessage);
+                logger?.Log(Logging.actType.SystemOps, "Get-Mailbox", "CheckSendOnBehalf(), Get-Mailbox for " + szMailbox, Logging.resType.Exception, statusMessage);
             }
 
             // The log is closed on every path, including the exception path, so any later write
             // has to reopen it.
             if (logger != null)
             {
-                logger.CloseLog();
+                logger.Close();
             }
 
             return bReturn;

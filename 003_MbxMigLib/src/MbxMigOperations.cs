@@ -54,8 +54,8 @@ namespace MbxMigLib
             registryValues = regValues;
 
             // Grab values
-            logPath = (string)registryValues.LoggingPath;
-            logType = (string)registryValues.LastRunLoggingType;
+            logPath = (string)registryValues.LogPath;
+            logType = (string)registryValues.LogType;
 
             statusMessage = String.Empty;
         }
@@ -137,18 +137,18 @@ namespace MbxMigLib
                 int nCurrentUsers = 0;
 
                 // Get licensing information from the licensing component
-                ElvoTra.Licensing licVal = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00000000-0000-0000-0000-000000000000")));
+                ElvoTra.Licensing licVal = new ElvoTra.Licensing();
 
-                if (Convert.ToBoolean(licVal.CheckLicenseKey(this.registryValues.LicenseKey)))
+                if (Convert.ToBoolean(licVal.CheckLicenseKey(this.registryValues.GUID)))
                 {
-                    bool isDemo = Convert.ToBoolean(licVal.DemoLicense);
-                    isDemoExpired = Convert.ToBoolean(licVal.DemoExpired);
+                    bool isDemo = Convert.ToBoolean(licVal.IsDemoLicense);
+                    isDemoExpired = Convert.ToBoolean(licVal.IsDemoExpired);
                     nRemainingDays = licVal.DemoExpiredRemainingDays;
 
                     // If migration is not enabled, nCurrentUsers stays 0. A full licence then
                     // passes only a request of 0 or fewer users. For example, with MigrationUsers
                     // at 50, a request of 40 passes and 60 fails.
-                    if (Convert.ToBoolean(licVal.MigrationEnabled))
+                    if (Convert.ToBoolean(licVal.IsMigrationEnabled))
                     {
                         nCurrentUsers = licVal.MigrationUsers;
                     }
@@ -165,7 +165,7 @@ namespace MbxMigLib
                         {
                             if (this.logger != null)
                             {
-                                this.logger.Record(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
+                                this.logger.Log(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
                             }
                         }
                         else if (nCurrentUsers >= nTotalSyncUsers && nRemainingDays > 0)
@@ -176,14 +176,14 @@ namespace MbxMigLib
                         {
                             if (this.logger != null)
                             {
-                                this.logger.Record(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
+                                this.logger.Log(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
                             }
                         }
                         else
                         {
                             if (this.logger != null)
                             {
-                                this.logger.Record(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
+                                this.logger.Log(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
                             }
                         }
                     }
@@ -191,7 +191,7 @@ namespace MbxMigLib
                     {
                         if (this.logger != null)
                         {
-                            this.logger.Record(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
+                            this.logger.Log(Logging.actType.LicensingOps, ",", "", Logging.resType.Error, ",");
                         }
                     }
                     else
@@ -311,7 +311,7 @@ namespace MbxMigLib
             else
             {
                 powerShellEngine = new HCRemotePowerShellEngine();
-                result = powerShellEngine.CreateLocalRunspace(uri);
+                result = powerShellEngine.InitializeRunspace(uri);
                 statusMessage = powerShellEngine.ErrorMsg;
             }
             return result;
@@ -387,11 +387,11 @@ namespace MbxMigLib
 
                 SecureString securePassword = new SecureString();
                 // A null password becomes an empty SecureString rather than throwing.
-                foreach (char c in this.registryValues.DecryptedSourceUserPassword ?? String.Empty)
+                foreach (char c in this.registryValues.SourceExchangeAdminPwd ?? String.Empty)
                 {
                     securePassword.AppendChar(c);
                 }
-                PSCredential credential = new PSCredential(this.registryValues.SourceUserName, securePassword);
+                PSCredential credential = new PSCredential(this.registryValues.SourceExchangeAdmin, securePassword);
 
                 using (PowerShell PowerShellInstance = PowerShell.Create())
                 {
@@ -399,7 +399,7 @@ namespace MbxMigLib
                     PowerShellInstance.Runspace = rs;
                     PowerShellInstance.AddCommand("Get-WMIObject")
                         .AddParameter("Class", "Win32_ComputerSystem")
-                        .AddParameter("ComputerName", this.registryValues.SourceServer)
+                        .AddParameter("ComputerName", this.registryValues.SourceExchange)
                         .AddParameter("Credential", credential);
 
                     Collection<PSObject> PSOutput = PowerShellInstance.Invoke();
@@ -462,11 +462,11 @@ namespace MbxMigLib
 
                 SecureString securePassword = new SecureString();
                 // A null password becomes an empty SecureString rather than throwing.
-                foreach (char c in this.registryValues.DecryptedTargetUserPassword ?? String.Empty)
+                foreach (char c in this.registryValues.TargetExchangeAdminPwd ?? String.Empty)
                 {
                     securePassword.AppendChar(c);
                 }
-                PSCredential credential = new PSCredential(this.registryValues.TargetUserName, securePassword);
+                PSCredential credential = new PSCredential(this.registryValues.TargetExchangeAdmin, securePassword);
 
                 using (PowerShell PowerShellInstance = PowerShell.Create())
                 {
@@ -474,7 +474,7 @@ namespace MbxMigLib
                     PowerShellInstance.Runspace = rs;
                     PowerShellInstance.AddCommand("Get-WMIObject")
                         .AddParameter("Class", "Win32_ComputerSystem")
-                        .AddParameter("ComputerName", this.registryValues.TargetServer)
+                        .AddParameter("ComputerName", this.registryValues.TargetExchange)
                         .AddParameter("Credential", credential);
 
                     Collection<PSObject> PSOutput = PowerShellInstance.Invoke();

@@ -55,7 +55,7 @@ namespace MbxMigLib
                             // RemoteServer was null and the method returns false.
                             if (logger != null)
                             {
-                                logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", String.Format("Exchangee Admin Cretential Given:{0}  Count size:{1}", cloudUserName, result.Count.ToString()), Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", String.Format("Exchangee Admin Cretential Given:{0}  Count size:{1}", cloudUserName, result.Count.ToString()), Logging.resType.Success);
                             }
                         }
                         else
@@ -63,7 +63,7 @@ namespace MbxMigLib
                             statusMessage = String.Format("RECORD NOT FOUND: Command(Get-MigrationEndpoint) returns no data");
                             if (logger != null)
                             {
-                                logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
+                                logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
                             }
                         }
                     }
@@ -72,17 +72,17 @@ namespace MbxMigLib
                         statusMessage = String.Format("RECORD NOT FOUND: Command(Get-MigrationEndpoint) returns no data");
                         if (logger != null)
                         {
-                            logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
+                            logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
                         }
                     }
                 }
                 else
                 {
                     isConnectColudOK = false;
-                    statusMessage = powerShellEngine.GetErrMsg();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "RemotePowerShell", cloudUserName, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "RemotePowerShell", cloudUserName, Logging.resType.Error, statusMessage);
                     }
                 }
             }
@@ -92,14 +92,14 @@ namespace MbxMigLib
                 statusMessage = e.ToString();
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Exception, statusMessage);
                 }
             }
 
             // The log file is closed once per call, on every path. Each public method reopens it
             // through WriteLog at its start, so the two calls stay paired.
             if (logger != null)
-                logger.CloseLogFile();
+                logger.Close();
 
             return isConnectColudOK;
         }
@@ -142,7 +142,7 @@ namespace MbxMigLib
                             }
                             if (logger != null)
                             {
-                                logger.RecordEntry(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Success);
                             }
                         }
                         else
@@ -150,7 +150,7 @@ namespace MbxMigLib
                             statusMessage = String.Format("RECORD NOT FOUND: Command(Get-EWS) returns no data");
                             if (logger != null)
                             {
-                                logger.RecordEntry(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Information, "RNF");
+                                logger.Log(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Information, "RNF");
                             }
                         }
                     }
@@ -159,7 +159,7 @@ namespace MbxMigLib
                         statusMessage = String.Format("RECORD NOT FOUND: Command(Get-EWS) returns no data");
                         if (logger != null)
                         {
-                            logger.RecordEntry(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Information, "RNF");
+                            logger.Log(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Information, "RNF");
                         }
                     }
                 }
@@ -169,10 +169,10 @@ namespace MbxMigLib
                     // data from a connection failure by the return value. statusMessage holds the
                     // reason.
                     strResult = string.Empty;
-                    statusMessage = powerShellEngine.GetErrMsg();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "RemotePowerShell", "", Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "RemotePowerShell", "", Logging.resType.Error, statusMessage);
                     }
                 }
             }
@@ -182,12 +182,12 @@ namespace MbxMigLib
                 statusMessage = e.ToString();
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Get-EWS", "", Logging.resType.Exception, statusMessage);
                 }
             }
 
             if (logger != null)
-                logger.CloseLogFile();
+                logger.Close();
 
             return strResult;
         }
@@ -229,7 +229,7 @@ namespace MbxMigLib
                             }
                             if (logger != null)
                             {
-                                logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", String.Format("Exchangee Admin Cretential Given:{0}  Count size:{1}", cloudUserName, result.Count.ToString()), Logging.resType.Success);
+                                logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", String.Format("Exchangee Admin Cretential Given:{0}  Count size:{1}", cloudUserName, result.Count.ToString()), Logging.resType.Success);
                             }
                         }
                         else
@@ -237,7 +237,7 @@ namespace MbxMigLib
                             statusMessage = String.Format("RECORD NOT FOUND: Command(Get-MigrationEndpoint) returns no data");
                             if (logger != null)
                             {
-                                logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
+                                logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
                             }
                         }
                     }
@@ -246,17 +246,17 @@ namespace MbxMigLib
                         statusMessage = String.Format("RECORD NOT FOUND: Command(Get-MigrationEndpoint) returns no data");
                         if (logger != null)
                         {
-                            logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
+                            logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Information, "RNF");
                         }
                     }
                 }
                 else
                 {
                     isConnectColudOK = false;
-                    statusMessage = powerShellEngine.GetErrMsg();
+                    statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "RemotePowerShell", cloudUserName, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "RemotePowerShell", cloudUserName, Logging.resType.Error, statusMessage);
                     }
                 }
             }
@@ -266,12 +266,12 @@ namespace MbxMigLib
                 statusMessage = e.ToString();
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Check Migration Endpoint", cloudUserName, Logging.resType.Exception, statusMessage);
                 }
             }
 
             if (logger != null)
-                logger.CloseLogFile();
+                logger.Close();
 
             return isConnectColudOK;
         }
@@ -290,7 +290,7 @@ namespace MbxMigLib
 
             WriteLog("MbxMigOperations");
 
-            strdomainPath = String.Concat(EffuxUtilities.ldapSearchPath, LDAPaccess[0]);
+            strdomainPath = String.Concat(GlobalConstants.szLdapAddressPrefix, LDAPaccess[0]);
 
             // The DirectoryEntry constructor does not contact the server, so a bad path or bad
             // credentials only fail on first use inside the try below. The Secure, Signing and
@@ -304,7 +304,7 @@ namespace MbxMigLib
 
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Connect-To-DC", cloudUserName, Logging.resType.Success);
+                    logger.Log(Logging.actType.SystemOps, "Connect-To-DC", cloudUserName, Logging.resType.Success);
                 }
                 isDCconnectOK = true;
             }
@@ -313,7 +313,7 @@ namespace MbxMigLib
                 statusMessage = e.ToString();
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Connect-To-DC", cloudUserName, Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Connect-To-DC", cloudUserName, Logging.resType.Exception, statusMessage);
                 }
             }
 
@@ -321,7 +321,7 @@ namespace MbxMigLib
             // swallows the bind exception.
             domainConnection.Close();
             if (logger != null)
-                logger.CloseLogFile();
+                logger.Close();
 
             return isDCconnectOK;
 
@@ -341,7 +341,7 @@ namespace MbxMigLib
 
             try
             {
-                domainConnection = new DirectoryEntry(String.Concat(EffuxUtilities.ldapSearchPath, LDAPaccess[0]), LDAPaccess[1], LDAPaccess[2], AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing);
+                domainConnection = new DirectoryEntry(String.Concat(GlobalConstants.szLdapAddressPrefix, LDAPaccess[0]), LDAPaccess[1], LDAPaccess[2], AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing);
                 mySearcher = new DirectorySearcher(domainConnection);
                 // DirectorySearcher returns at most 1000 entries by default. Raising the limit
                 // does not change FindOne, which returns at most one match.
@@ -358,7 +358,7 @@ namespace MbxMigLib
                     statusMessage = String.Concat("Mailbox not found. ", szMailbox);
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "Enable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Information, "RNF");
+                        logger.Log(Logging.actType.SystemOps, "Enable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Information, "RNF");
                     }
                     isEnableOK = false;
                 }
@@ -380,7 +380,7 @@ namespace MbxMigLib
 
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "Enable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Success);
+                        logger.Log(Logging.actType.SystemOps, "Enable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Success);
                     }
                     isEnableOK = true;
                 }
@@ -398,12 +398,12 @@ namespace MbxMigLib
                 statusMessage = e.ToString();
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Enable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Enable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Exception, statusMessage);
                 }
             }
 
             if (logger != null)
-                logger.CloseLogFile();
+                logger.Close();
 
             return isEnableOK;
         }
@@ -424,7 +424,7 @@ namespace MbxMigLib
                 // Unlike EnableUser, this binds to the target domain controller with the admin
                 // credentials read from registryValues, not with the instance's cloudUserName,
                 // userName and password.
-                domainConnection = new DirectoryEntry(String.Concat(EffuxUtilities.ldapSearchPath, GetTargetDomainController(registryValues)), (string)GetTargetDCAdmin(registryValues), (string)GetTargetDCAdminPwd(registryValues), AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing);
+                domainConnection = new DirectoryEntry(String.Concat(GlobalConstants.szLdapAddressPrefix, GetTargetDomainController(registryValues)), (string)GetTargetDCAdmin(registryValues), (string)GetTargetDCAdminPwd(registryValues), AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing);
                 mySearcher = new DirectorySearcher(domainConnection);
                 mySearcher.SizeLimit = System.Int32.MaxValue;       // essetial to cap to max value otherwise default limit to 1000
                 mySearcher.Filter = String.Format("(sAMAccountName={0})", EscapeLdapFilterValue(szMailbox));
@@ -435,7 +435,7 @@ namespace MbxMigLib
                     statusMessage = String.Concat("Mailbox not found. ", szMailbox);
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "Disable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Information, "RNF");
+                        logger.Log(Logging.actType.SystemOps, "Disable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Information, "RNF");
                     }
                     isDisableOK = false;
                 }
@@ -457,7 +457,7 @@ namespace MbxMigLib
 
                     if (logger != null)
                     {
-                        logger.RecordEntry(Logging.actType.SystemOps, "Disable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Success);
+                        logger.Log(Logging.actType.SystemOps, "Disable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Success);
                     }
                     isDisableOK = true;
                 }
@@ -473,16 +473,17 @@ namespace MbxMigLib
                 statusMessage = e.ToString();
                 if (logger != null)
                 {
-                    logger.RecordEntry(Logging.actType.SystemOps, "Disable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Exception, statusMessage);
+                    logger.Log(Logging.actType.SystemOps, "Disable-UserAccnt", String.Concat("sAMAccountName=", szMailbox), Logging.resType.Exception, statusMessage);
                 }
             }
 
             if (logger != null)
-                logger.CloseLogFile();
+                logger.Close();
 
             return isDisableOK;
         }
 
+#if DUP_REMOVED // built once, from MbxMigOperations.8.cs
         // escapes the characters that have a meaning inside an LDAP search filter
         private static String EscapeLdapFilterValue(String value)
         {
@@ -521,6 +522,7 @@ namespace MbxMigLib
             }
             return escaped.ToString();
         }
+#endif
     } //MbxMigOperations
     #endregion
 

@@ -28,9 +28,9 @@ namespace MbxMigLib
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(26190),
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(26190),
                         string.Format(GetString(4402), szMailbox), Logging.resType.Success);
                 }
 
@@ -39,14 +39,14 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(26190),
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(26190),
                         string.Format(GetString(4402), szMailbox), Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -68,9 +68,9 @@ namespace MbxMigLib
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(26976), string.Format(GetString(4402), szMailbox), Logging.resType.Success);
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(26976), string.Format(GetString(4402), szMailbox), Logging.resType.Success);
                 }
 
                 bResult = true;
@@ -78,13 +78,13 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(26976), string.Format(GetString(4402), szMailbox), Logging.resType.Exception, lastError);
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(26976), string.Format(GetString(4402), szMailbox), Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -111,9 +111,9 @@ namespace MbxMigLib
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(27810), "", Logging.resType.Success, nCount > 0 ? GetString(27862) : GetString(27848));
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(27810), "", Logging.resType.Success, nCount > 0 ? GetString(27862) : GetString(27848));
                 }
 
                 bResult = true;
@@ -121,13 +121,13 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(27810), "", Logging.resType.Exception, lastError);
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(27810), "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -144,9 +144,9 @@ namespace MbxMigLib
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28080),
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(28080),
                         "", Logging.resType.Success);
                 }
 
@@ -155,14 +155,14 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28080),
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(28080),
                         "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -181,30 +181,30 @@ namespace MbxMigLib
                 sqlCmd.Dispose();
                 if (nCount > 0)
                 {
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
-                        LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28480),
+                        LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(28480),
                             "", Logging.resType.Success);
                     }
                     bResult = true;
                 }
-                else if (MaLM35lmby != null)
+                else if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28480),
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(28480),
                         "", Logging.resType.Information, GetString(4514));
                 }
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28480),
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(28480),
                         "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -223,27 +223,27 @@ namespace MbxMigLib
                 sqlCmd.Dispose();
                 if (nCount > 0)
                 {
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
-                        LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28768), "", Logging.resType.Success);
+                        LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(28768), "", Logging.resType.Success);
                     }
                     bResult = true;
                 }
-                else if (MaLM35lmby != null)
+                else if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28768), "", Logging.resType.Information, GetString(4514));
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(28768), "", Logging.resType.Information, GetString(4514));
                 }
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28768), "", Logging.resType.Exception, lastError);
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(28768), "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -261,9 +261,9 @@ namespace MbxMigLib
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28972),
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(28972),
                         string.Format(GetString(4402), szMailbox), Logging.resType.Success);
                 }
 
@@ -272,15 +272,15 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(28972),
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(28972),
                         string.Format(GetString(4402), szMailbox), Logging.resType.Exception,
                         lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return bResult;
         }
 
@@ -297,23 +297,23 @@ namespace MbxMigLib
                 szResult = Convert.ToString(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(29170),
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(29170),
                         string.Format(GetString(29210), szMailbox, szResult), Logging.resType.Success);
                 }
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(29170),
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(29170),
                         string.Format(GetString(4402), szMailbox), Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null) CloseLogger(MaLM35lmby);
+            if (LogObj != null) CloseLogger(LogObj);
             return szResult;
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Runtime.CompilerServices;
-using static MbxMigLib.CfgCreator;
 
 namespace MbxMigLib
 {
@@ -29,16 +28,16 @@ namespace MbxMigLib
                 // so callers cannot tell "no pending batch" from a row with an empty batch name.
                 szBatch = Convert.ToString(cmd.ExecuteScalar());
                 cmd.Dispose();
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite Get Mailbox Batch", $"Mailbox = {szMailbox}", Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite Get Mailbox Batch", $"Mailbox = {szMailbox}", Logging.resType.Success);
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite Get Mailbox Batch", $"Mailbox = {szMailbox}", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite Get Mailbox Batch", $"Mailbox = {szMailbox}", Logging.resType.Exception, lastError);
             }
 
             // The logger is closed after every call, success or failure, so each public method
             // opens and closes its own log session through LogStatus.
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
 
             return szBatch;
         }
@@ -70,15 +69,15 @@ namespace MbxMigLib
                 // in the DELETE can leave the history rows already inserted.
                 cmd.ExecuteNonQuery();
                 cmd.Dispose();
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite MoveBatch", $"Batch = {szBatchName}", Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite MoveBatch", $"Batch = {szBatchName}", Logging.resType.Success);
                 b = true;
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite MoveBatch", $"Batch = {szBatchName}", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite MoveBatch", $"Batch = {szBatchName}", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
 
             return b;
         }
@@ -113,15 +112,15 @@ namespace MbxMigLib
                     }
                     reader.Close();
                     select.Dispose();
-                    if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetAllAcceptedDomains", "", Logging.resType.Success);
+                    if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetAllAcceptedDomains", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetAllAcceptedDomains", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetAllAcceptedDomains", "", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
 
             return ads;
         }
@@ -155,15 +154,15 @@ namespace MbxMigLib
                     }
                     reader.Close();
                     select.Dispose();
-                    if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetAllMailboxDatabases", "", Logging.resType.Success);
+                    if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetAllMailboxDatabases", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetAllMailboxDatabases", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetAllMailboxDatabases", "", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
 
             return dbs;
         }
@@ -211,14 +210,14 @@ namespace MbxMigLib
                     if (r.Read()) {
                         /* create a new job item to return */
                         ji = new JobItem();
-                        ji.Job = (MailboxJob)Enum.Parse(typeof(MailboxJob), Convert.ToString(r["szJob"]));
+                        ji.CurrentJob = (MailboxJob)Enum.Parse(typeof(MailboxJob), Convert.ToString(r["szJob"]));
                         ji.JobStatus = (_JobStatus)Enum.Parse(typeof(_JobStatus), Convert.ToString(r["szJobStatus"]));
                         ji.TagDetail = Convert.ToString(r["szTag"]);
                     }
                     else {
                         /* else we don't have this job and loops require it so resdy a new job item with a start status */
                         ji = new JobItem();
-                        ji.Job = MailboxJob.CheckMailboxExistenceOnSource;
+                        ji.CurrentJob = MailboxJob.CheckMailboxExistenceOnSource;
                         ji.JobStatus = _JobStatus.NotRunning;
                         ji.TagDetail = szOU;
                     }
@@ -249,7 +248,7 @@ namespace MbxMigLib
                     cmd.ExecuteNonQuery();
                     /* Create new job item to return */
                     ji = new JobItem();
-                    ji.Job = MailboxJob.CheckMailboxExistenceOnSource;
+                    ji.CurrentJob = MailboxJob.CheckMailboxExistenceOnSource;
                     ji.JobStatus = _JobStatus.NotRunning;
                     ji.TagDetail = szOU;
                 }
@@ -257,14 +256,14 @@ namespace MbxMigLib
                 // replaced without Dispose.
                 cmd.Dispose();
 
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJob", $"Mailbox = {szMailbox}", Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJob", $"Mailbox = {szMailbox}", Logging.resType.Success);
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJob", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJob", "", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
             return ji;
         }
 
@@ -311,7 +310,7 @@ namespace MbxMigLib
                     cmd.ExecuteNonQuery();
                     cmd.Dispose();
 
-                    if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite UpdateMailboxJob", $"Mailbox = {szMailbox}, Status = {currentJobStatus}", Logging.resType.Success);
+                    if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite UpdateMailboxJob", $"Mailbox = {szMailbox}, Status = {currentJobStatus}", Logging.resType.Success);
 
                     /* Select the lookup table for the string value for JobStatus */
                     cmd = new SQLiteCommand("SELECT szLookupLong FROM tbl_Lookups " +
@@ -324,10 +323,10 @@ namespace MbxMigLib
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite UpdateMailboxJob", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite UpdateMailboxJob", "", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
             return b;
         }
 
@@ -351,14 +350,14 @@ namespace MbxMigLib
                 strTag = Convert.ToString(cmd.ExecuteScalar());
                 cmd.Dispose();
 
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJobTagDetail", "", Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJobTagDetail", "", Logging.resType.Success);
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJobTagDetail", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetMailboxJobTagDetail", "", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
 
             return strTag;
         }
@@ -381,14 +380,14 @@ namespace MbxMigLib
                 strRootOU = Convert.ToString(cmd.ExecuteScalar());
                 cmd.Dispose();
 
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetAcceptedDomainDetail", "", Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetAcceptedDomainDetail", "", Logging.resType.Success);
             }
             catch (Exception ex) {
                 lastError = ex.Message;
-                if (MaLM35lmby != null) MaLM35lmby.Log(Logging.actType.DatabaseOps, "SQLite GetAcceptedDomainDetail", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "SQLite GetAcceptedDomainDetail", "", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.Close();
+            if (LogObj != null) LogObj.Close();
 
             return strRootOU;
         }

@@ -30,28 +30,28 @@ namespace MbxMigLib
                 // RunScalar, and the caller gets whatever ConvertToString gives for it. On any
                 // failure the method returns the empty string and lastError holds the message.
                 domainExceptions = (string)ConvertToString(RunScalar(command));
-                DisposeComponent(command);
-                // MaLM35lmby may be null, so every log call is guarded. The logger is closed at
+                MbxMigOperations.DisposeComponent(command);
+                // LogObj may be null, so every log call is guarded. The logger is closed at
                 // the end of each method whether the work succeeded or not, so each public call is
                 // expected to set it up afresh through LogStatus.
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(40516), "", Logging.resType.Success);
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(40516), "", Logging.resType.Success);
                 }
             }
             catch (Exception ex)
             {
                 lastError = (string)GetExceptionMessage(ex);
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(40516), "",
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(40516), "",
                         Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return domainExceptions;
@@ -72,28 +72,28 @@ namespace MbxMigLib
                     (string)FormatQuery(GetString(40560), EscapeSqlText(detailDomain),
                         ToLowerName(EscapeSqlText(szDomainName))), connection);
                 RunScalar(command);
-                DisposeComponent(command);
+                MbxMigOperations.DisposeComponent(command);
                 // Success only means the statement ran. An update that matched no domain row still
                 // returns true.
                 result = true;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(40864), "", Logging.resType.Success);
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(40864), "", Logging.resType.Success);
                 }
             }
             catch (Exception ex)
             {
                 lastError = (string)GetExceptionMessage(ex);
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(40864), "",
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(40864), "",
                         Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return result;
@@ -113,7 +113,7 @@ namespace MbxMigLib
                 // to zero or less here. That case selects the insert branch, so calling this twice
                 // for a new domain creates it once and updates it afterwards.
                 int domainId = ConvertToInt32Value(RunScalar(idCommand));
-                DisposeComponent(idCommand);
+                MbxMigOperations.DisposeComponent(idCommand);
 
                 if (domainId <= 0)
                 {
@@ -123,7 +123,7 @@ namespace MbxMigLib
                         (string)FormatQuery(GetString(41728), ToLowerName(EscapeSqlText(szDomainName)),
                             EscapeSqlText(exceptionsDomain)), connection);
                     RunScalar(insertCommand);
-                    DisposeComponent(insertCommand);
+                    MbxMigOperations.DisposeComponent(insertCommand);
                 }
                 else
                 {
@@ -132,28 +132,28 @@ namespace MbxMigLib
                     SQLiteCommand updateCommand = new SQLiteCommand(
                         (string)FormatQuery(GetString(41502), EscapeSqlText(exceptionsDomain), domainId), connection);
                     RunScalar(updateCommand);
-                    DisposeComponent(updateCommand);
+                    MbxMigOperations.DisposeComponent(updateCommand);
                 }
 
                 result = true;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(42202), "", Logging.resType.Success);
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(42202), "", Logging.resType.Success);
                 }
             }
             catch (Exception ex)
             {
                 lastError = (string)GetExceptionMessage(ex);
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(42202), "",
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(42202), "",
                         Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return result;
@@ -170,7 +170,7 @@ namespace MbxMigLib
                 SQLiteCommand mailboxCommand = new SQLiteCommand(
                     (string)FormatOneArgument(GetString(36486), ToLowerName(EscapeSqlText(szMailbox))), connection);
                 int mailboxId = ConvertToInt32Value(RunScalar(mailboxCommand));
-                DisposeComponent(mailboxCommand);
+                MbxMigOperations.DisposeComponent(mailboxCommand);
 
                 // An unknown mailbox leaves the method returning false without logging, because
                 // nothing is thrown and no branch logs it.
@@ -181,7 +181,7 @@ namespace MbxMigLib
                     SQLiteCommand requestCommand = new SQLiteCommand(
                         (string)FormatWithArray(GetString(42246), Array.Empty<object>()), connection);
                     int requestId = ConvertToInt32Value(RunScalar(requestCommand));
-                    DisposeComponent(requestCommand);
+                    MbxMigOperations.DisposeComponent(requestCommand);
 
                     // nextJob is formatted into the query as the enum's own text or value,
                     // depending on the query, and is not escaped. Only the first row read from the
@@ -193,7 +193,7 @@ namespace MbxMigLib
                     int jobTypeId = ConvertToInt32Value(GetColumnValue(jobReader, GetString(42554)));
                     string jobTypeName = (string)ConvertToString(GetColumnValue(jobReader, GetString(42562)));
                     CloseReader(jobReader);
-                    DisposeComponent(jobCommand);
+                    MbxMigOperations.DisposeComponent(jobCommand);
 
                     // The argument order is fixed by the query text: job type id, request id,
                     // escaped job type name, then mailbox id. Reordering this array changes which
@@ -202,11 +202,11 @@ namespace MbxMigLib
                         (string)FormatWithArray(GetString(42594),
                             new object[] { jobTypeId, requestId, EscapeSqlText(jobTypeName), mailboxId }), connection);
                     RunScalar(insertCommand);
-                    DisposeComponent(insertCommand);
+                    MbxMigOperations.DisposeComponent(insertCommand);
 
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
-                        LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(42962),
+                        LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(42962),
                             FormatQuery(GetString(43000), szMailbox, nextJob.ToString()), Logging.resType.Success);
                     }
 
@@ -215,7 +215,7 @@ namespace MbxMigLib
                     SQLiteCommand domainCommand = new SQLiteCommand(
                         (string)FormatOneArgument(GetString(32400), ToLowerName(EscapeSqlText(szDomainName))), connection);
                     RunScalar(domainCommand);
-                    DisposeComponent(domainCommand);
+                    MbxMigOperations.DisposeComponent(domainCommand);
 
                     result = true;
                 }
@@ -223,16 +223,16 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = (string)GetExceptionMessage(ex);
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(42962), "",
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(42962), "",
                         Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return result;
@@ -258,14 +258,14 @@ namespace MbxMigLib
                 int mailboxId = ConvertToInt32Value(GetColumnValue(mailboxReader, GetString(42554)));
                 int currentJob = ConvertToInt32Value(GetColumnValue(mailboxReader, GetString(43616)));
                 CloseReader(mailboxReader);
-                DisposeComponent(mailboxCommand);
+                MbxMigOperations.DisposeComponent(mailboxCommand);
 
                 if (mailboxId > 0)
                 {
                     SQLiteCommand requestCommand = new SQLiteCommand(
                         (string)FormatWithArray(GetString(42246), Array.Empty<object>()), connection);
                     int requestId = ConvertToInt32Value(RunScalar(requestCommand));
-                    DisposeComponent(requestCommand);
+                    MbxMigOperations.DisposeComponent(requestCommand);
 
                     SQLiteCommand jobCommand = new SQLiteCommand(
                         (string)FormatOneArgument(GetString(43644), currentJob), connection);
@@ -274,26 +274,26 @@ namespace MbxMigLib
                     int jobTypeId = ConvertToInt32Value(GetColumnValue(jobReader, GetString(42554)));
                     string jobTypeName = (string)ConvertToString(GetColumnValue(jobReader, GetString(42562)));
                     CloseReader(jobReader);
-                    DisposeComponent(jobCommand);
+                    MbxMigOperations.DisposeComponent(jobCommand);
 
                     SQLiteCommand insertCommand = new SQLiteCommand(
                         (string)FormatWithArray(GetString(42594),
                             new object[] { jobTypeId, requestId, EscapeSqlText(jobTypeName), mailboxId }), connection);
                     RunScalar(insertCommand);
-                    DisposeComponent(insertCommand);
+                    MbxMigOperations.DisposeComponent(insertCommand);
 
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
                         // The log records the numeric current job id, not a job name as the
                         // next-job path does.
-                        LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(42962),
+                        LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(42962),
                             FormatQuery(GetString(43000), szMailbox, currentJob.ToString()), Logging.resType.Success);
                     }
 
                     SQLiteCommand domainCommand = new SQLiteCommand(
                         (string)FormatOneArgument(GetString(32400), ToLowerName(EscapeSqlText(szDomainName))), connection);
                     RunScalar(domainCommand);
-                    DisposeComponent(domainCommand);
+                    MbxMigOperations.DisposeComponent(domainCommand);
 
                     result = true;
                 }
@@ -301,16 +301,16 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = (string)GetExceptionMessage(ex);
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(42962), "",
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(42962), "",
                         Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return result;
@@ -329,10 +329,10 @@ namespace MbxMigLib
                 SQLiteCommand command = new SQLiteCommand(
                     (string)FormatOneArgument(GetString(43798), ToLowerName(EscapeSqlText(szMailbox))), connection);
                 RunScalar(command);
-                DisposeComponent(command);
-                if (MaLM35lmby != null)
+                MbxMigOperations.DisposeComponent(command);
+                if (LogObj != null)
                 {
-                    LogEvent(MaLM35lmby, Logging.actType.DatabaseOps, GetString(44130),
+                    LogEvent(LogObj, Logging.actType.DatabaseOps, GetString(44130),
                         FormatOneArgument(GetString(4402), szMailbox), Logging.resType.Success);
                 }
 
@@ -341,16 +341,16 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = (string)GetExceptionMessage(ex);
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    LogException(MaLM35lmby, Logging.actType.DatabaseOps, GetString(44130), "",
+                    LogException(LogObj, Logging.actType.DatabaseOps, GetString(44130), "",
                         Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return result;
@@ -407,9 +407,9 @@ namespace MbxMigLib
                     command.Dispose();
                 }
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, (string)GetString(45006), "",
+                    LogObj.Log(Logging.actType.DatabaseOps, (string)GetString(45006), "",
                         Logging.resType.Success,
                         string.Format((string)GetString(45050), mailboxDatabases.Count));
                 }
@@ -419,17 +419,17 @@ namespace MbxMigLib
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, (string)GetString(45006), "",
+                    LogObj.Log(Logging.actType.DatabaseOps, (string)GetString(45006), "",
                         Logging.resType.Exception,
                         lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
 
             return result;

@@ -91,16 +91,16 @@ namespace MbxMigLib
                     {
                         MailboxItem mailboxItem = new MailboxItem
                         {
-                            Mailbox = Convert.ToString(SQLiteDataRdr["id"]),
-                            SamAccountName = Convert.ToString(SQLiteDataRdr["domainName"]),
-                            DisplayName = Convert.ToString(SQLiteDataRdr["mailboxName"]),
-                            AcceptedDomain = Convert.ToString(SQLiteDataRdr["mailboxGuid"]),
+                            Mailbox = Convert.ToString(SQLiteDataRdr["mailboxName"]),
+                            SAMaccountName = Convert.ToString(SQLiteDataRdr["samAccountName"]),
+                            DisplayName = Convert.ToString(SQLiteDataRdr["displayName"]),
+                            AcceptedDomain = Convert.ToString(SQLiteDataRdr["domainName"]),
                             MoveStatus = (_MoveStatus)Convert.ToInt32(SQLiteDataRdr["mailboxState"]),
                             SystemStatus = (_SystemStatus)Convert.ToInt32(SQLiteDataRdr["systemStatus"]), 
-                            MailboxDatabase = Convert.ToString(SQLiteDataRdr["batchName"]),
-                            BatchId = Convert.ToInt32(SQLiteDataRdr["retries"]), 
-                            MoveParameters = Convert.ToString(SQLiteDataRdr["moveLocation"]),
-                            MoveStatusDetail = Convert.ToString(SQLiteDataRdr["databaseVolume"]),
+                            MailboxDatabase = Convert.ToString(SQLiteDataRdr["targetDatabase"]),
+                            BatchId = Convert.ToInt32(SQLiteDataRdr["batchId"]), 
+                            MoveParameters = Convert.ToString(SQLiteDataRdr["moveParmId"]),
+                            MoveStatusDetail = Convert.ToString(SQLiteDataRdr["moveStatusDetail"]),
                         };
 
                         // If the reader has no jobStatus column the indexer throws. A NULL value
@@ -194,9 +194,9 @@ namespace MbxMigLib
 
                     // Success is logged only when the domain has rows. The zero-row path returns
                     // true without a log entry.
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
-                        MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetAllMoveMailboxes", "", Logging.resType.Success);
+                        LogObj.Log(Logging.actType.DatabaseOps, "GetAllMoveMailboxes", "", Logging.resType.Success);
                     }
                 }
                 blRetVal = true;
@@ -206,16 +206,16 @@ namespace MbxMigLib
                 // On failure only the message is kept, and the caller sees false plus lastError.
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetAllMoveMailboxes", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetAllMoveMailboxes", "", Logging.resType.Exception, lastError);
                 }
             }
 
             // The logger is closed after every call, on success and failure alike.
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return blRetVal;
@@ -300,9 +300,9 @@ namespace MbxMigLib
                     SQLiteDataRdr.Close();
                     moSQLiteCmd.Dispose();
 
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
-                        MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetAllMailboxCounts", "", Logging.resType.Success);
+                        LogObj.Log(Logging.actType.DatabaseOps, "GetAllMailboxCounts", "", Logging.resType.Success);
                     }
                 }
 
@@ -312,15 +312,15 @@ namespace MbxMigLib
             {
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetAllMailboxCounts", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetAllMailboxCounts", "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return blRetVal;
@@ -351,24 +351,24 @@ namespace MbxMigLib
                 // Dispose the command
                 moSQLiteCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetTotalMailboxCount", "", Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetTotalMailboxCount", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) 
             {
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetTotalMailboxCount", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetTotalMailboxCount", "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return iRetVal;
@@ -405,24 +405,24 @@ namespace MbxMigLib
                 // Dispose the command
                 moSQLiteCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetMoveParameters", "", Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetMoveParameters", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) 
             {
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetMoveParameters", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetMoveParameters", "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return szRetVal;
@@ -453,24 +453,24 @@ namespace MbxMigLib
                 // Dispose the command
                 moSQLiteCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetBatchParameters", "", Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetBatchParameters", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) 
             {
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetBatchParameters", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetBatchParameters", "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return szRetVal;
@@ -500,24 +500,24 @@ namespace MbxMigLib
                 // Dispose the command
                 moSQLiteCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetMailboxMoveDatabase", "", Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetMailboxMoveDatabase", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) 
             {
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetMailboxMoveDatabase", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetMailboxMoveDatabase", "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return szRetVal;
@@ -549,24 +549,24 @@ namespace MbxMigLib
                 // Dispose the command
                 moSQLiteCmd.Dispose();
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetBatchTargetDatabase", "", Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetBatchTargetDatabase", "", Logging.resType.Success);
                 }
             }
             catch (Exception ex) 
             {
                 lastError = ex.Message;
 
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.logAction(Logging.actType.DatabaseOps, "GetBatchTargetDatabase", "", Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, "GetBatchTargetDatabase", "", Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                CloseLogger(MaLM35lmby);
+                CloseLogger(LogObj);
             }
 
             return szRetVal;

@@ -35,27 +35,27 @@ namespace MbxMigLib
                 // be lower case.
                 cmddelete.ExecuteScalar();
                 cmddelete.Dispose();
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szGetMailboxesByGroup, string.Empty, Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szGetMailboxesByGroup, string.Empty, Logging.resType.Success);
                 }
                 bResult = true;
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szGetMailboxesByGroup, string.Empty, Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szGetMailboxesByGroup, string.Empty, Logging.resType.Exception, lastError);
                 }
             }
 
             // close log
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
                 // Closed here on both paths because LogStatus runs again at the start of each
                 // public call.
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
             return bResult;
         }
@@ -80,25 +80,25 @@ namespace MbxMigLib
                 // case.
                 cmddelete.ExecuteScalar();
                 cmddelete.Dispose();
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szRenameBatchMoveParamsColumnTemp, string.Empty, Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szRenameBatchMoveParamsColumnTemp, string.Empty, Logging.resType.Success);
                 }
                 bResult = true;
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szRenameBatchMoveParamsColumnTemp, string.Empty, Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szRenameBatchMoveParamsColumnTemp, string.Empty, Logging.resType.Exception, lastError);
                 }
             }
 
             // close log
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
             return bResult;
         }
@@ -123,24 +123,24 @@ namespace MbxMigLib
                 // The mailbox name is lowered here as well, to match lower-case stored names.
                 cmddelete.ExecuteScalar();
                 cmddelete.Dispose();
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szResetSchedule, string.Empty, Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szResetSchedule, string.Empty, Logging.resType.Success);
                 }
                 bResult = true;
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szResetSchedule, string.Empty, Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szResetSchedule, string.Empty, Logging.resType.Exception, lastError);
                 }
             }
 
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
             return bResult;
         }
@@ -173,25 +173,25 @@ namespace MbxMigLib
                 // two statements.
                 cmdupdate.ExecuteScalar();
                 cmdupdate.Dispose();
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szResetScheduleByID, string.Empty, Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szResetScheduleByID, string.Empty, Logging.resType.Success);
                 }
                 bResult = true;
             }
             catch (Exception ex)
             {
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szResetScheduleByID, string.Empty, Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szResetScheduleByID, string.Empty, Logging.resType.Exception, lastError);
                 }
             }
 
             // close log
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
             return bResult;
         }
@@ -244,9 +244,9 @@ namespace MbxMigLib
                 cmdgetid.Dispose();
 
                 // write log entry
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szCreateBatch, string.Format(DBStatements.szBatchNameTemp, szBatchName), Logging.resType.Success);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szCreateBatch, string.Format(DBStatements.szBatchNameTemp, szBatchName), Logging.resType.Success);
                 }
             }
             catch (Exception ex)
@@ -254,16 +254,16 @@ namespace MbxMigLib
                 // The batch may already be inserted if the failure came from the id lookup. The
                 // caller still receives 0.
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szCreateBatch, string.Empty, Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szCreateBatch, string.Empty, Logging.resType.Exception, lastError);
                 }
             }
 
             // close log
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
             return iResult;
         }
@@ -326,9 +326,9 @@ namespace MbxMigLib
                     cmdcheck.Dispose();
 
                     // write log entry
-                    if (MaLM35lmby != null)
+                    if (LogObj != null)
                     {
-                        MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szGetAllBatches, string.Empty, Logging.resType.Success);
+                        LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szGetAllBatches, string.Empty, Logging.resType.Success);
                     }
                 }
             }
@@ -337,16 +337,16 @@ namespace MbxMigLib
                 // If the reader throws partway through, the rows read so far are still returned,
                 // because the list was already created.
                 lastError = ex.Message;
-                if (MaLM35lmby != null)
+                if (LogObj != null)
                 {
-                    MaLM35lmby.Log(Logging.actType.DatabaseOps, DBStatements.szGetAllBatches, string.Empty, Logging.resType.Exception, lastError);
+                    LogObj.Log(Logging.actType.DatabaseOps, DBStatements.szGetAllBatches, string.Empty, Logging.resType.Exception, lastError);
                 }
             }
 
             // close log
-            if (MaLM35lmby != null)
+            if (LogObj != null)
             {
-                MaLM35lmby.Close();
+                LogObj.Close();
             }
             // Null when there are no batches or on error. lastError is empty in the first case and
             // set in the second.

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.Runtime.CompilerServices;
 
 namespace MbxMigLib
@@ -143,5 +144,102 @@ namespace MbxMigLib
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static DateTime GetUtcNow() => DateTime.UtcNow;
+
+        /// <summary>
+        /// Hidden-string lookup: hands the id to the string table's runtime and returns its
+        /// answer as string. Nothing is decoded here.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string GetString(int id) => (string)StringTable.StringResources.mZxMDLZMSF(id);
+
+        /// <summary>
+        /// Logging proxies: each does nothing when the logger is null, and otherwise calls
+        /// Logging.Log (4 or 5 arguments) or Logging.Close.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void LogEvent(
+          object e,
+          Logging.actType act,
+          object o,
+          object p,
+          Logging.resType res)
+        {
+            if (e != null)
+            {
+                ((Logging)e).Log(act, (string)o, (string)p, res);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void LogException(
+          object e,
+          Logging.actType act,
+          object o,
+          object p,
+          Logging.resType res,
+          object q)
+        {
+            if (e != null)
+            {
+                ((Logging)e).Log(act, (string)o, (string)p, res, (string)q);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void CloseLogger(object e)
+        {
+            if (e != null)
+            {
+                ((Logging)e).Close();
+            }
+        }
+
+        /// <summary>
+        /// string.Format wrappers; the format must be a string.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatOneArgument(object e, object o) => string.Format((string)e, o);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatQuery(object e, object o, object p) => string.Format((string)e, o, p);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object FormatWithArray(object e, object[] o) => string.Format((string)e, o);
+
+        /// <summary>
+        /// Conversions. ToLowerName throws on null, as a direct ToLower call would.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ToLowerName(object e) => ((string)e).ToLower();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConvertToString(object e) => Convert.ToString(e);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int ConvertToInt32Value(object e) => Convert.ToInt32(e);
+
+        /// <summary>
+        /// Command and reader proxies over SQLiteCommand and SQLiteDataReader.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object RunScalar(object e) => ((SQLiteCommand)e).ExecuteScalar();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object RunReader(object e) => ((SQLiteCommand)e).ExecuteReader();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool ReadNext(object e) => ((SQLiteDataReader)e).Read();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetColumnValue(object e, object o) => ((SQLiteDataReader)e)[(string)o];
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void CloseReader(object e)
+        {
+            ((SQLiteDataReader)e).Close();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetExceptionMessage(object e) => ((Exception)e).Message;
     }
 }

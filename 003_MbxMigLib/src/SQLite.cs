@@ -28,6 +28,13 @@ namespace MbxMigLib
 
             connection = new SQLiteConnection("Data Source=" + filePath.ToString() + ";Version=3;");
             connection.Open();
+
+            // SQLite.6 reads its table as migratorDB.tbl_migrationData: the same file, attached
+            // under that name.
+            SQLiteCommand attachCmd = new SQLiteCommand(@"ATTACH DATABASE @file AS migratorDB", connection);
+            attachCmd.Parameters.AddWithValue("@file", filePath.ToString());
+            attachCmd.ExecuteNonQuery();
+            attachCmd.Dispose();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -130,7 +137,7 @@ namespace MbxMigLib
 
                     if ((LogObj is object))
                     {
-                        LogObj.Write(actType.DatabaseOps, @"CreateTable", @"Table = """ + tableName + @"""", resType.Success);
+                        LogObj.Log(actType.DatabaseOps, @"CreateTable", @"Table = """ + tableName + @"""", resType.Success);
                     }
                 }
             }
@@ -140,7 +147,7 @@ namespace MbxMigLib
 
                 if ((LogObj is object))
                 {
-                    LogObj.Write(actType.DatabaseOps, @"CreateTable", @"Table = """ + tableName + @"""", resType.Exception, lastError);
+                    LogObj.Log(actType.DatabaseOps, @"CreateTable", @"Table = """ + tableName + @"""", resType.Exception, lastError);
                 }
             }
 
@@ -189,7 +196,7 @@ namespace MbxMigLib
 
                     if ((LogObj is object))
                     {
-                        LogObj.Write(actType.DatabaseOps, @"AddColumn2Table", @"Table = """ + tableName + @""" Column = """ + columnName + @"""", resType.Success);
+                        LogObj.Log(actType.DatabaseOps, @"AddColumn2Table", @"Table = """ + tableName + @""" Column = """ + columnName + @"""", resType.Success);
                     }
                 }
             }
@@ -199,7 +206,7 @@ namespace MbxMigLib
 
                 if ((LogObj is object))
                 {
-                    LogObj.Write(actType.DatabaseOps, @"AddColumn2Table", @"Table = """ + tableName + @""" Column = """ + columnName + @"""", resType.Exception, lastError);
+                    LogObj.Log(actType.DatabaseOps, @"AddColumn2Table", @"Table = """ + tableName + @""" Column = """ + columnName + @"""", resType.Exception, lastError);
                 }
             }
 
@@ -240,7 +247,7 @@ namespace MbxMigLib
 
                     if ((LogObj is object))
                     {
-                        LogObj.Write(actType.DatabaseOps, @"AddRow2Table", @"Table = """ + tableName + @""" Row = """ + rowName + @"""", resType.Success);
+                        LogObj.Log(actType.DatabaseOps, @"AddRow2Table", @"Table = """ + tableName + @""" Row = """ + rowName + @"""", resType.Success);
                     }
                 }
             }
@@ -250,7 +257,7 @@ namespace MbxMigLib
 
                 if ((LogObj is object))
                 {
-                    LogObj.Write(actType.DatabaseOps, @"AddRow2Table", @"Table = """ + tableName + @""" Row = """ + rowName + @"""", resType.Exception, lastError);
+                    LogObj.Log(actType.DatabaseOps, @"AddRow2Table", @"Table = """ + tableName + @""" Row = """ + rowName + @"""", resType.Exception, lastError);
                 }
             }
 
@@ -315,7 +322,7 @@ namespace MbxMigLib
 
                 if ((LogObj is object))
                 {
-                    LogObj.Write(actType.DatabaseOps, @"GetAcceptedDomainStats", "", resType.Success);
+                    LogObj.Log(actType.DatabaseOps, @"GetAcceptedDomainStats", "", resType.Success);
                 }
 
                 bRes = true;
@@ -326,7 +333,7 @@ namespace MbxMigLib
 
                 if ((LogObj is object))
                 {
-                    LogObj.Write(actType.DatabaseOps, @"GetAcceptedDomainStats", "", resType.Exception, lastError);
+                    LogObj.Log(actType.DatabaseOps, @"GetAcceptedDomainStats", "", resType.Exception, lastError);
                 }
             }
 
@@ -372,7 +379,7 @@ namespace MbxMigLib
 
                 if (LogObj is object)
                 {
-                    LogObj.Write(actType.DatabaseOps, @"AddMailbox", @"Mailbox = """ + szMailbox + @"""", resType.Success);
+                    LogObj.Log(actType.DatabaseOps, @"AddMailbox", @"Mailbox = """ + szMailbox + @"""", resType.Success);
                 }
 
                 bRes = true;
@@ -383,7 +390,7 @@ namespace MbxMigLib
 
                 if ((LogObj is object))
                 {
-                    LogObj.Write(actType.DatabaseOps, @"AddMailbox", @"Mailbox = """ + szMailbox + @"""", resType.Exception, lastError);
+                    LogObj.Log(actType.DatabaseOps, @"AddMailbox", @"Mailbox = """ + szMailbox + @"""", resType.Exception, lastError);
                 }
             }
 

@@ -27,7 +27,7 @@ namespace MbxMigLib
                 res = Convert.ToBoolean(sqlcmd.ExecuteScalar());
                 sqlcmd.Dispose();
 
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Updated status for domain has_updated = " + ((res) ? "True" : "False"), Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Updated status for domain has_updated = " + ((res) ? "True" : "False"), Logging.resType.Success);
 
                 // Runs after the flag has been read, so the value returned is the one from before
                 // this statement.
@@ -38,11 +38,11 @@ namespace MbxMigLib
             catch (Exception se)
             {
                 lastError = se.Message;
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "", Logging.resType.Exception, lastError);
             }
 
             // Called on both the success and the exception path.
-            if (MaLM35lmby != null) MaLM35lmby.ResetIntent();
+            if (LogObj != null) LogObj.Close();
             return res;
 
         }
@@ -129,7 +129,7 @@ namespace MbxMigLib
                     dcmd.ExecuteNonQuery();
                     dcmd.Dispose();
 
-                    if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "INSERT/UPDATE Mailbox" + szMailbox + "|" + szSAMaccount + "|" + szDisplayName + "|" + moveStatus.ToString() + "|" + systemStatus.ToString(), Logging.resType.Success);
+                    if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "INSERT/UPDATE Mailbox" + szMailbox + "|" + szSAMaccount + "|" + szDisplayName + "|" + moveStatus.ToString() + "|" + systemStatus.ToString(), Logging.resType.Success);
 
                     // The domain change flag is set only after the mailbox write succeeds. If that
                     // write throws, the flag is left as it was.
@@ -147,10 +147,10 @@ namespace MbxMigLib
             catch (Exception se)
             {
                 lastError = se.Message;
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.ResetIntent();
+            if (LogObj != null) LogObj.Close();
 
             return res;
 
@@ -204,7 +204,7 @@ namespace MbxMigLib
                     scmd.ExecuteNonQuery();
                     scmd.Dispose();
 
-                    if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Batch " + szBatchName + " table updated", Logging.resType.Success);
+                    if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Batch " + szBatchName + " table updated", Logging.resType.Success);
 
                     // Runs only after the batch row was written. The batch name is lower-cased and
                     // quoted here to match the parameter above.
@@ -217,10 +217,10 @@ namespace MbxMigLib
             catch (Exception se)
             {
                 lastError = se.Message;
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Batch " + szBatchName + " table updated", Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Batch " + szBatchName + " table updated", Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.ResetIntent();
+            if (LogObj != null) LogObj.Close();
                         
             return res;
 
@@ -270,7 +270,7 @@ namespace MbxMigLib
                     mcmd.ExecuteNonQuery();
                     mcmd.Dispose();
 
-                    if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", ("Updated row for mailbox " + szMailbox + " status to " + moveStatus.ToString()) , Logging.resType.Success);
+                    if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", ("Updated row for mailbox " + szMailbox + " status to " + moveStatus.ToString()) , Logging.resType.Success);
 
                     string domainSQL = @"UPDATE DomainUpdateStatus SET has_updated = 1 WHERE domain_name = @domain";
                     SQLiteCommand dCmd = new SQLiteCommand(domainSQL, connection);
@@ -291,10 +291,10 @@ namespace MbxMigLib
             catch (Exception se)
             {
                 lastError = se.Message;
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.ResetIntent();
+            if (LogObj != null) LogObj.Close();
 
             return res;
         }
@@ -316,7 +316,7 @@ namespace MbxMigLib
                 sqlcmd.ExecuteNonQuery();
                 sqlcmd.Dispose();
 
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Success);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Success);
 
                 res = true;
             }
@@ -325,19 +325,21 @@ namespace MbxMigLib
                 lastError = se.Message;
                 // The log entry has the same text as the success one, so only the result type and
                 // lastError tell them apart.
-                if (MaLM35lmby != null) MaLM35lmby.WriteLog(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Exception, lastError);
+                if (LogObj != null) LogObj.Log(Logging.actType.DatabaseOps, "", "Mbx_" + szMailbox, Logging.resType.Exception, lastError);
             }
 
-            if (MaLM35lmby != null) MaLM35lmby.ResetIntent();
+            if (LogObj != null) LogObj.Close();
             return res;
         }
 
+#if DUP_REMOVED
         private static string EscapeSqlText(string value)
         {
             // Doubles single quotes so a value placed inside a quoted literal of formatted SQL
             // stays one literal; O'Neil becomes O''Neil. Null passes through as null.
             return value == null ? null : value.Replace("'", "''");
         }
+#endif
 
 
     }

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceProcess;
 using System.Threading;
-using EffluxMigratorLib;
 
 namespace MbxMigService
 {
@@ -38,7 +37,7 @@ namespace MbxMigService
                             syncPriority = 0;
                             syncTime = 0;
                         }
-                        syncKey.Close();
+                        syncKey?.Close();
                     }
                     regKey.Close();
                 }
@@ -80,7 +79,7 @@ namespace MbxMigService
 
         private void InitializeComponent()
         {
-            this.ServiceName = "Service1";
+            this.ServiceName = "MbxMigrationService";
         }
     }
 }

@@ -512,65 +512,65 @@ namespace MbxMigService
                             string strMailbox = tmpMailboxItems[i].Mailbox;
                             JobItem tmpJobItem = sqlObj.GetMailboxJob(strMailbox, strDomain);
 
-                            // Per-mailbox job state machine. A job in NoWork is marked InProgress,
-                            // the work runs, and the job ends as Completed or Failed. On a later
-                            // pass, a Completed job is advanced with SetMailboxNextJob. Jobs that
-                            // are InProgress or Failed match no branch and are left as they are.
-                            if (tmpJobItem.CurrentJob == _Job.CheckSourceMailbox)
+                            // Per-mailbox job state machine. A job in NotRunning is marked Running,
+                            // the work runs, and the job ends as Success or Failure. On a later
+                            // pass, a Success job is advanced with SetMailboxNextJob. Jobs that
+                            // are Running or Failure match no branch and are left as they are.
+                            if (tmpJobItem.CurrentJob == MailboxJob.CheckMailboxExistenceOnSource)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     // check if mailbox exists on source
                                     if (!MbxMigOperationsObj.MailboxExists(strMailbox, strDomain, true, RV.SourceServerType == 1, (RV.SourceServerType == 1) && (RV.SourceMFA == 0 ? false : true)))
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, LookupString(348), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, LookupString(348), "");
                                     }
                                     else
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(436), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(436), "");
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // move to the next job.
-                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.CheckTargetUser);
+                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.CheckUserExistenceOnTarget);
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.CheckTargetUser)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.CheckUserExistenceOnTarget)
                             {
                                 // CheckTargetUser and CheckMailUser have no Completed branch. They
                                 // set the next job in the same pass as the work itself.
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     // check if user exists on target
                                     if (!MbxMigOperationsObj2.UserExists(strMailbox, strDomain, RV.AcceptedDomains[z].RootOU, RV.TargetServerType != 0, (RV.TargetServerType != 0) && (RV.TargetMFA == 0 ? false : true)))
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(506), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(506), "");
 
                                         // move to the next job.
-                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.CheckDependencies);
+                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.CheckMailboxDependencies);
                                     }
                                     else
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(588), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(588), "");
 
                                         // move to the next job.
-                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.CheckMailUser);
+                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.CheckMailEnableStatus);
                                     }
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.CheckMailUser)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.CheckMailEnableStatus)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     // check if mail user exists on target
                                     if (!MbxMigOperationsObj2.MailUserExists(strDomain, strMailbox, RV.TargetServerType != 0, (RV.TargetServerType != 0) && (RV.TargetMFA == 0 ? false : true)))
@@ -580,14 +580,14 @@ namespace MbxMigService
                                         // marked Failed.
                                         if (RV.TargetServerType == 0)
                                         {
-                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(668), "");
+                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(668), "");
 
                                             // move to the next job.
-                                            sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.EnableMailUser);
+                                            sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.SetUserMailEnable);
                                         }
                                         else if (RV.TargetServerType == 1)
                                         {
-                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, LookupString(668), "");
+                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, LookupString(668), "");
                                         }
                                     }
                                     else
@@ -597,42 +597,42 @@ namespace MbxMigService
                                         // marked Completed.
                                         MbxMigOperationsObj2.EnableMailUserEx(strDomain, strMailbox);
 
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(772), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(772), "");
 
                                         // move to the next job.
-                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.CheckDependencies);
+                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.CheckMailboxDependencies);
                                     }
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.EnableMailUser)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.SetUserMailEnable)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     // mail enable user on target
                                     if (!MbxMigOperationsObj2.EnableMailUser(strDomain, strMailbox))
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, LookupString(884), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, LookupString(884), "");
                                     }
                                     else
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(1000), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1000), "");
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // move to the next job.
-                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.CheckDependencies);
+                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.CheckMailboxDependencies);
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.CheckDependencies)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.CheckMailboxDependencies)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     // gather permission trustees
                                     List<MailboxDependencyItem> colTrustees = new List<MailboxDependencyItem>();
@@ -701,15 +701,15 @@ namespace MbxMigService
                                             // The full dependency list is stored with each
                                             // AlreadyMoved flag, so the failure detail shows which
                                             // trustees are still blocking the move.
-                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, LookupString(1098), JsonConvert.SerializeObject(colDependencies));
+                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, LookupString(1098), JsonConvert.SerializeObject(colDependencies));
                                         }
                                         else
                                         {
-                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(1178), "");
+                                            sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1178), "");
                                         }
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // When SourceSMTP is set, the target-domain address is added
                                     // to the source mailbox after the dependencies pass and before
@@ -720,15 +720,15 @@ namespace MbxMigService
                                     }
 
                                     // move to the next job.
-                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.PrepareMailbox);
+                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.PrepareMailbox);
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.PrepareMailbox)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.PrepareMailbox)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     bool bolPrepared = false;
 
@@ -751,39 +751,39 @@ namespace MbxMigService
 
                                     if (!bolPrepared)
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, MbxMigOperationsObj2.GetError(), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, MbxMigOperationsObj2.GetError(), "");
                                     }
                                     else
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(1280), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1280), "");
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // move to the next job.
-                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, RV.TargetServerType == 0 ? _Job.AddSMTPAddress : _Job.UpdateMailboxGUID);
+                                    sqlObj.SetMailboxNextJob(strMailbox, strDomain, RV.TargetServerType == 0 ? MailboxJob.AddNewSMTP : MailboxJob.FinalizingMailbox);
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.AddSMTPAddress)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.AddNewSMTP)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     string strSMTPAddress = "";
                                     string strSMTPInfo = "";
 
                                     if (!MbxMigOperationsObj2.AddSMTP2PreparedMailbox(strMailbox, strDomain, RV.TargetDomain, ref strSMTPAddress, ref strSMTPInfo))
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, MbxMigOperationsObj2.GetError(), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, MbxMigOperationsObj2.GetError(), "");
                                     }
                                     else
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, string.Concat(strSMTPAddress, LookupString(1340)), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, string.Concat(strSMTPAddress, LookupString(1340)), "");
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // Password migration needs both TargetPES and TargetADMTexe,
                                     // and runs only when both source and target are type 0. A type
@@ -792,12 +792,12 @@ namespace MbxMigService
                                     if ((RV.TargetPES != "") && (RV.TargetADMTexe != "") && (RV.TargetServerType == 0) && (RV.SourceServerType == 0))
                                     {
                                         // move to the next job.
-                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.MigratePassword);
+                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.SetMailboxPassword);
                                     }
                                     else if (RV.SourceServerType == 1)
                                     {
                                         // move to the next job.
-                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, _Job.UpdateMailboxGUID);
+                                        sqlObj.SetMailboxNextJob(strMailbox, strDomain, MailboxJob.FinalizingMailbox);
                                     }
                                     else
                                     {
@@ -810,12 +810,12 @@ namespace MbxMigService
                                     }
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.UpdateMailboxGUID)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.FinalizingMailbox)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     if (RV.SourceServerType == 0)
                                     {
@@ -844,7 +844,7 @@ namespace MbxMigService
 
                                     if (RV.TargetServerType == 0)
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(1442), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1442), "");
                                     }
                                     else if (RV.TargetServerType == 1)
                                     {
@@ -866,22 +866,22 @@ namespace MbxMigService
                                             }
                                         }
 
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(1514), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1514), "");
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // all jobs done
                                     sqlObj.RemoveMailboxJob(strMailbox, strDomain);
                                     sqlObj.UpdateMailbox(strMailbox, strDomain, _MoveStatus.Moved);
                                 }
                             }
-                            else if (tmpJobItem.CurrentJob == _Job.MigratePassword)
+                            else if (tmpJobItem.CurrentJob == MailboxJob.SetMailboxPassword)
                             {
-                                if (tmpJobItem.JobStatus == _JobStatus.NoWork)
+                                if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
                                     // update status
-                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.InProgress, tmpJobItem.JobStatusDetail, "");
+                                    sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
                                     string strSAMAccountName = (string)sqlObj.GetSAMaccountName(strMailbox, strDomain);
                                     string strUserInfo = "";
@@ -897,14 +897,14 @@ namespace MbxMigService
 
                                     if (!MbxMigOperationsObj2.MigratePasswordUsingADMT(strSAMAccountName, strDomain, strRootOU, RV.TargetPES, RV.TargetADMTexe))
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failed, MbxMigOperationsObj2.GetError(), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, MbxMigOperationsObj2.GetError(), "");
                                     }
                                     else
                                     {
-                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Completed, LookupString(1600), "");
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1600), "");
                                     }
                                 }
-                                else if (tmpJobItem.JobStatus == _JobStatus.Completed)
+                                else if (tmpJobItem.JobStatus == _JobStatus.Success)
                                 {
                                     // all jobs done
                                     sqlObj.RemoveMailboxJob(strMailbox, strDomain);
@@ -1110,7 +1110,7 @@ namespace MbxMigService
 
                     try
                     {
-                        ElvoTra.Licensing Licensing = (ElvoTra.Licensing)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("5B0C2B81-B8A0-40BF-8F42-5C7B8D36A2AA")));
+                        ElvoTra.Licensing Licensing = new ElvoTra.Licensing();
 
                         Licensing.SetLicenseKey(
                             RV.GUID,
