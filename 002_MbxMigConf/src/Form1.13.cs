@@ -1,8 +1,6 @@
-using EffluxMigrator;
 using LiveCharts;
 using LiveCharts.Wpf;
 using Microsoft.Win32;
-using MigrationAppGui;
 using Newtonsoft.Json;
 using MbxMigLib;
 using SIDCloner;

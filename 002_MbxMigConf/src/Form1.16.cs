@@ -201,7 +201,9 @@ namespace MbxMigConf
 
         internal static void SetFormName(object e, object o) => ((Control)e).Name = (string)o;
 
+#if DUP_REMOVED // built once, from Form1.14.cs
         internal static void SetStartPosition(object e, FormStartPosition o) => ((Form)e).StartPosition = o;
+#endif
 
         internal static void AddShown(object e, object o) => ((Form)e).Shown += (EventHandler)o;
 

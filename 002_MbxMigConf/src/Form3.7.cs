@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Util;
+using static MbxMigConf.Util;
 
 namespace MbxMigConf
 {

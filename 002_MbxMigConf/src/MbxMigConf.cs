@@ -443,7 +443,7 @@ namespace MbxMigConf.Properties
 {
     [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [DebuggerNonUserCode]
-    internal class Resources
+    internal partial class Resources
     {
         private static object resourceMan;
 

@@ -31,7 +31,9 @@ namespace MbxMigConf
         private About aboutForm;
         private Logging loggingForm;
         private TextFormatFlags textFormatFlags;
+#if DUP_REMOVED // declared in Parent.Designer.cs
         private IContainer components;
+#endif
         private MenuStrip menuStrip;
         private ToolStripMenuItem toolStripMenuItem1;
         private ToolStripMenuItem toolStripMenuItem2;
@@ -43,9 +45,13 @@ namespace MbxMigConf
         private ToolStripMenuItem toolStripMenuItem6;
         private ToolStripMenuItem toolStripMenuItem7;
         private ToolStripMenuItem toolStripMenuItem8;
+#if DUP_REMOVED // declared in Parent.Designer.cs
         private ToolTip toolTip;
+#endif
         private Label statusLabel;
+#if DUP_REMOVED // declared in Parent.Designer.cs
         private NotifyIcon notifyIcon;
+#endif
         private ToolStripMenuItem toolStripMenuItem9;
         private ToolStripMenuItem toolStripMenuItem10;
         private ToolStripMenuItem toolStripMenuItem11;

@@ -37,3 +37,11 @@ namespace RjLZDnUApRo8lJuD7GM
         }
     }
 }
+
+namespace EffluxMigratorLib.LanguageHandling
+{
+    public static class LanguageManager
+    {
+        public static object GetString(int id) => StringTable.Marker.Of(id);
+    }
+}

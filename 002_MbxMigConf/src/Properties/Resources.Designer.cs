@@ -8,10 +8,13 @@ namespace MbxMigConf.Properties {
     // class via a tool like ResGen or Visual Studio.
     // To add or remove a member, edit your .ResX file then rerun ResGen
     // with the /str option, or rebuild your VS project.
+#if DUP_REMOVED // the class shell is built once, from MbxMigConf.cs
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+#endif
+    internal partial class Resources {
+#if DUP_REMOVED
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -48,6 +51,8 @@ namespace MbxMigConf.Properties {
                 resourceCulture = value;
             }
         }
+        
+#endif
         
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
