@@ -6,7 +6,7 @@ namespace MbxMigLib
     /// Settings for one migration batch; limits and counts are held as strings, and an empty string
     /// marks a value left unset.
     /// </summary>
-    public class BatchParameters
+    public partial class BatchParameters
     {
         public string BadItemLimit { get; set; }
         public string LargeItemLimit { get; set; }

@@ -1,6 +1,6 @@
 namespace MbxMigLib
 {
-    public class JobItem
+    public partial class JobItem
     {
         /// <summary>
         /// Holds its enum default until SetCurrentJob or a direct assignment sets it.

@@ -6,7 +6,7 @@ namespace MbxMigLib
     /// Holds one mailbox's move, account and job state; the move and account state convert to
     /// display text through the methods below.
     /// </summary>
-    public class MailboxItem
+    public partial class MailboxItem
     {
         #region |  Private Properties  |
 

@@ -22,7 +22,17 @@ namespace MbxMigLib
         Synced,
         Completing,
         Syncing,
-        Moved
+        Moved,
+        Pending,
+        Running,
+        Staged,
+        Stopped,
+        Success,
+        Suspended,
+        ToCutOver,
+        WaitingToResume,
+        Validated,
+        Started
     }
 
     /// <summary>
@@ -50,13 +60,16 @@ namespace MbxMigLib
         NotRunning = 1,
         Running,
         Success,
-        Failure
+        Failure,
+        FailParent
     }
 
     public enum _SystemStatus
     {
         Enabled = 1,
         Disabled,
-        Unknown
+        Unknown,
+        Allocated,
+        Job
     }
 }

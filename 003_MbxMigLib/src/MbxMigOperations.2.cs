@@ -35,7 +35,7 @@ namespace MbxMigLib
                 bool status;
                 // The MFA path does not take msOnline, so when mfaEnabled is true the
                 // cloud/on-premises choice is decided entirely by
-                // EstablishExchangeModernAuthConnection. Both paths use the same stored
+                // OpenMfaRemoteRunspace. Both paths use the same stored
                 // on-premises admin credentials and server.
                 if (!mfaEnabled)
                 {

@@ -38,7 +38,7 @@ namespace MbxMigLib
             {
                 // Connects through the MFA path when mfaEnabled is set, otherwise through a remote
                 // runspace that honours msOnline; MFA ignores msOnline here. A false result skips
-                // all querying and reports powerShellEngine.LastError.
+                // all querying and reports powerShellEngine.ErrorMsg.
                 if ((mfaEnabled ? OpenMfaRemoteRunspace(exgAdmin, exgPwd, exgServer) : OpenRemoteRunspace(exgAdmin, exgPwd, exgServer, msOnline)))
                 {
                     ///Now execute the command                    

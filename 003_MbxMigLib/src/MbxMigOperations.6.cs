@@ -27,7 +27,7 @@ namespace MbxMigLib
 
             try
             {   //  Setup a command for getting batch info.
-                // When mfaEnabled is set, OpenRemoteRunspaceEx is used and msOnline is not passed
+                // When mfaEnabled is set, OpenMfaRemoteRunspace is used and msOnline is not passed
                 // on.
                 if ( !mfaEnabled ? OpenRemoteRunspace( registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, msOnline ) : OpenMfaRemoteRunspace( registryValues.SourceExchangeAdmin, registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange ) )
                 {

@@ -8,7 +8,7 @@ using System.Security;
 
 namespace MbxMigLib
 {
-    public partial class MbxMigOperations
+    public partial class MbxMigOperations : IDisposable
     {
 
         #region DEFINITIONS

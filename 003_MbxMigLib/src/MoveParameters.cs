@@ -7,7 +7,7 @@ namespace MbxMigLib
     /// Options for a single mailbox move. The constructor sets nothing, so the strings start null,
     /// the bools false and both DateTime values DateTime.MinValue.
     /// </summary>
-    public class MoveParameters
+    public partial class MoveParameters
     {
         /// <summary>
         /// Stored as a string instead of a number, so it can hold text that does not parse as a

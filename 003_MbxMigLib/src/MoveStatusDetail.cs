@@ -1,6 +1,6 @@
 namespace MbxMigLib
 {
-    public class MoveStatusDetail
+    public partial class MoveStatusDetail
     {
         public string StatusDetail { get; set; }
         public string PercentComplete { get; set; }

@@ -8,7 +8,7 @@ namespace MbxMigLib
     /// string property starts as an empty string and the accepted-domain list starts empty, so a
     /// fresh instance never returns null for them unless a caller assigns null later.
     /// </summary>
-    public class RegistryValues
+    public partial class RegistryValues
     {
         private string installationPath;
         private string sourceDC;

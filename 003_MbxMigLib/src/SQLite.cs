@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace MbxMigLib
 {
-    public partial class SQLite
+    public partial class SQLite : IDisposable
     {
         private SQLiteConnection connection;
 
@@ -51,6 +51,11 @@ namespace MbxMigLib
             {
                 lastError = ex.Message;
             }
+        }
+
+        public void Dispose()
+        {
+            Close();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
