@@ -141,13 +141,13 @@ namespace MbxMigConf
                         m.Ticket,
                         m.TargetDeliveryDomain,
                         (m.SystemStatus == _SystemStatus.Job && m.MoveStatus == _MoveStatus.WaitingToResume ? (a1qX5elFMq.LicenseState == 0 ? "Licensed Throughput" : "Delayed") : 
-                    (m.RetryCount > 0 ? (m.MoveStatus == _MoveStatus.Complete && m.JobStatus == _JobStatus.FailParent ? "Retry Limit Exceeded" : ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.MoveStep.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : "")) :
+                    (m.RetryCount > 0 ? (m.MoveStatus == _MoveStatus.Completed && m.JobStatus == _JobStatus.FailParent ? "Retry Limit Exceeded" : ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.MoveStep.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : "")) :
                     (m.MoveStatus == _MoveStatus.InProgress ? "Migrating" :
                     (m.MoveStatus == _MoveStatus.Failed ? "Failed" :
                     ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.MoveStep.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : ""))))),
                         m.StartTime,
                         (md == null ? "" : String.Format("{0}", md.PercentComplete)),
-                        (m.MoveStatus == _MoveStatus.Complete ? m.FinalComplete : (md == null ? "" : String.Format("{0} {1}", md.StatusTime, md.MoveStep)))
+                        (m.MoveStatus == _MoveStatus.Completed ? m.FinalComplete : (md == null ? "" : String.Format("{0} {1}", md.StatusTime, md.MoveStep)))
                         });
 
                         li.Tag = m.Identity;

@@ -46,7 +46,7 @@ namespace MbxMigConf {
             }
             // MOVED is the status recorded if the data-preparation step is not selected. It is
             // overwritten with STARTED once the move request is issued.
-            moveStatus = _MoveStatus.MOVED;
+            moveStatus = _MoveStatus.Moved;
             ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Mailbox checked");
             mRijdWZAVV(500);
             var targetDomain = "";
@@ -154,7 +154,7 @@ namespace MbxMigConf {
                     bEJj5IX53C(true);
                     return;
                 }
-                moveStatus = _MoveStatus.STARTED;
+                moveStatus = _MoveStatus.Started;
                 ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Data prepared for move");
                 mRijdWZAVV(500);
             }
@@ -177,7 +177,7 @@ namespace MbxMigConf {
                     operations.EnableMailUser(uZrA4dGi9e.Text, mailbox2Move, domainDetail.Name, true, false);
                 }
             }
-            moveStatus = _MoveStatus.STARTED;
+            moveStatus = _MoveStatus.Started;
             operations.Disconnect();
             // The status row is written only when data preparation was selected and jSaA0KtlC5 is
             // unchecked. On the other paths mailboxMoved stays unset, and bEJj5IX53C is not called
