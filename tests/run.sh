@@ -9,7 +9,10 @@ result=$(mktemp)
 # The tests keep HKLM and the event log in folders of their own.
 state=$(mktemp -d)
 export MONO_REGISTRY_PATH="$state/registry" MONO_EVENTLOG_TYPE="local:$state/eventlog"
-MONO_IOMAP=all mono "$runner" "$dll" -xml "$result" -parallel none
+# The settings program's windows need a display.
+display=""
+[ -n "${DISPLAY:-}" ] || display="xvfb-run -a"
+MONO_IOMAP=all $display mono "$runner" "$dll" -xml "$result" -parallel none
 code=$?
 python3 - "$result" <<'PY'
 import sys, xml.etree.ElementTree as ET

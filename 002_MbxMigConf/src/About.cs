@@ -52,7 +52,7 @@ namespace MbxMigConf
             updateKeyButton.Text = "Update";
             try
             {
-                ElvoTra.Licensing lic = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("bfc4bfd7-5376-4b06-97c1-e58ab7bef3da")));
+                ElvoTra.Licensing lic = new ElvoTra.Licensing();
                 // On a failed key check this returns early, so the info labels keep their designer
                 // placeholder text and the key box stays editable with "Update".
                 if (!Convert.ToBoolean(lic.CheckLicenseKey(regVal.GUID)))
@@ -134,7 +134,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    ElvoTra.Licensing lic = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("bfc4bfd7-5376-4b06-97c1-e58ab7bef3da")));
+                    ElvoTra.Licensing lic = new ElvoTra.Licensing();
                     if (Convert.ToBoolean(lic.RefreshLicenseKey(regVal.GUID)))
                     {
                         Logic();
@@ -170,7 +170,7 @@ namespace MbxMigConf
                 }
                 try
                 {
-                    ElvoTra.Licensing lic = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("bfc4bfd7-5376-4b06-97c1-e58ab7bef3da")));
+                    ElvoTra.Licensing lic = new ElvoTra.Licensing();
                     if (Convert.ToBoolean(lic.SetLicenseKey(regVal.GUID, string.Format("{0} ({1})", CloneMachineName, CloneIPAddress), LicenseReference, "")))
                     {
                         Logic();

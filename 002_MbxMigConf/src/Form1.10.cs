@@ -19,14 +19,14 @@ namespace MbxMigConf
             // with the selected domain.
             upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
 
-            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.LocalApplicationData, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName))
+            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
             {
 
-                if (mySqliteDB.DeleteRecord(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
                 {
                     // The status filter is passed as empty when the selected entry is the
                     // pending-deleted one, so the refresh is not narrowed to it.
-                    this.updateStatusLabel(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                    this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                 }
             }
 
@@ -49,7 +49,7 @@ namespace MbxMigConf
             // as it was.
             if (editPlan.ShowDialog() == DialogResult.OK)
             {
-                this.updatePlanStatusLabel(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
             }
         }
 
@@ -90,11 +90,11 @@ namespace MbxMigConf
             // Target-domain validation runs only for an on-premises target with both source
             // controller and source domain set; otherwise canMove stays true and the move goes
             // ahead unchecked.
-            if (a1qX5elFMq.SourceDomainController != "" && a1qX5elFMq.SourceDomainName != "" && a1qX5elFMq.TargetType == 0)
+            if (a1qX5elFMq.SourceDC != "" && a1qX5elFMq.SourceDomain != "" && a1qX5elFMq.TargetServerType == 0)
             {
-                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.LocalApplicationData, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName))
+                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
                 {
-                    userStatus = mySqliteDB.GetUserStatus(upn, DX3Xp2fehh.SelectedItem.ToString());
+                    userStatus = mySqliteDB.GetSAMaccountName(upn, DX3Xp2fehh.SelectedItem.ToString());
                 }
 
                 ssn = "";
@@ -112,22 +112,22 @@ namespace MbxMigConf
                 // the first match wins; with no match the domain passed on stays empty.
                 for (int i = 0; i < a1qX5elFMq.AcceptedDomains.Count; i++)
                 {
-                    if (a1qX5elFMq.AcceptedDomains[i].DomainName.ToLower() == DX3Xp2fehh.SelectedItem.ToString().ToLower())
+                    if (a1qX5elFMq.AcceptedDomains[i].AcceptedDomain.ToLower() == DX3Xp2fehh.SelectedItem.ToString().ToLower())
                     {
                         domain = a1qX5elFMq.AcceptedDomains[i].TargetDomain;
                         break;
                     }
                 }
 
-                canMove = mbxMigOperations.CheckIfTargetDomainValid(userStatus, DX3Xp2fehh.SelectedItem.ToString(), domain, a1qX5elFMq.SourceDomainController, a1qX5elFMq.SourceDomainName);
+                canMove = mbxMigOperations.CheckIfTargetDomainValid(userStatus, DX3Xp2fehh.SelectedItem.ToString(), domain, a1qX5elFMq.SourceDC, a1qX5elFMq.SourceDomain);
             }
 
 
             if (canMove)
             {
-                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.LocalApplicationData, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName))
+                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
                 {
-                    moveParameters = JsonConvert.DeserializeObject<MoveParameters>(mySqliteDB.GetMailPlan(upn, DX3Xp2fehh.SelectedItem.ToString()));
+                    moveParameters = JsonConvert.DeserializeObject<MoveParameters>(mySqliteDB.GetMoveParameters(upn, DX3Xp2fehh.SelectedItem.ToString()));
 
                     bool moved = false;
 
@@ -137,29 +137,29 @@ namespace MbxMigConf
                     {
                         // For an on-premises target the default target domain is used; for other
                         // targets the selected domain itself is the target.
-                        moved = mbxMigOperations.moveApproved(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
-                            a1qX5elFMq.TargetType == 0 ? a1qX5elFMq.DefaultTargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
-                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.ExchangeServer, moveParameters, forceMove, a1qX5elFMq.TargetType != 0);
+                        moved = mbxMigOperations.MoveMailbox(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
+                            a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
+                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, a1qX5elFMq.TargetServerType != 0);
                     }
                     else if (a1qX5elFMq.MigrationEngine == 1)
                     {
-                        moved = mbxMigOperations.moveAutomatic(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
-                            a1qX5elFMq.TargetType == 0 ? a1qX5elFMq.DefaultTargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
-                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.ExchangeServer, moveParameters, forceMove, true, Convert.ToBoolean(a1qX5elFMq.CheckLicenses));
+                        moved = mbxMigOperations.MoveMailboxEx(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
+                            a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
+                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, true, Convert.ToBoolean(a1qX5elFMq.CheckLicenses));
                     }
 
                     if (moved)
                     {
-                        if (mySqliteDB.SetAsPendingToAprove(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                        if (mySqliteDB.UpdateMailbox(upn, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.Pending))
                         {
-                            this.updateStatusLabel(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                            this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                         }
                     }
                     else
                     {
                         // A forced move reports its outcome as information under the viewer header
                         // rather than as an error, since the caller asked to push past checks.
-                        MessageBox.Show(mbxMigOperations.LastError, forceMove ? Properties.Resources.ViwerHeader : Application.ProductName, MessageBoxButtons.OK, forceMove ? MessageBoxIcon.Information : MessageBoxIcon.Hand);
+                        MessageBox.Show(mbxMigOperations.GetError(), forceMove ? Properties.Resources.ViwerHeader : Application.ProductName, MessageBoxButtons.OK, forceMove ? MessageBoxIcon.Information : MessageBoxIcon.Hand);
                     }
                 }
             }
@@ -186,9 +186,9 @@ namespace MbxMigConf
             // Nothing is deleted unless the user confirms; declining only resets the cursor.
             if (MessageBox.Show(string.Format(Properties.Resources.UG2JX_IrD, upn), Properties.Resources.SecurityAndCompliance, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                if (a1qX5elFMq.TargetType == 0)
+                if (a1qX5elFMq.TargetServerType == 0)
                 {
-                    mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq.ExchangeServer, a1qX5elFMq.ExchangeUser, a1qX5elFMq.ExchangePassword, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName);
+                    mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq.TargetExchange, a1qX5elFMq.TargetExchangeAdmin, a1qX5elFMq.TargetExchangeAdminPwd, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
 
                     error = string.Empty;
 
@@ -196,17 +196,17 @@ namespace MbxMigConf
                     // when the deletion itself failed.
                     if (mbxMigOperations.DeleteUser(upn, DX3Xp2fehh.SelectedItem.ToString(), ref error))
                     {
-                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.LocalApplicationData, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName))
+                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
                         {
-                            if (mySqliteDB.DeleteNewUser(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                            if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
                             {
-                                this.updateStatusLabel(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                             }
                         }
                     }
                     else
                     {
-                        MessageBox.Show(mbxMigOperations.LastError, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(mbxMigOperations.GetError(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
 
                     mbxMigOperations.Dispose();
@@ -218,28 +218,28 @@ namespace MbxMigConf
                     {
                         mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq);
 
-                        mbxMigOperations.FinishUserDeletion(upn, DX3Xp2fehh.SelectedItem.ToString(), error);
+                        mbxMigOperations.DeleteX500FromSourceMailbox(upn, DX3Xp2fehh.SelectedItem.ToString(), error);
 
                         mbxMigOperations.Dispose();
                     }
                 }
-                else if (a1qX5elFMq.TargetType == 1)
+                else if (a1qX5elFMq.TargetServerType == 1)
                 {
                     mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq);
 
-                    if (mbxMigOperations.DeleteCloudUser(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                    if (mbxMigOperations.RemoveUser(upn, DX3Xp2fehh.SelectedItem.ToString()))
                     {
-                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.LocalApplicationData, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName))
+                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
                         {
-                            if (mySqliteDB.DeleteNewUser(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                            if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
                             {
-                                this.updateStatusLabel(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                             }
                         }
                     }
                     else
                     {
-                        MessageBox.Show(mbxMigOperations.LastError, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(mbxMigOperations.GetError(), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
 
                     mbxMigOperations.Dispose();
@@ -270,13 +270,13 @@ namespace MbxMigConf
 
             upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
 
-            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.LocalApplicationData, a1qX5elFMq.ApplicationName, a1qX5elFMq.MbxMigConfigDBName))
+            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
             {
 
 
                // The stored domain details decide which logs run; a null result skips both logs
                // and the status refresh.
-               acceptedDomain = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(mySqliteDB.GetOnPremiseADUser(DX3Xp2fehh.SelectedItem.ToString()));
+               acceptedDomain = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(mySqliteDB.GetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString()));
             }
 
 
@@ -288,16 +288,16 @@ namespace MbxMigConf
 
                 // The source log passes the global update-addresses setting, while the cloud log
                 // below always passes false for it.
-                if (acceptedDomain.Source != string.Empty)
-                    mbxMigOperations.LogTargetUpdate(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.Source, true, Convert.ToBoolean(a1qX5elFMq.UpdateTargetAddresses));
+                if (acceptedDomain.UsageLocation != string.Empty)
+                    mbxMigOperations.SetUsageLocation(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.UsageLocation, true, Convert.ToBoolean(a1qX5elFMq.UpdateTargetAddresses));
 
                 // Half a second separates the source log from the cloud log.
                 waitWithEvents(500);
 
-                if (acceptedDomain.SourceCloud != string.Empty)
-                    mbxMigOperations.LogUpdateQueueCloud(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.SourceCloud, true, false);
+                if (acceptedDomain.DefaultUserLicense != string.Empty)
+                    mbxMigOperations.SetUserDefaultLicense(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.DefaultUserLicense, true, false);
 
-                this.updateStatusLabel(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
 
                 mbxMigOperations.Dispose();
             }

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using MbxMigLib;
 using Newtonsoft.Json;
+using MbxMigConf.Properties;
 
 namespace MbxMigConf
 {
@@ -35,7 +36,7 @@ namespace MbxMigConf
                 {
                     // If building this cursor throws, the catch falls back to the stock hand
                     // cursor.
-                    E15XwKIfAF.Cursor = new System.Windows.Forms.Cursor(zRCN2P5xu(IntPtr.Zero, 32649));
+                    E15XwKIfAF.Cursor = new System.Windows.Forms.Cursor(LoadCursorHandle(IntPtr.Zero, 32649));
                 }
                 catch (Exception)
                 {
@@ -55,13 +56,13 @@ namespace MbxMigConf
             {
                 // The placeholder MsgSelect in the first row's second column counts as no
                 // selection and is passed as "".
-                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
             }
             catch (Exception)
             {
                 // Reading the first row can throw, for example when the list is empty; the view is
                 // then refreshed with no selection.
-                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
             }
         }
 
@@ -76,7 +77,7 @@ namespace MbxMigConf
                 {
                     return;
                 }
-                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
             }
             catch (Exception)
             {
@@ -84,7 +85,7 @@ namespace MbxMigConf
                 // one to three characters.
                 if (vnXXypCUte.Text.Length > 3 || vnXXypCUte.Text.Length == 0)
                 {
-                    updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
+                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
                 }
             }
         }
@@ -96,9 +97,9 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.DataPath, a1qX5elFMq.DataSource, a1qX5elFMq.SQLiteTableName);
-                sqlite.UpdateProfileValue(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString());
-                updateWriteToCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                sqlite.SetBatchMoveDatabase(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString());
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
                 sqlite.Close();
             }
             catch (Exception)
@@ -113,11 +114,11 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.DataPath, a1qX5elFMq.DataSource, a1qX5elFMq.SQLiteTableName);
+                SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
 
                 // The stored profile JSON is loaded and only BatchType is changed before it is
                 // written back, so the other saved parameters are kept.
-                BatchParameters pbp = JsonConvert.DeserializeObject<BatchParameters>(sqlite.GetProfileJSON(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
+                BatchParameters pbp = JsonConvert.DeserializeObject<BatchParameters>(sqlite.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
                 BatchParameters p = new BatchParameters();
                 p = pbp;
 
@@ -125,14 +126,14 @@ namespace MbxMigConf
                 // other entry stores its Value.
                 if (esgMj0LXBC.SelectedIndex == 0)
                 {
-                    p.BatchType = esgMj0LXBC.SelectedItem.ToString();
+                    p.TargetDatabase = esgMj0LXBC.SelectedItem.ToString();
                 }
                 else
                 {
-                    p.BatchType = ((ComboBoxItem)esgMj0LXBC.SelectedItem).Value.ToString();
+                    p.TargetDatabase = ((ComboBoxItem)esgMj0LXBC.SelectedItem).Value.ToString();
                 }
 
-                sqlite.UpdateProfileJSON(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(p));
+                sqlite.SetBatchMoveParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(p));
 
                 sqlite.Close();
             }
@@ -152,8 +153,8 @@ namespace MbxMigConf
             if (form7.ShowDialog() == DialogResult.OK)
             {
                 // The views are refreshed only when the dialog returns OK.
-                updateCloudConfigView(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
-                refreshMainView();
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                LoadBatches();
             }
         }
 
@@ -161,7 +162,7 @@ namespace MbxMigConf
         private void extraOperationLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite sqlite = new SQLite(a1qX5elFMq.DataPath, a1qX5elFMq.DataSource, a1qX5elFMq.SQLiteTableName);
+            SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
 
             MbxMigOperations OptsM = new MbxMigOperations(a1qX5elFMq);
 
@@ -172,23 +173,23 @@ namespace MbxMigConf
             {
                 // The option flag applies only when the mode is nonzero; with mode 0 both flags
                 // are false.
-                performed = OptsM.ExecuteExtraOperation(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ExtraOperationMode != 0, a1qX5elFMq.ExtraOperationMode != 0 && Convert.ToBoolean(a1qX5elFMq.ExtraOperationOption));
+                performed = OptsM.CompleteBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ExtraOperationMode != 0, a1qX5elFMq.ExtraOperationMode != 0 && Convert.ToBoolean(a1qX5elFMq.ExtraOperationOption));
             }
             else if (a1qX5elFMq.ExtraOperationType == 1)
             {
-                performed = OptsM.ExecuteExtraOperationAlternate(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.ExtraOperationAlternateOption));
+                performed = OptsM.CompleteBatchEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.ExtraOperationAlternateOption));
             }
 
             if (performed)
             {
-                sqlite.AddLogEntry(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, Resources.Main.Strings.MsgExtraOpPerformed);
+                sqlite.MoveBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, Resources.Main.Strings.MsgExtraOpPerformed);
                 // This needs at least one selected item in the list, or the index throws.
-                setStatusMessage(true, NX5XHVHSHd.SelectedItems[0]);
-                refreshMainView();
+                LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
+                LoadBatches();
             }
             else
             {
-                MessageBox.Show(OptsM.ErrorMessage, Resources.Main.Strings.MsgErrPerformExtraOp, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                MessageBox.Show(OptsM.GetError(), Resources.Main.Strings.MsgErrPerformExtraOp, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
             }
 
             // Dispose and Close run only when no earlier call throws.

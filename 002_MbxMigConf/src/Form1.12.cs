@@ -13,7 +13,7 @@ namespace MbxMigConf
         private void StartBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
             // Batch parameters are stored as JSON in the database, keyed by batch name and the
             // selected domain. The same object is passed to both the prepare and start calls.
             BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>((string)database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
@@ -24,13 +24,13 @@ namespace MbxMigConf
                 // The on-premises path passes true as the first flag only for connection mode 0.
                 // SSL is taken into account only when the mode is nonzero, so UseSsl is ignored in
                 // mode 0.
-                prepared = mbxMigOperations.PrepareOnPremisesBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+                prepared = mbxMigOperations.MigrationEndpoint(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
             }
             else if (a1qX5elFMq.MigrationMethod == 1)
             {
                 // The cloud path always passes true for the first flag and uses UseModernAuth in
                 // place of the SSL setting.
-                prepared = mbxMigOperations.PrepareCloudBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+                prepared = mbxMigOperations.MigrationEndpointEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
             }
 
             // Starting is attempted only after preparation succeeds. Either failure shows the
@@ -50,29 +50,29 @@ namespace MbxMigConf
                 {
                     // The server argument is ExchangeServer in connection mode 0. In any other
                     // mode the selected domain name is passed instead.
-                    flag = mbxMigOperations.StartOnPremisesBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.ExchangeServer : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+                    flag = mbxMigOperations.MigrationBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.TargetExchange : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
                 }
                 else if (a1qX5elFMq.MigrationMethod == 1)
                 {
-                    flag = mbxMigOperations.StartCloudBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.ExchangeServer : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+                    flag = mbxMigOperations.MigrationBatchEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.TargetExchange : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
                 }
 
                 if (flag)
                 {
                     // The stored batch record is updated before the screen is refreshed, so the
                     // refresh reads the new state.
-                    database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
-                    PRPOFJ5ei(true, NX5XHVHSHd.SelectedItems[0]);
-                    QidLRSqBn();
+                    database.MoveBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
+                    LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
+                    updateDatabaseDropdownValues();
                 }
                 else
                 {
-                    MessageBox.Show(mbxMigOperations.LastError, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(mbxMigOperations.GetError(), "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
             else
             {
-                MessageBox.Show(mbxMigOperations.LastError, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(mbxMigOperations.GetError(), "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
             // Both the operations object and the database connection are released on the success
@@ -86,7 +86,7 @@ namespace MbxMigConf
         private void StopBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
             MbxMigOperations mbxMigOperations = new MbxMigOperations(a1qX5elFMq);
             bool flag = false;
             if (a1qX5elFMq.MigrationMethod == 0)
@@ -102,13 +102,13 @@ namespace MbxMigConf
             {
                 // This follows the same order as starting a batch: update the record, then refresh
                 // the selected row and the view.
-                database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
-                PRPOFJ5ei(true, NX5XHVHSHd.SelectedItems[0]);
-                QidLRSqBn();
+                database.MoveBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
+                LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
+                updateDatabaseDropdownValues();
             }
             else
             {
-                MessageBox.Show(mbxMigOperations.LastError, "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(mbxMigOperations.GetError(), "", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
 
             mbxMigOperations.Dispose();
@@ -124,8 +124,8 @@ namespace MbxMigConf
             // whichever fires second finds them equal and skips a repeat write.
             if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
             {
-                SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
-                database.UpdateMailboxLicense(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
+                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                database.SetMailboxMoveDatabase(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
                 database.Close();
             }
 
@@ -142,8 +142,8 @@ namespace MbxMigConf
             // value, so the following Leave does nothing more than hide the combo.
             if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
             {
-                SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
-                database.UpdateMailboxLicense(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
+                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                database.SetMailboxMoveDatabase(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
                 database.Close();
             }
 
@@ -171,7 +171,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DomainSettingsLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
             string domainDetail = (string)database.GetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString());
             Form2 domainForm = new Form2(DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq, JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDetail));
             domainForm.ShowInTaskbar = false;
@@ -184,8 +184,8 @@ namespace MbxMigConf
                 // are written, replacing what was stored for the domain.
                 AcceptedDomainDetailItem detail = new AcceptedDomainDetailItem();
                 detail.UsageLocation = domainForm.usageLocation;
-                detail.DefaultLicense = domainForm.defaultLicense;
-                database.SaveAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(detail));
+                detail.DefaultUserLicense = domainForm.defaultLicense;
+                database.SetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(detail));
             }
 
             database.Close();
@@ -203,14 +203,14 @@ namespace MbxMigConf
                 return;
             }
 
-            SQLite database = new SQLite((string)a1qX5elFMq.DatabasePath, (string)a1qX5elFMq.DatabaseUser, (string)a1qX5elFMq.DatabasePassword);
+            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
             // New mailboxes are inserted as Queued, with the value of the selected combo item and
             // the batch from the selected row.
-            database.AddMailboxes(addForm.toBeAdd, DX3Xp2fehh.SelectedItem.ToString(), GetComboValue(qTjMrD9IcY.SelectedIndex), _MoveStatus.Queued, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            database.AddMailboxEx(addForm.toBeAdd, DX3Xp2fehh.SelectedItem.ToString(), GetComboValue(qTjMrD9IcY.SelectedIndex), _MoveStatus.Queued, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
             database.Close();
             // The mailbox list is reloaded after the insert so the added mailboxes appear.
-            cxYFZCFlV(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, (NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == "") ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
-            YkVXdmcmKF.UpdateStatus("", false, sJrXTJpBKD, "");
+            UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, (NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == "") ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            Helpers.SetText(YkVXdmcmKF, "", false, sJrXTJpBKD, "");
         }
 
         /// <summary>

@@ -26,6 +26,10 @@ namespace MbxMigConf
         public string Text { get; set; }
         public Object Value { get; set; }
         /// <summary>
+        /// Extra data kept with the entry, such as the row number of an accepted domain.
+        /// </summary>
+        public object Tag { get; set; }
+        /// <summary>
         /// The ComboBox calls ToString to draw each entry, so this decides what the user sees.
         /// </summary>
         public override string ToString()
@@ -382,7 +386,7 @@ namespace MbxMigConf
 
         internal static object CallHelper(object first, object second)
         {
-            return MIJT0VZZy(first, second);
+            return Encrypt((string)first, (string)second);
         }
 
         /// <summary>

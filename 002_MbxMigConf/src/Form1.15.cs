@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 
 using ElvoTra;
 using WinTools;
+using SIDCloner;
 
 namespace MbxMigConf
 {

@@ -16,7 +16,7 @@ namespace MbxMigConf
 
         private void AddSafeDomainsToCombobox(int filter)
         {
-            SQLite dbGetSafeDomains = new SQLite(a1qX5elFMq.EdgeSynchDB, a1qX5elFMq.EdgeSyncDBUser, a1qX5elFMq.EdgeSyncDBPW);
+            SQLite dbGetSafeDomains = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
 
             List<DatabaseItem> SafeDomains = null;
 
@@ -40,13 +40,13 @@ namespace MbxMigConf
                 {
                     int CurrentCount = 0, RecipientCount = 0, Complete = 0, Incomplete = 0, Pending = 0;
 
-                    bool CheckAD = dbGetSafeDomains.GetAcceptedDomainStats(a1qX5elFMq.AcceptedDomains[i].DomainName, ref CurrentCount, ref RecipientCount, ref Complete, ref Incomplete, ref Pending);
+                    bool CheckAD = dbGetSafeDomains.GetAcceptedDomainStats(a1qX5elFMq.AcceptedDomains[i].AcceptedDomain, ref CurrentCount, ref RecipientCount, ref Complete, ref Incomplete, ref Pending);
 
                     string[] arr = new string[10];
 
                     arr[0] = (i + 1).ToString();
-                    arr[1] = a1qX5elFMq.AcceptedDomains[i].DomainName;
-                    arr[2] = a1qX5elFMq.AcceptedDomains[i].DistinguishedName;
+                    arr[1] = a1qX5elFMq.AcceptedDomains[i].AcceptedDomain;
+                    arr[2] = a1qX5elFMq.AcceptedDomains[i].RootOU;
                     arr[3] = Complete.ToString();
                     arr[4] = Complete.ToString();
                     arr[5] = Incomplete.ToString();
@@ -54,7 +54,7 @@ namespace MbxMigConf
                     // On a failed stats query the column shows the connection's SQLiteConnection
                     // text, or "Failed to query" when that text is empty. The red colour below
                     // marks this case.
-                    arr[7] = CheckAD ? CurrentCount.ToString() : dbGetSafeDomains.SQLiteConnection == "" ? "Failed to query" : dbGetSafeDomains.SQLiteConnection;
+                    arr[7] = CheckAD ? CurrentCount.ToString() : dbGetSafeDomains.GetError() == "" ? "Failed to query" : dbGetSafeDomains.GetError();
                     arr[8] = "NOT STARTED";
                     arr[9] = "NOT STARTED";
 
@@ -75,7 +75,7 @@ namespace MbxMigConf
                     PWGXfgiVmL.Items.Add(aditem);
 
                     item = new ComboBoxItem();
-                    item.Text = a1qX5elFMq.AcceptedDomains[i].DomainName;
+                    item.Text = a1qX5elFMq.AcceptedDomains[i].AcceptedDomain;
                     item.Tag = (i + 1).ToString();
                     DX3Xp2fehh.Items.Add(item);
                 }
@@ -100,8 +100,8 @@ namespace MbxMigConf
                 foreach (DatabaseItem SafeD in SafeDomains)
                 {
                     ComboBoxItem dbItem = new ComboBoxItem();
-                    dbItem.Text = SafeD.ID.ToString();
-                    dbItem.Tag = SafeD.ID.ToString();
+                    dbItem.Text = SafeD.MailboxDatabase.ToString();
+                    dbItem.Tag = SafeD.MailboxDatabase.ToString();
                     x3WM0nP3Mf.Items.Add(dbItem);
                 }
             }
@@ -187,7 +187,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    PWGXfgiVmL.Cursor = new Cursor(zRCN2P5xu(IntPtr.Zero, 32649));
+                    PWGXfgiVmL.Cursor = new Cursor(LoadCursorHandle(IntPtr.Zero, 32649));
                 }
                 catch (Exception)
                 {

@@ -60,14 +60,14 @@ namespace MbxMigConf
 
                             // The connection is closed before the form is touched and a new one is
                             // opened later, so no connection stays open across UI updates.
-                            SQLite sqic = new SQLite(registry.Database, registry.LogfileLocation, registry.DatabaseName);
-                            bool deleted = sqic.DeleteUser(item.SubItems[1].Text.ToString());
+                            SQLite sqic = new SQLite(registry.SolutionPath, registry.LogDir, registry.Certificate);
+                            bool deleted = sqic.DeleteAcceptedDomain(item.SubItems[1].Text.ToString());
                             sqic.Close();
                             // On a failed delete the list, combo box and config stay unchanged, so
                             // the screen still matches the database.
                             if (!deleted)
                             {
-                                parent.ShowStatusMessage("The user could not be deleted.", true, imapServerExists, "Delete User");
+                                parent.NotifyMe("The user could not be deleted.", true, imapServerExists, "Delete User");
                                 break;
                             }
 
@@ -97,18 +97,18 @@ namespace MbxMigConf
 
                             listView1.Items.Remove(item);
 
-                            sqic = new SQLite(registry.Database, registry.LogfileLocation, registry.DatabaseName);
+                            sqic = new SQLite(registry.SolutionPath, registry.LogDir, registry.Certificate);
                             // Accepted domains are reloaded after the delete, since removing a
                             // user can change them.
                             registry.AcceptedDomains = sqic.GetAllAcceptedDomains();
                             sqic.Close();
-                            parent.ShowStatusMessage("The user has been deleted.", false, imapServerExists, "Delete User");
+                            parent.NotifyMe("The user has been deleted.", false, imapServerExists, "Delete User");
                             break;
                         }
                     case 8:
                         {
-                            SQLite sqlite = new SQLite(registry.Database, registry.LogfileLocation, registry.DatabaseName);
-                            string ignored = sqlite.GetToBeIgnored(item.SubItems[1].Text.ToString());
+                            SQLite sqlite = new SQLite(registry.SolutionPath, registry.LogDir, registry.Certificate);
+                            string ignored = sqlite.GetAcceptedDomainExceptions(item.SubItems[1].Text.ToString());
                             Form8 toBeUpdated = new Form8(item.SubItems[1].Text.ToString(), registry, ignored);
                             toBeUpdated.ShowInTaskbar = false;
                             toBeUpdated.StartPosition = FormStartPosition.CenterParent;
@@ -116,8 +116,8 @@ namespace MbxMigConf
                             // cancelling leaves the stored value as it was.
                             if (toBeUpdated.ShowDialog() == DialogResult.OK)
                             {
-                                sqlite.UpdateToBeIgnored(item.SubItems[1].Text.ToString(), toBeUpdated.toBeIgnored);
-                                parent.ShowStatusMessage("The user has been updated.", false, imapServerExists, "Update User");
+                                sqlite.SetAcceptedDomainExceptions(item.SubItems[1].Text.ToString(), toBeUpdated.toBeIgnored);
+                                parent.NotifyMe("The user has been updated.", false, imapServerExists, "Update User");
                             }
                             sqlite.Close();
                             break;

@@ -89,7 +89,7 @@ namespace MbxMigConf
             {
                 b04XhawdHQ.Enabled = true;
 
-                SQLite db = new SQLite(a1qX5elFMq.DatabasePath, a1qX5elFMq.DatabaseName, a1qX5elFMq.DatabaseKey);
+                SQLite db = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
 
                 iMigrated = 0;
                 iMigrating = 0;
@@ -124,8 +124,8 @@ namespace MbxMigConf
 
                         // An empty detail leaves md null, and the percent and step columns then
                         // stay blank.
-                        if (m.MoveDetail != string.Empty)
-                            md = JsonConvert.DeserializeObject<MoveStatusDetail>(m.MoveDetail);
+                        if (m.MoveStatusDetail != string.Empty)
+                            md = JsonConvert.DeserializeObject<MoveStatusDetail>(m.MoveStatusDetail);
                         else
                             md = null;
 
@@ -141,16 +141,16 @@ namespace MbxMigConf
                         m.Ticket,
                         m.TargetDeliveryDomain,
                         (m.SystemStatus == _SystemStatus.Job && m.MoveStatus == _MoveStatus.WaitingToResume ? (a1qX5elFMq.LicenseState == 0 ? "Licensed Throughput" : "Delayed") : 
-                    (m.RetryCount > 0 ? (m.MoveStatus == _MoveStatus.Completed && m.JobStatus == _JobStatus.FailParent ? "Retry Limit Exceeded" : ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.MoveStep.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : "")) :
+                    (m.RetryCount > 0 ? (m.MoveStatus == _MoveStatus.Completed && m.JobStatus == _JobStatus.FailParent ? "Retry Limit Exceeded" : ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.StatusDetail.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : "")) :
                     (m.MoveStatus == _MoveStatus.InProgress ? "Migrating" :
                     (m.MoveStatus == _MoveStatus.Failed ? "Failed" :
-                    ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.MoveStep.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : ""))))),
+                    ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.StatusDetail.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : ""))))),
                         m.StartTime,
                         (md == null ? "" : String.Format("{0}", md.PercentComplete)),
-                        (m.MoveStatus == _MoveStatus.Completed ? m.FinalComplete : (md == null ? "" : String.Format("{0} {1}", md.StatusTime, md.MoveStep)))
+                        (m.MoveStatus == _MoveStatus.Completed ? m.FinalComplete : (md == null ? "" : String.Format("{0} {1}", md.StatusTime, md.StatusDetail)))
                         });
 
-                        li.Tag = m.Identity;
+                        li.Tag = m.Mailbox;
 
                         // Row colours match the summary header colours set above, for example
                         // Queued uses 255,191,0.

@@ -45,7 +45,7 @@ namespace MbxMigConf
 
             if (DX3Xp2fehh.Items.Count > 0)
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.SQLiteDBFilePath, a1qX5elFMq.SQLiteUsername, a1qX5elFMq.SQLitePassword);
+                SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
 
                 int startIndex = 0, pageSize = 0;
                 int totalResult = 0, totalSize = 0, totalResultForMigJob = 0;
@@ -65,19 +65,19 @@ namespace MbxMigConf
 
                             // An empty status string gives a null detail. Every later use of
                             // detail checks for null first.
-                            if (migration.Status != "")
-                                detail = JsonConvert.DeserializeObject<MoveStatusDetail>(migration.Status);
+                            if (migration.MoveStatusDetail != "")
+                                detail = JsonConvert.DeserializeObject<MoveStatusDetail>(migration.MoveStatusDetail);
                             else
                                 detail = null;
 
                             /* Add/update list view item */
-                            ListViewItem mbxItem = new ListViewItem(new string[] { (++iterateIndex).ToString(), migration.Alias, migration.UPN, migration.SourceServer, migration.TargetServer,
-                            (migration.SystemStatus == _SystemStatus.Allocated && migration.MoveStatus == _MoveStatus.Pending) ? a1qX5elFMq.MigrationType == 0 ? "Select Migration Type" : "Full/Delta" : migration.CompletionPercentageOutOfBytes > 0 ? (migration.MoveStatus == _MoveStatus.Success && migration.JobStatus == _JobStatus.STORE_MOVE_COMPLETED) ? "Sync Completed" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.Name.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : "") : (migration.MoveStatus == _MoveStatus.Completed) ? "Completed" : (migration.MoveStatus == _MoveStatus.Failed) ? "Errored" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.Name.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : ""),
-                            migration.DataSynced, (detail != null ? string.Concat("Context", detail.Context) : ""), (migration.MoveStatus == _MoveStatus.Success ? migration.CompletionTimestamp : detail == null ? "" : string.Concat("Name: ", detail.Reason, detail.Name)) });
+                            ListViewItem mbxItem = new ListViewItem(new string[] { (++iterateIndex).ToString(), migration.Alias, migration.Mailbox, migration.SourceServer, migration.TargetServer,
+                            (migration.SystemStatus == _SystemStatus.Allocated && migration.MoveStatus == _MoveStatus.Pending) ? a1qX5elFMq.MigrationType == 0 ? "Select Migration Type" : "Full/Delta" : migration.CompletionPercentageOutOfBytes > 0 ? (migration.MoveStatus == _MoveStatus.Success && migration.JobStatus == _JobStatus.Success) ? "Sync Completed" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : "") : (migration.MoveStatus == _MoveStatus.Completed) ? "Completed" : (migration.MoveStatus == _MoveStatus.Failed) ? "Errored" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : ""),
+                            migration.DataSynced, (detail != null ? string.Concat("Context", detail.Context) : ""), (migration.MoveStatus == _MoveStatus.Success ? migration.CompletionTimestamp : detail == null ? "" : string.Concat("Name: ", detail.Reason, detail.StatusDetail)) });
 
                             // The database id is kept on the row so a selected row can be traced
                             // back to its mailbox record.
-                            mbxItem.Tag = migration.Id;
+                            mbxItem.Tag = migration.GUID;
 
                             _MoveStatus moveStatus = migration.MoveStatus;
 
@@ -128,7 +128,7 @@ namespace MbxMigConf
                 }
 
                 // Called once paging is done, whether or not the query succeeded.
-                sqlite.GC();
+                sqlite.Close();
             }
 
             try

@@ -38,11 +38,11 @@ namespace MbxMigConf
 
             List<DatabaseItem> dbItems = new List<DatabaseItem>();
 
-            var _sqlite = new SQLite(a1qX5elFMq.MailboxMigratorFilePath, a1qX5elFMq.MailboxMigratorDatabaseName, a1qX5elFMq.MailboxMigratorTableName);
+            var _sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
             dbItems = _sqlite.GetAllMailboxDatabases();
 
-            BatchParameters _bParams = JsonConvert.DeserializeObject<BatchParameters>(_sqlite.UpdateMailboxDatabasesJsonReader(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
-            string selectedDb = _sqlite.UpdateMailboxDatabasesCurrentDatabaseReader(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString());
+            BatchParameters _bParams = JsonConvert.DeserializeObject<BatchParameters>(_sqlite.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
+            string selectedDb = _sqlite.GetBatchTargetDatabase(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString());
 
             int total = 0;
             int completed = 0;
@@ -72,18 +72,18 @@ namespace MbxMigConf
                 {
                     // Unmounted databases appear in neither list, so a stored choice on such a
                     // database falls back to the default or stays unselected.
-                    if (!dbItem.Mounted)
+                    if (!dbItem.IsMounted)
                     {
                         continue;
                     }
 
                     ComboBoxItem _a = new ComboBoxItem();
-                    _a.Text = string.Format("{0} [{1}]", dbItem.DatabaseName, dbItem.ServerName.ToString());
-                    _a.Value = dbItem.DatabaseName;
+                    _a.Text = string.Format("{0} [{1}]", dbItem.MailboxDatabase, dbItem.DatabaseSize.ToString());
+                    _a.Value = dbItem.MailboxDatabase;
                     esgMj0LXBC.Items.Add(_a);
 
                     // select target database
-                    if (_bParams.TargetDatabase.ToLower() == dbItem.DatabaseName.ToLower())
+                    if (_bParams.TargetDatabase.ToLower() == dbItem.MailboxDatabase.ToLower())
                     {
                         esgMj0LXBC.SelectedIndex = esgMj0LXBC.Items.Count - 1;
                         dbExists = true;
@@ -91,7 +91,7 @@ namespace MbxMigConf
 
                     // The same item object is shared by both lists.
                     qTjMrD9IcY.Items.Add(_a);
-                    if (selectedDb.ToLower() == dbItem.DatabaseName.ToLower())
+                    if (selectedDb.ToLower() == dbItem.MailboxDatabase.ToLower())
                     {
                         qTjMrD9IcY.SelectedIndex = qTjMrD9IcY.Items.Count - 1;
                     }
@@ -213,11 +213,11 @@ namespace MbxMigConf
 
             if (menuItem.Text == "MENU_TEXT_1")
             {
-                VADV32rD2();
+                LoadBatches();
             }
             if (menuItem.Text == "MENU_TEXT_2")
             {
-                uLWtrOy9v();
+                updateDatabaseDropdownValues();
             }
         }
     }

@@ -53,13 +53,13 @@ namespace MbxMigConf
 
         private void RunMigration()
         {
-            SQLite sQLite = new SQLite((string)a1qX5elFMq.MSOLMIP, (string)a1qX5elFMq.MbxProvider, (string)a1qX5elFMq.MSOLAccount);
-            int num = sQLite.MoveSetting();
-            sQLite.Commit();
+            SQLite sQLite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            int num = sQLite.GetTotalMailboxCount();
+            sQLite.Close();
             try
             {
                 ElvoTra.Licensing licensing = new ElvoTra.Licensing();
-                if (licensing.CheckLicenseKey((string)a1qX5elFMq.LicenseKey))
+                if (Convert.ToBoolean(licensing.CheckLicenseKey((string)a1qX5elFMq.License)))
                 {
                     int limit = 0;
                     bool isFree = licensing.IsFree;
@@ -108,7 +108,7 @@ namespace MbxMigConf
             {
                 return;
             }
-            cxYFZCFlV(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.Items[0].SubItems[1].Text == "1" ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+            UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == "1" ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
         }
 
         private void RunDirectorySetup()
@@ -121,13 +121,13 @@ namespace MbxMigConf
             {
                 return;
             }
-            PRPOFJ5ei(false, 0);
+            LoadBatches(false, 0);
             try
             {
-                cxYFZCFlV(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.Items[0].SubItems[1].Text == "1" ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == "1" ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
             }
             catch (Exception) { }
-            QidLRSqBn();
+            updateDatabaseDropdownValues();
         }
     }
 }

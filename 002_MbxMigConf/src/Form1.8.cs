@@ -53,11 +53,11 @@ namespace MbxMigConf
                     string action = listViewItem.SubItems[5].Text;
                     if (action == "Start")
                     {
-                        dsiyTBoip(Convert.ToInt32(listViewItem.Name));
+                        StartMoveForSelected(E15XwKIfAF);
                     }
                     else if (action == "Edit item")
                     {
-                        wbsEZxijo(Convert.ToInt32(listViewItem.Name));
+                        ShowMoveParametersDialog(E15XwKIfAF);
                     }
                     else if (action == "Copy to clipboard")
                     {
@@ -200,8 +200,8 @@ namespace MbxMigConf
                         return;
                     }
                     string mailbox = listViewItem.SubItems[1].Text;
-                    SQLite database = new SQLite(a1qX5elFMq.DatabasePath, a1qX5elFMq.DatabaseName, a1qX5elFMq.DatabasePassword);
-                    string dependencies = database.GetMailboxDependencies(mailbox, DX3Xp2fehh.SelectedItem.ToString());
+                    SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                    string dependencies = database.GetMailboxJobTagDetail(mailbox, DX3Xp2fehh.SelectedItem.ToString());
                     // An empty string means no dependencies, so no dialog opens.
                     if (dependencies != string.Empty)
                     {
@@ -232,11 +232,11 @@ namespace MbxMigConf
             }
             if (menuItem.Text == "Copy to clipboard")
             {
-                AdCBO112F(Convert.ToInt32(menuItem.Tag));
+                CopyItemsToClipboard(E15XwKIfAF);
             }
             if (menuItem.Text == "Edit item")
             {
-                wbsEZxijo(Convert.ToInt32(menuItem.Tag));
+                ShowMoveParametersDialog(E15XwKIfAF);
             }
         }
     }

@@ -3,6 +3,7 @@ namespace MbxMigConf
     using MbxMigLib;
     using System;
     using System.Security;
+    using SIDCloner;
     using System.Windows.Forms;
 
     public partial class Form1 : Form
@@ -17,7 +18,7 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             // Needs at least one selected item, or indexing SelectedItems throws.
             ListViewItem item = E15XwKIfAF.SelectedItems[0];
-            if (Convert.ToBoolean(a1qX5elFMq.CloneSidHistory))
+            if (Convert.ToBoolean(a1qX5elFMq.MigrateSID))
             {
                 try
                 {
@@ -27,28 +28,28 @@ namespace MbxMigConf
                     // CloneSid takes the passwords as SecureString, so each stored plain string is
                     // copied into one character by character.
                     SecureString sourcePassword = new SecureString();
-                    string password = a1qX5elFMq.SourcePassword;
+                    string password = a1qX5elFMq.SourceDCadminPwd;
                     for (int i = 0; i < password.Length; i++)
                         sourcePassword.AppendChar(password[i]);
                     SecureString targetPassword = new SecureString();
-                    password = a1qX5elFMq.TargetPassword;
+                    password = a1qX5elFMq.TargetDCadminPwd;
                     for (int i = 0; i < password.Length; i++)
                         targetPassword.AppendChar(password[i]);
-                    SidCloner.CloneSid(principal, a1qX5elFMq.SourceDomain, a1qX5elFMq.SourceDomainController, a1qX5elFMq.SourceUser, sourcePassword, principal, a1qX5elFMq.TargetDomain, a1qX5elFMq.TargetServer, a1qX5elFMq.TargetUser, targetPassword);
+                    SidCloner.CloneSid(principal, a1qX5elFMq.SourceDomain, a1qX5elFMq.SourceDC, a1qX5elFMq.SourceDCadmin, sourcePassword, principal, a1qX5elFMq.TargetDomain, a1qX5elFMq.TargetDC, a1qX5elFMq.TargetDCadmin, targetPassword);
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message, snCEjw9HFOKiWbiAEdq(5288), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(ex.Message, DecodeString(5288), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
 
             string mailbox = item.SubItems[1].Text;
-            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq.TargetServer, a1qX5elFMq.TargetUser, a1qX5elFMq.TargetPassword, a1qX5elFMq.LogPath, a1qX5elFMq.LogLevel);
+            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq.TargetExchange, a1qX5elFMq.TargetExchangeAdmin, a1qX5elFMq.TargetExchangeAdminPwd, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             // Everything below, including the database writes, runs only when the target accepted
             // the new move request.
-            if (operations.NewMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString()))
+            if (operations.MoveMailboxEx(mailbox, DX3Xp2fehh.SelectedItem.ToString(), "", a1qX5elFMq.TargetDomain, a1qX5elFMq.SourceHostName, a1qX5elFMq.SourceDC, new MoveParameters(), false, false, a1qX5elFMq.TargetMFA != 0))
             {
-                SQLite database = new SQLite(a1qX5elFMq.DatabasePath, a1qX5elFMq.LogPath, a1qX5elFMq.LogLevel);
+                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // Defaults to false, so a mailbox with neither move nor batch parameters stored
                 // gets its new request suspended.
                 bool startImmediately = false;
@@ -59,21 +60,21 @@ namespace MbxMigConf
                 // setting for StartImmediately wins.
                 BatchParameters batchParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<BatchParameters>(database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
                 if (batchParameters != null)
-                    startImmediately = batchParameters.StartImmediately;
+                    startImmediately = batchParameters.AutoStart;
                 // The request is created first and suspended afterwards, so an unsuspended request
                 // briefly exists on the target.
                 if (!startImmediately)
-                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString());
+                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetMFA != 0);
                 // The list is refreshed only when the database records the move as created.
-                if (database.MarkMoveCreated(mailbox, DX3Xp2fehh.SelectedItem.ToString()))
-                    RefreshMailboxList(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == snCEjw9HFOKiWbiAEdq(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.Queued))
+                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                 database.Close();
             }
             else
             {
                 // LastError is shown only on failure; operations is still disposed below on both
                 // paths.
-                MessageBox.Show(operations.LastError, snCEjw9HFOKiWbiAEdq(788), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(operations.GetError(), DecodeString(788), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             operations.Dispose();
             Cursor.Current = Cursors.Default;
@@ -82,11 +83,11 @@ namespace MbxMigConf
         private void ShowMoveParametersDialog(ListView listView)
         {
             string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
-            Form6 dialog = new Form6(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), mailbox);
+            Form7 dialog = new Form7(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), mailbox);
             dialog.ShowInTaskbar = false;
             dialog.StartPosition = FormStartPosition.CenterParent;
             if (dialog.ShowDialog() == DialogResult.OK)
-                LoadMailboxList(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == snCEjw9HFOKiWbiAEdq(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
         }
 
         private void ShowMailboxDialog(ListView listView)
@@ -96,7 +97,7 @@ namespace MbxMigConf
             dialog.ShowInTaskbar = false;
             dialog.StartPosition = FormStartPosition.CenterParent;
             if (dialog.ShowDialog() == DialogResult.OK)
-                LoadMailboxList(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == snCEjw9HFOKiWbiAEdq(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
         }
 
         /// <summary>
@@ -109,15 +110,15 @@ namespace MbxMigConf
             MenuItem menuItem = sender as MenuItem;
             if (menuItem == null)
                 return;
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(3700))
+            if (menuItem.Text == DecodeString(3700))
                 SetAllItemsChecked((ListView)menuItem.GetContextMenu().SourceControl, false);
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(5066))
+            if (menuItem.Text == DecodeString(5066))
                 SetAllItemsChecked((ListView)menuItem.GetContextMenu().SourceControl, true);
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(5118))
+            if (menuItem.Text == DecodeString(5118))
                 CopyItemsToClipboard((ListView)menuItem.GetContextMenu().SourceControl);
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(4054))
+            if (menuItem.Text == DecodeString(4054))
                 ExportItemsToCsv((ListView)menuItem.GetContextMenu().SourceControl);
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(5154))
+            if (menuItem.Text == DecodeString(5154))
                 InvertItemsChecked((ListView)menuItem.GetContextMenu().SourceControl);
         }
 
@@ -126,9 +127,9 @@ namespace MbxMigConf
             MenuItem menuItem = sender as MenuItem;
             if (menuItem == null)
                 return;
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(5188))
+            if (menuItem.Text == DecodeString(5188))
                 ShowMoveStatistics((ListView)menuItem.GetContextMenu().SourceControl);
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(3666))
+            if (menuItem.Text == DecodeString(3666))
                 CutOverSelected((ListView)menuItem.GetContextMenu().SourceControl);
         }
 
@@ -139,7 +140,7 @@ namespace MbxMigConf
             // This overload builds the connection from the whole settings object, unlike the
             // explicit target arguments used when starting a move.
             MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
-            MessageBox.Show(operations.GetMoveRequestStatistics(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl), snCEjw9HFOKiWbiAEdq(5326), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(operations.GetMoveRequestStatistics(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl), DecodeString(5326), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             operations.Dispose();
             Cursor.Current = Cursors.Default;
         }
@@ -151,13 +152,13 @@ namespace MbxMigConf
             MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
             // The local status changes to ToCutOver only after the remote cut-over call reports
             // success.
-            if (operations.StartCutOver(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl))
+            if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetMFA != 0))
             {
-                SQLite database = new SQLite(a1qX5elFMq.DatabasePath, a1qX5elFMq.LogPath, a1qX5elFMq.LogLevel);
+                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // A failed status write leaves the list as it was, even though cut-over has
                 // already started remotely.
-                if (database.SetMoveStatus(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.ToCutOver))
-                    RefreshMailboxList(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == snCEjw9HFOKiWbiAEdq(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.ToCutOver))
+                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                 database.Close();
             }
             operations.Dispose();
@@ -169,10 +170,10 @@ namespace MbxMigConf
             MenuItem menuItem = sender as MenuItem;
             if (menuItem == null)
                 return;
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(3730))
+            if (menuItem.Text == DecodeString(3730))
                 RemoveSelectedMailbox((ListView)menuItem.GetContextMenu().SourceControl);
-            if (menuItem.Text == snCEjw9HFOKiWbiAEdq(5226))
-                ShowItemDetails((ListView)menuItem.GetContextMenu().SourceControl);
+            if (menuItem.Text == DecodeString(5226))
+                ShowMailboxDialog((ListView)menuItem.GetContextMenu().SourceControl);
         }
 
         private void RemoveSelectedMailbox(ListView listView)
@@ -181,17 +182,17 @@ namespace MbxMigConf
             string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
             // The wait cursor is already set while the confirmation box is open. Answering No
             // leaves the database untouched.
-            if (MessageBox.Show(snCEjw9HFOKiWbiAEdq(5358) + mailbox, snCEjw9HFOKiWbiAEdq(3160), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (MessageBox.Show(DecodeString(5358) + mailbox, DecodeString(3160), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                SQLite database = new SQLite(a1qX5elFMq.DatabasePath, a1qX5elFMq.LogPath, a1qX5elFMq.LogLevel);
+                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // Removal and both refreshes happen only when the mailbox is tracked under the
                 // selected entry.
                 if (database.MailboxExists(mailbox, DX3Xp2fehh.SelectedItem.ToString()))
                 {
-                    database.RemoveMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString());
-                    RefreshMailboxList(vnXXypCUte.Text, BGnXEtsjxX.SelectedItem, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == snCEjw9HFOKiWbiAEdq(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                    database.DeleteMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString());
+                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
                     // The batch list is refreshed as well as the mailbox list after a removal.
-                    RefreshBatchList();
+                    LoadBatches();
                 }
                 database.Close();
             }

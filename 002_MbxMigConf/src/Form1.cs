@@ -126,7 +126,7 @@ namespace MbxMigConf
             else
             {
                 // When bTray is set, showWindow is false and is passed along to the message call.
-                this.parentForm.ShowMessage("The settings could not be read.", true, showWindow, "Settings");
+                this.parentForm.NotifyMe("The settings could not be read.", true, showWindow, "Settings");
             }
         }
 
@@ -139,7 +139,7 @@ namespace MbxMigConf
                 {
                     SQLite sql = new SQLite(regis.SolutionPath, regis.LogDir, regis.Certificate);
 
-                    if (sql.ModifyBatch(comboBox1.SelectedItem.ToString()))
+                    if (sql.IsUpdated(comboBox1.SelectedItem.ToString()))
                     {
                         // The reload reselects the row that was selected before.
                         // SelectedIndices[0] throws when nothing is selected, and the catch below
@@ -149,15 +149,15 @@ namespace MbxMigConf
                         string batchName = batchListView.SelectedItems[0].SubItems[1].Text;
                         // The default batch is passed as an empty name, so it is stored without a
                         // batch name.
-                        UpdateBatchDetails(textBox1.Text, comboBox2.SelectedIndex, batchName == Resources.DefaultBatch ? "" : batchName);
+                        UpdateMigrationJobs(textBox1.Text, comboBox2.SelectedIndex, batchName == Resources.DefaultBatch ? "" : batchName);
                         // Reload batch again
-                        RefreshBatchStatus();
+                        updateDatabaseDropdownValues();
                     }
                     sql.Dispose();
                 }
                 catch (Exception)
                 {
-                    UpdateBatchDetails(textBox1.Text, comboBox2.SelectedIndex, "");
+                    UpdateMigrationJobs(textBox1.Text, comboBox2.SelectedIndex, "");
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace MbxMigConf
                     {
                         // Any failure to create or call the licensing component is ignored, so
                         // registration never blocks loading the settings.
-                        Licensing licensing = (Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00000000-0000-0000-0000-000000000000")));
+                        Licensing licensing = new ElvoTra.Licensing();
                         licensing.SetLicenseKey(regis.LicSN, string.Concat("ID-", computerName, ipAddress), "PRODUCT_ID", "");
                     }
                     catch (Exception)
@@ -235,12 +235,12 @@ namespace MbxMigConf
 
                 regis.CType = key.GetValue("CPolicy").ToString();
                 regis.DOneDrives = key.GetValue("DefaultOD").ToString();
-                regis.CSPass = Encryption.Decrypt(key.GetValue("SourcePass").ToString(), regis.CSPass);
+                regis.CSPass = CryptoHelper.Decrypt(key.GetValue("SourcePass").ToString(), regis.CSPass);
                 regis.CSou = key.GetValue("CSou").ToString();
                 regis.CSTLS = Convert.ToInt32(key.GetValue("SourceTLS"));
                 regis.CSSkipCert = Convert.ToInt32(key.GetValue("SkipCertSource"));
                 regis.Language = key.GetValue("Language").ToString();
-                regis.CTPass = Encryption.Decrypt(key.GetValue("TargetPass").ToString(), regis.CTPass);
+                regis.CTPass = CryptoHelper.Decrypt(key.GetValue("TargetPass").ToString(), regis.CTPass);
                 regis.TryMigrate = key.GetValue("TryMigrate").ToString();
                 regis.MigrateTo = key.GetValue("MigrateTo").ToString();
                 regis.SkipEntra = key.GetValue("SkipEntra").ToString();
@@ -283,11 +283,11 @@ namespace MbxMigConf
 
                 regis.PolicyName = key.GetValue("PolicyName").ToString();
                 regis.ProxyServer = key.GetValue("ProxyServer").ToString();
-                regis.ProxyPass = Encryption.Decrypt(key.GetValue("ProxyPass").ToString(), regis.ProxyPass);
+                regis.ProxyPass = CryptoHelper.Decrypt(key.GetValue("ProxyPass").ToString(), regis.ProxyPass);
                 regis.Timeout = key.GetValue("Delay").ToString();
                 regis.CTTLS = Convert.ToInt32(key.GetValue("TLS"));
                 regis.RetainLogDays = key.GetValue("RetainLogDays").ToString();
-                regis.ServicePass = Encryption.Decrypt(key.GetValue("ServicePass").ToString(), regis.ServicePass);
+                regis.ServicePass = CryptoHelper.Decrypt(key.GetValue("ServicePass").ToString(), regis.ServicePass);
                 regis.ServiceUser = key.GetValue("ServiceUser").ToString();
                 regis.ResultsDir = key.GetValue("ResultsDir").ToString();
 
@@ -354,7 +354,7 @@ namespace MbxMigConf
             {
                 // The list is cleared before loading so repeated loads do not duplicate rows.
                 listView1.Items.Clear();
-                LoadSourceItems(0);
+                AddSafeDomainsToCombobox(0);
             }
         }
 
@@ -408,12 +408,12 @@ namespace MbxMigConf
                     // Numbering starts at 2 because row 1 is the default batch.
                     item = new ListViewItem(new string[] { (i + 2).ToString(),
                         items[i].BatchName,
-                        items[i].SourceUser,
-                        items[i].TargetUser,
-                        items[i].MailboxSize.ToString(),
-                        items[i].OneDriveSize.ToString(),
-                        items[i].FolderCount.ToString(),
-                        items[i].HiddneCount.ToString()});
+                        items[i].Status,
+                        items[i].Endpoint,
+                        items[i].Total.ToString(),
+                        items[i].Synced.ToString(),
+                        items[i].Finalized.ToString(),
+                        items[i].Failed.ToString()});
                     item.Name = items[i].BatchName;
                     batchListView.Items.Add(item);
                 }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using MbxMigLib;
 using System.Security;
 using WinTools;
+using SIDCloner;
 
 namespace MbxMigConf
 {

@@ -17,7 +17,7 @@ namespace MbxMigConf
         {
             if (this.ajCjWMnnwB.InvokeRequired)
             {
-                Form3.clsOsGHiG0g3v4NSIH handler = new Form3.clsOsGHiG0g3v4NSIH(this.ListViewItem);
+                Form3.GetListViewItemCallback handler = new Form3.GetListViewItemCallback(this.ListViewItem);
                 // Invoke blocks until the UI thread has run the handler, so the caller gets the
                 // row back synchronously.
                 return (ListViewItem)this.Invoke(handler, new object[]
@@ -35,7 +35,7 @@ namespace MbxMigConf
         {
             if (this.ajCjWMnnwB.InvokeRequired)
             {
-                Form3.Rd8kPMpwiCYBv78jiM handler = new Form3.Rd8kPMpwiCYBv78jiM(this.lv1item_update);
+                Form3.UpdateItemStatusCallback handler = new Form3.UpdateItemStatusCallback(this.lv1item_update);
                 this.Invoke(handler, new object[]
                 {
           success,
@@ -52,9 +52,9 @@ namespace MbxMigConf
                 item.SubItems[2].Text = status;
                 item.SubItems[2].BackColor = System.Drawing.Color.White;
                 item.SubItems[2].ForeColor = (success ? System.Drawing.Color.Green : System.Drawing.Color.Red);
-                this.mRijdWZAVV(500);
+                this.Wait(500);
                 item.SubItems[3].Text = details;
-                this.mRijdWZAVV(200);
+                this.Wait(200);
             }
         }
 
@@ -62,7 +62,7 @@ namespace MbxMigConf
         {
             if (this.ajCjWMnnwB.InvokeRequired)
             {
-                Form3.hg8cm2clpcUiHUsS1f handler = new Form3.hg8cm2clpcUiHUsS1f(this.lv1item_update);
+                Form3.UpdateItemDependenciesCallback handler = new Form3.UpdateItemDependenciesCallback(this.lv1item_update);
                 this.Invoke(handler, new object[]
                 {
           success,
@@ -81,9 +81,9 @@ namespace MbxMigConf
                 item.SubItems[2].Text = status;
                 item.SubItems[2].BackColor = System.Drawing.Color.White;
                 item.SubItems[2].ForeColor = (success ? System.Drawing.Color.Green : System.Drawing.Color.Red);
-                this.mRijdWZAVV(500);
+                this.Wait(500);
                 item.SubItems[3].Text = details;
-                this.mRijdWZAVV(200);
+                this.Wait(200);
             }
         }
     }

@@ -30,62 +30,62 @@ namespace MbxMigConf {
             images.Images.Add(Properties.Resources.Processing);
             images.Images.Add(Properties.Resources.Done);
             images.Images.Add(Properties.Resources.Error);
-            CpUjT6sqbb(images);
+            PopulateStatusList(images);
             var operations = new MbxMigOperations(E1KjegUpDM);
-            X6ujNBsjJK(bNTj6OFYJg("Checking mailbox"));
-            mRijdWZAVV(100);
+            Exec(CreateListViewItem("Checking mailbox"));
+            Wait(100);
             _MoveStatus moveStatus;
-            if (!operations.RemoveAllPermissions(mailbox2Move, uZrA4dGi9e.Text, true, false, false)) {
+            if (!operations.MailboxExists(mailbox2Move, uZrA4dGi9e.Text, true, false, false)) {
                 // The status of the last list entry is updated, which is the entry that X6ujNBsjJK
                 // most recently added.
-                ca2jf8oRWQ(false, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "ERROR",
-                    operations.LastError == "" ? "Unknown error" : operations.LastError);
-                operations.Disconnect();
-                bEJj5IX53C(true);
+                lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR",
+                    operations.GetError() == "" ? "Unknown error" : operations.GetError());
+                operations.Dispose();
+                SetControlsEnabled(true);
                 return;
             }
             // MOVED is the status recorded if the data-preparation step is not selected. It is
             // overwritten with STARTED once the move request is issued.
             moveStatus = _MoveStatus.Moved;
-            ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Mailbox checked");
-            mRijdWZAVV(500);
+            lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Mailbox checked");
+            Wait(500);
             var targetDomain = "";
             // The typed domain is matched case-insensitively against the accepted domains. If none
             // matches, targetDomain stays "" and is passed on as-is.
             for (var i = 0; i < E1KjegUpDM.AcceptedDomains.Count; i++) {
-                if (E1KjegUpDM.AcceptedDomains[i].DomainName.ToLower() == uZrA4dGi9e.Text.ToLower()) {
-                    targetDomain = E1KjegUpDM.AcceptedDomains[i].RemoteRoutingDomain;
+                if (E1KjegUpDM.AcceptedDomains[i].AcceptedDomain.ToLower() == uZrA4dGi9e.Text.ToLower()) {
+                    targetDomain = E1KjegUpDM.AcceptedDomains[i].RootOU;
                     break;
                 }
             }
-            operations.Disconnect();
+            operations.Dispose();
             // Each phase below disconnects and opens a fresh MbxMigOperations, so every phase runs
             // on its own connection.
             operations = new MbxMigOperations(E1KjegUpDM);
-            X6ujNBsjJK(bNTj6OFYJg("Checking target recipient"));
-            mRijdWZAVV(100);
+            Exec(CreateListViewItem("Checking target recipient"));
+            Wait(100);
             var recipientWasMissing = false;
-            if (operations.RecipientExists(mailbox2Move, uZrA4dGi9e.Text, targetDomain, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
-                ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Recipient still exists.");
-                mRijdWZAVV(500);
-                X6ujNBsjJK(bNTj6OFYJg("Removing target recipient"));
-                mRijdWZAVV(100);
-                if (!operations.RemoveRecipient(uZrA4dGi9e.Text, mailbox2Move, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
-                    ca2jf8oRWQ(false, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "ERROR", "Mailuser can not be removed.");
-                    operations.Disconnect();
-                    bEJj5IX53C(true);
+            if (operations.UserExists(mailbox2Move, uZrA4dGi9e.Text, targetDomain, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Recipient still exists.");
+                Wait(500);
+                Exec(CreateListViewItem("Removing target recipient"));
+                Wait(100);
+                if (!operations.MailUserExists(uZrA4dGi9e.Text, mailbox2Move, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+                    lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", "Mailuser can not be removed.");
+                    operations.Dispose();
+                    SetControlsEnabled(true);
                     return;
                 }
-                ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Target recipient removed");
+                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Target recipient removed");
             } else {
-                ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "No target recipient found");
+                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "No target recipient found");
                 recipientWasMissing = true;
             }
-            mRijdWZAVV(500);
-            operations.Disconnect();
+            Wait(500);
+            operations.Dispose();
             operations = new MbxMigOperations(E1KjegUpDM);
-            X6ujNBsjJK(bNTj6OFYJg("Fix access"));
-            mRijdWZAVV(100);
+            Exec(CreateListViewItem("Fix access"));
+            Wait(100);
             var dependencies = new List<MailboxDependencyItem>();
             var primaryIdentity = string.Empty;
             var sendOnBehalf = operations.CheckSendOnBehalf(uZrA4dGi9e.Text, mailbox2Move, ref dependencies, ref primaryIdentity, false, false);
@@ -96,13 +96,13 @@ namespace MbxMigConf {
             var fullAccess = operations.CheckFullAccess(uZrA4dGi9e.Text, mailbox2Move, ref dependencies, false, false);
             // The existing move request is read here, before any changes are made, and is passed
             // to StartNewMoveRequest later.
-            var moveRequest = operations.GetMoveRequest(mailbox2Move, uZrA4dGi9e.Text);
-            var database = new SQLite(E1KjegUpDM.PoSHtimeoutInMins, E1KjegUpDM.PoshOpTimeOutInMins, E1KjegUpDM.AdConnectTimeOutInMins);
+            var moveRequest = operations.GetExchangeMailboxGUID(mailbox2Move, uZrA4dGi9e.Text);
+            var database = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             // Splits the stored list on commas and trims each entry, so "a, b" yields "a" and "b".
             // An empty stored string yields one empty entry, and that entry matches no trustee.
-            var excludedTrustees = database.GetExcludedTrustees(uZrA4dGi9e.Text).Split(new[] { ',' }).Select(trustee => trustee.Trim()).ToList();
+            var excludedTrustees = database.GetAcceptedDomainExceptions(uZrA4dGi9e.Text).Split(new[] { ',' }).Select(trustee => trustee.Trim()).ToList();
             database.Dispose();
-            operations.Disconnect();
+            operations.Dispose();
             operations = new MbxMigOperations(E1KjegUpDM);
             // Non-short-circuit OR. All three checks have already run above, so dependencies holds
             // the results from each of them.
@@ -111,7 +111,7 @@ namespace MbxMigConf {
                 foreach (var dependency in dependencies) {
                     // The match is exact and case-sensitive. A trustee that differs only in case
                     // from an excluded entry is still processed.
-                    if (excludedTrustees.Contains(dependency.Trustee)) {
+                    if (excludedTrustees.Contains(dependency.Mailbox)) {
                         continue;
                     }
                     remainingDependencies.Add(dependency);
@@ -121,64 +121,64 @@ namespace MbxMigConf {
                 // IsRemoved marks which ones succeeded, so the error report can list partial
                 // progress.
                 foreach (var dependency in remainingDependencies) {
-                    if (!operations.RemoveAllPermissions(dependency.Trustee, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
+                    if (!operations.MailboxExists(dependency.Mailbox, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
                         allRemoved = false;
                         continue;
                     }
-                    dependency.IsRemoved = true;
+                    dependency.AlreadyMoved = true;
                 }
                 if (!allRemoved) {
-                    tQ1jUe4uAO(false, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "ERROR", "Permissions could not be removed", remainingDependencies);
-                    operations.Disconnect();
-                    bEJj5IX53C(true);
+                    lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", "Permissions could not be removed", remainingDependencies);
+                    operations.Dispose();
+                    SetControlsEnabled(true);
                     return;
                 }
-                ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Permissions removed");
+                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Permissions removed");
             } else {
-                ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "No permissions to remove");
+                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "No permissions to remove");
             }
-            if (E1KjegUpDM.MigrationGroup != "") {
-                operations.AddToMigrationGroup(mailbox2Move, uZrA4dGi9e.Text, N6GA7gn6lh.Text);
+            if (E1KjegUpDM.SourceSMTP != "") {
+                operations.AddSMTP2SourceMailbox(mailbox2Move, uZrA4dGi9e.Text, N6GA7gn6lh.Text);
             }
-            mRijdWZAVV(500);
-            operations.Disconnect();
+            Wait(500);
+            operations.Dispose();
             operations = new MbxMigOperations(E1KjegUpDM);
             if (SqQAqjKqVO.Checked) {
-                X6ujNBsjJK(bNTj6OFYJg("Prepare data for move"));
-                mRijdWZAVV(100);
+                Exec(CreateListViewItem("Prepare data for move"));
+                Wait(100);
                 // The source is marked as moved only when no target recipient existed. The call is
                 // skipped entirely otherwise, because of the short-circuit &&.
-                if (recipientWasMissing && !operations.SetSourceMailboxAsMoved(mailbox2Move, uZrA4dGi9e.Text)) {
-                    ca2jf8oRWQ(false, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "ERROR", operations.LastError);
-                    operations.Disconnect();
-                    bEJj5IX53C(true);
+                if (recipientWasMissing && !operations.PrepareMailbox(mailbox2Move, uZrA4dGi9e.Text)) {
+                    lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", operations.GetError());
+                    operations.Dispose();
+                    SetControlsEnabled(true);
                     return;
                 }
                 moveStatus = _MoveStatus.Started;
-                ca2jf8oRWQ(true, zMkjmwQmtA(ajCjWMnnwB.Items.Count - 1), "DONE", "Data prepared for move");
-                mRijdWZAVV(500);
+                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Data prepared for move");
+                Wait(500);
             }
-            mRijdWZAVV(2000);
-            operations.StartNewMoveRequest(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
-                Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex));
-            var domainDatabase = new SQLite(E1KjegUpDM.PoSHtimeoutInMins, E1KjegUpDM.PoshOpTimeOutInMins, E1KjegUpDM.AdConnectTimeOutInMins);
+            Wait(2000);
+            operations.CheckAndUpdateMailboxGUIDex(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
+                Convert.ToBoolean(E1KjegUpDM.TargetMFA));
+            var domainDatabase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             // Null when the stored detail deserializes to nothing. In that case both address steps
             // are skipped.
-            var domainDetail = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDatabase.GetAcceptedDomainDetailItem(uZrA4dGi9e.Text));
+            var domainDetail = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDatabase.GetAcceptedDomainDetail(uZrA4dGi9e.Text));
             domainDatabase.Dispose();
             if (domainDetail != null) {
-                if (domainDetail.SmtpDomain != string.Empty) {
-                    mRijdWZAVV(500);
-                    operations.AddSmtpAddress(uZrA4dGi9e.Text, mailbox2Move, domainDetail.SmtpDomain, true,
-                        Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex));
+                if (domainDetail.UsageLocation != string.Empty) {
+                    Wait(500);
+                    operations.SetUsageLocation(uZrA4dGi9e.Text, mailbox2Move, domainDetail.UsageLocation, true,
+                        Convert.ToBoolean(E1KjegUpDM.TargetMFA));
                 }
-                if (domainDetail.Name != string.Empty) {
-                    mRijdWZAVV(500);
-                    operations.EnableMailUser(uZrA4dGi9e.Text, mailbox2Move, domainDetail.Name, true, false);
+                if (domainDetail.DefaultUserLicense != string.Empty) {
+                    Wait(500);
+                    operations.SetUserDefaultLicense(uZrA4dGi9e.Text, mailbox2Move, domainDetail.DefaultUserLicense, true, false);
                 }
             }
             moveStatus = _MoveStatus.Started;
-            operations.Disconnect();
+            operations.Dispose();
             // The status row is written only when data preparation was selected and jSaA0KtlC5 is
             // unchecked. On the other paths mailboxMoved stays unset, and bEJj5IX53C is not called
             // on return.
@@ -188,11 +188,11 @@ namespace MbxMigConf {
             if (jSaA0KtlC5.Checked) {
                 return;
             }
-            var statusDatabase = new SQLite(E1KjegUpDM.PoSHtimeoutInMins, E1KjegUpDM.PoshOpTimeOutInMins, E1KjegUpDM.AdConnectTimeOutInMins);
-            statusDatabase.UpdateMailMigrationItem(mailbox2Move, uZrA4dGi9e.Text, Bg3jawVkcT(IviAj8lgal.SelectedIndex), moveStatus, hYBjDTbpCV.MigrationId, 0);
+            var statusDatabase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+            statusDatabase.AddMailbox(mailbox2Move, uZrA4dGi9e.Text, Bg3jawVkcT(IviAj8lgal.SelectedIndex), moveStatus, JsonConvert.SerializeObject(hYBjDTbpCV), 0);
             statusDatabase.Dispose();
             mailboxMoved = true;
-            bEJj5IX53C(true);
+            SetControlsEnabled(true);
         }
         /// <summary>
         /// Returns the Value of the combo item at the given position. If the index is beyond the
@@ -203,7 +203,7 @@ namespace MbxMigConf {
             var position = 0;
             var value = "";
             foreach (ComboBoxItem item in IviAj8lgal.Items) {
-                value = item.Value;
+                value = (string)item.Value;
                 if (position == index) {
                     break;
                 }

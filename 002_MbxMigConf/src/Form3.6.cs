@@ -49,7 +49,7 @@ namespace MbxMigConf
 
             hYBjDTbpCV = new MoveParameters();
             hYBjDTbpCV.TargetDatabase = bH3ANDdGVe.Text;
-            hYBjDTbpCV.ArchiveTargetDatabase = zLCATAm2lc.Text;
+            hYBjDTbpCV.ArchiveDatabase = zLCATAm2lc.Text;
             hYBjDTbpCV.PrimaryOnly = ASOA64FSiC.Checked;
             hYBjDTbpCV.BadItemLimit = gHaAmovv9L.SelectedItem.ToString();
             hYBjDTbpCV.SuspendWhenReadyToComplete = NCPAU4m0ay.Checked;
@@ -89,9 +89,9 @@ namespace MbxMigConf
             // The queue check opens its own connection and disconnects before any move starts, so
             // the lookup is made once per click and no connection stays open across the background
             // thread.
-            dBase = new SQLite(E1KjegUpDM.sqliteDatabase, E1KjegUpDM.sqlitePassword, E1KjegUpDM.sqliteKey);
-            alreadyQueued = dBase.MoveQueued(jBLjZjoDj8.Text, uZrA4dGi9e.Text);
-            dBase.Disconnect();
+            dBase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+            alreadyQueued = dBase.MailboxExists(jBLjZjoDj8.Text, uZrA4dGi9e.Text);
+            dBase.Close();
 
             if (alreadyQueued)
             {
@@ -120,24 +120,24 @@ namespace MbxMigConf
 
             // Only three source and target pairs start a thread; for any other pair no thread is
             // created, and the timer stops on its first tick because the thread field is null.
-            if (E1KjegUpDM.sourceEnvironment == 0)
+            if (E1KjegUpDM.SourceServerType == 0)
             {
-                if (E1KjegUpDM.targetEnvironment == 0)
+                if (E1KjegUpDM.TargetServerType == 0)
                 {
-                    YG5jIUqipm = new Thread(MoveLocalMailbox);
+                    YG5jIUqipm = new Thread(StartMoveForeground);
                     YG5jIUqipm.Start();
                 }
-                else if (E1KjegUpDM.targetEnvironment == 1)
+                else if (E1KjegUpDM.TargetServerType == 1)
                 {
-                    YG5jIUqipm = new Thread(MigrateMailboxToCloud);
+                    YG5jIUqipm = new Thread(GZ7jo0rbFs);
                     YG5jIUqipm.Start();
                 }
             }
-            else if (E1KjegUpDM.sourceEnvironment == 1)
+            else if (E1KjegUpDM.SourceServerType == 1)
             {
-                if (E1KjegUpDM.targetEnvironment == 0)
+                if (E1KjegUpDM.TargetServerType == 0)
                 {
-                    YG5jIUqipm = new Thread(MigrateMailboxFromCloud);
+                    YG5jIUqipm = new Thread(GZ7jo0rbFs);
                     YG5jIUqipm.Start();
                 }
             }

@@ -14,7 +14,7 @@ namespace MbxMigConf
 			MbxMigLib.MbxMigOperations operations;
 			// Text holding a backslash or a comma skips the directory lookup. A comma list is
 			// queued as it stands. Text with a backslash only moves the caret.
-			if (YFHYIj1WMVm25V01V9k(E1KjegUpDM) != 0)
+			if (W59lFVeTQeQNTp2VaXI(E1KjegUpDM) != 0)
 			{
 				if (Enumerable.Contains((IEnumerable<char>)jBLjZjoDj8.Text, '\\'))
 				{
@@ -30,10 +30,10 @@ namespace MbxMigConf
 				}
 			}
 			BapIggm8uM1Yk57Aoc7(uMwEw1mKkqIIugirgcN());
-			operations = new MbxMigLib.MbxMigOperations(E1KjegUpDM.GoogleClientID, E1KjegUpDM.GoogleClientSecret, E1KjegUpDM.GoogleCustomerId, E1KjegUpDM.GoogleAdminAccount, E1KjegUpDM.GoogleAdminPassword);
+			operations = new MbxMigLib.MbxMigOperations(E1KjegUpDM.SourceExchange, E1KjegUpDM.SourceExchangeAdmin, E1KjegUpDM.SourceExchangeAdminPwd, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
 			int mailboxCount = 0;
 			List<string> mailboxes = new List<string>();
-			bool found = operations.GetAllMailboxes(jBLjZjoDj8.Text, uZrA4dGi9e.Text, ref mailboxCount, ref mailboxes, SepPBWeAd0hsrG8K86N(rYFloveRlurjhFbeL3r(E1KjegUpDM)));
+			bool found = operations.GetAllMailboxes(jBLjZjoDj8.Text, uZrA4dGi9e.Text, ref mailboxCount, ref mailboxes, IntToBoolean(GetSourceMFA(E1KjegUpDM)));
 			BapIggm8uM1Yk57Aoc7(FFmmUheFBPPv4j28PCg());
 			if (found && mailboxCount > 0)
 			{
@@ -48,23 +48,23 @@ namespace MbxMigConf
 				{
 				}
 				tIQ0GpmJZmC9RDu7VwK(cijAGDI5OA, mailboxes);
-				U4WEJ71zVtlJJfSJw9g(cijAGDI5OA, 0);
+				SetSelectedIndex(cijAGDI5OA, 0);
 				ihl8SyeNDR8Ymx2iO9o(cijAGDI5OA);
 				// Multi-select and the add button are offered only when the flag is set and the
 				// list is showing.
 				if (XhRjQol4JG && hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
 				{
 					cijAGDI5OA.SelectionMode = SelectionMode.MultiExtended;
-					Rqf7xg1ce14ZeGHq2d7(qiBAxyPGxd, true);
+					SetControlVisible(qiBAxyPGxd, true);
 				}
 			}
-			qrijXhJP3I8dCZ1GW7J(operations);
+			DisposeOperations(operations);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void MailboxList_ItemChosen(object sender, EventArgs e)
 		{
-			I9neVp1fHnaGGiPDhlm(jBLjZjoDj8, eTHN0ummKkddnWeLxL3(cijAGDI5OA).ToString());
+			SetControlText(jBLjZjoDj8, eTHN0ummKkddnWeLxL3(cijAGDI5OA).ToString());
 			G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
 			nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, 0);
 			try
@@ -77,7 +77,7 @@ namespace MbxMigConf
 			catch (Exception)
 			{
 			}
-			Rqf7xg1ce14ZeGHq2d7(qiBAxyPGxd, false);
+			SetControlVisible(qiBAxyPGxd, false);
 			// A single pick queues at once only under the same flag that enables multi-select.
 			if (XhRjQol4JG)
 			{
@@ -129,7 +129,7 @@ namespace MbxMigConf
 			// Must join with the same separator that RefreshMailboxQueue splits on, or the names
 			// will not round-trip.
 			string text = string.Join((string)bpALam1Ge2oTBHpoDln(13006), selected);
-			I9neVp1fHnaGGiPDhlm(jBLjZjoDj8, text);
+			SetControlText(jBLjZjoDj8, text);
 			G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
 			nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, 0);
 			try
@@ -142,7 +142,7 @@ namespace MbxMigConf
 			catch (Exception)
 			{
 			}
-			Rqf7xg1ce14ZeGHq2d7(qiBAxyPGxd, false);
+			SetControlVisible(qiBAxyPGxd, false);
 			RefreshMailboxQueue();
 		}
 
@@ -152,14 +152,14 @@ namespace MbxMigConf
 			// Split with StringSplitOptions.None, so an empty box yields one empty name. That
 			// empty name still counts against the limit and still gets a row.
 			string[] names = jBLjZjoDj8.Text.Split(new string[1] { (string)bpALam1Ge2oTBHpoDln(13006) }, StringSplitOptions.None);
-			MbxMigLib.SQLite sQLite = new MbxMigLib.SQLite((string)b0Ch7o1o7qW3a52cj0B(E1KjegUpDM), E1KjegUpDM.GoogleAdminAccount, E1KjegUpDM.GoogleAdminPassword);
+			MbxMigLib.SQLite sQLite = new MbxMigLib.SQLite((string)GetInstallationPath(E1KjegUpDM), E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
 			// The count of mailboxes already migrated is read and the connection is closed before
 			// the licence check. An early return below therefore leaves nothing open.
 			int existingCount = JoCg3Wms906Ahf2hkM1(sQLite);
-			sQLite.CloseConnection();
+			sQLite.Close();
 			try
 			{
-				ElvoTra.Licensing licensing = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid((string)bpALam1Ge2oTBHpoDln(34))));
+				ElvoTra.Licensing licensing = new ElvoTra.Licensing();
 				if (M4J2aTmNa93BhVihmor(licensing.CheckLicenseKey((string)KWGDXomVtqlCEo5dUX3(E1KjegUpDM))))
 				{
 					// The limit stays 0 unless the licence reports one. With a limit of 0 the
@@ -220,19 +220,19 @@ namespace MbxMigConf
 				kyiABtRiao.Items.Add(item);
 				number++;
 			}
-			bEJj5IX53C(true);
-			I9neVp1fHnaGGiPDhlm(NIcAKiw5Ng, string.Format((string)bpALam1Ge2oTBHpoDln(13012), number - 1));
+			SetControlsEnabled(true);
+			SetControlText(NIcAKiw5Ng, string.Format((string)bpALam1Ge2oTBHpoDln(13012), number - 1));
 			if (SqQAqjKqVO.Checked)
 			{
-				A9yZ8Z1x12NSDn0yIvq(lJQAXFUpFs, true);
+				SetControlEnabled(lJQAXFUpFs, true);
 			}
 			else if (jSaA0KtlC5.Checked)
 			{
-				A9yZ8Z1x12NSDn0yIvq(lJQAXFUpFs, true);
+				SetControlEnabled(lJQAXFUpFs, true);
 			}
 			else
 			{
-				A9yZ8Z1x12NSDn0yIvq(lJQAXFUpFs, false);
+				SetControlEnabled(lJQAXFUpFs, false);
 			}
 		}
 

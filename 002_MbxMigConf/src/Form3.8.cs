@@ -54,7 +54,7 @@ namespace MbxMigConf {
             cWijPgRSUN.BatchName = bH3ANDdGVe.Text;
             cWijPgRSUN.TargetDatabase = zLCATAm2lc.Text;
             cWijPgRSUN.PrimaryOnly = ASOA64FSiC.Checked;
-            cWijPgRSUN.ArchiveTargetDatabase = nP3AiTsaI3.Text;
+            cWijPgRSUN.ArchiveDatabase = nP3AiTsaI3.Text;
             cWijPgRSUN.ArchiveOnly = NCPAU4m0ay.Checked;
             cWijPgRSUN.SuspendWhenReadyToComplete = Dy8AwNsH37.Checked;
             cWijPgRSUN.BadItemLimit = oJnAPflKgR.Text;
@@ -84,10 +84,10 @@ namespace MbxMigConf {
 
             // The first pass only counts mailboxes not already scheduled under this key, so the
             // batch is created with its final move count before any move is added.
-            SQLite database = new SQLite(E1KjegUpDM.DatabaseFile, E1KjegUpDM.DatabaseUser, E1KjegUpDM.DatabasePassword);
+            SQLite database = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             int newMoveCount = 0;
             foreach (ListViewItem item in kyiABtRiao.Items) {
-                if (!database.MoveExists(item.SubItems[1].Text.ToString(), uZrA4dGi9e.Text)) {
+                if (!database.MailboxExists(item.SubItems[1].Text.ToString(), uZrA4dGi9e.Text)) {
                     newMoveCount++;
                 }
             }
@@ -100,12 +100,12 @@ namespace MbxMigConf {
                     // Checked again per mailbox so an existing move is never duplicated; two
                     // identical lines in the list are both counted above, yet only the first is
                     // queued if MoveExists sees the earlier add.
-                    if (!database.MoveExists(mailbox, uZrA4dGi9e.Text)) {
-                        database.AddMove(mailbox, uZrA4dGi9e.Text, Bg3jawVkcT(IviAj8lgal.SelectedIndex), _MoveStatus.Queued, JsonConvert.SerializeObject(null), batchId);
+                    if (!database.MailboxExists(mailbox, uZrA4dGi9e.Text)) {
+                        database.AddMailbox(mailbox, uZrA4dGi9e.Text, Bg3jawVkcT(IviAj8lgal.SelectedIndex), _MoveStatus.Queued, JsonConvert.SerializeObject(null), batchId);
                     }
                 }
             }
-            database.CloseDB();
+            database.Close();
             DialogResult = DialogResult.OK;
             Close();
         }
@@ -127,14 +127,14 @@ namespace MbxMigConf {
                 // Splits on CRLF only, so a file with bare LF endings becomes one line, and a
                 // trailing CRLF adds an empty entry that counts toward the limit and is listed.
                 string[] lines = content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
-                SQLite database = new SQLite(E1KjegUpDM.DatabaseFile, E1KjegUpDM.DatabaseUser, E1KjegUpDM.DatabasePassword);
-                int moveCount = database.GetMoveCount();
-                database.CloseDB();
+                SQLite database = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+                int moveCount = database.GetTotalMailboxCount();
+                database.Close();
                 try {
                     // Any failure creating or querying the licensing object falls back to the same
                     // two-mailbox limit as an invalid key.
-                    ElvoTra.Licensing licensing = (ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("")));
-                    if (Convert.ToBoolean(licensing.CheckLicenseKey(E1KjegUpDM.LicenseKey))) {
+                    ElvoTra.Licensing licensing = new ElvoTra.Licensing();
+                    if (Convert.ToBoolean(licensing.CheckLicenseKey(E1KjegUpDM.GUID))) {
                         int mailboxLimit = 0;
                         bool perUser = Convert.ToBoolean(licensing.HasPerUserLicensing);
                         bool hasBase = Convert.ToBoolean(licensing.HasBaseLicensing);
@@ -189,7 +189,7 @@ namespace MbxMigConf {
                     kyiABtRiao.Items.Add(item);
                     number++;
                 }
-                bEJj5IX53C(true);
+                SetControlsEnabled(true);
                 // number starts at 1 and is incremented after each item, so number - 1 is the
                 // count of lines listed.
                 NIcAKiw5Ng.Text = string.Format("", (object)(number - 1));

@@ -131,15 +131,15 @@ namespace MbxMigConf
             UpdateProgressIndicator(fqdn);
             // Only targetMigration values 0 and 1 are handled; any other value leaves both
             // selectors and the enabled state untouched, after the three labels above are updated.
-            if (E1KjegUpDM.targetMigration == 0)
+            if (E1KjegUpDM.TargetServerType == 0)
             {
-                MbxMigLib.MbxMigOperations msex = new MbxMigLib.MbxMigOperations(E1KjegUpDM.h_root, E1KjegUpDM.h_rim, E1KjegUpDM.h_customer, E1KjegUpDM.h_id, E1KjegUpDM.h_key);
+                MbxMigLib.MbxMigOperations msex = new MbxMigLib.MbxMigOperations(E1KjegUpDM.TargetExchange, E1KjegUpDM.TargetExchangeAdmin, E1KjegUpDM.TargetExchangeAdminPwd, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
                 int dc = 0;
                 List<MbxMigLib.DatabaseItem> dlist = new List<MbxMigLib.DatabaseItem>();
                 bool dbs = msex.GetAllMailboxDatabases(ref dc, ref dlist);
                 // The fetched list is written to the store before the success check, so a failed
                 // or empty query still overwrites what was stored with whatever dlist holds.
-                MbxMigLib.SQLite reg = new MbxMigLib.SQLite(E1KjegUpDM.h_path, E1KjegUpDM.h_id, E1KjegUpDM.h_key);
+                MbxMigLib.SQLite reg = new MbxMigLib.SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
                 reg.SetAllMailboxDatabases(dlist);
                 reg.Close();
                 // Covers both a failed query and a count of zero. Each selector then holds a
@@ -179,24 +179,24 @@ namespace MbxMigConf
                 {
                     // Unmounted databases are listed in neither selector, so a saved choice naming
                     // one falls back to index 0.
-                    if (!dlist[i].Mounted)
+                    if (!dlist[i].IsMounted)
                     {
                         continue;
                     }
                     ComboBoxItem toDb = new ComboBoxItem();
-                    toDb.Text = string.Format("{0} ({1})", dlist[i].Name.ToString(), dlist[i].EdbPath.ToString());
-                    toDb.Value = dlist[i].Name.ToString();
+                    toDb.Text = string.Format("{0} ({1})", dlist[i].MailboxDatabase.ToString(), dlist[i].DatabaseSize.ToString());
+                    toDb.Value = dlist[i].MailboxDatabase.ToString();
                     AddComboBoxItem(IviAj8lgal, toDb);
                     AddComboBoxItem(hEqALLCh9m, toDb);
                     // The comparison is case-insensitive. Selecting Items.Count - 1 works only
                     // because the item was added just above. If several entries match, the last
                     // one stays selected.
-                    if (toDb.Value.ToLower() == midb.ToLower())
+                    if (toDb.Value.ToString().ToLower() == midb.ToLower())
                     {
                         SetDataIndex(IviAj8lgal, IviAj8lgal.Items.Count - 1);
                         srcFound = true;
                     }
-                    if (toDb.Value.ToLower() == db_count.ToLower())
+                    if (toDb.Value.ToString().ToLower() == db_count.ToLower())
                     {
                         SetDataIndex(hEqALLCh9m, hEqALLCh9m.Items.Count - 1);
                         secFound = true;
@@ -219,7 +219,7 @@ namespace MbxMigConf
                 }
                 msex.Dispose();
             }
-            else if (E1KjegUpDM.targetMigration == 1)
+            else if (E1KjegUpDM.TargetServerType == 1)
             {
                 ClearComboBox(IviAj8lgal);
                 ClearComboBox(hEqALLCh9m);

@@ -18,6 +18,8 @@ namespace MbxMigConf
         private MbxMigLib.BatchParameters batchParameters;
         private string mailbox = string.Empty;
         private string batchName = string.Empty;
+        // Set by Form1.10 (edit plan) before ShowDialog; this dialog has no licence control that reads it.
+        private bool bolLicenseOverride = false;
 
         public Form7(MbxMigLib.RegistryValues regValues, string szAcceptedDomain, string szMailbox, string szBatchName="", bool viewOnly=false, bool bResume=false)
         {
@@ -313,6 +315,11 @@ namespace MbxMigConf
                     this.Text = "Resume Migration";
                 }
             }
+        }
+
+        public void set_license_override(bool bolOverride)
+        {
+            bolLicenseOverride = bolOverride;
         }
 
         void btnCancel_Click(object sender, System.EventArgs e)

@@ -54,7 +54,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void StopTimer(object timer)
+        internal static void SckG2t3Tuy42U8UVciF(object timer)
         {
             ((System.Windows.Forms.Timer)timer).Stop();
         }
@@ -66,7 +66,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetPopupAssociatedControl(object args)
+        internal static object eZjvLf3olhJ32WZKj3X(object args)
         {
             return ((PopupEventArgs)args).AssociatedControl;
         }
@@ -96,7 +96,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void DisposeObject(object disposable)
+        internal static void u2hlhN32yLPuhtV0IAB(object disposable)
         {
             ((IDisposable)disposable).Dispose();
         }
@@ -212,7 +212,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void DisposeForm(object form, bool disposing)
         {
-            ((Form)form).Dispose(disposing);
+            if (disposing) ((Form)form).Dispose();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -12,6 +12,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using WinTools;
 
 namespace MbxMigConf
 {
@@ -141,7 +142,7 @@ namespace MbxMigConf
             // configuration flags and menu state are left untouched.
             if (!registryLoaded)
             {
-                ShowStatusMessage(DecryptString(1422), toolTip, statusLabel, false, "");
+                L0f4HH7TW1(DecryptString(1422), toolTip, statusLabel, false, "");
                 return;
             }
 
@@ -164,19 +165,19 @@ namespace MbxMigConf
         {
             // Opens the same database that LoadRegistryValues read accepted domains from, so it
             // relies on that load having passed.
-            MbxMigLib.SQLite sqlite = new MbxMigLib.SQLite(GetDataDirectory(registryValues), GetMode(registryValues), GetDatabaseName(registryValues));
-            EnsureColumn(sqlite, DecryptString(18626), DecryptString(18666), DecryptString(18694));
-            UpdateRecord(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(18756), DecryptString(18738), DecryptString(18794));
-            UpdateRecord(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(18756), DecryptString(18836), DecryptString(18868));
-            UpdateRecord(sqlite, DecryptString(18912), DecryptString(7010), DecryptString(4248), DecryptString(7010), DecryptString(18942));
-            UpdateRecord(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(18962), DecryptString(18836), DecryptString(19008));
-            UpdateRecord(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(19112), DecryptString(18836), DecryptString(19150));
-            ExecuteStatement(sqlite, DecryptString(19250), DecryptString(19296));
-            UpdateRecord(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(19616), DecryptString(18738), DecryptString(19656));
-            UpdateRecord(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(19616), DecryptString(18836), DecryptString(19700));
+            MbxMigLib.SQLite sqlite = new MbxMigLib.SQLite(registryValues.InstallationPath, registryValues.LogType, registryValues.LogPath);
+            AddColumnToTable(sqlite, DecryptString(18626), DecryptString(18666), DecryptString(18694));
+            AddRowToTable(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(18756), DecryptString(18738), DecryptString(18794));
+            AddRowToTable(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(18756), DecryptString(18836), DecryptString(18868));
+            AddRowToTable(sqlite, DecryptString(18912), DecryptString(7010), DecryptString(4248), DecryptString(7010), DecryptString(18942));
+            AddRowToTable(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(18962), DecryptString(18836), DecryptString(19008));
+            AddRowToTable(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(19112), DecryptString(18836), DecryptString(19150));
+            CreateTable(sqlite, DecryptString(19250), DecryptString(19296));
+            AddRowToTable(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(19616), DecryptString(18738), DecryptString(19656));
+            AddRowToTable(sqlite, DecryptString(18706), DecryptString(18738), DecryptString(19616), DecryptString(18836), DecryptString(19700));
             // Each step above runs against one open connection, which is closed only after the
             // last of them.
-            CloseSQLite(sqlite);
+            CloseDatabase(sqlite);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -189,17 +190,17 @@ namespace MbxMigConf
                 return;
             }
             // The version is shown only when its text form is non-empty.
-            if (GetProductVersion(registryValues).ToString() != "")
+            if (registryValues.ReleaseDate.ToString() != "")
             {
-                infoLabel.Text = DecryptString(19770) + GetProductVersion(registryValues).ToString();
+                infoLabel.Text = DecryptString(19770) + registryValues.ReleaseDate.ToString();
             }
             // A side counts as configured once its server name is non-empty; nothing else is
             // checked.
-            if (GetSourceServer(registryValues).Length > 0)
+            if (registryValues.SourceDC.Length > 0)
             {
                 sourceConfigured = true;
             }
-            if (GetTargetServer(registryValues).Length > 0)
+            if (registryValues.TargetDC.Length > 0)
             {
                 targetConfigured = true;
             }
@@ -210,8 +211,8 @@ namespace MbxMigConf
         {
             notifyIcon = new NotifyIcon();
             notifyIcon.Text = DecryptString(19798);
-            notifyIcon.Icon = GetTrayIcon();
-            AddNotifyIconMouseHandler(notifyIcon, new MouseEventHandler(NotifyIcon_MouseEvent));
+            SetNotifyIconIcon(notifyIcon, GetTrayIcon());
+            AddNotifyIconMouseDown(notifyIcon, new MouseEventHandler(Form1_MouseClick));
             notifyIcon.Visible = true;
         }
 
@@ -224,7 +225,7 @@ namespace MbxMigConf
             {
                 return;
             }
-            Window[] windows = GetOpenWindows();
+            Window[] windows = Window.GetAllWindows();
             IntPtr handle = IntPtr.Zero;
             // The loop does not break, so if several windows carry the title, the last one in
             // enumeration order wins.
@@ -252,21 +253,21 @@ namespace MbxMigConf
             {
                 RegistryKey localMachine = Registry.LocalMachine;
                 RegistryKey appKey = localMachine.OpenSubKey(DecryptString(1524));
-                SetInstallDirectory(registryValues, appKey.GetValue(DecryptString(1574)).ToString());
-                SetInstallationId(registryValues, appKey.GetValue(DecryptString(1600)).ToString());
-                SetDataDirectory(registryValues, appKey.GetValue(DecryptString(1626)).ToString());
-                SetMode(registryValues, appKey.GetValue(DecryptString(1648)).ToString());
-                SetDatabaseName(registryValues, appKey.GetValue(DecryptString(1666)).ToString());
+                SetReleaseDate(registryValues, appKey.GetValue(DecryptString(1574)).ToString());
+                SetGuid(registryValues, appKey.GetValue(DecryptString(1600)).ToString());
+                SetInstallationPath(registryValues, appKey.GetValue(DecryptString(1626)).ToString());
+                SetLogType(registryValues, appKey.GetValue(DecryptString(1648)).ToString());
+                SetLogPath(registryValues, appKey.GetValue(DecryptString(1666)).ToString());
                 MbxMigLib.SQLite sqlite;
                 // An empty id marks the first run: a new GUID is written back to the key opened
                 // for writing, then registered for licensing.
-                if (GetInstallationId(registryValues) == "")
+                if (registryValues.GUID == "")
                 {
                     RegistryKey writableRoot = Registry.LocalMachine;
                     RegistryKey writableKey = writableRoot.OpenSubKey(DecryptString(1524), true);
                     Guid installationId = Guid.NewGuid();
-                    SetInstallationId(registryValues, installationId.ToString());
-                    writableKey.SetValue(DecryptString(1600), GetInstallationId(registryValues).ToString());
+                    SetGuid(registryValues, installationId.ToString());
+                    writableKey.SetValue(DecryptString(1600), registryValues.GUID.ToString());
                     string machineName = Environment.MachineName;
                     string localAddress = "";
                     // Only IPv4 addresses are kept, and each one overwrites the last, so the final
@@ -279,7 +280,7 @@ namespace MbxMigConf
                     {
                         // Any failure to create or call the licensing object is swallowed, so
                         // startup goes on even when registration did not happen.
-                        HandleLicenseResult(((ElvoTra.Licensing)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid(DecryptString(34))))).SetLicenseKey(GetInstallationId(registryValues), string.Format(DecryptString(626), machineName, localAddress), DecryptString(1692), ""));
+                        ToBoolean(new ElvoTra.Licensing().SetLicenseKey(registryValues.GUID, string.Format(DecryptString(626), machineName, localAddress), DecryptString(1692), ""));
                     }
                     catch (Exception)
                     {
@@ -292,42 +293,42 @@ namespace MbxMigConf
                 // Convert.ToInt32 gives 0 for a null value.
                 try
                 {
-                    SetSourceType(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1704))));
+                    SetSourceServerType(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1704))));
                 }
                 catch
                 {
-                    SetSourceType(registryValues, 0);
+                    SetSourceServerType(registryValues, 0);
                 }
                 try
                 {
-                    SetSourcePort(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1740))));
+                    SetSourceMfa(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1740))));
                 }
                 catch
                 {
-                    SetSourcePort(registryValues, 0);
+                    SetSourceMfa(registryValues, 0);
                 }
                 // A missing value gives null, and ToString on it throws, so every plain string
                 // value here is required for the load to succeed.
-                SetSourceServer(registryValues, appKey.GetValue(DecryptString(1762)).ToString());
-                SetSourceUser(registryValues, appKey.GetValue(DecryptString(1782)).ToString());
+                SetSourceDC(registryValues, appKey.GetValue(DecryptString(1762)).ToString());
+                SetSourceDCadmin(registryValues, appKey.GetValue(DecryptString(1782)).ToString());
                 // The current field value is passed in as the second argument, so it must be read
                 // before the setter replaces it.
-                SetSourceSecret(registryValues, ResolveSetting(appKey.GetValue(DecryptString(1812)).ToString(), GetSourceSecret(registryValues)));
-                SetSourceAddress(registryValues, appKey.GetValue(DecryptString(1848)).ToString());
+                SetSourceDCadminPwd(registryValues, DecryptText(appKey.GetValue(DecryptString(1812)).ToString(), registryValues.SourceDCadmin));
+                SetSourceExchange(registryValues, appKey.GetValue(DecryptString(1848)).ToString());
                 // Unlike type and port, authentication and batch size have no fallback: a
                 // non-numeric value throws and the whole load returns false.
-                SetSourceAuthentication(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1892))));
-                SetSourceBatchSize(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1938))));
-                SetSourceAdminUser(registryValues, appKey.GetValue(DecryptString(1962)).ToString());
-                SetSourceAdminSecret(registryValues, ResolveSetting(appKey.GetValue(DecryptString(2004)).ToString(), GetSourceAdminSecret(registryValues)));
-                SetSourceDomain(registryValues, appKey.GetValue(DecryptString(2052)).ToString());
-                SetSourceNetbiosName(registryValues, appKey.GetValue(DecryptString(2084)).ToString());
-                SetSourceOrganization(registryValues, appKey.GetValue(DecryptString(2112)).ToString());
+                SetSourceCredentialsSame(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1892))));
+                SetMigrateSid(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(1938))));
+                SetSourceExchangeAdmin(registryValues, appKey.GetValue(DecryptString(1962)).ToString());
+                SetSourceExchangeAdminPwd(registryValues, DecryptText(appKey.GetValue(DecryptString(2004)).ToString(), registryValues.SourceExchangeAdmin));
+                SetSourceHostName(registryValues, appKey.GetValue(DecryptString(2052)).ToString());
+                SetSourceDomain(registryValues, appKey.GetValue(DecryptString(2084)).ToString());
+                SetSourceSmtp(registryValues, appKey.GetValue(DecryptString(2112)).ToString());
                 // For type 0, a missing domain or NetBIOS name is looked up through
                 // MbxMigOperations; if the lookup fails, the stored values stay as they were.
-                if (GetSourceType(registryValues) == 0)
+                if (GetSourceServerType(registryValues) == 0)
                 {
-                    if (GetSourceDomain(registryValues) == "" || GetSourceNetbiosName(registryValues) == "")
+                    if (registryValues.SourceHostName == "" || registryValues.SourceDomain == "")
                     {
                         // This object is built from registryValues while it is still half filled,
                         // so only the settings read above this point are set.
@@ -336,78 +337,78 @@ namespace MbxMigConf
                         string netbiosName = "";
                         if (operations.GetSourceDomain(ref domain, ref netbiosName))
                         {
-                            SetSourceDomain(registryValues, domain);
-                            SetSourceNetbiosName(registryValues, netbiosName);
+                            SetSourceHostName(registryValues, domain);
+                            SetSourceDomain(registryValues, netbiosName);
                         }
-                        ReleaseOperations(operations);
+                        DisposeOperations(operations);
                     }
                 }
 
                 try
                 {
-                    SetTargetType(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(2136))));
+                    SetTargetServerType(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(2136))));
                 }
                 catch
                 {
-                    SetTargetType(registryValues, 0);
+                    SetTargetServerType(registryValues, 0);
                 }
                 try
                 {
-                    SetTargetPort(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(2172))));
+                    SetTargetMfa(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(2172))));
                 }
                 catch
                 {
-                    SetTargetPort(registryValues, 0);
+                    SetTargetMfa(registryValues, 0);
                 }
-                SetTargetServer(registryValues, appKey.GetValue(DecryptString(2194)).ToString());
-                SetTargetUser(registryValues, appKey.GetValue(DecryptString(2214)).ToString());
-                SetTargetSecret(registryValues, ResolveSetting(appKey.GetValue(DecryptString(2244)).ToString(), GetTargetSecret(registryValues)));
-                SetTargetAddress(registryValues, appKey.GetValue(DecryptString(2280)).ToString());
-                SetTargetAuthentication(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(2324))));
-                SetTargetAdminUser(registryValues, appKey.GetValue(DecryptString(2370)).ToString());
-                SetTargetAdminSecret(registryValues, ResolveSetting(appKey.GetValue(DecryptString(2412)).ToString(), GetTargetAdminSecret(registryValues)));
-                SetTargetTenant(registryValues, appKey.GetValue(DecryptString(2460)).ToString());
-                SetTargetEndpoint(registryValues, appKey.GetValue(DecryptString(2482)).ToString());
+                SetTargetDC(registryValues, appKey.GetValue(DecryptString(2194)).ToString());
+                SetTargetDCadmin(registryValues, appKey.GetValue(DecryptString(2214)).ToString());
+                SetTargetDCadminPwd(registryValues, DecryptText(appKey.GetValue(DecryptString(2244)).ToString(), registryValues.TargetDCadmin));
+                SetTargetExchange(registryValues, appKey.GetValue(DecryptString(2280)).ToString());
+                SetTargetCredentialsSame(registryValues, Convert.ToInt32(appKey.GetValue(DecryptString(2324))));
+                SetTargetExchangeAdmin(registryValues, appKey.GetValue(DecryptString(2370)).ToString());
+                SetTargetExchangeAdminPwd(registryValues, DecryptText(appKey.GetValue(DecryptString(2412)).ToString(), registryValues.TargetExchangeAdmin));
+                SetTargetPes(registryValues, appKey.GetValue(DecryptString(2460)).ToString());
+                SetTargetAdmtExe(registryValues, appKey.GetValue(DecryptString(2482)).ToString());
                 // Only the target domain may be missing; the source domain read above has no such
                 // guard.
                 try
                 {
-                    SetTargetDomain(registryValues, appKey.GetValue(DecryptString(2512)).ToString());
+                    SetTargetHostName(registryValues, appKey.GetValue(DecryptString(2512)).ToString());
                 }
                 catch
                 {
-                    SetTargetDomain(registryValues, "");
+                    SetTargetHostName(registryValues, "");
                 }
-                SetTargetNetbiosName(registryValues, appKey.GetValue(DecryptString(2544)).ToString());
-                SetTargetOrganization(registryValues, appKey.GetValue(DecryptString(2572)).ToString());
-                if (GetTargetType(registryValues) == 0)
+                SetTargetDomain(registryValues, appKey.GetValue(DecryptString(2544)).ToString());
+                SetTargetSmtp(registryValues, appKey.GetValue(DecryptString(2572)).ToString());
+                if (GetTargetServerType(registryValues) == 0)
                 {
-                    if (GetTargetDomain(registryValues) == "" || GetTargetNetbiosName(registryValues) == "")
+                    if (registryValues.TargetHostName == "" || registryValues.TargetDomain == "")
                     {
                         MbxMigOperations operations = new MbxMigOperations(registryValues);
                         string domain = "";
                         string netbiosName = "";
                         if (operations.GetTargetDomain(ref domain, ref netbiosName))
                         {
-                            SetTargetDomain(registryValues, domain);
-                            SetTargetNetbiosName(registryValues, netbiosName);
+                            SetTargetHostName(registryValues, domain);
+                            SetTargetDomain(registryValues, netbiosName);
                         }
-                        ReleaseOperations(operations);
+                        DisposeOperations(operations);
                     }
                 }
 
                 // Accepted domains are read only after every other setting, since the database
                 // location comes from the data directory, mode and name values read above.
-                sqlite = new MbxMigLib.SQLite(GetDataDirectory(registryValues), GetMode(registryValues), GetDatabaseName(registryValues));
+                sqlite = new MbxMigLib.SQLite(registryValues.InstallationPath, registryValues.LogType, registryValues.LogPath);
                 registryValues.AcceptedDomains = sqlite.GetAllAcceptedDomains();
-                CloseSQLite(sqlite);
+                CloseDatabase(sqlite);
                 appKey.Close();
                 localMachine.Close();
                 // Any mode other than the three known values is reset to the first one, after the
                 // database has already been opened with the old mode.
-                if (GetMode(registryValues) != DecryptString(206) && GetMode(registryValues) != DecryptString(2596) && GetMode(registryValues) != DecryptString(2602))
+                if (registryValues.LogType != DecryptString(206) && registryValues.LogType != DecryptString(2596) && registryValues.LogType != DecryptString(2602))
                 {
-                    SetMode(registryValues, DecryptString(206));
+                    SetLogType(registryValues, DecryptString(206));
                 }
                 return true;
             }

@@ -28,8 +28,16 @@ namespace MbxMigConf
 		/// </summary>
 		static MyLinkLabel()
 		{
-			var handCursorHandle = LoadCursor(IntPtr.Zero, 32649);
-			_hand = new Cursor(handCursorHandle);
+			// Without user32 (Mono) the call fails, and the WinForms hand cursor stands in.
+			try
+			{
+				var handCursorHandle = LoadCursor(IntPtr.Zero, 32649);
+				_hand = new Cursor(handCursorHandle);
+			}
+			catch (Exception)
+			{
+				_hand = Cursors.Hand;
+			}
 		}
 	}
 }

@@ -5,6 +5,7 @@ using Microsoft.Win32;
 using System.Threading;
 using System.ServiceProcess;
 using MbxMigLib;
+using Path = MbxMigConf.Parent.RegistryPath;
 
 namespace MbxMigConf
 {
@@ -40,7 +41,7 @@ namespace MbxMigConf
 
                 // Passes false and an empty string here, while the context-menu variant passes
                 // true and "Green".
-                Colors("Settings applied", GG89uprGnE, M8Q9bXg8MV, false, "");
+                P4M4Zq0Px3("Settings applied", GG89uprGnE, M8Q9bXg8MV, false, "");
             }
             catch (Exception)
             {
@@ -50,7 +51,7 @@ namespace MbxMigConf
                     ((ToolStripDropDownItem)sdO9iTFln9.Items[i]).HideDropDown();
                 }
 
-                ColorsFailed("Failed to invoke migration", GG89uprGnE, M8Q9bXg8MV, false, "");
+                L0f4HH7TW1("Failed to invoke migration", GG89uprGnE, M8Q9bXg8MV, false, "");
             }
             // Runs after either outcome, so the view reflects whatever the registry and service
             // now hold.
@@ -69,7 +70,7 @@ namespace MbxMigConf
 
         void LaunchLogging(object sender, EventArgs e)
         {
-            LoggingPopup(true);
+            ConfigUI(true);
         }
 
         void LaunchAbout(object sender, EventArgs e)
@@ -98,7 +99,7 @@ namespace MbxMigConf
                     sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                     sc.Close();
 
-                    Colors("Currently Running", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                    P4M4Zq0Px3("Currently Running", GG89uprGnE, M8Q9bXg8MV, true, "Green");
                 }
                 catch (Exception)
                 {
@@ -116,7 +117,7 @@ namespace MbxMigConf
                     sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                     sc.Close();
 
-                    Colors("Waiting for migration to begin", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                    P4M4Zq0Px3("Waiting for migration to begin", GG89uprGnE, M8Q9bXg8MV, true, "Green");
                 }
                 catch (Exception)
                 {
@@ -146,13 +147,13 @@ namespace MbxMigConf
                 gsp78rqHCB.Close();
                 // The status update is skipped while Rgj9LajkQ6 is set. The flag is cleared
                 // afterwards on both paths, so it suppresses only one call.
-                if (!Rgj9LajkQ6) Colors("Settings applied", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                if (!Rgj9LajkQ6) P4M4Zq0Px3("Settings applied", GG89uprGnE, M8Q9bXg8MV, true, "Green");
             }
             catch (Exception)
             {
                 Thread.Sleep(100);
                 gsp78rqHCB.Close();
-                if (!Rgj9LajkQ6) ColorsFailed("Failed to invoke migration", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                if (!Rgj9LajkQ6) L0f4HH7TW1("Failed to invoke migration", GG89uprGnE, M8Q9bXg8MV, true, "Green");
             }
             Rgj9LajkQ6 = false;
             RefreshView();
@@ -262,7 +263,7 @@ namespace MbxMigConf
                 Fmi9K18XQw.Location = new Point(540, 30);
                 // A non-zero ftc gives the short 217-pixel layout. Otherwise the window is 474
                 // pixels tall.
-                if (orr9FG2S8k.ftc != 0) Fmi9K18XQw.ClientSize = new Size(507, 217);
+                if (orr9FG2S8k.TargetServerType != 0) Fmi9K18XQw.ClientSize = new Size(507, 217);
                 else Fmi9K18XQw.ClientSize = new Size(507, 474);
                 Fmi9K18XQw.Show();
             }
@@ -274,7 +275,7 @@ namespace MbxMigConf
                 Fmi9K18XQw.StartPosition = FormStartPosition.CenterScreen;
                 // The screen-centred heights are each 13 pixels taller than the owned ones: 230
                 // against 217, and 487 against 474.
-                if (orr9FG2S8k.ftc != 0) Fmi9K18XQw.ClientSize = new Size(507, 230);
+                if (orr9FG2S8k.TargetServerType != 0) Fmi9K18XQw.ClientSize = new Size(507, 230);
                 else Fmi9K18XQw.ClientSize = new Size(507, 487);
                 Fmi9K18XQw.Show();
             }
@@ -296,7 +297,7 @@ namespace MbxMigConf
                 tU79xQwYgj.Location = new Point(10, 30);
                 // A non-zero fsc selects the short layout, as ftc does for Target. Otherwise the
                 // window is 498 pixels tall, or 511 when centred on screen.
-                if (orr9FG2S8k.fsc != 0) tU79xQwYgj.ClientSize = new Size(507, 217);
+                if (orr9FG2S8k.SourceServerType != 0) tU79xQwYgj.ClientSize = new Size(507, 217);
                 else tU79xQwYgj.ClientSize = new Size(507, 498);
                 tU79xQwYgj.Show();
             }
@@ -306,7 +307,7 @@ namespace MbxMigConf
                 tU79xQwYgj.FormClosed += new FormClosedEventHandler(SourceForm);
                 tU79xQwYgj.ShowInTaskbar = false;
                 tU79xQwYgj.StartPosition = FormStartPosition.CenterScreen;
-                if (orr9FG2S8k.fsc != 0) tU79xQwYgj.ClientSize = new Size(507, 230);
+                if (orr9FG2S8k.SourceServerType != 0) tU79xQwYgj.ClientSize = new Size(507, 230);
                 else tU79xQwYgj.ClientSize = new Size(507, 511);
                 tU79xQwYgj.Show();
             }
@@ -326,7 +327,7 @@ namespace MbxMigConf
                 }
                 J9691LOFpY = new About(orr9FG2S8k, this, visible);
                 J9691LOFpY.Owner = this;
-                J9691LOFpY.FormClosed += new FormClosedEventHandler(AboutForm);
+                J9691LOFpY.FormClosed += new FormClosedEventHandler(settingsHeaderPanel_PaintBorderOnly);
                 J9691LOFpY.ShowInTaskbar = false;
                 J9691LOFpY.StartPosition = FormStartPosition.CenterParent;
                 J9691LOFpY.Show();
@@ -334,7 +335,7 @@ namespace MbxMigConf
             else
             {
                 J9691LOFpY = new About(orr9FG2S8k, this, visible);
-                J9691LOFpY.FormClosed += new FormClosedEventHandler(AboutForm);
+                J9691LOFpY.FormClosed += new FormClosedEventHandler(settingsHeaderPanel_PaintBorderOnly);
                 J9691LOFpY.ShowInTaskbar = false;
                 J9691LOFpY.StartPosition = FormStartPosition.CenterScreen;
                 J9691LOFpY.Show();

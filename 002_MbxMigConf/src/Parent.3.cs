@@ -41,7 +41,7 @@ namespace MbxMigConf
                 WRx9BWUlGb.Owner = this;
                 // The FormClosed handler is attached on both paths; the same method handles
                 // closing whichever window was created.
-                WRx9BWUlGb.FormClosed += new FormClosedEventHandler(e9w9dFLgVX);
+                WRx9BWUlGb.FormClosed += new FormClosedEventHandler(LoggingForm);
                 WRx9BWUlGb.ControlBox = false;
                 WRx9BWUlGb.StartPosition = FormStartPosition.CenterParent;
                 WRx9BWUlGb.Show();
@@ -49,7 +49,7 @@ namespace MbxMigConf
             }
 
             WRx9BWUlGb = new Logging(orr9FG2S8k, this, e);
-            WRx9BWUlGb.FormClosed += new FormClosedEventHandler(e9w9dFLgVX);
+            WRx9BWUlGb.FormClosed += new FormClosedEventHandler(LoggingForm);
             WRx9BWUlGb.ControlBox = false;
             WRx9BWUlGb.StartPosition = FormStartPosition.CenterScreen;
             WRx9BWUlGb.Show();

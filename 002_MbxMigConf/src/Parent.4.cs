@@ -11,6 +11,7 @@ using System.Net;
 using System.Drawing;
 using Microsoft.Win32;
 using MbxMigLib;
+using WinTools;
 
 namespace MbxMigConf
 {
@@ -385,7 +386,7 @@ namespace MbxMigConf
 
 		internal static object GetEncryptedSecret(object text, object key)
 		{
-			return EncryptSecret(text, key);
+			return EncryptText(text, key);
 		}
 
 		internal static void SetSourceDCadminPwd(object values, object value)

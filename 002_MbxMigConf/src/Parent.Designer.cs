@@ -97,14 +97,14 @@ namespace MbxMigConf
             this.mnuFileNew.Name = "mnuFileNew";
             this.mnuFileNew.Size = new System.Drawing.Size(320, 34);
             this.mnuFileNew.Text = "&New";
-            this.mnuFileNew.Click += new System.EventHandler(this.QIu4DHp4nG);
+            this.mnuFileNew.Click += new System.EventHandler((sender, e) => this.RunBtnClick(false));
             // 
             // mnuFileOpen
             // 
             this.mnuFileOpen.Name = "mnuFileOpen";
             this.mnuFileOpen.Size = new System.Drawing.Size(320, 34);
             this.mnuFileOpen.Text = "&Open";
-            this.mnuFileOpen.Click += new System.EventHandler(this.YeG4JWWLmb);
+            this.mnuFileOpen.Click += new System.EventHandler((sender, e) => this.Checkers(true));
             // 
             // mnuFileSeparator1
             // 
@@ -116,7 +116,12 @@ namespace MbxMigConf
             this.mnuFileSettings.Name = "mnuFileSettings";
             this.mnuFileSettings.Size = new System.Drawing.Size(320, 34);
             this.mnuFileSettings.Text = "&Settings";
-            this.mnuFileSettings.Click += new System.EventHandler(this.JTA9AZtL4g);
+            this.mnuFileSettings.Click += new System.EventHandler(this.LaunchSource);
+            this.mnuFileSettings.Click += new System.EventHandler(this.LaunchTarget);
+            this.mnuFileSettings.MouseEnter += new System.EventHandler(this.ConfigButton_MouseEnter);
+            this.mnuFileSettings.MouseLeave += new System.EventHandler(this.ConfigButton_MouseLeave);
+            this.mnuFileSettings.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ConfigButton_MouseDown);
+            this.mnuFileSettings.MouseUp += new System.Windows.Forms.MouseEventHandler(this.ConfigButton_MouseUp);
             // 
             // mnuFileSeparator2
             // 
@@ -128,7 +133,7 @@ namespace MbxMigConf
             this.mnuFileExit.Name = "mnuFileExit";
             this.mnuFileExit.Size = new System.Drawing.Size(320, 34);
             this.mnuFileExit.Text = "E&xit";
-            this.mnuFileExit.Click += new System.EventHandler(this.r4A9SXExc4);
+            this.mnuFileExit.Click += new System.EventHandler(this.ExitApplication);
             // 
             // mnuMigration
             // 
@@ -145,14 +150,14 @@ namespace MbxMigConf
             this.mnuMigrationStart.Name = "mnuMigrationStart";
             this.mnuMigrationStart.Size = new System.Drawing.Size(356, 34);
             this.mnuMigrationStart.Text = "&Start";
-            this.mnuMigrationStart.Click += new System.EventHandler(this.q7s9a9SZuw);
+            this.mnuMigrationStart.Click += new System.EventHandler(this.Start);
             // 
             // mnuMigrationStop
             // 
             this.mnuMigrationStop.Name = "mnuMigrationStop";
             this.mnuMigrationStop.Size = new System.Drawing.Size(356, 34);
             this.mnuMigrationStop.Text = "S&top";
-            this.mnuMigrationStop.Click += new System.EventHandler(this.JYQ9wBwFp6);
+            this.mnuMigrationStop.Click += new System.EventHandler(this.startServiceToolStripMenuItem_Click);
             // 
             // mnuMigrationPause
             // 
@@ -178,7 +183,7 @@ namespace MbxMigConf
             this.mnuHelpLog.Name = "mnuHelpLog";
             this.mnuHelpLog.Size = new System.Drawing.Size(299, 34);
             this.mnuHelpLog.Text = "View &Log";
-            this.mnuHelpLog.Click += new System.EventHandler(this.Wd896t6Jrn);
+            this.mnuHelpLog.Click += new System.EventHandler(this.LaunchLogging);
             // 
             // mnuHelpAppearance
             // 
@@ -202,7 +207,7 @@ namespace MbxMigConf
             this.mnuHelpAppearanceItem2.Name = "mnuHelpAppearanceItem2";
             this.mnuHelpAppearanceItem2.Size = new System.Drawing.Size(211, 34);
             this.mnuHelpAppearanceItem2.Text = "&Default";
-            this.mnuHelpAppearanceItem2.Click += new System.EventHandler(this.G7j99cuLyi);
+            this.mnuHelpAppearanceItem2.Click += new System.EventHandler(this.MigAccounts);
             // 
             // mnuHelpAppearanceSeparator
             // 
@@ -218,7 +223,7 @@ namespace MbxMigConf
             "Large"});
             this.cboHelpAppearance.Name = "cboHelpAppearance";
             this.cboHelpAppearance.Size = new System.Drawing.Size(121, 33);
-            this.cboHelpAppearance.SelectedIndexChanged += new System.EventHandler(this.C6n97jQaa7);
+            this.cboHelpAppearance.SelectedIndexChanged += new System.EventHandler(this.MigAccounts);
             // 
             // mnuHelpSeparator
             // 
@@ -230,13 +235,13 @@ namespace MbxMigConf
             this.mnuHelpAbout.Name = "mnuHelpAbout";
             this.mnuHelpAbout.Size = new System.Drawing.Size(299, 34);
             this.mnuHelpAbout.Text = "&About";
-            this.mnuHelpAbout.Click += new System.EventHandler(this.cJw94Nme1q);
+            this.mnuHelpAbout.Click += new System.EventHandler(this.LaunchAbout);
             // 
             // toolTip
             // 
             this.toolTip.IsBalloon = true;
-            this.toolTip.Draw += new System.Windows.Forms.DrawToolTipEventHandler(this.sGA4WSSQxr);
-            this.toolTip.Popup += new System.Windows.Forms.PopupEventHandler(this.oxP4ClkvGc);
+            this.toolTip.Draw += new System.Windows.Forms.DrawToolTipEventHandler(this.TrayLabelDraw);
+            this.toolTip.Popup += new System.Windows.Forms.PopupEventHandler(this.TrayLabelPopup);
             // 
             // lblInfo
             // 
@@ -249,13 +254,14 @@ namespace MbxMigConf
             this.lblInfo.TabIndex = 3;
             this.lblInfo.Text = "lblInfo";
             this.lblInfo.Visible = false;
+            this.lblInfo.Click += new System.EventHandler(this.LogsBtn_Click);
             // 
             // notifyIcon
             // 
             this.notifyIcon.Text = "Modern Migrator - PST";
             this.notifyIcon.Visible = true;
-            this.notifyIcon.Click += new System.EventHandler(this.qIo928V2td);
-            this.notifyIcon.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.yRQ9XCgOfg);
+            this.notifyIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseClick);
+            this.notifyIcon.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.Form1_MouseClick);
             // 
             // cmsTray
             // 
@@ -288,14 +294,14 @@ namespace MbxMigConf
             this.mnuTrayMigrationStart.Name = "mnuTrayMigrationStart";
             this.mnuTrayMigrationStart.Size = new System.Drawing.Size(356, 34);
             this.mnuTrayMigrationStart.Text = "&Start";
-            this.mnuTrayMigrationStart.Click += new System.EventHandler(this.U0F9p832C1);
+            this.mnuTrayMigrationStart.Click += new System.EventHandler(this.Start);
             // 
             // mnuTrayMigrationStop
             // 
             this.mnuTrayMigrationStop.Name = "mnuTrayMigrationStop";
             this.mnuTrayMigrationStop.Size = new System.Drawing.Size(356, 34);
             this.mnuTrayMigrationStop.Text = "S&top";
-            this.mnuTrayMigrationStop.Click += new System.EventHandler(this.cgQ9kHhxJm);
+            this.mnuTrayMigrationStop.Click += new System.EventHandler(this.startServiceToolStripMenuItem_Click);
             // 
             // mnuTrayMigrationPause
             // 
@@ -309,7 +315,7 @@ namespace MbxMigConf
             this.mnuTraySettings.Name = "mnuTraySettings";
             this.mnuTraySettings.Size = new System.Drawing.Size(269, 32);
             this.mnuTraySettings.Text = "&Settings";
-            this.mnuTraySettings.Click += new System.EventHandler(this.JeI9Y6eUTK);
+            this.mnuTraySettings.Click += new System.EventHandler(this.LaunchWizard);
             // 
             // mnuTraySeparator1
             // 
@@ -321,7 +327,7 @@ namespace MbxMigConf
             this.mnuTrayLog.Name = "mnuTrayLog";
             this.mnuTrayLog.Size = new System.Drawing.Size(269, 32);
             this.mnuTrayLog.Text = "View &Log";
-            this.mnuTrayLog.Click += new System.EventHandler(this.Isw9RWXH7t);
+            this.mnuTrayLog.Click += new System.EventHandler(this.CloseButton_Click);
             // 
             // mnuTrayFile
             // 
@@ -337,14 +343,14 @@ namespace MbxMigConf
             this.mnuTrayFileNew.Name = "mnuTrayFileNew";
             this.mnuTrayFileNew.Size = new System.Drawing.Size(320, 34);
             this.mnuTrayFileNew.Text = "&New";
-            this.mnuTrayFileNew.Click += new System.EventHandler(this.J319cjVTKB);
+            this.mnuTrayFileNew.Click += new System.EventHandler((sender, e) => this.RunBtnClick(true));
             // 
             // mnuTrayFileOpen
             // 
             this.mnuTrayFileOpen.Name = "mnuTrayFileOpen";
             this.mnuTrayFileOpen.Size = new System.Drawing.Size(320, 34);
             this.mnuTrayFileOpen.Text = "&Open";
-            this.mnuTrayFileOpen.Click += new System.EventHandler(this.yT293SOXgN);
+            this.mnuTrayFileOpen.Click += new System.EventHandler((sender, e) => this.Checkers(false));
             // 
             // mnuTrayAppearance
             // 
@@ -368,7 +374,7 @@ namespace MbxMigConf
             this.mnuTrayAppearanceItem2.Name = "mnuTrayAppearanceItem2";
             this.mnuTrayAppearanceItem2.Size = new System.Drawing.Size(211, 34);
             this.mnuTrayAppearanceItem2.Text = "&Default";
-            this.mnuTrayAppearanceItem2.Click += new System.EventHandler(this.nBw9scxrkl);
+            this.mnuTrayAppearanceItem2.Click += new System.EventHandler(this.ContextMigAccounts);
             // 
             // mnuTrayAppearanceSeparator
             // 
@@ -384,7 +390,7 @@ namespace MbxMigConf
             "Large"});
             this.cboTrayAppearance.Name = "cboTrayAppearance";
             this.cboTrayAppearance.Size = new System.Drawing.Size(121, 33);
-            this.cboTrayAppearance.SelectedIndexChanged += new System.EventHandler(this.XAh95FWvuv);
+            this.cboTrayAppearance.SelectedIndexChanged += new System.EventHandler(this.ContextMigAccounts);
             // 
             // mnuTraySeparator2
             // 
@@ -396,14 +402,14 @@ namespace MbxMigConf
             this.mnuTrayAbout.Name = "mnuTrayAbout";
             this.mnuTrayAbout.Size = new System.Drawing.Size(269, 32);
             this.mnuTrayAbout.Text = "&About";
-            this.mnuTrayAbout.Click += new System.EventHandler(this.lkW90e0UeQ);
+            this.mnuTrayAbout.Click += new System.EventHandler(this.LaunchAbout);
             // 
             // mnuTrayExit
             // 
             this.mnuTrayExit.Name = "mnuTrayExit";
             this.mnuTrayExit.Size = new System.Drawing.Size(269, 32);
             this.mnuTrayExit.Text = "E&xit";
-            this.mnuTrayExit.Click += new System.EventHandler(this.BEI9qh1frX);
+            this.mnuTrayExit.Click += new System.EventHandler(this.ExitMenu);
             // 
             // lblVersion
             // 
@@ -415,6 +421,7 @@ namespace MbxMigConf
             this.lblVersion.Size = new System.Drawing.Size(92, 16);
             this.lblVersion.TabIndex = 6;
             this.lblVersion.Text = "Version";
+            this.lblVersion.Click += new System.EventHandler(this.MbxMigLabel_click);
             // 
             // Parent
             // 
@@ -431,9 +438,9 @@ namespace MbxMigConf
             this.Name = "Parent";
             this.Text = "Modern Migrator - PST";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.HSR9jy5kiu);
-            this.Resize += new System.EventHandler(this.xZW4Qv3VxJ);
-            this.Load += new System.EventHandler(this.Vah9M7oZad);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.mbxmig_tray_icon_MouseDoubleClick);
+            this.Resize += new System.EventHandler(this.Form1_Minimize);
+            this.Load += new System.EventHandler(this.Form1_Minimize);
             this.mnsMain.ResumeLayout(false);
             this.mnsMain.PerformLayout();
             this.cmsTray.ResumeLayout(false);

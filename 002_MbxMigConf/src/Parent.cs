@@ -24,11 +24,11 @@ namespace MbxMigConf
             switch (tsmi?.Text)
             {
                 case "Settings":
-                    JOB9n22eP1(false);
+                    SourcePopup(false);
                     break;
 
                 case "About":
-                    y2o9UnHFsP(false);
+                    AboutPopup(false);
                     break;
 
                 case "Run / Stop":
@@ -36,7 +36,7 @@ namespace MbxMigConf
                     break;
 
                 case "Logs":
-                    YbG9ODGlnv(false);
+                    ConfigUI(false);
                     break;
             }
         }
@@ -80,13 +80,13 @@ namespace MbxMigConf
                     break;
             }
             // Runs after every clicked item, whether or not the service call succeeded.
-            l3q4yTanA8();
+            RefreshView();
         }
         private void contextMenuStripBuilder()
         {
             // The label check below reads Items[0], so the strip must already hold at least one
             // item or this throws.
-            mYH4ioolSn();
+            RefreshView();
 
             // Add the label only if it is not already at the top
             if (gsp78rqHCB.Items[0].Text != "label")
@@ -164,7 +164,7 @@ namespace MbxMigConf
             bool isConfigured;
             ComboBoxItem comboBoxItem;
 
-            MyDialog = new Form2(new string[] { orr9FG2S8k.tenantName, orr9FG2S8k.appId, orr9FG2S8k.appSecret, orr9FG2S8k.authenticationUsername, orr9FG2S8k.authenticationPassword, orr9FG2S8k.configurationFolder }, orr9FG2S8k, orr9FG2S8k.selectedSource != 0);
+            MyDialog = new Form2(new string[] { orr9FG2S8k.TargetExchange, orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.TargetDCadmin, orr9FG2S8k.TargetDCadminPwd, orr9FG2S8k.InstallationPath }, orr9FG2S8k, orr9FG2S8k.SourceServerType != 0);
             MyDialog.ShowInTaskbar = false;
             MyDialog.StartPosition = FormStartPosition.CenterParent;
 
@@ -181,17 +181,17 @@ namespace MbxMigConf
             }
 
             Cursor.Current = Cursors.WaitCursor;
-            mbxmig = new MbxMigOperations(orr9FG2S8k.tenantName, orr9FG2S8k.appId, orr9FG2S8k.appSecret, orr9FG2S8k.migrationDatabaseCatalog, orr9FG2S8k.migrationDatabaseTable);
+            mbxmig = new MbxMigOperations(orr9FG2S8k.TargetExchange, orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
             status = false;
             // A nonzero destination passes the selected tenant's id to the preparation; the
             // destination at index 0 prepares without one.
-            if (orr9FG2S8k.selectedDestination != 0)
+            if (orr9FG2S8k.TargetServerType != 0)
             {
-                status = mbxmig.PrepareMigration(MyDialog.acceptedDomain, orr9FG2S8k.selectedTenant.tenantId);
+                status = mbxmig.AcceptedDomainExistsOnline(MyDialog.acceptedDomain, orr9FG2S8k.TargetMFA != 0);
             }
             else
             {
-                status = mbxmig.PrepareMigration(MyDialog.acceptedDomain);
+                status = mbxmig.AcceptedDomainExistsOnline(MyDialog.acceptedDomain, false);
             }
 
             if (!status)
@@ -200,19 +200,19 @@ namespace MbxMigConf
             }
             else
             {
-                db = new SQLite(orr9FG2S8k.nativeExchangeServer, orr9FG2S8k.migrationDatabaseCatalog, orr9FG2S8k.migrationDatabaseTable);
+                db = new SQLite(orr9FG2S8k.InstallationPath, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
                 orr9FG2S8k.AcceptedDomains = db.GetAllAcceptedDomains();
                 db.Close();
 
                 domainFound = false;
                 try
                 {
-                    for (int i = 0; i < orr9FG2S8k.AcceptedDomains.Length; i++)
+                    for (int i = 0; i < orr9FG2S8k.AcceptedDomains.Count; i++)
                     {
                         // The comparison ignores case, so "Contoso.com" and "contoso.com" count as
                         // the same domain. A null AcceptedDomains or domain_name throws here and
                         // is swallowed, leaving domainFound false.
-                        if (MyDialog.acceptedDomain.ToLower() == orr9FG2S8k.AcceptedDomains[i].domain_name.ToLower())
+                        if (MyDialog.acceptedDomain.ToLower() == orr9FG2S8k.AcceptedDomains[i].AcceptedDomain.ToLower())
                         {
                             domainFound = true;
                             break;
@@ -224,7 +224,7 @@ namespace MbxMigConf
                 // Only a domain not already listed is added, and only when it has a root path or
                 // the source is not the one at index 0; otherwise the method just disposes and
                 // returns without any message.
-                if (!domainFound && (MyDialog.rootPath != "" || orr9FG2S8k.selectedSource != 0))
+                if (!domainFound && (MyDialog.rootPath != "" || orr9FG2S8k.SourceServerType != 0))
                 {
                     // Count stays 1 when AcceptedDomains is null, because reading Length throws
                     // and the catch swallows it. With three stored domains, count becomes 4 and is
@@ -232,14 +232,14 @@ namespace MbxMigConf
                     count = 1;
                     try
                     {
-                        count = orr9FG2S8k.AcceptedDomains.Length + 1;
+                        count = orr9FG2S8k.AcceptedDomains.Count + 1;
                     }
                     catch (Exception) { }
                     listViewItem = new ListViewItem(new string[]
                     {
                     count.ToString(),
                     MyDialog.acceptedDomain,
-                    (orr9FG2S8k.selectedSource == 0) ? MyDialog.rootPath : "N/A",
+                    (orr9FG2S8k.SourceServerType == 0) ? MyDialog.rootPath : "N/A",
                     0.ToString(),
                     0.ToString(),
                     0.ToString(),
@@ -253,12 +253,12 @@ namespace MbxMigConf
                     {
                         // Rows alternate colour by the list's item count before insertion: an even
                         // count (0, 2, ...) gives WhiteSmoke, an odd count gives LightSteelBlue.
-                        listViewItem.BackColor = (n1q9VnSqjN.GetItemCount() % 2 == 0) ? Color.WhiteSmoke : Color.LightSteelBlue;
-                        n1q9VnSqjN.AddListViewItem(listViewItem);
+                        listViewItem.BackColor = (n1q9VnSqjN.GetListAcceptedDomainsCount() % 2 == 0) ? Color.WhiteSmoke : Color.LightSteelBlue;
+                        n1q9VnSqjN.ListAcceptedDomainsItemsAdd(listViewItem);
                     }
                     catch (Exception) { }
-                    sqlite = new SQLite(orr9FG2S8k.nativeExchangeServer, orr9FG2S8k.migrationDatabaseCatalog, orr9FG2S8k.migrationDatabaseTable);
-                    isConfigured = sqlite.newSettingCfg(MyDialog.acceptedDomain, (orr9FG2S8k.selectedSource == 0) ? MyDialog.rootPath : "N/A");
+                    sqlite = new SQLite(orr9FG2S8k.InstallationPath, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
+                    isConfigured = sqlite.AddAcceptedDomain(MyDialog.acceptedDomain, (orr9FG2S8k.SourceServerType == 0) ? MyDialog.rootPath : "N/A");
                     // AcceptedDomains is reloaded after the insert so the cached array matches the
                     // database, including the new domain.
                     orr9FG2S8k.AcceptedDomains = sqlite.GetAllAcceptedDomains();
@@ -271,7 +271,7 @@ namespace MbxMigConf
                     comboBoxItem.Value = (count + 1).ToString();
                     try
                     {
-                        n1q9VnSqjN.AddComboBoxItem(comboBoxItem);
+                        n1q9VnSqjN.AcceptedDomainsItemsAdd(comboBoxItem);
                     }
                     catch (Exception) { }
 
@@ -286,8 +286,8 @@ namespace MbxMigConf
                         // accepted.
                         try
                         {
-                            n1q9VnSqjN.RemoveListViewItem(listViewItem);
-                            n1q9VnSqjN.RemoveComboBoxItem(comboBoxItem);
+                            n1q9VnSqjN.ListAcceptedDomainsItemsRemove(listViewItem);
+                            n1q9VnSqjN.AcceptedDomainsItemsRemove(comboBoxItem);
                         }
                         catch (Exception) { }
                         L0f4HH7TW1("Unable to save the configuration for this domain.", GG89uprGnE, M8Q9bXg8MV, run, "Run / Stop");
@@ -319,7 +319,7 @@ namespace MbxMigConf
 
         private void LogsBtn_Click(object sender, EventArgs e)
         {
-            YbG9ODGlnv(true);
+            ConfigUI(true);
         }
 
         private void startServiceToolStripMenuItem_Click(object sender, EventArgs e)
@@ -352,7 +352,7 @@ namespace MbxMigConf
             }
             // Runs whether or not the service call succeeded, and also when the button text is
             // neither "Run" nor "Stop".
-            l3q4yTanA8();
+            RefreshView();
         }
     }
 }

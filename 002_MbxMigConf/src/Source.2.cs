@@ -17,23 +17,23 @@ namespace MbxMigConf
             {
                 // Only SyncMethod 1 selects the second entry. Any other value falls back to the
                 // first.
-                v8DcW4Rckk.SelectedIndex = (iPQc0ui3K9.SyncMethod == 1) ? 1 : 0;
-                NkScbSn76C.Checked = Convert.ToBoolean(iPQc0ui3K9.MigrateSidHistory);
-                Q5hc1dKtdU.Text = iPQc0ui3K9.ExportThreads.ToString();
-                // Parse throws if the stored export count is not numeric. A count of 0 or less
-                // leaves the flag unset.
-                if (Int32.Parse(Q5hc1dKtdU.Text) > 0)
+                v8DcW4Rckk.SelectedIndex = (iPQc0ui3K9.SourceServerType == 1) ? 1 : 0;
+                NkScbSn76C.Checked = Convert.ToBoolean(iPQc0ui3K9.SourceMFA);
+                Q5hc1dKtdU.Text = iPQc0ui3K9.SourceDC.ToString();
+                // A stored domain controller marks the source as configured; an empty one leaves
+                // the flag unset.
+                if (Q5hc1dKtdU.Text.Length > 0)
                     AjlcsA7lYp = true;
-                yuAcKdoKfd.Text = iPQc0ui3K9.SourceUser.ToString();
-                VhlcxeqDDa.Text = iPQc0ui3K9.SourcePassword.ToString();
+                yuAcKdoKfd.Text = iPQc0ui3K9.SourceDCadmin.ToString();
+                VhlcxeqDDa.Text = iPQc0ui3K9.SourceDCadminPwd.ToString();
                 gIZcaAuAm0.Text = iPQc0ui3K9.SourceDomain;
-                kK6cna6F1K.Text = iPQc0ui3K9.SourceDomainController;
-                tyscOQLZqm.Text = iPQc0ui3K9.SourceContainer;
-                V2qctPOd1e.Text = iPQc0ui3K9.ImportThreads.ToString();
-                TwicGJPWFL.Checked = Convert.ToBoolean(iPQc0ui3K9.UseSourceCredentials);
-                wYwcmN1P7t.Checked = Convert.ToBoolean(iPQc0ui3K9.IncludeGroups);
-                kXFclCOY1N.Text = iPQc0ui3K9.TargetUser.ToString();
-                WrJcFtDOip.Text = iPQc0ui3K9.TargetPassword.ToString();
+                kK6cna6F1K.Text = iPQc0ui3K9.SourceHostName;
+                tyscOQLZqm.Text = iPQc0ui3K9.SourceSMTP;
+                V2qctPOd1e.Text = iPQc0ui3K9.SourceExchange.ToString();
+                TwicGJPWFL.Checked = Convert.ToBoolean(iPQc0ui3K9.SourceCredentialsSame);
+                wYwcmN1P7t.Checked = Convert.ToBoolean(iPQc0ui3K9.MigrateSID);
+                kXFclCOY1N.Text = iPQc0ui3K9.SourceExchangeAdmin.ToString();
+                WrJcFtDOip.Text = iPQc0ui3K9.SourceExchangeAdminPwd.ToString();
             }
             // The size is applied whether or not any values were loaded.
             this.Size = new Size(507, 498);
@@ -75,7 +75,7 @@ namespace MbxMigConf
             kXFclCOY1N.Enabled = !TwicGJPWFL.Checked;
             StyleTextBox(WrJcFtDOip, false);
             WrJcFtDOip.Enabled = !TwicGJPWFL.Checked;
-            xRG7xlRGoJ(NkScbSn76C, true);
+            StripCheckbox(NkScbSn76C, true);
         }
 
         private void TgUgSrc_Click(object sender, LinkLabelLinkClickedEventArgs e)
@@ -95,12 +95,12 @@ namespace MbxMigConf
         /// </summary>
         private void SetState(int mode)
         {
-            if (A1YcjKYSnV(mode))
+            if (ValidateInput(mode))
             {
                 if (SaveConfig(mode))
                 {
                     if (mode == 0)
-                        OI1cM68P3m();
+                        CheckPreRequisites();
                 }
             }
         }
@@ -117,46 +117,46 @@ namespace MbxMigConf
                 RegistryKey root = Registry.LocalMachine;
                 // This makes sure the key exists, creating it if absent, before any field is
                 // changed.
-                RegistryKey checkKey = root.OpenSubKey("SOFTWARE\\Microsoft\\ArchiveTools", true);
+                RegistryKey checkKey = root.OpenSubKey(APPREG, true);
                 if (checkKey == null)
-                    checkKey = root.CreateSubKey("SOFTWARE\\Microsoft\\ArchiveTools");
+                    checkKey = root.CreateSubKey(APPREG);
                 checkKey.Close();
                 root.Close();
 
-                iPQc0ui3K9.SyncMethod = mode;
+                iPQc0ui3K9.SourceServerType = mode;
                 // Mode 0 always stores 0 for this setting, whatever the checkbox shows.
-                iPQc0ui3K9.MigrateSidHistory = mode == 0 ? 0 : (NkScbSn76C.Checked ? 1 : 0);
-                iPQc0ui3K9.ExportThreads = Q5hc1dKtdU.Text;
-                iPQc0ui3K9.SourceUser = yuAcKdoKfd.Text;
-                iPQc0ui3K9.SourcePassword = VhlcxeqDDa.Text;
+                iPQc0ui3K9.SourceMFA = mode == 0 ? 0 : (NkScbSn76C.Checked ? 1 : 0);
+                iPQc0ui3K9.SourceDC = Q5hc1dKtdU.Text;
+                iPQc0ui3K9.SourceDCadmin = yuAcKdoKfd.Text;
+                iPQc0ui3K9.SourceDCadminPwd = VhlcxeqDDa.Text;
                 if (mode == 0)
                 {
                     iPQc0ui3K9.SourceDomain = gIZcaAuAm0.Text;
-                    iPQc0ui3K9.SourceDomainController = kK6cna6F1K.Text;
-                    iPQc0ui3K9.ImportThreads = V2qctPOd1e.Text;
-                    iPQc0ui3K9.UseSourceCredentials = TwicGJPWFL.Checked ? 1 : 0;
+                    iPQc0ui3K9.SourceHostName = kK6cna6F1K.Text;
+                    iPQc0ui3K9.SourceExchange = V2qctPOd1e.Text;
+                    iPQc0ui3K9.SourceCredentialsSame = TwicGJPWFL.Checked ? 1 : 0;
                     // When the source credentials are reused, the target fields are ignored and
                     // the source user and password are copied over them.
                     if (TwicGJPWFL.Checked)
                     {
-                        iPQc0ui3K9.TargetUser = yuAcKdoKfd.Text;
-                        iPQc0ui3K9.TargetPassword = VhlcxeqDDa.Text;
+                        iPQc0ui3K9.SourceExchangeAdmin = yuAcKdoKfd.Text;
+                        iPQc0ui3K9.SourceExchangeAdminPwd = VhlcxeqDDa.Text;
                     }
                     else
                     {
-                        iPQc0ui3K9.TargetUser = kXFclCOY1N.Text;
-                        iPQc0ui3K9.TargetPassword = WrJcFtDOip.Text;
+                        iPQc0ui3K9.SourceExchangeAdmin = kXFclCOY1N.Text;
+                        iPQc0ui3K9.SourceExchangeAdminPwd = WrJcFtDOip.Text;
                     }
-                    iPQc0ui3K9.IncludeGroups = wYwcmN1P7t.Checked ? 1 : 0;
+                    iPQc0ui3K9.MigrateSID = wYwcmN1P7t.Checked ? 1 : 0;
                 }
                 else if (mode == 1)
                 {
                     // Mode 1 has no separate import count. It reuses the export count and always
                     // takes the source credentials as the target ones.
-                    iPQc0ui3K9.ImportThreads = Q5hc1dKtdU.Text;
-                    iPQc0ui3K9.UseSourceCredentials = 1;
-                    iPQc0ui3K9.TargetUser = yuAcKdoKfd.Text;
-                    iPQc0ui3K9.TargetPassword = VhlcxeqDDa.Text;
+                    iPQc0ui3K9.SourceExchange = Q5hc1dKtdU.Text;
+                    iPQc0ui3K9.SourceCredentialsSame = 1;
+                    iPQc0ui3K9.SourceExchangeAdmin = yuAcKdoKfd.Text;
+                    iPQc0ui3K9.SourceExchangeAdminPwd = VhlcxeqDDa.Text;
                 }
 
                 // Discovery runs only in mode 0 and only when the domain or the controller is
@@ -167,54 +167,54 @@ namespace MbxMigConf
                     MbxMigOperations ops = new MbxMigOperations(iPQc0ui3K9);
                     string domain = "";
                     string controller = "";
-                    if (ops.GetSourceDomain(ref domain, ref controller))
+                    if (ops.GetSourceDomain(ref controller, ref domain))
                     {
                         gIZcaAuAm0.Text = domain;
                         iPQc0ui3K9.SourceDomain = domain;
                         kK6cna6F1K.Text = controller;
-                        iPQc0ui3K9.SourceDomainController = controller;
+                        iPQc0ui3K9.SourceHostName = controller;
                     }
                     ops.Dispose();
                     // These checks still run after discovery. Returning false here exits before
                     // the second registry block, so nothing is written on a failed check.
                     if (gIZcaAuAm0.Text == "")
                     {
-                        usf7uo92Zi(gIZcaAuAm0);
-                        DH47bdGcby("The source domain is not specified", i98cemavae, saucvoOZxT);
+                        FocusControl(gIZcaAuAm0);
+                        SetMouseEnterTxtToolTip("The source domain is not specified", i98cemavae, saucvoOZxT);
                         return false;
                     }
                     if (kK6cna6F1K.Text == "")
                     {
-                        usf7uo92Zi(kK6cna6F1K);
-                        DH47bdGcby("The source domain controller is not specified", i98cemavae, saucvoOZxT);
+                        FocusControl(kK6cna6F1K);
+                        SetMouseEnterTxtToolTip("The source domain controller is not specified", i98cemavae, saucvoOZxT);
                         return false;
                     }
                 }
                 // In mode 1 the container keeps its previous in-memory value, and that value is
                 // written back unchanged.
                 if (mode == 0)
-                    iPQc0ui3K9.SourceContainer = tyscOQLZqm.Text;
+                    iPQc0ui3K9.SourceSMTP = tyscOQLZqm.Text;
 
                 RegistryKey baseKey = Registry.LocalMachine;
-                RegistryKey key = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\ArchiveTools", true);
+                RegistryKey key = baseKey.OpenSubKey(APPREG, true);
                 if (key == null)
-                    key = baseKey.CreateSubKey("SOFTWARE\\Microsoft\\ArchiveTools");
-                key.SetValue("SyncMethod", iPQc0ui3K9.SyncMethod);
-                key.SetValue("MigrateSidHistory", iPQc0ui3K9.MigrateSidHistory);
-                key.SetValue("ExportThreads", iPQc0ui3K9.ExportThreads.ToString());
-                key.SetValue("SourceUser", iPQc0ui3K9.SourceUser.ToString());
+                    key = baseKey.CreateSubKey(APPREG);
+                key.SetValue("SourceServerType", iPQc0ui3K9.SourceServerType);
+                key.SetValue("SourceMFA", iPQc0ui3K9.SourceMFA);
+                key.SetValue("SourceDC", iPQc0ui3K9.SourceDC.ToString());
+                key.SetValue("SourceDCadmin", iPQc0ui3K9.SourceDCadmin.ToString());
                 // The user name is passed to the encryption call alongside the password, so the
                 // stored password is written together with the user value that is saved beside it.
                 // The same applies to the target password.
-                key.SetValue("SourcePassword", Crypto.Encrypt(iPQc0ui3K9.SourcePassword.ToString(), iPQc0ui3K9.SourceUser));
+                key.SetValue("SourceDCadminPwd", CryptoHelper.Encrypt(iPQc0ui3K9.SourceDCadminPwd.ToString(), iPQc0ui3K9.SourceDCadmin));
                 key.SetValue("SourceDomain", iPQc0ui3K9.SourceDomain.ToString());
-                key.SetValue("SourceDomainController", iPQc0ui3K9.SourceDomainController.ToString());
-                key.SetValue("ImportThreads", iPQc0ui3K9.ImportThreads.ToString());
-                key.SetValue("SourceContainer", iPQc0ui3K9.SourceContainer.ToString());
-                key.SetValue("UseSourceCredentials", iPQc0ui3K9.UseSourceCredentials);
-                key.SetValue("IncludeGroups", iPQc0ui3K9.IncludeGroups);
-                key.SetValue("TargetUser", iPQc0ui3K9.TargetUser.ToString());
-                key.SetValue("TargetPassword", Crypto.Encrypt(iPQc0ui3K9.TargetPassword.ToString(), iPQc0ui3K9.TargetUser));
+                key.SetValue("SourceHostName", iPQc0ui3K9.SourceHostName.ToString());
+                key.SetValue("SourceExchange", iPQc0ui3K9.SourceExchange.ToString());
+                key.SetValue("SourceSMTP", iPQc0ui3K9.SourceSMTP.ToString());
+                key.SetValue("SourceCredentialsSame", iPQc0ui3K9.SourceCredentialsSame);
+                key.SetValue("MigrateSID", iPQc0ui3K9.MigrateSID);
+                key.SetValue("SourceExchangeAdmin", iPQc0ui3K9.SourceExchangeAdmin.ToString());
+                key.SetValue("SourceExchangeAdminPwd", CryptoHelper.Encrypt(iPQc0ui3K9.SourceExchangeAdminPwd.ToString(), iPQc0ui3K9.SourceExchangeAdmin));
                 key.Close();
                 baseKey.Close();
                 // The flag is set as soon as the registry write ends. An exception thrown by the
@@ -222,20 +222,20 @@ namespace MbxMigConf
                 // false.
                 saved = true;
 
-                if (AtX7WQ8dIx(mode, NkScbSn76C.Checked))
+                if (InitPowerShellAndVerifyConnection(mode, NkScbSn76C.Checked))
                 {
-                    FTb7z9xxRe("Source settings have been saved", i98cemavae, saucvoOZxT);
+                    SetMouseEnterTxtInfoToolTip("Source settings have been saved", i98cemavae, saucvoOZxT);
                     if (!St5cTsm0r9.Visible)
                     {
-                        ykU7exHVsk();
-                        H957BfOr9t(St5cTsm0r9, true);
+                        ResetForm();
+                        ShowLink(St5cTsm0r9, true);
                     }
                 }
             }
             catch (Exception)
             {
                 saved = false;
-                DH47bdGcby("An unexpected error occured when saving configuration data", i98cemavae, saucvoOZxT);
+                SetMouseEnterTxtToolTip("An unexpected error occured when saving configuration data", i98cemavae, saucvoOZxT);
             }
             return saved;
         }

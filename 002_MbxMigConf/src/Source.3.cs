@@ -24,48 +24,48 @@ namespace MbxMigConf
 
             #region Initialize PowerShell And Verify Connection
 
-            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.sourceAdminEmail, iPQc0ui3K9.sourceAdminPass, iPQc0ui3K9.sourceImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.SourceExchange, iPQc0ui3K9.SourceExchangeAdmin, iPQc0ui3K9.SourceExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
 
             if (account == (int)AdminAccount.Source)
             {
-                connected = mbxMigOperations.TestSourceConnection();
+                connected = mbxMigOperations.CheckExchangeConnectivity();
                 if (connected)
                 {
                     mbxMigOperations.Dispose();
 
-                    mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.targetAdminEmail, iPQc0ui3K9.targetAdminPass, iPQc0ui3K9.targetImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+                    mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.TargetExchange, iPQc0ui3K9.TargetExchangeAdmin, iPQc0ui3K9.TargetExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
 
-                    connected = mbxMigOperations.TryConnectOutlookWebSession(false);
+                    connected = mbxMigOperations.CheckExchangeConnectivity(false);
                     if (connected == false)
                         SetMouseEnterTxtToolTip(StringTable.Get(24278), i98cemavae, saucvoOZxT);
                 }
-                else if (mbxMigOperations.LastError != string.Empty)
-                    SetMouseEnterTxtToolTip(StringTable.Get(4018) + mbxMigOperations.LastError, i98cemavae, saucvoOZxT);
+                else if (mbxMigOperations.GetError() != string.Empty)
+                    SetMouseEnterTxtToolTip(StringTable.Get(4018) + mbxMigOperations.GetError(), i98cemavae, saucvoOZxT);
                 else
                     SetMouseEnterTxtToolTip(StringTable.Get(24150), i98cemavae, saucvoOZxT);
             }
             else if (account == (int)AdminAccount.Target)
             {
-                sourceAdmin = iPQc0ui3K9.sourceAdminEmail;
+                sourceAdmin = iPQc0ui3K9.SourceExchange;
 
-                prefixIndex = iPQc0ui3K9.sourceAdminEmail.ToLower().IndexOf(StringTable.Get(24402));
+                prefixIndex = iPQc0ui3K9.SourceExchange.ToLower().IndexOf(StringTable.Get(24402));
                 if (prefixIndex != -1)
-                    sourceAdmin = iPQc0ui3K9.sourceAdminEmail.Substring(prefixIndex + 8, iPQc0ui3K9.sourceAdminEmail.Length - (prefixIndex + 8));
+                    sourceAdmin = iPQc0ui3K9.SourceExchange.Substring(prefixIndex + 8, iPQc0ui3K9.SourceExchange.Length - (prefixIndex + 8));
                 else
                 {
-                    prefixIndex = iPQc0ui3K9.sourceAdminEmail.ToLower().IndexOf(StringTable.Get(24422));
+                    prefixIndex = iPQc0ui3K9.SourceExchange.ToLower().IndexOf(StringTable.Get(24422));
                     if (prefixIndex != -1)
-                        sourceAdmin = iPQc0ui3K9.sourceAdminEmail.Substring(prefixIndex + 7, iPQc0ui3K9.sourceAdminEmail.Length - (prefixIndex + 7));
+                        sourceAdmin = iPQc0ui3K9.SourceExchange.Substring(prefixIndex + 7, iPQc0ui3K9.SourceExchange.Length - (prefixIndex + 7));
                 }
 
                 mbxMigOperations.Dispose();
 
-                mbxMigOperations = new MbxMigOperations(sourceAdmin, iPQc0ui3K9.sourceAdminPass, iPQc0ui3K9.sourceImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+                mbxMigOperations = new MbxMigOperations(sourceAdmin, iPQc0ui3K9.SourceExchangeAdmin, iPQc0ui3K9.SourceExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
 
                 if (savePassword)
-                    connected = mbxMigOperations.TryConnectOffice365Session();
+                    connected = mbxMigOperations.CheckO365Connectivity();
                 else
-                    connected = mbxMigOperations.TryConnectOutlookWebSession(true);
+                    connected = mbxMigOperations.CheckExchangeConnectivity(true);
 
                 if (connected == false)
                     SetMouseEnterTxtToolTip(StringTable.Get(24440), i98cemavae, saucvoOZxT);
@@ -88,10 +88,10 @@ namespace MbxMigConf
             int mrsProxyResult;
             int lastSlash;
 
-            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.targetAdminEmail, iPQc0ui3K9.targetAdminPass, iPQc0ui3K9.targetImpersonationAccount, iPQc0ui3K9.externalAccessDomain, iPQc0ui3K9.mrsProxySourceOrganization);
+            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.TargetExchange, iPQc0ui3K9.TargetExchangeAdmin, iPQc0ui3K9.TargetExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
             Wait(1500);
 
-            bool exchangePreReqOk = mbxMigOperations.CheckExchangePreReqConn();
+            bool exchangePreReqOk = mbxMigOperations.CheckSourceExchangePreReqMRSProxy();
             SetPictureBoxVisible(vaHcQKPA4j, true);
             if (exchangePreReqOk)
             {
@@ -120,13 +120,13 @@ namespace MbxMigConf
                 SetMouseEnterTxtToolTip(StringTable.Get(24560), i98cemavae, saucvoOZxT);
             }
 
-            ewsUrl = mbxMigOperations.GetAutodiscoverUrl(iPQc0ui3K9.targetMailbox, "");
+            ewsUrl = mbxMigOperations.GetEWS(iPQc0ui3K9.TargetServerType, "");
             mbxMigOperations.Dispose();
 
             mbxMigOperations = new MbxMigOperations(iPQc0ui3K9);
             Wait(1500);
 
-            bool permissionsPreReqOk = mbxMigOperations.CheckExchangePreReqPermissions();
+            bool permissionsPreReqOk = mbxMigOperations.CheckSourceExchangePreReqRepService();
             SetPictureBoxVisible(msJcHrKjd4, true);
             if (permissionsPreReqOk)
                 SetPictureBoxImage(msJcHrKjd4, Properties.Resources.GreenTick);
@@ -150,7 +150,7 @@ namespace MbxMigConf
             }
             catch (Exception)
             {
-                ewsUrl = StringTable.Get(25116) + iPQc0ui3K9.targetAdminEmail;
+                ewsUrl = StringTable.Get(25116) + iPQc0ui3K9.TargetExchange;
             }
 
             request = (HttpWebRequest)WebRequest.Create(ewsUrl);
@@ -166,7 +166,7 @@ namespace MbxMigConf
             }
             catch (WebException ex)
             {
-                MbxMigLib.Logger.Error(ex);
+                System.Diagnostics.Trace.TraceError(MbxMigOperations.FormatExceptionDetails(ex));
                 errorMessage = ex.Message;
                 if (ex.Response != null)
                 {
@@ -190,7 +190,7 @@ namespace MbxMigConf
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void MouseEnterTxt(TextBox key) { if (key.InvokeRequired) { MouseEnterTxtCallback d = new MouseEnterTxtCallback(MouseEnterTxt); this.Invoke(d, new object[] { key }); } else { key.Focus(); } }
+        private void FocusControl(TextBox key) { if (key.InvokeRequired) { MouseEnterTxtCallback d = new MouseEnterTxtCallback(FocusControl); this.Invoke(d, new object[] { key }); } else { key.Focus(); } }
         private delegate void MouseEnterTxtCallback(TextBox key);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

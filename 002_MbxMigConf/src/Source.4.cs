@@ -23,11 +23,11 @@ namespace MbxMigConf
 				FocusControl(txtServer);
 				if (side == 1 && chkAltLogin.Checked)
 				{
-					ShowMessage(DecodeString(25176), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(DecodeString(25176), messageIcon, lblMessage);
 				}
 				else
 				{
-					ShowMessage(string.Format(DecodeString(25298), side == 0 ? DecodeString(25418) : DecodeString(25346)), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(string.Format(DecodeString(25298), side == 0 ? DecodeString(25418) : DecodeString(25346)), messageIcon, lblMessage);
 				}
 
 				return false;
@@ -40,11 +40,11 @@ namespace MbxMigConf
 				FocusControl(txtUserName);
 				if (side == 1 && chkAltLogin.Checked)
 				{
-					ShowMessage(DecodeString(25516), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(DecodeString(25516), messageIcon, lblMessage);
 				}
 				else
 				{
-					ShowMessage(string.Format(DecodeString(25666), side == 0 ? DecodeString(25800) : DecodeString(25774)), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(string.Format(DecodeString(25666), side == 0 ? DecodeString(25800) : DecodeString(25774)), messageIcon, lblMessage);
 				}
 
 				return false;
@@ -55,11 +55,11 @@ namespace MbxMigConf
 				FocusControl(txtPassword);
 				if (side == 1 && chkAltLogin.Checked)
 				{
-					ShowMessage(DecodeString(25864), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(DecodeString(25864), messageIcon, lblMessage);
 				}
 				else
 				{
-					ShowMessage(string.Format(DecodeString(26030), side == 0 ? DecodeString(25800) : DecodeString(25774)), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(string.Format(DecodeString(26030), side == 0 ? DecodeString(25800) : DecodeString(25774)), messageIcon, lblMessage);
 				}
 
 				return false;
@@ -70,7 +70,7 @@ namespace MbxMigConf
 				if (txtAdditionalInfo.Text == "")
 				{
 					FocusControl(txtAdditionalInfo);
-					ShowMessage(DecodeString(26116), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(DecodeString(26116), messageIcon, lblMessage);
 					return false;
 				}
 
@@ -86,14 +86,14 @@ namespace MbxMigConf
 				if (txtTargetUserName.Text == "" || !txtTargetUserName.Text.Contains(DecodeString(25504)))
 				{
 					FocusControl(txtTargetUserName);
-					ShowMessage(DecodeString(26256), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(DecodeString(26256), messageIcon, lblMessage);
 					return false;
 				}
 
 				if (txtTargetPassword.Text == "")
 				{
 					FocusControl(txtTargetPassword);
-					ShowMessage(DecodeString(26428), messageIcon, lblMessage);
+					SetMouseEnterTxtToolTip(DecodeString(26428), messageIcon, lblMessage);
 					return false;
 				}
 			}
@@ -110,7 +110,7 @@ namespace MbxMigConf
 			// started.
 			if (cmbOtherServerType.SelectedIndex == cmbServerType.SelectedIndex && cmbServerType.SelectedIndex == 1)
 			{
-				ShowMessage(DecodeString(26578), messageIcon, lblMessage);
+				SetMouseEnterTxtToolTip(DecodeString(26578), messageIcon, lblMessage);
 				return;
 			}
 
@@ -162,7 +162,7 @@ namespace MbxMigConf
 				// Measures with the same font and size that the draw handler uses, so the box fits
 				// the drawn text. The extra 2 by 7 pixels leave room for the 5,2 drawing offset
 				// and the border.
-				Size size = TextRenderer.MeasureText(graphics, text, new Font(DecodeString(20252), 9f), Size.Empty, tooltipFormatFlags) + new Size(2, 7);
+				Size size = TextRenderer.MeasureText(graphics, text, new Font(DecodeString(20252), 9f), Size.Empty, textFormatFlags) + new Size(2, 7);
 				e.ToolTipSize = size;
 			}
 			finally

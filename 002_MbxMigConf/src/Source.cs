@@ -95,12 +95,12 @@ namespace MbxMigConf
 
             // LinkArea(0, 7) underlines only the first seven characters of the looked-up text, so
             // the text must be at least that long or setting the area may fail.
-            linkLabel2.Text = LookupText(23374);
+            linkLabel2.Text = DecodeString(23374);
             linkLabel2.Font = new Font("Microsoft Sans Serif", 7f);
             linkLabel2.Location = new Point(label20.Right + 335, label20.Top - 2);
             linkLabel2.Width = 300;
             linkLabel2.LinkArea = new LinkArea(0, 7);
-            linkLabel2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkLabel2_LinkClicked);
+            linkLabel2.LinkClicked += new LinkLabelLinkClickedEventHandler(this.btMoreDetails_Click);
             Controls.Add(linkLabel2);
 
             linkLabel3.Text = "Version 2.5.1 - Windows 10 Azure AD";
@@ -110,7 +110,7 @@ namespace MbxMigConf
             // The link covers the first 22 characters of the version text; shortening that text
             // below 22 characters would make this area run past its end.
             linkLabel3.LinkArea = new LinkArea(0, 22);
-            linkLabel3.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkLabel3_LinkClicked);
+            linkLabel3.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkLabel_LinkClicked);
             Controls.Add(linkLabel3);
 
             linkLabel1.Font = new Font("Microsoft Sans Serif", 7f);
@@ -222,11 +222,11 @@ namespace MbxMigConf
             link.Visible = visible;
         }
 
-        void ShowPicture(PictureBox pictureBox, bool visible)
+        void SetPictureBoxVisible(PictureBox pictureBox, bool visible)
         {
             if (pictureBox.InvokeRequired)
             {
-                Invoke(new Action<PictureBox, bool>(ShowPicture), new object[] { pictureBox, visible });
+                Invoke(new Action<PictureBox, bool>(SetPictureBoxVisible), new object[] { pictureBox, visible });
                 return;
             }
             pictureBox.Visible = visible;
@@ -236,21 +236,21 @@ namespace MbxMigConf
         /// The previous image is replaced but not disposed here; the caller keeps ownership of both
         /// images.
         /// </summary>
-        void SetPictureImage(PictureBox pictureBox, Image image)
+        void SetPictureBoxImage(PictureBox pictureBox, Image image)
         {
             if (pictureBox.InvokeRequired)
             {
-                Invoke(new Action<PictureBox, Image>(SetPictureImage), new object[] { pictureBox, image });
+                Invoke(new Action<PictureBox, Image>(SetPictureBoxImage), new object[] { pictureBox, image });
                 return;
             }
             pictureBox.Image = image;
         }
 
-        void ShowLabel(Label label, bool visible)
+        void SetLabelVisible(Label label, bool visible)
         {
             if (label.InvokeRequired)
             {
-                Invoke(new Action<Label, bool>(ShowLabel), new object[] { label, visible });
+                Invoke(new Action<Label, bool>(SetLabelVisible), new object[] { label, visible });
                 return;
             }
             label.Visible = visible;

@@ -20,27 +20,26 @@ namespace MbxMigConf
             {
                 // Only TargetType 1 selects the second entry; any other stored value falls back to
                 // index 0.
-                ruVY009o4X.SelectedIndex = hSt3LP5a0d.TargetType == 1 ? 1 : 0;
-                PotYdqWhUb.Checked = Convert.ToBoolean(hSt3LP5a0d.UseHostName);
-                eLFYMGcXZH.Text = hSt3LP5a0d.ListeningPort.ToString();
-                // Convert.ToInt32 parses the text just written from an integer, so it cannot fail
-                // here. A zero or negative stored port leaves N1d3g5SJca unchanged rather than
-                // clearing it.
-                if (Convert.ToInt32(eLFYMGcXZH.Text) > 0)
+                ruVY009o4X.SelectedIndex = hSt3LP5a0d.TargetServerType == 1 ? 1 : 0;
+                PotYdqWhUb.Checked = Convert.ToBoolean(hSt3LP5a0d.TargetMFA);
+                eLFYMGcXZH.Text = hSt3LP5a0d.TargetDC.ToString();
+                // A stored domain controller marks the target as configured; an empty one leaves
+                // N1d3g5SJca unchanged rather than clearing it.
+                if (eLFYMGcXZH.Text.Length > 0)
                 {
                     N1d3g5SJca = true;
                 }
-                JZhYAEoLmN.Text = hSt3LP5a0d.ListeningAddress.ToString();
-                VJRY2OoO7R.Text = hSt3LP5a0d.DnsListeningPort.ToString();
-                qqe3Ji2yYn.Text = hSt3LP5a0d.UserName;
-                PwhYSA72MB.Text = hSt3LP5a0d.UserDomain;
-                iw13BapGJH.Text = hSt3LP5a0d.ProxyServerName;
-                Qmi3Ptsais.Text = hSt3LP5a0d.DomainControllers;
-                GLJ3edOHB5.Text = hSt3LP5a0d.DnsNamespace;
-                TtbYrwiLx8.Text = hSt3LP5a0d.DhcpOption.ToString();
-                fiE3CGyFBm.Checked = Convert.ToBoolean(hSt3LP5a0d.UseDefaultGateway);
-                oXc3z59ejD.Text = hSt3LP5a0d.GatewayAddress.ToString();
-                UYa3uPO3Kk.Text = hSt3LP5a0d.GatewayPort.ToString();
+                JZhYAEoLmN.Text = hSt3LP5a0d.TargetDCadmin.ToString();
+                VJRY2OoO7R.Text = hSt3LP5a0d.TargetDCadminPwd.ToString();
+                qqe3Ji2yYn.Text = hSt3LP5a0d.TargetDomain;
+                PwhYSA72MB.Text = hSt3LP5a0d.TargetHostName;
+                iw13BapGJH.Text = hSt3LP5a0d.TargetSMTP;
+                Qmi3Ptsais.Text = hSt3LP5a0d.TargetADMTexe;
+                GLJ3edOHB5.Text = hSt3LP5a0d.TargetPES;
+                TtbYrwiLx8.Text = hSt3LP5a0d.TargetExchange.ToString();
+                fiE3CGyFBm.Checked = Convert.ToBoolean(hSt3LP5a0d.TargetCredentialsSame);
+                oXc3z59ejD.Text = hSt3LP5a0d.TargetExchangeAdmin.ToString();
+                UYa3uPO3Kk.Text = hSt3LP5a0d.TargetExchangeAdminPwd.ToString();
             }
             Size = new Size(507, 498);
         }
@@ -93,7 +92,7 @@ namespace MbxMigConf
             oXc3z59ejD.Enabled = !fiE3CGyFBm.Checked;
             StyleTextBox(UYa3uPO3Kk, false);
             UYa3uPO3Kk.Enabled = !fiE3CGyFBm.Checked;
-            Ruh346DIq9(PotYdqWhUb, true);
+            enableCheckBox(PotYdqWhUb, true);
         }
         private void ResetLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
@@ -198,21 +197,21 @@ namespace MbxMigConf
         private void CheckTargetConfiguration()
         {
             MbxMigOperations m_MbxMigOperations = new MbxMigOperations(hSt3LP5a0d);
-            // SAV3mJ30l8(1500) runs before the configuration query, so its effect is in place
-            // while IsTargetConfigured runs.
-            SAV3mJ30l8(1500);
-            bool isConfigured = m_MbxMigOperations.IsTargetConfigured();
-            cxx3AIlyig(D7dY5F25MA, true);
+            // Sleep(1500) runs before the configuration query, so its effect is in place
+            // while CheckTargetExchangePreReqRepService runs.
+            Sleep(1500);
+            bool isConfigured = m_MbxMigOperations.CheckTargetExchangePreReqRepService();
+            showPicture(D7dY5F25MA, true);
             if (!isConfigured)
             {
-                x6v3rBCEZ9(D7dY5F25MA, Properties.Resources.NotConfigured);
+                setPicture(D7dY5F25MA, Properties.Resources.NotConfigured);
                 ShowErrorToolTip("Target is not configured", aGyY3DZ82b, Qht3WY7wCk);
             }
             else
             {
-                x6v3rBCEZ9(D7dY5F25MA, Properties.Resources.Configured);
+                setPicture(D7dY5F25MA, Properties.Resources.Configured);
             }
-            // Dispose is not in a finally block, so an exception from IsTargetConfigured skips it.
+            // Dispose is not in a finally block, so an exception from CheckTargetExchangePreReqRepService skips it.
             m_MbxMigOperations.Dispose();
         }
         private void ShowErrorToolTip(string msg, ToolTip t, Control c)

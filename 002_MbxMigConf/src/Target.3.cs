@@ -28,45 +28,45 @@ namespace MbxMigConf
                 lmKey = Microsoft.Win32.Registry.LocalMachine;
                 // The key is opened writable and created if absent, so the later write finds it in
                 // place.
-                checkKey = lmKey.OpenSubKey(@"Software\MigAft2.0\Target_X", true);
+                checkKey = lmKey.OpenSubKey(APPREG, true);
                 if (checkKey == null)
-                    checkKey = lmKey.CreateSubKey(@"Software\MigAft2.0\Target_X");
+                    checkKey = lmKey.CreateSubKey(APPREG);
                 checkKey.Close();
                 lmKey.Close();
 
-                hSt3LP5a0d.Mode = mode;
+                hSt3LP5a0d.TargetServerType = mode;
                 // Mode 0 always stores a non-secure connection flag, whatever the checkbox shows.
-                hSt3LP5a0d.UseSecureConnection = mode == 0 ? 0 : (PotYdqWhUb.Checked ? 1 : 0);
-                hSt3LP5a0d.Server = eLFYMGcXZH.Text;
-                hSt3LP5a0d.AdmUid = JZhYAEoLmN.Text;
-                hSt3LP5a0d.AdmPwd = VJRY2OoO7R.Text;
+                hSt3LP5a0d.TargetMFA = mode == 0 ? 0 : (PotYdqWhUb.Checked ? 1 : 0);
+                hSt3LP5a0d.TargetDC = eLFYMGcXZH.Text;
+                hSt3LP5a0d.TargetDCadmin = JZhYAEoLmN.Text;
+                hSt3LP5a0d.TargetDCadminPwd = VJRY2OoO7R.Text;
                 if (mode == 0)
                 {
-                    hSt3LP5a0d.DomainServer = PwhYSA72MB.Text;
-                    hSt3LP5a0d.DomainName = qqe3Ji2yYn.Text;
-                    hSt3LP5a0d.MailServer = TtbYrwiLx8.Text;
-                    hSt3LP5a0d.SameCredentials = fiE3CGyFBm.Checked ? 1 : 0;
+                    hSt3LP5a0d.TargetHostName = PwhYSA72MB.Text;
+                    hSt3LP5a0d.TargetDomain = qqe3Ji2yYn.Text;
+                    hSt3LP5a0d.TargetExchange = TtbYrwiLx8.Text;
+                    hSt3LP5a0d.TargetCredentialsSame = fiE3CGyFBm.Checked ? 1 : 0;
                     // With the same-credentials box checked, the separate mail account fields are
                     // ignored.
                     if (fiE3CGyFBm.Checked)
                     {
-                        hSt3LP5a0d.MailUid = JZhYAEoLmN.Text;
-                        hSt3LP5a0d.MailPwd = VJRY2OoO7R.Text;
+                        hSt3LP5a0d.TargetExchangeAdmin = JZhYAEoLmN.Text;
+                        hSt3LP5a0d.TargetExchangeAdminPwd = VJRY2OoO7R.Text;
                     }
                     else
                     {
-                        hSt3LP5a0d.MailUid = oXc3z59ejD.Text;
-                        hSt3LP5a0d.MailPwd = UYa3uPO3Kk.Text;
+                        hSt3LP5a0d.TargetExchangeAdmin = oXc3z59ejD.Text;
+                        hSt3LP5a0d.TargetExchangeAdminPwd = UYa3uPO3Kk.Text;
                     }
                 }
                 else if (mode == 1)
                 {
                     // Mode 1 uses the target server as the mail server and always reuses the
                     // administrator account for mail.
-                    hSt3LP5a0d.MailServer = eLFYMGcXZH.Text;
-                    hSt3LP5a0d.SameCredentials = 1;
-                    hSt3LP5a0d.MailUid = JZhYAEoLmN.Text;
-                    hSt3LP5a0d.MailPwd = VJRY2OoO7R.Text;
+                    hSt3LP5a0d.TargetExchange = eLFYMGcXZH.Text;
+                    hSt3LP5a0d.TargetCredentialsSame = 1;
+                    hSt3LP5a0d.TargetExchangeAdmin = JZhYAEoLmN.Text;
+                    hSt3LP5a0d.TargetExchangeAdminPwd = VJRY2OoO7R.Text;
                 }
 
                 if (mode == 0)
@@ -83,68 +83,68 @@ namespace MbxMigConf
                         if (ops.GetTargetDomain(ref srcServerName, ref srcDomain))
                         {
                             PwhYSA72MB.Text = srcServerName;
-                            hSt3LP5a0d.DomainServer = srcServerName;
+                            hSt3LP5a0d.TargetHostName = srcServerName;
                             qqe3Ji2yYn.Text = srcDomain;
-                            hSt3LP5a0d.DomainName = srcDomain;
+                            hSt3LP5a0d.TargetDomain = srcDomain;
                         }
                         ops.Dispose();
                         // A blank domain server is an error only when the stored server type is 1;
                         // the domain name is required for any type.
-                        if (PwhYSA72MB.Text == "" && hSt3LP5a0d.ServerType == 1)
+                        if (PwhYSA72MB.Text == "" && hSt3LP5a0d.TargetServerType == 1)
                         {
-                            fBo3S4oFad(PwhYSA72MB);
-                            s3b3dqHP0o(Msg.TargetSrvNameNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                            FocusTextBox(PwhYSA72MB);
+                            ShowErrorToolTip(Msg.TargetSrvNameNotFilled, aGyY3DZ82b, Qht3WY7wCk);
                             return false;
                         }
                         if (qqe3Ji2yYn.Text == "")
                         {
-                            fBo3S4oFad(qqe3Ji2yYn);
-                            s3b3dqHP0o(Msg.TargetDomainNameNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                            FocusTextBox(qqe3Ji2yYn);
+                            ShowErrorToolTip(Msg.TargetDomainNameNotFilled, aGyY3DZ82b, Qht3WY7wCk);
                             return false;
                         }
                     }
 
-                    hSt3LP5a0d.ProxyServer = Qmi3Ptsais.Text;
-                    hSt3LP5a0d.ProxyPort = GLJ3edOHB5.Text;
-                    hSt3LP5a0d.Description = iw13BapGJH.Text;
+                    hSt3LP5a0d.TargetADMTexe = Qmi3Ptsais.Text;
+                    hSt3LP5a0d.TargetPES = GLJ3edOHB5.Text;
+                    hSt3LP5a0d.TargetSMTP = iw13BapGJH.Text;
                     if (Qmi3Ptsais.Text != "" && GLJ3edOHB5.Text == "")
                     {
                         // A proxy server without a port, or a port without a server, is rejected;
                         // both empty is allowed.
-                        fBo3S4oFad(GLJ3edOHB5);
-                        s3b3dqHP0o(Msg.TargetProxyPortNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                        FocusTextBox(GLJ3edOHB5);
+                        ShowErrorToolTip(Msg.TargetProxyPortNotFilled, aGyY3DZ82b, Qht3WY7wCk);
                         return false;
                     }
                     if (Qmi3Ptsais.Text == "" && GLJ3edOHB5.Text != "")
                     {
-                        fBo3S4oFad(Qmi3Ptsais);
-                        s3b3dqHP0o(Msg.TargetProxyServerNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                        FocusTextBox(Qmi3Ptsais);
+                        ShowErrorToolTip(Msg.TargetProxyServerNotFilled, aGyY3DZ82b, Qht3WY7wCk);
                         return false;
                     }
                 }
 
                 //Save the target_X details to registry
                 rootKey = Microsoft.Win32.Registry.LocalMachine;
-                mbxMigTgtKey = rootKey.OpenSubKey(@"Software\MigAft2.0\Target_X", true);
+                mbxMigTgtKey = rootKey.OpenSubKey(APPREG, true);
                 if (mbxMigTgtKey == null)
-                    mbxMigTgtKey = rootKey.CreateSubKey(@"Software\MigAft2.0\Target_X");
-                mbxMigTgtKey.SetValue("Mode", hSt3LP5a0d.Mode);
-                mbxMigTgtKey.SetValue("Secure", hSt3LP5a0d.UseSecureConnection);
-                mbxMigTgtKey.SetValue("Server", hSt3LP5a0d.Server.ToString());
-                mbxMigTgtKey.SetValue("AdmUid", hSt3LP5a0d.AdmUid.ToString());
+                    mbxMigTgtKey = rootKey.CreateSubKey(APPREG);
+                mbxMigTgtKey.SetValue("TargetServerType", hSt3LP5a0d.TargetServerType);
+                mbxMigTgtKey.SetValue("TargetMFA", hSt3LP5a0d.TargetMFA);
+                mbxMigTgtKey.SetValue("TargetDC", hSt3LP5a0d.TargetDC.ToString());
+                mbxMigTgtKey.SetValue("TargetDCadmin", hSt3LP5a0d.TargetDCadmin.ToString());
                 // Each password is encrypted with its own user id as the second argument, so
                 // changing the uid without resaving the password leaves the stored value tied to
                 // the old uid.
-                mbxMigTgtKey.SetValue("AdmPwd", MbxMigLib.Utils.Encrypt(hSt3LP5a0d.AdmPwd.ToString(), hSt3LP5a0d.AdmUid));
-                mbxMigTgtKey.SetValue("AdmName", hSt3LP5a0d.DomainServer.ToString());
-                mbxMigTgtKey.SetValue("AdmDomain", hSt3LP5a0d.DomainName.ToString());
-                mbxMigTgtKey.SetValue("ProxyServer", hSt3LP5a0d.ProxyServer.ToString());
-                mbxMigTgtKey.SetValue("ProxyPort", hSt3LP5a0d.ProxyPort.ToString());
-                mbxMigTgtKey.SetValue("Description", hSt3LP5a0d.Description.ToString());
-                mbxMigTgtKey.SetValue("MailServer", hSt3LP5a0d.MailServer.ToString());
-                mbxMigTgtKey.SetValue("SameCredentials", hSt3LP5a0d.SameCredentials);
-                mbxMigTgtKey.SetValue("MailUid", hSt3LP5a0d.MailUid.ToString());
-                mbxMigTgtKey.SetValue("MailPwd", MbxMigLib.Utils.Encrypt(hSt3LP5a0d.MailPwd.ToString(), hSt3LP5a0d.MailUid));
+                mbxMigTgtKey.SetValue("TargetDCadminPwd", CryptoHelper.Encrypt(hSt3LP5a0d.TargetDCadminPwd.ToString(), hSt3LP5a0d.TargetDCadmin));
+                mbxMigTgtKey.SetValue("TargetHostName", hSt3LP5a0d.TargetHostName.ToString());
+                mbxMigTgtKey.SetValue("TargetDomain", hSt3LP5a0d.TargetDomain.ToString());
+                mbxMigTgtKey.SetValue("TargetADMTexe", hSt3LP5a0d.TargetADMTexe.ToString());
+                mbxMigTgtKey.SetValue("TargetPES", hSt3LP5a0d.TargetPES.ToString());
+                mbxMigTgtKey.SetValue("TargetSMTP", hSt3LP5a0d.TargetSMTP.ToString());
+                mbxMigTgtKey.SetValue("TargetExchange", hSt3LP5a0d.TargetExchange.ToString());
+                mbxMigTgtKey.SetValue("TargetCredentialsSame", hSt3LP5a0d.TargetCredentialsSame);
+                mbxMigTgtKey.SetValue("TargetExchangeAdmin", hSt3LP5a0d.TargetExchangeAdmin.ToString());
+                mbxMigTgtKey.SetValue("TargetExchangeAdminPwd", CryptoHelper.Encrypt(hSt3LP5a0d.TargetExchangeAdminPwd.ToString(), hSt3LP5a0d.TargetExchangeAdmin));
                 mbxMigTgtKey.Close();
                 rootKey.Close();
                 // Success is set before the connection test, so a failed test still returns true;
@@ -153,18 +153,18 @@ namespace MbxMigConf
 
                 if (VerifyConnection(mode, PotYdqWhUb.Checked))
                 {
-                    SRs3T9SJqd(Msg.TargetConnectionSucceeded, aGyY3DZ82b, Qht3WY7wCk);
+                    ShowInfoToolTip(Msg.TargetConnectionSucceeded, aGyY3DZ82b, Qht3WY7wCk);
                     if (!NVG3xHhnSe.Visible)
                     {
-                        KsL3cIxFHP();
-                        NAB3jUY2l2(NVG3xHhnSe, true);
+                        LockControls();
+                        showLL(NVG3xHhnSe, true);
                     }
                 }
             }
             catch (System.Exception)
             {
                 ret = false;
-                s3b3dqHP0o(Msg.TargetValueNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                ShowErrorToolTip(Msg.TargetValueNotFilled, aGyY3DZ82b, Qht3WY7wCk);
             }
             return ret;
         }
@@ -180,67 +180,67 @@ namespace MbxMigConf
         private void ApplyTargetSettings(int mode)
         {
             // Each step runs only if the one before it succeeded.
-            if (!F8r355GYIf(mode))
+            if (!_IsValid(mode))
                 return;
             if (!SaveTargetSettings(mode))
                 return;
             if (mode == 0)
-                IWt36waMVR();
+                CheckTargetConfiguration();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool VerifyConnection(int mode, bool useSecureLdap)
         {
-            MbxMigLib.MbxMigOperations ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d.Server, hSt3LP5a0d.AdmUid, hSt3LP5a0d.AdmPwd, hSt3LP5a0d.SearchBase, hSt3LP5a0d.LdapPath);
+            MbxMigLib.MbxMigOperations ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d.TargetDC, hSt3LP5a0d.TargetDCadmin, hSt3LP5a0d.TargetDCadminPwd, hSt3LP5a0d.LogType, hSt3LP5a0d.LogPath);
             bool result = false;
             if (mode == 0)
             {
                 // In mode 0 the directory connection is checked first with the administrator
                 // account; the mail check runs only if that succeeds.
-                result = ops.CheckConnection();
+                result = ops.CheckDCconnectivity();
                 if (result)
                 {
                     ops.Dispose();
-                    ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d.MailServer, hSt3LP5a0d.MailUid, hSt3LP5a0d.MailPwd, hSt3LP5a0d.SearchBase, hSt3LP5a0d.LdapPath);
-                    result = ops.UseSecureConnection(false);
+                    ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d.TargetExchange, hSt3LP5a0d.TargetExchangeAdmin, hSt3LP5a0d.TargetExchangeAdminPwd, hSt3LP5a0d.LogType, hSt3LP5a0d.LogPath);
+                    result = ops.CheckExchangeConnectivity(false);
                     if (!result)
-                        s3b3dqHP0o(Msg.MailConnectionFailed, aGyY3DZ82b, Qht3WY7wCk);
+                        ShowErrorToolTip(Msg.MailConnectionFailed, aGyY3DZ82b, Qht3WY7wCk);
                 }
-                else if (ops.ErrorMessage != string.Empty)
+                else if (ops.GetError() != string.Empty)
                 {
                     // The library's own error text is shown when it gave one, otherwise a generic
                     // failure message.
-                    s3b3dqHP0o(Msg.ConnectionFailedReason + ops.ErrorMessage, aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip(Msg.ConnectionFailedReason + ops.GetError(), aGyY3DZ82b, Qht3WY7wCk);
                 }
                 else
                 {
-                    s3b3dqHP0o(Msg.ConnectionFailed, aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip(Msg.ConnectionFailed, aGyY3DZ82b, Qht3WY7wCk);
                 }
             }
             else if (mode == 1)
             {
-                string srv = hSt3LP5a0d.Server;
-                int index = hSt3LP5a0d.Server.ToLower().IndexOf("https://");
+                string srv = hSt3LP5a0d.TargetDC;
+                int index = hSt3LP5a0d.TargetDC.ToLower().IndexOf("https://");
                 if (index != -1)
                 {
-                    srv = hSt3LP5a0d.Server.Substring(index + 8, hSt3LP5a0d.Server.Length - (index + 8));
+                    srv = hSt3LP5a0d.TargetDC.Substring(index + 8, hSt3LP5a0d.TargetDC.Length - (index + 8));
                 }
                 else
                 {
-                    index = hSt3LP5a0d.Server.ToLower().IndexOf("http://");
+                    index = hSt3LP5a0d.TargetDC.ToLower().IndexOf("http://");
                     if (index != -1)
-                        srv = hSt3LP5a0d.Server.Substring(index + 7, hSt3LP5a0d.Server.Length - (index + 7));
+                        srv = hSt3LP5a0d.TargetDC.Substring(index + 7, hSt3LP5a0d.TargetDC.Length - (index + 7));
                 }
                 ops.Dispose();
-                ops = new MbxMigLib.MbxMigOperations(srv, hSt3LP5a0d.AdmUid, hSt3LP5a0d.AdmPwd, hSt3LP5a0d.SearchBase, hSt3LP5a0d.LdapPath);
-                // With the secure option on, the result read from ops.ldapChk is used instead of a
-                // new connection attempt.
+                ops = new MbxMigLib.MbxMigOperations(srv, hSt3LP5a0d.TargetDCadmin, hSt3LP5a0d.TargetDCadminPwd, hSt3LP5a0d.LogType, hSt3LP5a0d.LogPath);
+                // With the secure option on, the cloud check through the MFA session
+                // (CheckO365Connectivity) is used instead of the plain remote session.
                 if (useSecureLdap)
-                    result = ops.ldapChk;
+                    result = ops.CheckO365Connectivity();
                 else
-                    result = ops.UseSecureConnection(true);
+                    result = ops.CheckExchangeConnectivity(true);
                 if (!result)
-                    s3b3dqHP0o(Msg.ldapfail, aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip(Msg.ldapfail, aGyY3DZ82b, Qht3WY7wCk);
             }
             ops.Dispose();
             return result;
@@ -253,9 +253,9 @@ namespace MbxMigConf
             state.bh = this;
             // Choosing type 1 again when it is already the stored type only shows help and starts
             // no new check.
-            if (hSt3LP5a0d.ServerType == ruVY009o4X.SelectedIndex && ruVY009o4X.SelectedIndex == 1)
+            if (hSt3LP5a0d.TargetServerType == ruVY009o4X.SelectedIndex && ruVY009o4X.SelectedIndex == 1)
             {
-                s3b3dqHP0o(Msg.ToolTipHelp11, aGyY3DZ82b, Qht3WY7wCk);
+                ShowErrorToolTip(Msg.ToolTipHelp11, aGyY3DZ82b, Qht3WY7wCk);
                 return;
             }
             D7dY5F25MA.Visible = false;

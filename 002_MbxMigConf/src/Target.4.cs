@@ -24,7 +24,7 @@ namespace MbxMigConf
             }
             // A non-null task still running returns early, leaving the hint and the control hidden
             // by the final step untouched until a later tick sees it finished.
-            if (E3YnxZ3aH8ebmReGr6I(syO3hWNfxm))
+            if (IsThreadAlive(syO3hWNfxm))
             {
                 return;
             }
@@ -37,16 +37,16 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ToolTip_Popup(object sender, PopupEventArgs e)
         {
-            string text = (string)HGYUB8Lyo4UgPbW9VO9(sender as ToolTip, eZjvLf3olhJ32WZKj3X(e));
-            Graphics graphics = (Graphics)NqxIOt3piyWPKvY1Fcm(eZjvLf3olhJ32WZKj3X(e));
+            string text = (string)GetToolTipText(sender as ToolTip, eZjvLf3olhJ32WZKj3X(e));
+            Graphics graphics = (Graphics)CreateControlGraphics(eZjvLf3olhJ32WZKj3X(e));
             // The graphics object is disposed in finally so it is released even if measuring or
             // resizing throws.
             try
             {
                 // The measured text size is padded by 2 horizontally and 7 vertically so the drawn
                 // text, offset by 5 and 2 in the draw handler, does not clip.
-                Size size = P23pbj3b6tCxUSb0GoA(kuLITs3XCljVSyD6vI5(graphics, text, new Font((string)YQtWg0nuse87qjoaACm(20252), 9f), Size.Empty, JwK3VWXpEF), new Size(2, 7));
-                yPIpQt3ly4Dd5v6KFFI(e, size);
+                Size size = AddSizes(MeasureText(graphics, text, new Font((string)YQtWg0nuse87qjoaACm(20252), 9f), Size.Empty, TextFormatFlags), new Size(2, 7));
+                SetToolTipSize(e, size);
             }
             finally
             {
@@ -60,11 +60,11 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ToolTip_Draw(object sender, DrawToolTipEventArgs e)
         {
-            rNN3xG3hnCpJZDL9Fvi(e);
-            zQcgvw3FPZbkIr8o07l(e);
+            DrawToolTipBackground(e);
+            DrawToolTipBorder(e);
             // The same font as in the popup handler must be used here, or the measured size and
             // the drawn text will disagree.
-            oNsp0jI7kc4fZfBkHZb(XDRAMC3yBaqR2V0culN(e), uhj9JA3qd7EF7kUJHPS(e), new Font((string)YQtWg0nuse87qjoaACm(20252), 9f), LZuWyT3ZIeqeekqYhyu(PmWU8X3tbXkCRCpox1p(c7kiTX3rsUWijaGZhdA(e)), YSOcYBL0XuUqjSkYk3R()) ? j9nwoY3zJUut8fMaAi2() : wUHweC3u5xdVEvl3ghR(), new PointF(5f, 2f));
+            DrawString(GetToolTipGraphics(e), GetToolTipText(e), new Font((string)YQtWg0nuse87qjoaACm(20252), 9f), ColorsEqual(GetForeColor(GetToolTipAssociatedControl(e)), GetWhite()) ? GetSnowBrush() : GetWhiteBrush(), new PointF(5f, 2f));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -74,14 +74,14 @@ namespace MbxMigConf
             // An empty path falls back to a fixed start folder; otherwise the dialog opens in the
             // folder of the current file. A non-empty value that is not a valid path makes the
             // FileInfo constructor throw.
-            MtqXhsIRvpOFaR8UNkH(dialog, A8aOx1Li1ESDSTet2Lr(UqmwsGLN26ji4tAKORP(Qmi3Ptsais), "") ? YQtWg0nuse87qjoaACm(29920) : IrXXKYIksCObxHUyP3b(IWoQOYI9lcAP3wwq7HB(new FileInfo((string)UqmwsGLN26ji4tAKORP(Qmi3Ptsais)))));
-            jdTnPlIAgncKFhgRA5b(dialog, YQtWg0nuse87qjoaACm(29944));
+            SetInitialDirectory(dialog, StringEquals(UqmwsGLN26ji4tAKORP(Qmi3Ptsais), "") ? YQtWg0nuse87qjoaACm(29920) : GetFullName(GetFileDirectory(new FileInfo((string)UqmwsGLN26ji4tAKORP(Qmi3Ptsais)))));
+            SetFilter(dialog, YQtWg0nuse87qjoaACm(29944));
             // Cancelling leaves the existing path unchanged.
-            if (F5mIp8IKvYHesvg4Rsh(dialog) != DialogResult.OK)
+            if (ShowCommonDialog(dialog) != DialogResult.OK)
             {
                 return;
             }
-            TW7sBZnz6oZrhiEAlN6(Qmi3Ptsais, QM69oKI8HMJ4wZnxDlB(dialog).ToString());
+            TW7sBZnz6oZrhiEAlN6(Qmi3Ptsais, GetFileName(dialog).ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -113,7 +113,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ModeComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            TW7sBZnz6oZrhiEAlN6(pFqYqi6opR, OdVvuTI6XP1Y2U4EeZ2(ruVY009o4X).ToString());
+            TW7sBZnz6oZrhiEAlN6(pFqYqi6opR, GetSelectedItem(ruVY009o4X).ToString());
             // Index 0 shows the full field set and the tall layout; index 1 hides those fields and
             // shrinks the form. Any other index changes nothing except the text set above.
             if (UymJkELaJI7sLrpU3LT(ruVY009o4X) == 0)
@@ -221,7 +221,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HelpLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            oVWX33ISEqqK3lgmeR8(YQtWg0nuse87qjoaACm(26946));
+            StartProcess(YQtWg0nuse87qjoaACm(26946));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -237,7 +237,7 @@ namespace MbxMigConf
                 }
             }
             // The base Dispose runs in both paths so the form's own resources are always released.
-            kNMpM5IBy0qikMiaaPe(this, disposing);
+            base.Dispose(disposing);
         }
     }
 }

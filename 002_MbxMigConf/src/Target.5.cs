@@ -46,19 +46,19 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetVisible(object control, bool visible)
+        internal static void sDbvBKnZbnj3xrOC1wD(object control, bool visible)
         {
             ((Control)control).Visible = visible;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int id)
+        internal static object YQtWg0nuse87qjoaACm(int id)
         {
             return LlPTYryf8B2DhuRPoZ.RPYgfl2FdYcpd0paqQ.xSr0Y51Lom(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetText(object control, object text)
+        internal static void TW7sBZnz6oZrhiEAlN6(object control, object text)
         {
             ((Control)control).Text = (string)text;
         }
@@ -82,7 +82,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetLocation(object control, Point location)
+        internal static void Q3bPxuLRYwZS77hMYMn(object control, Point location)
         {
             ((Control)control).Location = location;
         }
@@ -123,8 +123,9 @@ namespace MbxMigConf
         internal static bool GetInvokeRequired(object control)
         {
             // This is true when the caller is on a different thread from the one that created the
-            // control's handle. In that case, property setters such as SetText and SetVisible must
-            // be routed through InvokeOnControl instead of being called directly.
+            // control's handle. In that case, property setters such as TW7sBZnz6oZrhiEAlN6 (text)
+            // and sDbvBKnZbnj3xrOC1wD (visible) must be routed through InvokeOnControl instead of
+            // being called directly.
             return ((Control)control).InvokeRequired;
         }
 
@@ -207,7 +208,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetEnabled(object control, bool enabled)
+        internal static void d34xDgLHKlOWkElxgtY(object control, bool enabled)
         {
             ((Control)control).Enabled = enabled;
         }
@@ -219,7 +220,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetText(object control)
+        internal static object UqmwsGLN26ji4tAKORP(object control)
         {
             return ((Control)control).Text;
         }
@@ -340,7 +341,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetFormSize(object form, Size size)
+        internal static void LIVt9GLUnnaLNDJD7v2(object form, Size size)
         {
             ((Form)form).Size = size;
         }
@@ -358,7 +359,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetSelectedIndex(object listControl)
+        internal static int UymJkELaJI7sLrpU3LT(object listControl)
         {
             // SelectedIndex is -1 when nothing is selected. Setting an index outside the list
             // range throws ArgumentOutOfRangeException.
@@ -366,7 +367,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool GetChecked(object checkBox)
+        internal static bool ePoGxVLoly9MGyjKcKY(object checkBox)
         {
             return ((CheckBox)checkBox).Checked;
         }
@@ -404,13 +405,13 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetFirstResource()
         {
-            return Resources.LimYaGHHaX();
+            return Resources.LimYaGHHaX;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetSecondResource()
         {
-            return Resources.RYJYlR1JOr();
+            return Resources.RYJYlR1JOr;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -651,7 +652,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object InvokeHelper(object first, object second)
         {
-            return Mdfczqq5oG(first, second);
+            return ((Control)first).Invoke((Delegate)second);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -79,7 +79,7 @@ namespace MbxMigConf
             MIGG.Width = 300;
             // Only the first 7 characters of MIGG's text act as the clickable link.
             MIGG.LinkArea = new LinkArea(0, 7);
-            MIGG.LinkClicked += new LinkLabelLinkClickedEventHandler(gotoMigratorWeb);
+            MIGG.LinkClicked += new LinkLabelLinkClickedEventHandler(HelpLink_LinkClicked);
             Controls.Add(MIGG);
             FEED.Font = new Font("", 7.0f);
             // FEED is placed just past roomMbExists's right edge, overlapping it by 1 px, at a

@@ -59,7 +59,7 @@ namespace MbxMigConf.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap AboutImage {
             get {
-                object obj = ResourceManager.GetObject("csyYoaweH4", resourceCulture);
+                object obj = ResourceManager.GetObject("csyYoaweH4", Culture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }

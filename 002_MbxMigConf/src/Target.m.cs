@@ -1,0 +1,33 @@
+namespace MbxMigConf
+{
+    public partial class Target
+    {
+        /// <summary>
+        /// The decompiler's closure class behind OnServerTypeSelected: the background job that
+        /// runs on syO3hWNfxm for the chosen server type. It runs the form's own chain,
+        /// ApplyTargetSettings - _IsValid, SaveTargetSettings (which writes the settings and
+        /// verifies the connection through VerifyConnection) and, for type 0,
+        /// CheckTargetConfiguration. Those methods show their results themselves through the
+        /// thread-safe helpers; the end of the thread is what WorkerTimer_Tick waits for. An
+        /// exception would end the whole program on this thread, so it ends the job and shows its
+        /// text instead.
+        /// </summary>
+        internal sealed class m
+        {
+            internal Target bh;
+            internal int serverType;
+
+            internal void bi()
+            {
+                try
+                {
+                    bh.ApplyTargetSettings(serverType);
+                }
+                catch (System.Exception e)
+                {
+                    bh.ShowErrorToolTip(e.Message, bh.aGyY3DZ82b, bh.Qht3WY7wCk);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Management.Automation;
+using System.Management.Automation.Runspaces;
+
+namespace MbxMigLib
+{
+    // Members the migration manager (Form1) calls that the library lacked.
+    public partial class MbxMigOperations
+    {
+        /// <summary>Stops a running migration batch on the target (on-premises endpoint).</summary>
+        public bool StopOnPremisesBatch(string szBatchName, string szDomainName, bool msOnline = false, bool mfaEnabled = false)
+        {
+            return StopMigrationBatch(szBatchName, szDomainName, msOnline, mfaEnabled);
+        }
+
+        /// <summary>Stops a running migration batch on the target (cloud endpoint).</summary>
+        public bool StopCloudBatch(string szBatchName, string szDomainName, bool msOnline = true, bool mfaEnabled = false)
+        {
+            return StopMigrationBatch(szBatchName, szDomainName, msOnline, mfaEnabled);
+        }
+
+        private bool StopMigrationBatch(string szBatchName, string szDomainName, bool msOnline, bool mfaEnabled)
+        {
+            bool success = false;
+            statusMessage = string.Empty;
+            WriteLog(szDomainName);
+
+            try
+            {
+                bool connected;
+
+                if (!mfaEnabled)
+                    connected = OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline);
+                else
+                    connected = OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues));
+
+                if (connected)
+                {
+                    Command psCommand = new Command("Stop-MigrationBatch");
+                    psCommand.Parameters.Add("Identity", szBatchName);
+                    psCommand.Parameters.Add("Confirm", false);
+
+                    ICollection<PSObject> psObject = RunCommand(psCommand);
+
+                    if (psObject == null)
+                        statusMessage = "The migration batch " + szBatchName + " could not be stopped: " + (string)GetErrorMessage(powerShellEngine);
+                    else
+                        success = true;
+                }
+                else
+                {
+                    statusMessage = (string)GetErrorMessage(powerShellEngine);
+                }
+            }
+            catch (Exception ex)
+            {
+                statusMessage = ex.Message;
+            }
+
+            return success;
+        }
+
+        /// <summary>
+        /// Checks that the target domain a user is moved to is set and is an accepted domain of
+        /// the target.
+        /// </summary>
+        public bool CheckIfTargetDomainValid(string szSAMaccount, string szDomainName, string szTargetDomain, string szDomainController, string szSourceDomain)
+        {
+            statusMessage = string.Empty;
+
+            if (string.IsNullOrEmpty(szTargetDomain))
+            {
+                statusMessage = "No target domain is set for the domain " + szDomainName + ".";
+                return false;
+            }
+
+            return AcceptedDomainExistsOnline(szTargetDomain, registryValues != null && registryValues.TargetMFA != 0);
+        }
+
+        /// <summary>
+        /// Returns the statistics of a mailbox's move request as text, or the error when they
+        /// cannot be read.
+        /// </summary>
+        public string GetMoveRequestStatistics(string szMailbox, string szDomainName, bool msOnline)
+        {
+            MoveStatusDetail moveStatusDetail = new MoveStatusDetail();
+
+            if (GetMoveMailboxStats((string)GetTargetExchange(registryValues), (string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), szMailbox, szDomainName, ref moveStatusDetail, msOnline, registryValues != null && registryValues.TargetMFA != 0))
+            {
+                return string.Format("{0}\nPercent complete: {1}\nMailbox size: {2}", moveStatusDetail.StatusDetail, moveStatusDetail.PercentComplete, moveStatusDetail.TotalMailboxSize);
+            }
+
+            return GetError();
+        }
+    }
+}
