@@ -145,7 +145,7 @@ namespace MbxMigConf
                     {
                         moved = mbxMigOperations.MoveMailboxEx(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
                             a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
-                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, true, Convert.ToBoolean(a1qX5elFMq.CheckLicenses));
+                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, true, a1qX5elFMq.SourceMFA != 0);
                     }
 
                     if (moved)
@@ -286,16 +286,16 @@ namespace MbxMigConf
 
 
 
-                // The source log passes the global update-addresses setting, while the cloud log
-                // below always passes false for it.
+                // Both run against the target's online service, with the target's MFA setting, as
+                // the service does for a moved mailbox.
                 if (acceptedDomain.UsageLocation != string.Empty)
-                    mbxMigOperations.SetUsageLocation(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.UsageLocation, true, Convert.ToBoolean(a1qX5elFMq.UpdateTargetAddresses));
+                    mbxMigOperations.SetUsageLocation(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.UsageLocation, true, a1qX5elFMq.TargetMFA != 0);
 
                 // Half a second separates the source log from the cloud log.
                 waitWithEvents(500);
 
                 if (acceptedDomain.DefaultUserLicense != string.Empty)
-                    mbxMigOperations.SetUserDefaultLicense(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.DefaultUserLicense, true, false);
+                    mbxMigOperations.SetUserDefaultLicense(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.DefaultUserLicense, true, a1qX5elFMq.TargetMFA != 0);
 
                 this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
 

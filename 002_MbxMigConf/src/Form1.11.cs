@@ -116,8 +116,8 @@ namespace MbxMigConf
             {
                 SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
 
-                // The stored profile JSON is loaded and only BatchType is changed before it is
-                // written back, so the other saved parameters are kept.
+                // The stored profile JSON is loaded and only the archive database is changed before
+                // it is written back, so the other saved parameters are kept.
                 BatchParameters pbp = JsonConvert.DeserializeObject<BatchParameters>(sqlite.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
                 BatchParameters p = new BatchParameters();
                 p = pbp;
@@ -126,11 +126,11 @@ namespace MbxMigConf
                 // other entry stores its Value.
                 if (esgMj0LXBC.SelectedIndex == 0)
                 {
-                    p.TargetDatabase = esgMj0LXBC.SelectedItem.ToString();
+                    p.ArchiveDatabase = esgMj0LXBC.SelectedItem.ToString();
                 }
                 else
                 {
-                    p.TargetDatabase = ((ComboBoxItem)esgMj0LXBC.SelectedItem).Value.ToString();
+                    p.ArchiveDatabase = ((ComboBoxItem)esgMj0LXBC.SelectedItem).Value.ToString();
                 }
 
                 sqlite.SetBatchMoveParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(p));
@@ -173,11 +173,11 @@ namespace MbxMigConf
             {
                 // The option flag applies only when the mode is nonzero; with mode 0 both flags
                 // are false.
-                performed = OptsM.CompleteBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ExtraOperationMode != 0, a1qX5elFMq.ExtraOperationMode != 0 && Convert.ToBoolean(a1qX5elFMq.ExtraOperationOption));
+                performed = OptsM.StartBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ExtraOperationMode != 0, a1qX5elFMq.ExtraOperationMode != 0 && Convert.ToBoolean(a1qX5elFMq.ExtraOperationOption));
             }
             else if (a1qX5elFMq.ExtraOperationType == 1)
             {
-                performed = OptsM.CompleteBatchEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.ExtraOperationAlternateOption));
+                performed = OptsM.StartBatchEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.ExtraOperationAlternateOption));
             }
 
             if (performed)

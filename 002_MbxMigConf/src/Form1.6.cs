@@ -60,8 +60,8 @@ namespace MbxMigConf
             qTjMrD9IcY.Items.Clear();
             if (dbItems != null && dbItems.Count > 0)
             {
-                // The target list always starts with this fixed entry. It is the fallback
-                // selection when the stored target is not among the mounted databases.
+                // The archive list always starts with this fixed entry. It is the fallback
+                // selection when the stored archive database is not among the mounted databases.
                 ComboBoxItem a = new ComboBoxItem();
                 a.Text = "DATABASE_ITEM_TEXT_1";
                 a.Value = "1";
@@ -82,8 +82,8 @@ namespace MbxMigConf
                     _a.Value = dbItem.MailboxDatabase;
                     esgMj0LXBC.Items.Add(_a);
 
-                    // select target database
-                    if (_bParams.TargetDatabase.ToLower() == dbItem.MailboxDatabase.ToLower())
+                    // select archive database
+                    if (_bParams.ArchiveDatabase.ToLower() == dbItem.MailboxDatabase.ToLower())
                     {
                         esgMj0LXBC.SelectedIndex = esgMj0LXBC.Items.Count - 1;
                         dbExists = true;
@@ -112,8 +112,8 @@ namespace MbxMigConf
                 qTjMrD9IcY.SelectedIndex = 0;
 
                 a = new ComboBoxItem();
-                a.Text = "DATABASE_ITEM_PREFIX_1" + _bParams.TargetDatabase;
-                a.Value = _bParams.TargetDatabase;
+                a.Text = "DATABASE_ITEM_PREFIX_1" + _bParams.ArchiveDatabase;
+                a.Value = _bParams.ArchiveDatabase;
                 esgMj0LXBC.Items.Add(a);
                 esgMj0LXBC.SelectedIndex = 0;
             }

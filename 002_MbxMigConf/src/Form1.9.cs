@@ -44,10 +44,10 @@ namespace MbxMigConf
             }
 
             string mailbox = item.SubItems[1].Text;
-            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq.TargetExchange, a1qX5elFMq.TargetExchangeAdmin, a1qX5elFMq.TargetExchangeAdminPwd, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
             // Everything below, including the database writes, runs only when the target accepted
             // the new move request.
-            if (operations.MoveMailboxEx(mailbox, DX3Xp2fehh.SelectedItem.ToString(), "", a1qX5elFMq.TargetDomain, a1qX5elFMq.SourceHostName, a1qX5elFMq.SourceDC, new MoveParameters(), false, false, a1qX5elFMq.TargetMFA != 0))
+            if (operations.MoveMailboxEx(mailbox, DX3Xp2fehh.SelectedItem.ToString(), "", a1qX5elFMq.TargetDomain, a1qX5elFMq.SourceHostName, a1qX5elFMq.SourceDC, new MoveParameters(), false, false, a1qX5elFMq.SourceMFA != 0))
             {
                 SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // Defaults to false, so a mailbox with neither move nor batch parameters stored
@@ -64,7 +64,7 @@ namespace MbxMigConf
                 // The request is created first and suspended afterwards, so an unsuspended request
                 // briefly exists on the target.
                 if (!startImmediately)
-                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetMFA != 0);
+                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.SourceMFA != 0);
                 // The list is refreshed only when the database records the move as created.
                 if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.Queued))
                     UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
@@ -137,10 +137,10 @@ namespace MbxMigConf
         {
             Cursor.Current = Cursors.WaitCursor;
             string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
-            // This overload builds the connection from the whole settings object, unlike the
-            // explicit target arguments used when starting a move.
+            // This overload builds the connection from the whole settings object, as when starting
+            // a move.
             MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
-            MessageBox.Show(operations.GetMoveRequestStatistics(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl), DecodeString(5326), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(operations.GetDetailMessage(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl), DecodeString(5326), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             operations.Dispose();
             Cursor.Current = Cursors.Default;
         }
@@ -152,7 +152,7 @@ namespace MbxMigConf
             MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
             // The local status changes to ToCutOver only after the remote cut-over call reports
             // success.
-            if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetMFA != 0))
+            if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.SourceMFA != 0))
             {
                 SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // A failed status write leaves the list as it was, even though cut-over has

@@ -122,7 +122,7 @@ namespace MbxMigConf
             // The stored list is comma-separated and each entry is trimmed. An empty result still
             // gives a list with one empty entry. Later lookups are exact, case-sensitive string
             // matches.
-            List<string> migratedMailboxes = db.GetAcceptedDomainExceptions(accountTextBox.Text).Split(new char[] { ',' }).Select(m => m.Trim()).ToList();
+            List<string> migratedMailboxes = db.GetMigratedMailboxes(accountTextBox.Text).Split(new char[] { ',' }).Select(m => m.Trim()).ToList();
             db.Close();
 
             moperation.Dispose();

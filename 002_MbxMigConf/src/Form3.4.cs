@@ -115,12 +115,12 @@ namespace MbxMigConf
 			bool hasFullAccess = mbxMigOperations.CheckFullAccess(this.cmbTargetForest.Text, this.mailbox2Move, ref dependencies, true, Convert.ToBoolean(this.Config.SourceMFA));
 			// Read before any target changes so they can be reapplied to the prepared mailbox
 			// later. Only the second set is optional when reapplying.
-			object primaryPermissions = mbxMigOperations.GetExchangeMailboxGUIDEx(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12388), true, Convert.ToBoolean(this.Config.SourceMFA));
-			object secondaryPermissions = mbxMigOperations.GetExchangeMailboxGUIDEx(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12416), true, Convert.ToBoolean(this.Config.SourceMFA));
+			object primaryPermissions = mbxMigOperations.GetMailboxPermissions(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12388), true, Convert.ToBoolean(this.Config.SourceMFA));
+			object secondaryPermissions = mbxMigOperations.GetMailboxPermissions(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12416), true, Convert.ToBoolean(this.Config.SourceMFA));
 			SQLite sqlite = new SQLite(this.Config.InstallationPath, this.Config.LogType, this.Config.LogPath);
 			// The stored list is comma-separated; "a, b" becomes ["a", "b"]. An empty result still
 			// yields one empty entry.
-			List<string> migratedMailboxes = sqlite.GetAcceptedDomainExceptions(this.cmbTargetForest.Text).Split(new char[] { ',' }).Select(s => s.Trim()).ToList();
+			List<string> migratedMailboxes = sqlite.GetMigratedMailboxes(this.cmbTargetForest.Text).Split(new char[] { ',' }).Select(s => s.Trim()).ToList();
 			sqlite.Close();
 			mbxMigOperations.Dispose();
 			mbxMigOperations = new MbxMigOperations(this.Config);
@@ -197,12 +197,12 @@ namespace MbxMigConf
 			bool prepared = mbxMigOperations.AddSMTP2PreparedMailbox(this.mailbox2Move, this.cmbTargetForest.Text, this.txtOrganizationalUnit.Text, ref preparedAddress, ref routingAddress);
 			// Permissions and attributes are applied before the prepared result is checked, so
 			// they run even when adding the address failed.
-			mbxMigOperations.CheckAndUpdateMailboxGUIDex(this.cmbTargetForest.Text, this.mailbox2Move, primaryPermissions, GetString(12388), false, false, false);
+			mbxMigOperations.SetMailboxPermissions(this.cmbTargetForest.Text, this.mailbox2Move, primaryPermissions, GetString(12388), false, false, false);
 			if (secondaryPermissions != null)
 			{
-				mbxMigOperations.CheckAndUpdateMailboxGUIDex(this.cmbTargetForest.Text, this.mailbox2Move, secondaryPermissions, GetString(12416), false, false, false);
+				mbxMigOperations.SetMailboxPermissions(this.cmbTargetForest.Text, this.mailbox2Move, secondaryPermissions, GetString(12416), false, false, false);
 			}
-			mbxMigOperations.DisableUser(this.mailbox2Move, this.cmbTargetForest.Text);
+			mbxMigOperations.CopyMailboxAttributes(this.mailbox2Move, this.cmbTargetForest.Text);
 			if (!prepared)
 			{
 				this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());

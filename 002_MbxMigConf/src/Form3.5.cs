@@ -70,7 +70,7 @@ namespace MbxMigConf {
                 Wait(500);
                 Exec(CreateListViewItem("Removing target recipient"));
                 Wait(100);
-                if (!operations.MailUserExists(uZrA4dGi9e.Text, mailbox2Move, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+                if (!operations.RemoveRecipient(uZrA4dGi9e.Text, mailbox2Move, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
                     lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", "Mailuser can not be removed.");
                     operations.Dispose();
                     SetControlsEnabled(true);
@@ -96,7 +96,7 @@ namespace MbxMigConf {
             var fullAccess = operations.CheckFullAccess(uZrA4dGi9e.Text, mailbox2Move, ref dependencies, false, false);
             // The existing move request is read here, before any changes are made, and is passed
             // to StartNewMoveRequest later.
-            var moveRequest = operations.GetExchangeMailboxGUID(mailbox2Move, uZrA4dGi9e.Text);
+            var moveRequest = operations.GetMoveRequest(mailbox2Move, uZrA4dGi9e.Text);
             var database = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             // Splits the stored list on commas and trims each entry, so "a, b" yields "a" and "b".
             // An empty stored string yields one empty entry, and that entry matches no trustee.
@@ -121,7 +121,7 @@ namespace MbxMigConf {
                 // IsRemoved marks which ones succeeded, so the error report can list partial
                 // progress.
                 foreach (var dependency in remainingDependencies) {
-                    if (!operations.MailboxExists(dependency.Mailbox, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+                    if (!operations.RemoveAllPermissions(dependency.Mailbox, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
                         allRemoved = false;
                         continue;
                     }
@@ -159,7 +159,7 @@ namespace MbxMigConf {
                 Wait(500);
             }
             Wait(2000);
-            operations.CheckAndUpdateMailboxGUIDex(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
+            operations.StartNewMoveRequest(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
                 Convert.ToBoolean(E1KjegUpDM.TargetMFA));
             var domainDatabase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             // Null when the stored detail deserializes to nothing. In that case both address steps

@@ -77,21 +77,5 @@ namespace MbxMigLib
 
             return AcceptedDomainExistsOnline(szTargetDomain, registryValues != null && registryValues.TargetMFA != 0);
         }
-
-        /// <summary>
-        /// Returns the statistics of a mailbox's move request as text, or the error when they
-        /// cannot be read.
-        /// </summary>
-        public string GetMoveRequestStatistics(string szMailbox, string szDomainName, bool msOnline)
-        {
-            MoveStatusDetail moveStatusDetail = new MoveStatusDetail();
-
-            if (GetMoveMailboxStats((string)GetTargetExchange(registryValues), (string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), szMailbox, szDomainName, ref moveStatusDetail, msOnline, registryValues != null && registryValues.TargetMFA != 0))
-            {
-                return string.Format("{0}\nPercent complete: {1}\nMailbox size: {2}", moveStatusDetail.StatusDetail, moveStatusDetail.PercentComplete, moveStatusDetail.TotalMailboxSize);
-            }
-
-            return GetError();
-        }
     }
 }

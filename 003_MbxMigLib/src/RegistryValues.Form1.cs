@@ -51,8 +51,6 @@ namespace MbxMigLib
         public bool UseSsl { get; set; }
         public int MigrationEngine { get; set; }
         public string ExchangeAuthentication { get; set; } = "";
-        public int CheckLicenses { get; set; }
-        public int UpdateTargetAddresses { get; set; }
         public int ExtraOperationType { get; set; }
         public int ExtraOperationMode { get; set; }
         public int ExtraOperationOption { get; set; }
