@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using MbxMigLib;
 using Xunit;
@@ -28,6 +29,30 @@ namespace MbxMig.Tests
             int firstBatch = store.CreateBatch("example.test", "standard", 1, "DB01");
             Assert.True(firstBatch > 0);
             Assert.Equal(firstBatch + 1, store.CreateBatch("example.test", "standard", 2, "DB02"));
+            store.Close();
+        }
+
+        [Fact]
+        public void Store_ListsMigrationRowsAndKeepsTheirMoveSettings()
+        {
+            SQLite store = new SQLite(Store.Create(
+                "INSERT INTO tbl_migrationData(id, domainName, mailboxName, samAccountName, displayName, mailboxState, systemStatus, batchId, batchName, targetDatabase) " +
+                "VALUES (1, 'example.test', 'anna@example.test', 'anna', 'Anna', 3, 1, 7, 'batch-1', 'DB01')"), "ERROR", Path.GetTempPath());
+
+            Assert.True(store.SetMailboxMoveParameters("Anna@example.test", "example.test", "{\"BadItemLimit\":\"10\"}"));
+            Assert.True(store.SetMailboxMoveDatabase("anna@example.test", "example.test", "DB02"));
+
+            int total = 0, prepared = 0, inProgress = 0, queued = 0, completed = 0;
+            List<MailboxItem> mailboxes = new List<MailboxItem>();
+            Assert.True(store.GetAllMoveMailboxes("example.test", "", 0, ref total, ref prepared, ref inProgress, ref queued, ref completed, ref mailboxes));
+            MailboxItem mailbox = Assert.Single(mailboxes);
+            Assert.Equal("anna@example.test", mailbox.Mailbox);
+            Assert.Equal("anna", mailbox.SAMaccountName);
+            Assert.Equal("example.test", mailbox.AcceptedDomain);
+            Assert.Equal(_MoveStatus.Queued, mailbox.MoveStatus);
+            Assert.Equal(7, mailbox.BatchId);
+            Assert.Equal("DB02", mailbox.MailboxDatabase);
+            Assert.Equal("{\"BadItemLimit\":\"10\"}", store.GetMoveParameters("anna@example.test", "example.test"));
             store.Close();
         }
 
