@@ -203,6 +203,7 @@ namespace MbxMigConf
                     return;
                 }
                 n1q9VnSqjN = new Form1(this, visible);
+                n1q9VnSqjN.MdiParent = this;
                 n1q9VnSqjN.Owner = this;
                 n1q9VnSqjN.FormClosed += new FormClosedEventHandler(SaveForm);
                 n1q9VnSqjN.ShowInTaskbar = false;
@@ -212,6 +213,7 @@ namespace MbxMigConf
             else
             {
                 n1q9VnSqjN = new Form1(this, visible);
+                n1q9VnSqjN.MdiParent = this;
                 n1q9VnSqjN.FormClosed += new FormClosedEventHandler(SaveForm);
                 n1q9VnSqjN.ShowInTaskbar = false;
                 n1q9VnSqjN.StartPosition = FormStartPosition.CenterScreen;
