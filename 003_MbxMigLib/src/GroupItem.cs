@@ -12,7 +12,7 @@ namespace MbxMigLib
      * and this will allow for folder permissions to remain intact after the move, without additional remediation.
      */
 
-    public partial class GroupItem
+    public class GroupItem
     {
         #region | Public Properties |
         /// <summary>

@@ -1,6 +1,6 @@
 namespace MbxMigLib
 {
-    public partial class JobItem
+    public class JobItem
     {
         /// <summary>
         /// Holds its enum default until SetCurrentJob or a direct assignment sets it.

@@ -4,7 +4,7 @@ namespace MbxMigLib
     /// Records one mailbox that a migrating mailbox depends on, and which delegate rights (send-as,
     /// send-on-behalf, full access) link the two.
     /// </summary>
-    public partial class MailboxDependencyItem
+    public class MailboxDependencyItem
     {
         private string _mailbox;
         public string Mailbox { get => _mailbox; set => _mailbox = value; }

@@ -5,7 +5,7 @@ namespace MbxMigLib
         public string AcceptedDomain { get; set; }
         public string RootOU { get; set; }
     }
-    public partial class BatchItem
+    public class BatchItem
     {
         public int BatchId { get; set; }
         public string BatchName { get; set; }
@@ -20,7 +20,7 @@ namespace MbxMigLib
         public int Finalized { get; set; }
         public int Failed { get; set; }
     }
-    public partial class DatabaseItem
+    public class DatabaseItem
     {
         public string MailboxDatabase { get; set; }
         /// <summary>
@@ -29,7 +29,7 @@ namespace MbxMigLib
         public string DatabaseSize { get; set; }
         public bool IsMounted { get; set; }
     }
-    public partial class AcceptedDomainDetailItem
+    public class AcceptedDomainDetailItem
     {
         public string UsageLocation { get; set; }
         public string DefaultUserLicense { get; set; }
