@@ -250,7 +250,7 @@ namespace MbxMigConf
             this.PerformLayout();
         }
 
-        private static Label NewLabel(int x, int y, int width, string text)
+        internal static Label NewLabel(int x, int y, int width, string text)
         {
             Label label = new Label();
             label.Location = new Point(x, y);
@@ -259,7 +259,7 @@ namespace MbxMigConf
             return label;
         }
 
-        private static TextBox NewTextBox(int x, int y, bool password)
+        internal static TextBox NewTextBox(int x, int y, bool password)
         {
             TextBox textBox = new TextBox();
             textBox.Location = new Point(x, y);
@@ -268,7 +268,7 @@ namespace MbxMigConf
             return textBox;
         }
 
-        private static PictureBox NewPicture(int x, int y)
+        internal static PictureBox NewPicture(int x, int y)
         {
             PictureBox pictureBox = new PictureBox();
             pictureBox.Location = new Point(x, y);

@@ -3,6 +3,8 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using MbxMigLib;
+// The control makers are shared with the Source form.
+using static MbxMigConf.Source;
 
 namespace MbxMigConf
 {
@@ -207,34 +209,6 @@ namespace MbxMigConf
             this.StartPosition = FormStartPosition.CenterParent;
             this.ResumeLayout(false);
             this.PerformLayout();
-        }
-
-        private static Label NewLabel(int x, int y, int width, string text)
-        {
-            Label label = new Label();
-            label.Location = new Point(x, y);
-            label.Size = new Size(width, width == 0 ? 0 : 16);
-            label.Text = text;
-            return label;
-        }
-
-        private static TextBox NewTextBox(int x, int y, bool password)
-        {
-            TextBox textBox = new TextBox();
-            textBox.Location = new Point(x, y);
-            textBox.Size = new Size(300, 20);
-            textBox.UseSystemPasswordChar = password;
-            return textBox;
-        }
-
-        private static PictureBox NewPicture(int x, int y)
-        {
-            PictureBox pictureBox = new PictureBox();
-            pictureBox.Location = new Point(x, y);
-            pictureBox.Size = new Size(20, 20);
-            pictureBox.SizeMode = PictureBoxSizeMode.Zoom;
-            pictureBox.Visible = false;
-            return pictureBox;
         }
 
         /// <summary>
