@@ -5,7 +5,7 @@ namespace MbxMigConf
     using System.Windows.Forms;
     using MbxMigLib;
 
-    // The designer part that the other files of Form1 call but that was missing: the controls
+    // The designer part of Form1: the controls
     // under the names the code uses, the state fields, and InitializeComponent with the event
     // wiring. The readable fields of Form1.cs and the obfuscated names here are two naming
     // schemes of the same controls, so each readable field is set to the control it stands for.

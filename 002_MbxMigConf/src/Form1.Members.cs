@@ -6,7 +6,7 @@ using MbxMigLib;
 
 namespace MbxMigConf
 {
-    // Members of Form1 that the other parts call but that were missing: the handlers of the menus
+    // Members of Form1 that the other parts call: the handlers of the menus
     // the task list and the setup button build, and the helpers of the list context menu.
     public partial class Form1 : Form
     {

@@ -20,7 +20,6 @@ namespace MbxMigConf
         public string usageLocation = "";
         public string defaultLicense = "";
 
-        private RegistryValues registryValues;
         private bool bolSettings;
 
         private IContainer components;
@@ -38,7 +37,6 @@ namespace MbxMigConf
         public Form2(string[] cloudSettings, RegistryValues regValues, bool fromCloudSource)
         {
             InitializeComponent();
-            registryValues = regValues;
             bolSettings = false;
             Text = "Add domain";
             lblSecond.Text = "Root path:";
@@ -61,7 +59,6 @@ namespace MbxMigConf
         public Form2(string domain, RegistryValues regValues, AcceptedDomainDetailItem detail)
         {
             InitializeComponent();
-            registryValues = regValues;
             bolSettings = true;
             Text = "Domain settings";
             acceptedDomain = domain;

@@ -7,7 +7,7 @@ using MbxMigLib;
 namespace MbxMigConf
 {
     /// <summary>
-    /// The designer part of Form3 that the first commit lacks: the constructor Form1.7 calls, the
+    /// The designer part of Form3: the constructor Form1.7 calls, the
     /// control and state fields the other parts use, and InitializeComponent, which creates each
     /// control and wires the 15 handlers. The layout follows the static wrappers in Form3.10 and
     /// MbxMigLib.Form3.cs (list views, check boxes, date pickers with a check box, a picture box,

@@ -12,7 +12,6 @@ namespace MbxMigConf
         /// <summary>The edited text; set only when the dialog closes with OK.</summary>
         public string toBeIgnored;
 
-        private RegistryValues registryValues;
 
         private IContainer components;
         private Label lblName;
@@ -24,7 +23,6 @@ namespace MbxMigConf
         public Form8(string name, RegistryValues regValues, string ignored)
         {
             InitializeComponent();
-            registryValues = regValues;
             lblNameVal.Text = name;
             txtToBeIgnored.Text = ignored;
         }

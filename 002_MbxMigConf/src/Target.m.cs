@@ -3,7 +3,7 @@ namespace MbxMigConf
     public partial class Target
     {
         /// <summary>
-        /// The decompiler's closure class behind OnServerTypeSelected: the background job that
+        /// The closure class behind OnServerTypeSelected: the background job that
         /// runs on syO3hWNfxm for the chosen server type. It runs the form's own chain,
         /// ApplyTargetSettings - _IsValid, SaveTargetSettings (which writes the settings and
         /// verifies the connection through VerifyConnection) and, for type 0,

@@ -1,6 +1,6 @@
 namespace MbxMigLib
 {
-    // Columns of the migration manager's mailbox list (Form1) that the item lacked.
+    // Columns of the migration manager's mailbox list (Form1).
     public partial class MailboxItem
     {
         public string OrderNumber { get; set; } = "";

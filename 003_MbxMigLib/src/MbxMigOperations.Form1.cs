@@ -5,7 +5,7 @@ using System.Management.Automation.Runspaces;
 
 namespace MbxMigLib
 {
-    // Members the migration manager (Form1) calls that the library lacked.
+    // Exchange operations of the migration manager (Form1).
     public partial class MbxMigOperations
     {
         /// <summary>Stops a running migration batch on the target (on-premises endpoint).</summary>

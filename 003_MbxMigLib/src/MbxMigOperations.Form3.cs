@@ -7,7 +7,7 @@ using System.Management.Automation.Runspaces;
 
 namespace MbxMigLib
 {
-    // Members the move dialog (Form3) calls that the library lacked.
+    // Exchange and directory operations of the move dialog (Form3).
     public partial class MbxMigOperations
     {
         /// <summary>

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace MbxMigLib
 {
-    // Members the move dialog (Form3) calls that the library lacked.
+    // Store operations of the move dialog (Form3).
     public partial class SQLite
     {
         /// <summary>

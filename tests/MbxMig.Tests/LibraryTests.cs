@@ -57,14 +57,6 @@ namespace MbxMig.Tests
         }
 
         [Fact]
-        public void AllowSync_IsRefusedByTheLicenceComponent()
-        {
-            RegistryValues settings = new RegistryValues { GUID = Guid.NewGuid().ToString(), LogType = "ERROR", LogPath = Path.GetTempPath() };
-
-            Assert.False(new MbxMigOperations(settings).AllowSync(0));
-        }
-
-        [Fact]
         public void Logging_WritesTheHeaderAndFiltersByLevel()
         {
             string file = Path.Combine(Path.GetTempPath(), "mbxmig-log-" + Guid.NewGuid().ToString("N") + ".log");

@@ -541,7 +541,7 @@ namespace MbxMigService
                             }
                             else if (tmpJobItem.CurrentJob == MailboxJob.CheckUserExistenceOnTarget)
                             {
-                                // CheckTargetUser and CheckMailUser have no Completed branch. They
+                                // CheckUserExistenceOnTarget and CheckMailEnableStatus have no Completed branch. They
                                 // set the next job in the same pass as the work itself.
                                 if (tmpJobItem.JobStatus == _JobStatus.NotRunning)
                                 {
