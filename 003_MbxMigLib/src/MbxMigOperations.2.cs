@@ -36,16 +36,16 @@ namespace MbxMigLib
                 // The MFA path does not take msOnline, so when mfaEnabled is true the
                 // cloud/on-premises choice is decided entirely by
                 // OpenMfaRemoteRunspace. Both paths use the same stored
-                // on-premises admin credentials and server.
+                // target admin credentials and server.
                 if (!mfaEnabled)
                 {
-                    status = OpenRemoteRunspace(registryValues.SourceExchangeAdmin,
-                        registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, msOnline);
+                    status = OpenRemoteRunspace(registryValues.TargetExchangeAdmin,
+                        registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange, msOnline);
                 }
                 else
                 {
-                    status = OpenMfaRemoteRunspace(registryValues.SourceExchangeAdmin,
-                        registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange);
+                    status = OpenMfaRemoteRunspace(registryValues.TargetExchangeAdmin,
+                        registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange);
                 }
                 if (status)
                 {
@@ -88,7 +88,7 @@ namespace MbxMigLib
                     // error instead of an exception, so callers see the connection error text.
                     statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.TargetExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eMailUserExists)
@@ -126,9 +126,9 @@ namespace MbxMigLib
             try
             {
                 // This method always connects without the cloud option and without MFA, so it only
-                // targets the on-premises server from the stored values.
-                if (OpenRemoteRunspace(registryValues.SourceExchangeAdmin,
-                    registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, false) == true)
+                // reaches the stored target server as an on-premises one.
+                if (OpenRemoteRunspace(registryValues.TargetExchangeAdmin,
+                    registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange, false) == true)
                 {
                     objCommand = new Command("Enable-Mailuser");
                     objCommand.Parameters.Add("Identity", szMailbox);
@@ -170,7 +170,7 @@ namespace MbxMigLib
                     bResult = false;
                     statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.TargetExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eEnableMailUser)
@@ -205,8 +205,8 @@ namespace MbxMigLib
             {
                 // This uses the same on-premises-only connection as EnableMailUser, regardless of
                 // where the user lives.
-                if (OpenRemoteRunspace(registryValues.SourceExchangeAdmin,
-                    registryValues.SourceExchangeAdminPwd, registryValues.SourceExchange, false) == true)
+                if (OpenRemoteRunspace(registryValues.TargetExchangeAdmin,
+                    registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange, false) == true)
                 {
                     objCommand = new Command("Set-User");
                     objCommand.Parameters.Add("Identity", szMailbox);
@@ -246,7 +246,7 @@ namespace MbxMigLib
                     bResult = false;
                     statusMessage = powerShellEngine.ErrorMsg;
                     if (logger != null)
-                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.SourceExchange, Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", registryValues.TargetExchange, Logging.resType.Error, statusMessage);
                 }
             }
             catch (Exception eEnableMailUserEx)

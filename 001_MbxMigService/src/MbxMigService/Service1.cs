@@ -80,6 +80,7 @@ namespace MbxMigService
         private void InitializeComponent()
         {
             this.ServiceName = "MbxMigrationService";
+            this.CanPauseAndContinue = true;
         }
     }
 }

@@ -1170,6 +1170,15 @@ namespace MbxMigService
 
                 RV.SourceDomain = rKeyAppReg.GetValue("SourceDomain").ToString();
 
+                try
+                {
+                    RV.SourceSMTP = rKeyAppReg.GetValue("SourceSMTP").ToString();
+                }
+                catch
+                {
+                    RV.SourceSMTP = "";
+                }
+
                 // target
                 try
                 {
@@ -1209,8 +1218,8 @@ namespace MbxMigService
 
                 try
                 {
-                    // TargetHostName is optional and defaults to empty. Every other string value
-                    // here is required, and a missing one makes the load fail.
+                    // TargetHostName, like SourceSMTP, is optional and defaults to empty. Every
+                    // other string value here is required, and a missing one makes the load fail.
                     RV.TargetHostName = rKeyAppReg.GetValue("TargetHostName").ToString();
                 }
                 catch
