@@ -36,7 +36,7 @@ namespace MbxMigLib
                 // The MFA path does not take msOnline, so when mfaEnabled is true the
                 // cloud/on-premises choice is decided entirely by
                 // OpenMfaRemoteRunspace. Both paths use the same stored
-                // target admin credentials and server.
+                // on-premises admin credentials and server.
                 if (!mfaEnabled)
                 {
                     status = OpenRemoteRunspace(registryValues.TargetExchangeAdmin,
@@ -126,7 +126,7 @@ namespace MbxMigLib
             try
             {
                 // This method always connects without the cloud option and without MFA, so it only
-                // reaches the stored target server as an on-premises one.
+                // targets the on-premises server from the stored values.
                 if (OpenRemoteRunspace(registryValues.TargetExchangeAdmin,
                     registryValues.TargetExchangeAdminPwd, registryValues.TargetExchange, false) == true)
                 {
