@@ -286,16 +286,16 @@ namespace MbxMigConf
 
 
 
-                // Both run against the target's online service, with the target's MFA setting, as
-                // the service does for a moved mailbox.
-                if (acceptedDomain.UsageLocation != string.Empty)
-                    mbxMigOperations.SetUsageLocation(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.UsageLocation, true, a1qX5elFMq.TargetMFA != 0);
+                // The source log passes the global update-addresses setting, while the cloud log
+                // below always passes false for it.
+                if (acceptedDomain.Source != string.Empty)
+                    mbxMigOperations.LogTargetUpdate(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.Source, true, Convert.ToBoolean(a1qX5elFMq.UpdateTargetAddresses));
 
                 // Half a second separates the source log from the cloud log.
                 waitWithEvents(500);
 
-                if (acceptedDomain.DefaultUserLicense != string.Empty)
-                    mbxMigOperations.SetUserDefaultLicense(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.DefaultUserLicense, true, a1qX5elFMq.TargetMFA != 0);
+                if (acceptedDomain.SourceCloud != string.Empty)
+                    mbxMigOperations.LogUpdateQueueCloud(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.SourceCloud, true, false);
 
                 this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
 

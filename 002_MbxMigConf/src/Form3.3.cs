@@ -33,14 +33,14 @@ namespace MbxMigConf
                 // The row box holds a 1-based number, so 1 is subtracted; for example, row 3 maps
                 // to index 2. Convert.ToInt32 throws if the box text is not numeric. mailboxError
                 // is used as the message when it is non-empty, otherwise the fixed text is shown.
-                lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), moperation.GetError() == "" ? getText(10314) : moperation.GetError());
+                lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError() == "" ? getText(10314) : moperation.GetError());
                 moperation.Dispose();
                 SetControlsEnabled(true);
                 return;
             }
 
             MbxMigLib._MoveStatus moveStatus = MbxMigLib._MoveStatus.Validated;
-            lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(10402));
+            lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(10402));
             Wait(500);
 
             string domainName = "";
@@ -68,7 +68,7 @@ namespace MbxMigConf
 
             if (result == true)
             {
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(10554));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(10554));
                 Wait(500);
 
                 Exec(CreateListViewItem(getText(10634)));
@@ -76,11 +76,11 @@ namespace MbxMigConf
 
                 if (moperation.MailUserExists(accountTextBox.Text, mailbox2Move, false, false))
                 {
-                    lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11168));
+                    lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11168));
                 }
                 else
                 {
-                    lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(10738));
+                    lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(10738));
                     Wait(500);
 
                     Exec(CreateListViewItem(getText(10846)));
@@ -88,18 +88,18 @@ namespace MbxMigConf
 
                     if (moperation.EnableMailUser(accountTextBox.Text, mailbox2Move) == false)
                     {
-                        lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), getText(10946));
+                        lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), getText(10946));
                         moperation.Dispose();
                         SetControlsEnabled(true);
                         return;
                     }
 
-                    lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11066));
+                    lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11066));
                 }
             }
             else
             {
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11284));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11284));
             }
 
             Wait(500);
@@ -160,24 +160,24 @@ namespace MbxMigConf
 
                 if (allReady == false)
                 {
-                    lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), getText(11460), openDependencies);
+                    lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), getText(11460), openDependencies);
                     moperation.Dispose();
                     SetControlsEnabled(true);
                     return;
                 }
 
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11540));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11540));
             }
             else
             {
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11642));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11642));
             }
 
             // The pre-migration script runs only after all dependency checks have passed, and only
             // when a script is configured.
-            if (config.SourceSMTP != "")
+            if (config.preMigrationScript != "")
             {
-                moperation.AddSMTP2SourceMailbox(mailbox2Move, accountTextBox.Text, userPrincipalNameTextBox.Text);
+                moperation.RunPreMigrationTask(mailbox2Move, accountTextBox.Text, userPrincipalNameTextBox.Text);
             }
 
             Wait(500);
@@ -193,14 +193,14 @@ namespace MbxMigConf
                 // sets.
                 if (moperation.PrepareMailbox(mailbox2Move, accountTextBox.Text, domainName) == false)
                 {
-                    lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), moperation.GetError());
+                    lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError());
                     moperation.Dispose();
                     SetControlsEnabled(true);
                     return;
                 }
 
                 moveStatus = MbxMigLib._MoveStatus.Prepared;
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11760));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11760));
                 Wait(500);
             }
 
@@ -212,7 +212,7 @@ namespace MbxMigConf
 
             if (moperation.AddSMTP2PreparedMailbox(mailbox2Move, accountTextBox.Text, userPrincipalNameTextBox.Text, ref emails, ref userDN) == false)
             {
-                lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), moperation.GetError());
+                lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError());
                 moperation.Dispose();
                 SetControlsEnabled(true);
                 return;
@@ -221,7 +221,7 @@ namespace MbxMigConf
             // Status becomes Prepared here even when the prepare checkbox is unchecked, because
             // SMTP addresses were added to the mailbox.
             moveStatus = MbxMigLib._MoveStatus.Prepared;
-            lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11876) + emails + getText(11882));
+            lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11876) + emails + getText(11882));
 
             // Prepare-only mode records the Prepared state, marks the mailbox as moved and ends
             // with SetControlsEnabled(true). The full run ends with SetControlsEnabled(false).
@@ -251,14 +251,14 @@ namespace MbxMigConf
 
                 if (moperation.MigratePasswordUsingADMT(userDN, accountTextBox.Text, domainName, config.TargetPES, config.TargetADMTexe) == false)
                 {
-                    lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), moperation.GetError());
+                    lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError());
                     moperation.Dispose();
                     SetControlsEnabled(true);
                     return;
                 }
 
                 moveStatus = MbxMigLib._MoveStatus.Prepared;
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(11984));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(11984));
                 Wait(500);
             }
 
@@ -273,11 +273,11 @@ namespace MbxMigConf
             if (moperation.MoveMailbox(mailbox2Move, accountTextBox.Text, Bg3jawVkcT(operatorComboBox.SelectedIndex), userPrincipalNameTextBox.Text, targetTextBox.Text, migrationId.ToString(), currentWave, false, false))
             {
                 moveStatus = MbxMigLib._MoveStatus.Started;
-                lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(5636), getText(12132));
+                lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(12132));
             }
             else
             {
-                lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), getText(10296), moperation.GetError());
+                lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError());
             }
 
             moperation.Dispose();

@@ -29,7 +29,7 @@ namespace MbxMigConf
 			this.Wait(100);
 			// The first two flags are true here; the last follows the configured IgnoreWarnings
 			// value.
-			bool success = mbxMigOperations.MailboxExists(this.mailbox2Move, this.cmbTargetForest.Text, true, true, Convert.ToBoolean(this.Config.SourceMFA));
+			bool success = mbxMigOperations.MailboxExists(this.mailbox2Move, this.cmbTargetForest.Text, true, true, Convert.ToBoolean(this.Config.IgnoreWarnings));
 			if (!success)
 			{
 				// An empty error message from the check falls back to a generic localized text.
@@ -51,7 +51,7 @@ namespace MbxMigConf
 			{
 				if (this.Config.AcceptedDomains[i].AcceptedDomain.Trim().ToLower() == this.cmbTargetForest.Text.ToLower())
 				{
-					targetDomain = this.Config.AcceptedDomains[i].RootOU.Trim();
+					targetDomain = this.Config.AcceptedDomains[i].AcceptedDomain.Trim();
 					break;
 				}
 			}
@@ -108,15 +108,15 @@ namespace MbxMigConf
 			this.Wait(100);
 			List<MailboxDependencyItem> dependencies = new List<MailboxDependencyItem>();
 			string sendOnBehalfOwner = string.Empty;
-			bool hasSendOnBehalf = mbxMigOperations.CheckSendOnBehalf(this.cmbTargetForest.Text, this.mailbox2Move, ref dependencies, ref sendOnBehalfOwner, true, Convert.ToBoolean(this.Config.SourceMFA));
+			bool hasSendOnBehalf = mbxMigOperations.CheckSendOnBehalf(this.cmbTargetForest.Text, this.mailbox2Move, ref dependencies, ref sendOnBehalfOwner, true, Convert.ToBoolean(this.Config.IgnoreWarnings));
 			// Send-as is checked against the send-on-behalf owner when the previous call returned
 			// one, otherwise against the mailbox being moved.
-			bool hasSendAs = mbxMigOperations.CheckSendAs(this.cmbTargetForest.Text, sendOnBehalfOwner == string.Empty ? this.mailbox2Move : sendOnBehalfOwner, ref dependencies, true, Convert.ToBoolean(this.Config.SourceMFA));
-			bool hasFullAccess = mbxMigOperations.CheckFullAccess(this.cmbTargetForest.Text, this.mailbox2Move, ref dependencies, true, Convert.ToBoolean(this.Config.SourceMFA));
+			bool hasSendAs = mbxMigOperations.CheckSendAs(this.cmbTargetForest.Text, sendOnBehalfOwner == string.Empty ? this.mailbox2Move : sendOnBehalfOwner, ref dependencies, true, Convert.ToBoolean(this.Config.IgnoreWarnings));
+			bool hasFullAccess = mbxMigOperations.CheckFullAccess(this.cmbTargetForest.Text, this.mailbox2Move, ref dependencies, true, Convert.ToBoolean(this.Config.IgnoreWarnings));
 			// Read before any target changes so they can be reapplied to the prepared mailbox
 			// later. Only the second set is optional when reapplying.
-			object primaryPermissions = mbxMigOperations.GetMailboxPermissions(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12388), true, Convert.ToBoolean(this.Config.SourceMFA));
-			object secondaryPermissions = mbxMigOperations.GetMailboxPermissions(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12416), true, Convert.ToBoolean(this.Config.SourceMFA));
+			object primaryPermissions = mbxMigOperations.GetMailboxPermissions(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12388), true, Convert.ToBoolean(this.Config.IgnoreWarnings));
+			object secondaryPermissions = mbxMigOperations.GetMailboxPermissions(this.mailbox2Move, this.cmbTargetForest.Text, GetString(12416), true, Convert.ToBoolean(this.Config.IgnoreWarnings));
 			SQLite sqlite = new SQLite(this.Config.InstallationPath, this.Config.LogType, this.Config.LogPath);
 			// The stored list is comma-separated; "a, b" becomes ["a", "b"]. An empty result still
 			// yields one empty entry.
@@ -168,9 +168,9 @@ namespace MbxMigConf
 			}
 			// The config value only switches this step on; the unit passed is the one typed in the
 			// form.
-			if (this.Config.SourceSMTP != "")
+			if (this.Config.ForceOrganizationalUnit != "")
 			{
-				mbxMigOperations.AddSMTP2SourceMailbox(this.mailbox2Move, this.cmbTargetForest.Text, this.txtOrganizationalUnit.Text);
+				mbxMigOperations.MoveToOrganizationalUnit(this.mailbox2Move, this.cmbTargetForest.Text, this.txtOrganizationalUnit.Text);
 			}
 			this.Wait(500);
 			mbxMigOperations.Dispose();
@@ -228,11 +228,11 @@ namespace MbxMigConf
 			this.Wait(2000);
 			// success was last set by CheckTargetRecipient, so routing is set only when the target
 			// recipient was not found and both remote credentials are non-empty.
-			if (this.Config.TargetPES != "" && this.Config.TargetADMTexe != "" && !success)
+			if (this.Config.RemoteUserName != "" && this.Config.RemotePassword != "" && !success)
 			{
 				this.Exec(this.CreateListViewItem(GetString(11932)));
 				this.Wait(100);
-				if (!mbxMigOperations.MigratePasswordUsingADMT(routingAddress, this.cmbTargetForest.Text, targetDomain, this.Config.TargetPES, this.Config.TargetADMTexe))
+				if (!mbxMigOperations.SetRemoteRouting(routingAddress, this.cmbTargetForest.Text, targetDomain, this.Config.RemoteUserName, this.Config.RemotePassword))
 				{
 					this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
 					mbxMigOperations.Dispose();

@@ -35,7 +35,7 @@ namespace MbxMigConf {
             Exec(CreateListViewItem("Checking mailbox"));
             Wait(100);
             _MoveStatus moveStatus;
-            if (!operations.MailboxExists(mailbox2Move, uZrA4dGi9e.Text, true, false, false)) {
+            if (!operations.RemoveAllPermissions(mailbox2Move, uZrA4dGi9e.Text, true, false, false)) {
                 // The status of the last list entry is updated, which is the entry that X6ujNBsjJK
                 // most recently added.
                 lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR",
@@ -137,8 +137,8 @@ namespace MbxMigConf {
             } else {
                 lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "No permissions to remove");
             }
-            if (E1KjegUpDM.SourceSMTP != "") {
-                operations.AddSMTP2SourceMailbox(mailbox2Move, uZrA4dGi9e.Text, N6GA7gn6lh.Text);
+            if (E1KjegUpDM.MigrationGroup != "") {
+                operations.AddToMigrationGroup(mailbox2Move, uZrA4dGi9e.Text, N6GA7gn6lh.Text);
             }
             Wait(500);
             operations.Dispose();
@@ -148,7 +148,7 @@ namespace MbxMigConf {
                 Wait(100);
                 // The source is marked as moved only when no target recipient existed. The call is
                 // skipped entirely otherwise, because of the short-circuit &&.
-                if (recipientWasMissing && !operations.PrepareMailbox(mailbox2Move, uZrA4dGi9e.Text)) {
+                if (recipientWasMissing && !operations.SetSourceMailboxAsMoved(mailbox2Move, uZrA4dGi9e.Text)) {
                     lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", operations.GetError());
                     operations.Dispose();
                     SetControlsEnabled(true);
@@ -167,14 +167,14 @@ namespace MbxMigConf {
             var domainDetail = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDatabase.GetAcceptedDomainDetail(uZrA4dGi9e.Text));
             domainDatabase.Dispose();
             if (domainDetail != null) {
-                if (domainDetail.UsageLocation != string.Empty) {
+                if (domainDetail.SmtpDomain != string.Empty) {
                     Wait(500);
-                    operations.SetUsageLocation(uZrA4dGi9e.Text, mailbox2Move, domainDetail.UsageLocation, true,
+                    operations.AddSmtpAddress(uZrA4dGi9e.Text, mailbox2Move, domainDetail.SmtpDomain, true,
                         Convert.ToBoolean(E1KjegUpDM.TargetMFA));
                 }
-                if (domainDetail.DefaultUserLicense != string.Empty) {
+                if (domainDetail.Name != string.Empty) {
                     Wait(500);
-                    operations.SetUserDefaultLicense(uZrA4dGi9e.Text, mailbox2Move, domainDetail.DefaultUserLicense, true, false);
+                    operations.EnableMailUser(uZrA4dGi9e.Text, mailbox2Move, domainDetail.Name, true, false);
                 }
             }
             moveStatus = _MoveStatus.Started;

@@ -124,7 +124,7 @@ namespace MbxMigConf
             {
                 if (E1KjegUpDM.TargetServerType == 0)
                 {
-                    YG5jIUqipm = new Thread(StartMoveForeground);
+                    YG5jIUqipm = new Thread(nextMailbox);
                     YG5jIUqipm.Start();
                 }
                 else if (E1KjegUpDM.TargetServerType == 1)
@@ -137,7 +137,7 @@ namespace MbxMigConf
             {
                 if (E1KjegUpDM.TargetServerType == 0)
                 {
-                    YG5jIUqipm = new Thread(GZ7jo0rbFs);
+                    YG5jIUqipm = new Thread(StartMoveForeground);
                     YG5jIUqipm.Start();
                 }
             }

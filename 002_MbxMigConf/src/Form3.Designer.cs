@@ -83,6 +83,8 @@ namespace MbxMigConf
         private Button okButton;
         private System.Windows.Forms.Timer MawAsQkbQB;
         private System.Windows.Forms.Timer r5tA3bXdKb;
+        // The 1-based number of the step row Exec added last (Form3.3 nextMailbox updates that row).
+        private TextBox rowNumberTextBox = new TextBox();
 
         // The two readable naming schemes (Form3.3 nextMailbox, Form3.4 StartMoveForeground) name
         // the same controls and state; they are declared here as names of the controls above.

@@ -282,6 +282,7 @@ namespace MbxMigConf
                 // Rows are appended in call order, so the list shows statuses in the order Exec is
                 // called.
                 ajCjWMnnwB.Items.Add(e);
+                rowNumberTextBox.Text = ajCjWMnnwB.Items.Count.ToString();
             }
         }
     }

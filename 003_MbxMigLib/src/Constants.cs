@@ -54,7 +54,7 @@ namespace MbxMigLib
         public const string valMounted = "";
         public const string color_green = "Success";
         public const string defaultDomainName = "Exchange";
-        public const string wrTotRecord = "{0}: {1} records";
+        public const string wrTotRecord = "{0}: records read";
         public const string wrConnected = "{0}: connected";
         public const string errCmdRetNoRec = "The command returned no records.";
         public const string errCmdRetNull = "The command returned null.";

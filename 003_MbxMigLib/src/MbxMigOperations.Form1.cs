@@ -77,5 +77,85 @@ namespace MbxMigLib
 
             return AcceptedDomainExistsOnline(szTargetDomain, registryValues != null && registryValues.TargetMFA != 0);
         }
+    
+
+        /// <summary>
+        /// Writes the user's configuration on the target to the log (Get-Recipient: its type and
+        /// primary address, with the source szSource; its addresses too when updateAddresses).
+        /// </summary>
+        public bool LogTargetUpdate(string szDomainName, string szMailbox, string szSource, bool msOnline = false, bool updateAddresses = false)
+        {
+            Command psCommand = new Command("Get-Recipient");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            return LogTargetObject("LogTargetUpdate", psCommand, szDomainName, szMailbox, szSource, msOnline,
+                updateAddresses ? new string[] { "RecipientTypeDetails", "PrimarySmtpAddress", "EmailAddresses" } : new string[] { "RecipientTypeDetails", "PrimarySmtpAddress" });
+        }
+
+        /// <summary>
+        /// Writes the user's place in the cloud's move queue to the log (Get-MoveRequest: its
+        /// status and batch, with the source szSourceCloud; the target address too when
+        /// updateAddresses).
+        /// </summary>
+        public bool LogUpdateQueueCloud(string szDomainName, string szMailbox, string szSourceCloud, bool msOnline = true, bool updateAddresses = false)
+        {
+            Command psCommand = new Command("Get-MoveRequest");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            return LogTargetObject("LogUpdateQueueCloud", psCommand, szDomainName, szMailbox, szSourceCloud, msOnline,
+                updateAddresses ? new string[] { "Status", "BatchName", "RemoteHostName", "TargetDeliveryDomain" } : new string[] { "Status", "BatchName", "RemoteHostName" });
+        }
+
+        // Reads one object of the target and writes the named members to the log as one line.
+        private bool LogTargetObject(string szOperation, Command psCommand, string szDomainName, string szMailbox, string szSource, bool msOnline, string[] members)
+        {
+            bool success = false;
+            statusMessage = string.Empty;
+            WriteLog(szDomainName);
+
+            try
+            {
+                if (OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
+                {
+                    ICollection<PSObject> psObjects = RunCommand(psCommand);
+
+                    if (psObjects != null && psObjects.Count > 0)
+                    {
+                        string szLine = "Source " + szSource;
+                        foreach (PSObject psObject in psObjects)
+                        {
+                            foreach (string szMember in members)
+                                szLine += ", " + szMember + " " + MemberText(psObject, szMember);
+                            break;
+                        }
+                        success = true;
+                        if (logger != null)
+                            logger.Log(Logging.actType.SystemOps, szOperation, "Identity " + szMailbox, Logging.resType.Success, szLine);
+                    }
+                    else
+                    {
+                        statusMessage = psCommand.CommandText + " found nothing for " + szMailbox + " " + (string)GetErrorMessage(powerShellEngine);
+                        if (logger != null)
+                            logger.Log(Logging.actType.SystemOps, szOperation, "Identity " + szMailbox, Logging.resType.Information, statusMessage);
+                    }
+                }
+                else
+                {
+                    statusMessage = (string)GetErrorMessage(powerShellEngine);
+                    if (logger != null)
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
+                }
+            }
+            catch (Exception ex)
+            {
+                success = false;
+                statusMessage = ex.Message;
+                if (logger != null)
+                    logger.Log(Logging.actType.SystemOps, szOperation, "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
+            }
+
+            if (logger != null)
+                CloseLog(logger);
+
+            return success;
+        }
     }
 }

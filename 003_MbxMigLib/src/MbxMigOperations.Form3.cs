@@ -572,6 +572,184 @@ namespace MbxMigLib
             return success;
         }
 
+        /// <summary>
+        /// Moves the target user of the mailbox (found by its mail nickname through LDAP on the
+        /// target domain controller, as CopyMailboxAttributes does) into the organisational unit
+        /// szOrganizationalUnit (a distinguished name).
+        /// </summary>
+        public bool MoveToOrganizationalUnit(string szMailbox, string szDomainName, string szOrganizationalUnit)
+        {
+            bool success = false;
+            statusMessage = string.Empty;
+            WriteLog(szDomainName);
+
+            try
+            {
+                string szDomainCtx = @"LDAP://" + (string)GetTargetDomainController(registryValues);
+
+                using (DirectoryEntry targetEntry = new DirectoryEntry(szDomainCtx, (string)GetTargetDCAdmin(registryValues), (string)GetTargetDCAdminPwd(registryValues), AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing))
+                using (DirectorySearcher searcher = new DirectorySearcher(targetEntry))
+                {
+                    searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + EscapeLdapFilterValue(szMailbox) + "))";
+
+                    SearchResult targetResult = searcher.FindOne();
+                    if (targetResult == null)
+                    {
+                        statusMessage = String.Format("Cannot find target user {0}", szMailbox);
+                    }
+                    else
+                    {
+                        using (DirectoryEntry userEntry = targetResult.GetDirectoryEntry())
+                        using (DirectoryEntry unitEntry = new DirectoryEntry(szDomainCtx + "/" + szOrganizationalUnit, (string)GetTargetDCAdmin(registryValues), (string)GetTargetDCAdminPwd(registryValues), AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing))
+                        {
+                            userEntry.MoveTo(unitEntry);
+                        }
+                        success = true;
+                    }
+                }
+
+                if (logger != null)
+                    logger.Log(Logging.actType.SystemOps, "MoveToOrganizationalUnit", String.Format("User {0}, OU {1}", szMailbox, szOrganizationalUnit), success ? Logging.resType.Success : Logging.resType.Information, statusMessage);
+            }
+            catch (Exception ex)
+            {
+                success = false;
+                statusMessage = ex.Message;
+                if (logger != null)
+                    logger.Log(Logging.actType.SystemOps, "MoveToOrganizationalUnit", String.Format("User {0}, OU {1}", szMailbox, szOrganizationalUnit), Logging.resType.Exception, statusMessage);
+            }
+
+            if (logger != null)
+                CloseLog(logger);
+
+            return success;
+        }
+
+        /// <summary>
+        /// Sets the remote routing address of the target's remote mailbox to szMailbox@szRoutingDomain
+        /// (Set-RemoteMailbox), connecting to the target Exchange with the given credential.
+        /// </summary>
+        public bool SetRemoteRouting(string szMailbox, string szDomainName, string szRoutingDomain, string szUser, string szPassword)
+        {
+            Command psCommand = new Command("Set-RemoteMailbox");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            psCommand.Parameters.Add("RemoteRoutingAddress", szMailbox + "@" + szRoutingDomain);
+            return RunOnExchange(psCommand, szDomainName, szMailbox, szUser, szPassword, (string)GetTargetExchange(registryValues), false, false);
+        }
+
+        /// <summary>
+        /// Adds the source mailbox to the migration group szGroup on the source Exchange
+        /// (Add-DistributionGroupMember).
+        /// </summary>
+        public bool AddToMigrationGroup(string szMailbox, string szDomainName, string szGroup)
+        {
+            Command psCommand = new Command("Add-DistributionGroupMember");
+            psCommand.Parameters.Add("Identity", szGroup);
+            psCommand.Parameters.Add("Member", szMailbox);
+            psCommand.Parameters.Add("Confirm", false);
+            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), false, false);
+        }
+
+        /// <summary>
+        /// Marks the source mailbox as moved: its CustomAttribute1 takes the status name Moved
+        /// (Set-Mailbox on the source Exchange).
+        /// </summary>
+        public bool SetSourceMailboxAsMoved(string szMailbox, string szDomainName)
+        {
+            Command psCommand = new Command("Set-Mailbox");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            psCommand.Parameters.Add("CustomAttribute1", _MoveStatus.Moved.ToString());
+            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), false, false);
+        }
+
+        /// <summary>
+        /// Adds the address alias@szSmtpDomain (alias: the mailbox name up to any '@') to the
+        /// target mail user (Set-MailUser -EmailAddresses @{Add=...}).
+        /// </summary>
+        public bool AddSmtpAddress(string szDomainName, string szMailbox, string szSmtpDomain, bool msOnline = false, bool mfaEnabled = false)
+        {
+            Hashtable addresses = new Hashtable();
+            addresses.Add("Add", "smtp:" + szMailbox.Split('@')[0] + "@" + szSmtpDomain);
+
+            Command psCommand = new Command("Set-MailUser");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            psCommand.Parameters.Add("EmailAddresses", addresses);
+            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline, mfaEnabled);
+        }
+
+        /// <summary>
+        /// Mail-enables the target user with the external address alias@szName (Enable-MailUser).
+        /// </summary>
+        public bool EnableMailUser(string szDomainName, string szMailbox, string szName, bool msOnline = false, bool mfaEnabled = false)
+        {
+            Command psCommand = new Command("Enable-MailUser");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            psCommand.Parameters.Add("ExternalEmailAddress", szMailbox.Split('@')[0] + "@" + szName);
+            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline, mfaEnabled);
+        }
+
+        /// <summary>
+        /// Runs the configured pre-migration script (preMigrationScript) on the source Exchange with
+        /// the mailbox, its domain and the user principal name as parameters.
+        /// </summary>
+        public bool RunPreMigrationTask(string szMailbox, string szDomainName, string szUserPrincipalName)
+        {
+            Command psCommand = new Command(registryValues.preMigrationScript);
+            psCommand.Parameters.Add("Mailbox", szMailbox);
+            psCommand.Parameters.Add("DomainName", szDomainName);
+            psCommand.Parameters.Add("UserPrincipalName", szUserPrincipalName);
+            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), false, false);
+        }
+
+        /// <summary>
+        /// Connects to szServer with the given admin (MFA session when mfaEnabled, else a remote
+        /// runspace, online when msOnline), runs one command and logs it. True when the command
+        /// ran without error.
+        /// </summary>
+        private bool RunOnExchange(Command psCommand, string szDomainName, string szMailbox, string szAdmin, string szAdminPwd, string szServer, bool msOnline, bool mfaEnabled)
+        {
+            bool success = false;
+            statusMessage = string.Empty;
+            WriteLog(szDomainName);
+
+            try
+            {
+                if (mfaEnabled ? OpenMfaRemoteRunspace(szAdmin, szAdminPwd, szServer) : OpenRemoteRunspace(szAdmin, szAdminPwd, szServer, msOnline))
+                {
+                    if (RunCommand(psCommand) == null)
+                    {
+                        statusMessage = psCommand.CommandText + " failed for " + szMailbox + ": " + (string)GetErrorMessage(powerShellEngine);
+                        if (logger != null)
+                            logger.Log(Logging.actType.SystemOps, psCommand.CommandText, "Identity " + szMailbox, Logging.resType.Error, statusMessage);
+                    }
+                    else
+                    {
+                        success = true;
+                        if (logger != null)
+                            logger.Log(Logging.actType.SystemOps, psCommand.CommandText, "Identity " + szMailbox, Logging.resType.Success);
+                    }
+                }
+                else
+                {
+                    statusMessage = (string)GetErrorMessage(powerShellEngine);
+                    if (logger != null)
+                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", szServer, Logging.resType.Error, statusMessage);
+                }
+            }
+            catch (Exception ex)
+            {
+                success = false;
+                statusMessage = ex.Message;
+                if (logger != null)
+                    logger.Log(Logging.actType.SystemOps, psCommand.CommandText, "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
+            }
+
+            if (logger != null)
+                CloseLog(logger);
+
+            return success;
+        }
+
         /// <summary>The text of a member of a PowerShell result object, "" when it is missing or null.</summary>
         private static string MemberText(PSObject psObject, string szName)
         {

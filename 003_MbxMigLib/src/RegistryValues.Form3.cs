@@ -1,0 +1,15 @@
+namespace MbxMigLib
+{
+    // Settings the move dialog (Form3) and the migration manager's user log (Form1.10) read. Strings
+    // start empty (the step they switch on is skipped), flags at 0.
+    public partial class RegistryValues
+    {
+        public int IgnoreWarnings { get; set; }
+        public string ForceOrganizationalUnit { get; set; } = "";
+        public string RemoteUserName { get; set; } = "";
+        public string RemotePassword { get; set; } = "";
+        public string MigrationGroup { get; set; } = "";
+        public string preMigrationScript { get; set; } = "";
+        public int UpdateTargetAddresses { get; set; }
+    }
+}
