@@ -651,15 +651,54 @@ namespace MbxMigLib
         }
 
         /// <summary>
-        /// Marks the source mailbox as moved: its CustomAttribute1 takes the status name Moved
-        /// (Set-Mailbox on the source Exchange).
+        /// Marks the source mailbox as moved: the source user (found by its mail nickname through
+        /// the source global catalog, as AddSMTP2SourceMailbox does) gets the status name Moved in
+        /// extensionAttribute1 (Exchange's CustomAttribute1).
         /// </summary>
         public bool SetSourceMailboxAsMoved(string szMailbox, string szDomainName)
         {
-            Command psCommand = new Command("Set-Mailbox");
-            psCommand.Parameters.Add("Identity", szMailbox);
-            psCommand.Parameters.Add("CustomAttribute1", _MoveStatus.Moved.ToString());
-            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), false, false);
+            bool success = false;
+            statusMessage = string.Empty;
+            WriteLog(szDomainName);
+
+            try
+            {
+                using (DirectoryEntry sourceEntry = new DirectoryEntry(@"GC://" + (string)GetSourceDC(registryValues), (string)GetSourceDCAdmin(registryValues), (string)GetSourceDCAdminPwd(registryValues), AuthenticationTypes.Secure | AuthenticationTypes.Signing | AuthenticationTypes.Sealing))
+                using (DirectorySearcher searcher = new DirectorySearcher(sourceEntry))
+                {
+                    searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + EscapeLdapFilterValue(szMailbox) + ")(msExchMailboxGuid=*))";
+
+                    SearchResult sourceResult = searcher.FindOne();
+                    if (sourceResult == null)
+                    {
+                        statusMessage = String.Format("Cannot find source user {0}", szMailbox);
+                    }
+                    else
+                    {
+                        using (DirectoryEntry userEntry = sourceResult.GetDirectoryEntry())
+                        {
+                            userEntry.Properties["extensionAttribute1"].Value = _MoveStatus.Moved.ToString();
+                            userEntry.CommitChanges();
+                        }
+                        success = true;
+                    }
+                }
+
+                if (logger != null)
+                    logger.Log(Logging.actType.SystemOps, "SetSourceMailboxAsMoved", String.Format("User {0}", szMailbox), success ? Logging.resType.Success : Logging.resType.Information, statusMessage);
+            }
+            catch (Exception ex)
+            {
+                success = false;
+                statusMessage = ex.Message;
+                if (logger != null)
+                    logger.Log(Logging.actType.SystemOps, "SetSourceMailboxAsMoved", String.Format("User {0}", szMailbox), Logging.resType.Exception, statusMessage);
+            }
+
+            if (logger != null)
+                CloseLog(logger);
+
+            return success;
         }
 
         /// <summary>
