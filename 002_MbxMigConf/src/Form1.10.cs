@@ -99,8 +99,8 @@ namespace MbxMigConf
 
                 ssn = "";
 
-                // The stored status is preferred; the source directory is queried only when the
-                // database holds nothing for this user.
+                // The stored account name is preferred; the source directory is queried only when
+                // the database holds nothing for this user.
                 if (userStatus == "")
                 {
                     mbxMigOperations.GetUserSystemStatusByUPN(upn, DX3Xp2fehh.SelectedItem.ToString(), ref userStatus, ref ssn);
@@ -137,15 +137,15 @@ namespace MbxMigConf
                     {
                         // For an on-premises target the default target domain is used; for other
                         // targets the selected domain itself is the target.
-                        moved = mbxMigOperations.MoveMailbox(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
+                        moved = mbxMigOperations.moveApproved(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
                             a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
                             a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, a1qX5elFMq.TargetServerType != 0);
                     }
                     else if (a1qX5elFMq.MigrationEngine == 1)
                     {
-                        moved = mbxMigOperations.MoveMailboxEx(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
+                        moved = mbxMigOperations.moveAutomatic(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
                             a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
-                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, true, a1qX5elFMq.SourceMFA != 0);
+                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, true, Convert.ToBoolean(a1qX5elFMq.CheckLicenses));
                     }
 
                     if (moved)
@@ -192,8 +192,8 @@ namespace MbxMigConf
 
                     error = string.Empty;
 
-                    // The error text filled in here is passed to FinishUserDeletion below, even
-                    // when the deletion itself failed.
+                    // The legacy DN filled in here is passed to DeleteX500FromSourceMailbox below,
+                    // even when the deletion itself failed.
                     if (mbxMigOperations.DeleteUser(upn, DX3Xp2fehh.SelectedItem.ToString(), ref error))
                     {
                         using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))

@@ -182,7 +182,7 @@ namespace MbxMigConf
 
             if (performed)
             {
-                sqlite.MoveBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, Resources.Main.Strings.MsgExtraOpPerformed);
+                sqlite.AddLogEntry(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, Resources.Main.Strings.MsgExtraOpPerformed);
                 // This needs at least one selected item in the list, or the index throws.
                 LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
                 LoadBatches();

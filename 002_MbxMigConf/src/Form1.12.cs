@@ -61,7 +61,7 @@ namespace MbxMigConf
                 {
                     // The stored batch record is updated before the screen is refreshed, so the
                     // refresh reads the new state.
-                    database.MoveBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
+                    database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
                     LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
                     updateDatabaseDropdownValues();
                 }
@@ -102,7 +102,7 @@ namespace MbxMigConf
             {
                 // This follows the same order as starting a batch: update the record, then refresh
                 // the selected row and the view.
-                database.MoveBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
+                database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
                 LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
                 updateDatabaseDropdownValues();
             }

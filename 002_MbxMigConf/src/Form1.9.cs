@@ -47,7 +47,7 @@ namespace MbxMigConf
             MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
             // Everything below, including the database writes, runs only when the target accepted
             // the new move request.
-            if (operations.MoveMailboxEx(mailbox, DX3Xp2fehh.SelectedItem.ToString(), "", a1qX5elFMq.TargetDomain, a1qX5elFMq.SourceHostName, a1qX5elFMq.SourceDC, new MoveParameters(), false, false, a1qX5elFMq.SourceMFA != 0))
+            if (operations.NewMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString()))
             {
                 SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // Defaults to false, so a mailbox with neither move nor batch parameters stored
@@ -64,7 +64,7 @@ namespace MbxMigConf
                 // The request is created first and suspended afterwards, so an unsuspended request
                 // briefly exists on the target.
                 if (!startImmediately)
-                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.SourceMFA != 0);
+                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString());
                 // The list is refreshed only when the database records the move as created.
                 if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.Queued))
                     UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
@@ -152,7 +152,7 @@ namespace MbxMigConf
             MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
             // The local status changes to ToCutOver only after the remote cut-over call reports
             // success.
-            if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.SourceMFA != 0))
+            if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl))
             {
                 SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
                 // A failed status write leaves the list as it was, even though cut-over has

@@ -65,12 +65,12 @@ namespace MbxMigConf {
             Exec(CreateListViewItem("Checking target recipient"));
             Wait(100);
             var recipientWasMissing = false;
-            if (operations.UserExists(mailbox2Move, uZrA4dGi9e.Text, targetDomain, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+            if (operations.UserExists(mailbox2Move, uZrA4dGi9e.Text, targetDomain, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
                 lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Recipient still exists.");
                 Wait(500);
                 Exec(CreateListViewItem("Removing target recipient"));
                 Wait(100);
-                if (!operations.RemoveRecipient(uZrA4dGi9e.Text, mailbox2Move, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+                if (!operations.RemoveRecipient(uZrA4dGi9e.Text, mailbox2Move, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
                     lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", "Mailuser can not be removed.");
                     operations.Dispose();
                     SetControlsEnabled(true);
@@ -121,7 +121,7 @@ namespace MbxMigConf {
                 // IsRemoved marks which ones succeeded, so the error report can list partial
                 // progress.
                 foreach (var dependency in remainingDependencies) {
-                    if (!operations.RemoveAllPermissions(dependency.Mailbox, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.TargetMFA))) {
+                    if (!operations.RemoveAllPermissions(dependency.Mailbox, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
                         allRemoved = false;
                         continue;
                     }
@@ -160,7 +160,7 @@ namespace MbxMigConf {
             }
             Wait(2000);
             operations.StartNewMoveRequest(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
-                Convert.ToBoolean(E1KjegUpDM.TargetMFA));
+                Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex));
             var domainDatabase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             // Null when the stored detail deserializes to nothing. In that case both address steps
             // are skipped.
@@ -170,7 +170,7 @@ namespace MbxMigConf {
                 if (domainDetail.SmtpDomain != string.Empty) {
                     Wait(500);
                     operations.AddSmtpAddress(uZrA4dGi9e.Text, mailbox2Move, domainDetail.SmtpDomain, true,
-                        Convert.ToBoolean(E1KjegUpDM.TargetMFA));
+                        Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex));
                 }
                 if (domainDetail.Name != string.Empty) {
                     Wait(500);

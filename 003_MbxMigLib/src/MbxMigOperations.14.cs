@@ -216,7 +216,7 @@ namespace MbxMigLib
         /// <summary>
         /// This function suspends the synchronization process between the source and sources mailboxes utilizing the Exchange power shell command Suspend-MoveRequest
         /// </summary>
-        public bool SuspendMoveRequest(string szMailbox, string szDomainName, bool mfaEnabled)
+        public bool SuspendMoveRequest(string szMailbox, string szDomainName, bool mfaEnabled = false)
         {
             // Same contract as the other two methods: true only when Suspend-MoveRequest returns
             // at least one object; every failure or exception gives false and fills statusMessage.

@@ -104,6 +104,70 @@ namespace MbxMigLib
                 updateAddresses ? new string[] { "Status", "BatchName", "RemoteHostName", "TargetDeliveryDomain" } : new string[] { "Status", "BatchName", "RemoteHostName" });
         }
 
+        /// <summary>
+        /// Moves an approved mailbox: on szServer (target admin; online when msOnline) New-MoveRequest
+        /// -Remote for szEmailAddress from the stored source host, with the source admin's credential
+        /// and the authentication method szAuthentication, delivering to szTargetDomain, into the
+        /// plan's target database. bForce accepts large data loss.
+        /// </summary>
+        public bool moveApproved(string szMailbox, string szDomainName, string szEmailAddress, string szTargetDomain, string szAuthentication, string szServer, MoveParameters moveParameters, bool bForce, bool msOnline)
+        {
+            return RunOnExchange(NewRemoteMoveRequest(szEmailAddress, szTargetDomain, szAuthentication, moveParameters, bForce), szDomainName, szMailbox, (string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), szServer, msOnline, false);
+        }
+
+        /// <summary>
+        /// Moves a mailbox as moveApproved does; with bCheckLicenses the target user (Get-User
+        /// szEmailAddress) must hold a licence (SKUAssigned) first, else nothing is moved.
+        /// </summary>
+        public bool moveAutomatic(string szMailbox, string szDomainName, string szEmailAddress, string szTargetDomain, string szAuthentication, string szServer, MoveParameters moveParameters, bool bForce, bool msOnline, bool bCheckLicenses)
+        {
+            if (bCheckLicenses)
+            {
+                statusMessage = string.Empty;
+                ICollection<PSObject> users = null;
+                if (OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), szServer, msOnline))
+                {
+                    Command getUser = new Command("Get-User");
+                    getUser.Parameters.Add("Identity", szEmailAddress);
+                    users = RunCommand(getUser);
+                }
+                if (users == null || users.Count == 0 || !MemberText(new List<PSObject>(users)[0], "SKUAssigned").Equals("True", StringComparison.OrdinalIgnoreCase))
+                {
+                    statusMessage = "The target user " + szEmailAddress + " holds no licence. " + (string)GetErrorMessage(powerShellEngine);
+                    return false;
+                }
+            }
+            return moveApproved(szMailbox, szDomainName, szEmailAddress, szTargetDomain, szAuthentication, szServer, moveParameters, bForce, msOnline);
+        }
+
+        /// <summary>
+        /// Creates a new move request of the mailbox into the target, as StartNewMoveRequest does
+        /// (batch: the mailbox), connecting as the stored target: online for server type 1, MFA by TargetMFA.
+        /// </summary>
+        public bool NewMoveRequest(string szMailbox, string szDomainName)
+        {
+            bool msOnline = GetTargetServerType(registryValues) == 1;
+            return StartNewMoveRequest(szDomainName, szMailbox, null, "", msOnline, msOnline, registryValues.TargetMFA != 0);
+        }
+
+        // New-MoveRequest -Remote from the stored source host for moveApproved and moveAutomatic.
+        private Command NewRemoteMoveRequest(string szEmailAddress, string szTargetDomain, string szAuthentication, MoveParameters moveParameters, bool bForce)
+        {
+            Command psCommand = new Command("New-MoveRequest");
+            psCommand.Parameters.Add("Identity", szEmailAddress);
+            psCommand.Parameters.Add("Remote", true);
+            psCommand.Parameters.Add("RemoteHostName", GetSourceHostName(registryValues));
+            psCommand.Parameters.Add("RemoteCredential", new PSCredential((string)GetSourceExchangeAdmin(registryValues), (System.Security.SecureString)ToSecureString(GetSourceExchangeAdminPwd(registryValues))));
+            psCommand.Parameters.Add("TargetDeliveryDomain", szTargetDomain);
+            if (!string.IsNullOrEmpty(szAuthentication))
+                psCommand.Parameters.Add("AuthenticationMethod", szAuthentication);
+            if (moveParameters != null && !string.IsNullOrEmpty(moveParameters.TargetDatabase))
+                psCommand.Parameters.Add("TargetDatabase", moveParameters.TargetDatabase);
+            if (bForce)
+                psCommand.Parameters.Add("AcceptLargeDataLoss", true);
+            return psCommand;
+        }
+
         // Reads one object of the target and writes the named members to the log as one line.
         private bool LogTargetObject(string szOperation, Command psCommand, string szDomainName, string szMailbox, string szSource, bool msOnline, string[] members)
         {

@@ -1,7 +1,7 @@
 namespace MbxMigLib
 {
-    // Settings the move dialog (Form3) and the migration manager's user log (Form1.10) read. Strings
-    // start empty (the step they switch on is skipped), flags at 0.
+    // Settings the move dialog (Form3) and the migration manager's user log and automatic move
+    // (Form1.10) read. Strings start empty (the step they switch on is skipped), flags at 0.
     public partial class RegistryValues
     {
         public int IgnoreWarnings { get; set; }
@@ -11,5 +11,7 @@ namespace MbxMigLib
         public string MigrationGroup { get; set; } = "";
         public string preMigrationScript { get; set; } = "";
         public int UpdateTargetAddresses { get; set; }
+        public int CheckLicenses { get; set; }
+        public int SvcRUserAllowMailboxRegex { get; set; }
     }
 }
