@@ -34,7 +34,7 @@ namespace MbxMigConf
             }
 
             // Starting is attempted only after preparation succeeds. Either failure shows the
-            // LastError text from the operations object.
+            // GetError text from the operations object.
             if (prepared)
             {
                 List<string> list = new List<string>();

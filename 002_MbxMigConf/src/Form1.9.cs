@@ -57,7 +57,7 @@ namespace MbxMigConf
                 if (moveParameters != null)
                     startImmediately = moveParameters.StartImmediately;
                 // Batch parameters are read after move parameters, so when both exist the batch
-                // setting for StartImmediately wins.
+                // setting (AutoStart) wins.
                 BatchParameters batchParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<BatchParameters>(database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
                 if (batchParameters != null)
                     startImmediately = batchParameters.AutoStart;
@@ -72,7 +72,7 @@ namespace MbxMigConf
             }
             else
             {
-                // LastError is shown only on failure; operations is still disposed below on both
+                // GetError is shown only on failure; operations is still disposed below on both
                 // paths.
                 MessageBox.Show(operations.GetError(), DecodeString(788), MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }

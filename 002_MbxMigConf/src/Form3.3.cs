@@ -31,7 +31,7 @@ namespace MbxMigConf
             if (result == false)
             {
                 // The row box holds a 1-based number, so 1 is subtracted; for example, row 3 maps
-                // to index 2. Convert.ToInt32 throws if the box text is not numeric. mailboxError
+                // to index 2. Convert.ToInt32 throws if the box text is not numeric. GetError()
                 // is used as the message when it is non-empty, otherwise the fixed text is shown.
                 lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError() == "" ? getText(10314) : moperation.GetError());
                 moperation.Dispose();
@@ -189,7 +189,7 @@ namespace MbxMigConf
                 Exec(CreateListViewItem(getText(11710)));
                 Wait(100);
 
-                // On failure the message comes from mailboxError, which the operations object
+                // On failure the message comes from GetError(), which the operations object
                 // sets.
                 if (moperation.PrepareMailbox(mailbox2Move, accountTextBox.Text, domainName) == false)
                 {
@@ -241,15 +241,15 @@ namespace MbxMigConf
             // Pauses two seconds before target settings and the move start.
             Wait(2000);
 
-            // At this point result still holds the outcome of CheckMailboxDomain. Target settings
+            // At this point result still holds the outcome of UserExists. Target settings
             // are therefore applied only when that domain check returned false and both target
             // credentials are non-empty.
-            if (config.TargetPES != "" && config.TargetADMTexe != "" && result == false)
+            if (config.RemoteUserName != "" && config.RemotePassword != "" && result == false)
             {
                 Exec(CreateListViewItem(getText(11932)));
                 Wait(100);
 
-                if (moperation.MigratePasswordUsingADMT(userDN, accountTextBox.Text, domainName, config.TargetPES, config.TargetADMTexe) == false)
+                if (moperation.SetRemoteRouting(userDN, accountTextBox.Text, domainName, config.RemoteUserName, config.RemotePassword) == false)
                 {
                     lv1item_update(false, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(10296), moperation.GetError());
                     moperation.Dispose();

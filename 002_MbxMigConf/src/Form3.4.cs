@@ -226,7 +226,7 @@ namespace MbxMigConf
 			}
 			// Waits before routing and starting the move, after the address change above.
 			this.Wait(2000);
-			// success was last set by CheckTargetRecipient, so routing is set only when the target
+			// success was last set by UserExists, so routing is set only when the target
 			// recipient was not found and both remote credentials are non-empty.
 			if (this.Config.RemoteUserName != "" && this.Config.RemotePassword != "" && !success)
 			{

@@ -36,7 +36,7 @@ namespace MbxMigConf {
             Wait(100);
             _MoveStatus moveStatus;
             if (!operations.RemoveAllPermissions(mailbox2Move, uZrA4dGi9e.Text, true, false, false)) {
-                // The status of the last list entry is updated, which is the entry that X6ujNBsjJK
+                // The status of the last list entry is updated, which is the entry that Exec
                 // most recently added.
                 lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR",
                     operations.GetError() == "" ? "Unknown error" : operations.GetError());
@@ -44,8 +44,8 @@ namespace MbxMigConf {
                 SetControlsEnabled(true);
                 return;
             }
-            // MOVED is the status recorded if the data-preparation step is not selected. It is
-            // overwritten with STARTED once the move request is issued.
+            // Moved is the status recorded if the data-preparation step is not selected. It is
+            // overwritten with Started once the move request is issued.
             moveStatus = _MoveStatus.Moved;
             lv1item_update(true, ListViewItem(ajCjWMnnwB.Items.Count - 1), "DONE", "Mailbox checked");
             Wait(500);
@@ -118,7 +118,7 @@ namespace MbxMigConf {
                 }
                 var allRemoved = true;
                 // Failures do not stop the loop. Every remaining trustee is attempted, and
-                // IsRemoved marks which ones succeeded, so the error report can list partial
+                // AlreadyMoved marks which ones succeeded, so the error report can list partial
                 // progress.
                 foreach (var dependency in remainingDependencies) {
                     if (!operations.RemoveAllPermissions(dependency.Mailbox, uZrA4dGi9e.Text, false, true, Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
@@ -180,7 +180,7 @@ namespace MbxMigConf {
             moveStatus = _MoveStatus.Started;
             operations.Dispose();
             // The status row is written only when data preparation was selected and jSaA0KtlC5 is
-            // unchecked. On the other paths mailboxMoved stays unset, and bEJj5IX53C is not called
+            // unchecked. On the other paths mailboxMoved stays unset, and SetControlsEnabled is not called
             // on return.
             if (!SqQAqjKqVO.Checked) {
                 return;

@@ -99,7 +99,7 @@ namespace MbxMigConf {
                     string mailbox = item.SubItems[1].Text.ToString();
                     // Checked again per mailbox so an existing move is never duplicated; two
                     // identical lines in the list are both counted above, yet only the first is
-                    // queued if MoveExists sees the earlier add.
+                    // queued if MailboxExists sees the earlier add.
                     if (!database.MailboxExists(mailbox, uZrA4dGi9e.Text)) {
                         database.AddMailbox(mailbox, uZrA4dGi9e.Text, Bg3jawVkcT(IviAj8lgal.SelectedIndex), _MoveStatus.Queued, JsonConvert.SerializeObject(null), batchId);
                     }

@@ -152,5 +152,21 @@ namespace MbxMig.Tests
             }
             Assert.Equal("anna@example.test", Scalar(settings.InstallationPath, "SELECT emailAddress FROM BatchList JOIN BatchTable ON BatchTable.id = BatchList.batchId WHERE move_parameters LIKE '%Wave1%'"));
         }
+    
+
+        // Form1.10's automatic move (MigrationEngine 1) with CheckLicenses: only a licensed target user is moved.
+        [Fact]
+        public void MoveAutomatic_WithCheckLicenses_MovesOnlyALicensedTargetUser()
+        {
+            MbxMigOperations operations = new MbxMigOperations(settings);
+            Assert.False(operations.moveAutomatic("anna", "example.test", "anna", "target.example.test", "", "target.example.test", new MoveParameters(), false, false, true));
+            Assert.Empty(Read("target.example.test")["MoveRequest"]);
+
+            JObject target = Read("target.example.test");
+            target["User"][0]["SKUAssigned"] = true;
+            Write("target.example.test", target);
+            Assert.True(operations.moveAutomatic("anna", "example.test", "anna", "target.example.test", "", "target.example.test", new MoveParameters(), false, false, true));
+            Assert.Equal("anna", (string)Assert.Single(Read("target.example.test")["MoveRequest"])["Identity"]);
+        }
     }
 }
