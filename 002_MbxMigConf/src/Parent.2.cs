@@ -92,7 +92,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    ServiceController sc = new ServiceController("EffluxService");
+                    ServiceController sc = new ServiceController("MbxMigrationService");
                     sc.Start();
                     // Waits up to 10 seconds for the service to reach Running. A timeout or start
                     // failure is swallowed, so the status label is left as it was.
@@ -110,7 +110,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    ServiceController sc = new ServiceController("EffluxService");
+                    ServiceController sc = new ServiceController("MbxMigrationService");
                     sc.Stop();
                     // Same 10-second limit for reaching Stopped. On success the label goes back to
                     // waiting for migration.

@@ -67,15 +67,14 @@ namespace MbxMigConf
         }
 
         /// <summary>
-        /// The Start and Stop captions follow the services: Start/Stop for EffluxService, which
-        /// Start runs, and Run/Stop for MigrationMonitoringService, which
-        /// startServiceToolStripMenuItem_Click runs. A service that cannot be queried shows the
+        /// The Start and Stop captions follow the service: Start/Stop for Start and Run/Stop for
+        /// startServiceToolStripMenuItem_Click. A service that cannot be queried shows the
         /// caption that starts it.
         /// </summary>
         private void RefreshView()
         {
-            zxL7YSCStf.Text = ServiceRunning("EffluxService") ? "Stop" : "Start";
-            WHO7MYXoZV.Text = ServiceRunning("MigrationMonitoringService") ? "Stop" : "Run";
+            zxL7YSCStf.Text = ServiceRunning("MbxMigrationService") ? "Stop" : "Start";
+            WHO7MYXoZV.Text = ServiceRunning("MbxMigrationService") ? "Stop" : "Run";
         }
 
         private static bool ServiceRunning(string name)

@@ -58,7 +58,7 @@ namespace MbxMigConf
                     try
                     {
                         // The service name must match the installed Windows service name exactly.
-                        var service = new ServiceController("MigrationMonitoringService");
+                        var service = new ServiceController("MbxMigrationService");
                         service.Start();
                         service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                         service.Close();
@@ -70,7 +70,7 @@ namespace MbxMigConf
                 case "Stop":
                     try
                     {
-                        var service = new ServiceController("MigrationMonitoringService");
+                        var service = new ServiceController("MbxMigrationService");
                         service.Stop();
                         service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                         service.Close();
@@ -330,7 +330,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    var service = new ServiceController("MigrationMonitoringService");
+                    var service = new ServiceController("MbxMigrationService");
                     service.Stop();
                     service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                     service.Close();
@@ -342,7 +342,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    var service = new ServiceController("MigrationMonitoringService");
+                    var service = new ServiceController("MbxMigrationService");
                     service.Start();
                     service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                     service.Close();
