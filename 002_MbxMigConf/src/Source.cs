@@ -156,7 +156,7 @@ namespace MbxMigConf
         /// </summary>
         void AlterInterface(ComboBox comboBox, Label label)
         {
-            if (comboBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<ComboBox, Label>(AlterInterface), new object[] { comboBox, label });
                 return;
@@ -167,7 +167,7 @@ namespace MbxMigConf
 
         void WaxTextbox(TextBox textBox)
         {
-            if (textBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<TextBox>(WaxTextbox), new object[] { textBox });
                 return;
@@ -184,7 +184,7 @@ namespace MbxMigConf
 
         void WhipInterface(TextBox textBox, bool enabled)
         {
-            if (textBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<TextBox, bool>(WhipInterface), new object[] { textBox, enabled });
                 return;
@@ -194,7 +194,7 @@ namespace MbxMigConf
 
         void StripCheckbox(CheckBox checkBox, bool enabled)
         {
-            if (checkBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<CheckBox, bool>(StripCheckbox), new object[] { checkBox, enabled });
                 return;
@@ -204,7 +204,7 @@ namespace MbxMigConf
 
         void TickCheckbox(CheckBox checkBox, bool isChecked)
         {
-            if (checkBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<CheckBox, bool>(TickCheckbox), new object[] { checkBox, isChecked });
                 return;
@@ -214,7 +214,7 @@ namespace MbxMigConf
 
         void ShowLink(LinkLabel link, bool visible)
         {
-            if (link.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<LinkLabel, bool>(ShowLink), new object[] { link, visible });
                 return;
@@ -224,7 +224,7 @@ namespace MbxMigConf
 
         void SetPictureBoxVisible(PictureBox pictureBox, bool visible)
         {
-            if (pictureBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<PictureBox, bool>(SetPictureBoxVisible), new object[] { pictureBox, visible });
                 return;
@@ -238,7 +238,7 @@ namespace MbxMigConf
         /// </summary>
         void SetPictureBoxImage(PictureBox pictureBox, Image image)
         {
-            if (pictureBox.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<PictureBox, Image>(SetPictureBoxImage), new object[] { pictureBox, image });
                 return;
@@ -248,7 +248,7 @@ namespace MbxMigConf
 
         void SetLabelVisible(Label label, bool visible)
         {
-            if (label.InvokeRequired)
+            if (InvokeRequired)
             {
                 Invoke(new Action<Label, bool>(SetLabelVisible), new object[] { label, visible });
                 return;
