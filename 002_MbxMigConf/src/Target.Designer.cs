@@ -85,11 +85,11 @@ namespace MbxMigConf
             this.label31.Visible = false;
 
             // account rows shown for both server types (captions change with the MFA option)
-            this.KobY80l8ra = NewLabel(12, 37, 130, "");
+            this.KobY80l8ra = NewLabel(12, 37, 130, "Server");
             this.label13c = NewTextBox(150, 34, false);
-            this.c6WY9FsNJX = NewLabel(12, 63, 130, "");
+            this.c6WY9FsNJX = NewLabel(12, 63, 130, "User name");
             this.ppk = NewTextBox(150, 60, false);
-            this.gATY7Kqm7g = NewLabel(12, 89, 130, "");
+            this.gATY7Kqm7g = NewLabel(12, 89, 130, "Password");
             this.RoomMBMailbox = NewTextBox(150, 86, true);
             this.oE73tvytg7 = NewLabel(12, 115, 40, "MFA");
             this.oE73tvytg7.Visible = false;
