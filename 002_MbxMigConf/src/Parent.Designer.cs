@@ -21,6 +21,7 @@ namespace MbxMigConf
             this.mnuFile = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileNew = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileOpen = new System.Windows.Forms.ToolStripMenuItem();
+            this.mnuFileGroups = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.mnuFileSettings = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuFileSeparator2 = new System.Windows.Forms.ToolStripSeparator();
@@ -52,6 +53,7 @@ namespace MbxMigConf
             this.mnuTrayFile = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuTrayFileNew = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuTrayFileOpen = new System.Windows.Forms.ToolStripMenuItem();
+            this.mnuTrayFileGroups = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuTrayAppearance = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuTrayAppearanceItem1 = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuTrayAppearanceItem2 = new System.Windows.Forms.ToolStripMenuItem();
@@ -84,6 +86,7 @@ namespace MbxMigConf
             this.mnuFile.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.mnuFileNew,
             this.mnuFileOpen,
+            this.mnuFileGroups,
             this.mnuFileSeparator1,
             this.mnuFileSettings,
             this.mnuFileSeparator2,
@@ -105,6 +108,13 @@ namespace MbxMigConf
             this.mnuFileOpen.Size = new System.Drawing.Size(320, 34);
             this.mnuFileOpen.Text = "&Open";
             this.mnuFileOpen.Click += new System.EventHandler((sender, e) => this.Checkers(true));
+            // 
+            // mnuFileGroups
+            // 
+            this.mnuFileGroups.Name = "mnuFileGroups";
+            this.mnuFileGroups.Size = new System.Drawing.Size(320, 34);
+            this.mnuFileGroups.Text = "&Groups";
+            this.mnuFileGroups.Click += new System.EventHandler((sender, e) => this.Optioners(true));
             // 
             // mnuFileSeparator1
             // 
@@ -333,7 +343,8 @@ namespace MbxMigConf
             // 
             this.mnuTrayFile.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.mnuTrayFileNew,
-            this.mnuTrayFileOpen});
+            this.mnuTrayFileOpen,
+            this.mnuTrayFileGroups});
             this.mnuTrayFile.Name = "mnuTrayFile";
             this.mnuTrayFile.Size = new System.Drawing.Size(269, 32);
             this.mnuTrayFile.Text = "File";
@@ -351,6 +362,13 @@ namespace MbxMigConf
             this.mnuTrayFileOpen.Size = new System.Drawing.Size(320, 34);
             this.mnuTrayFileOpen.Text = "&Open";
             this.mnuTrayFileOpen.Click += new System.EventHandler((sender, e) => this.Checkers(false));
+            // 
+            // mnuTrayFileGroups
+            // 
+            this.mnuTrayFileGroups.Name = "mnuTrayFileGroups";
+            this.mnuTrayFileGroups.Size = new System.Drawing.Size(320, 34);
+            this.mnuTrayFileGroups.Text = "&Groups";
+            this.mnuTrayFileGroups.Click += new System.EventHandler((sender, e) => this.Optioners(false));
             // 
             // mnuTrayAppearance
             // 
@@ -457,6 +475,7 @@ namespace MbxMigConf
         private System.Windows.Forms.ToolStripMenuItem mnuFile;
         private System.Windows.Forms.ToolStripMenuItem mnuFileNew;
         private System.Windows.Forms.ToolStripMenuItem mnuFileOpen;
+        private System.Windows.Forms.ToolStripMenuItem mnuFileGroups;
         private System.Windows.Forms.ToolStripSeparator mnuFileSeparator1;
         private System.Windows.Forms.ToolStripMenuItem mnuFileSettings;
         private System.Windows.Forms.ToolStripSeparator mnuFileSeparator2;
@@ -486,6 +505,7 @@ namespace MbxMigConf
         private System.Windows.Forms.ToolStripMenuItem mnuTrayFile;
         private System.Windows.Forms.ToolStripMenuItem mnuTrayFileNew;
         private System.Windows.Forms.ToolStripMenuItem mnuTrayFileOpen;
+        private System.Windows.Forms.ToolStripMenuItem mnuTrayFileGroups;
         private System.Windows.Forms.ToolStripMenuItem mnuTrayAppearance;
         private System.Windows.Forms.ToolStripMenuItem mnuTrayAppearanceItem1;
         private System.Windows.Forms.ToolStripMenuItem mnuTrayAppearanceItem2;
