@@ -115,7 +115,14 @@ namespace System.Management.Automation
             JArray objects = ListOf(org, noun);
             if (objects == null && verb.Equals("Get", StringComparison.OrdinalIgnoreCase) && noun.EndsWith("Statistics", StringComparison.OrdinalIgnoreCase))
                 objects = ListOf(org, noun.Substring(0, noun.Length - "Statistics".Length));
-            if (objects == null || !Verbs.Contains(verb, StringComparer.OrdinalIgnoreCase))
+            // Get-Group lists the distribution groups too, as Exchange's does.
+            if (verb.Equals("Get", StringComparison.OrdinalIgnoreCase) && noun.Equals("Group", StringComparison.OrdinalIgnoreCase) && ListOf(org, "DistributionGroup") != null)
+                objects = new JArray((objects ?? new JArray()).Concat(ListOf(org, "DistributionGroup")));
+            // Add-<Noun>Member adds the -Member value to the Members of the <Noun> named by -Identity.
+            bool addMember = verb.Equals("Add", StringComparison.OrdinalIgnoreCase) && noun.EndsWith("Member", StringComparison.OrdinalIgnoreCase);
+            if (addMember)
+                objects = ListOf(org, noun.Substring(0, noun.Length - "Member".Length));
+            if (objects == null || !(addMember || Verbs.Contains(verb, StringComparer.OrdinalIgnoreCase)))
                 throw new CommandNotFoundException(name);
 
             var identities = new List<string>();
@@ -171,6 +178,11 @@ namespace System.Management.Automation
                     else if (verb.Equals("Set", StringComparison.OrdinalIgnoreCase))
                         foreach (var p in parameters.Where(p => !IsCommon(p.Key) && !p.Key.Equals("Identity", StringComparison.OrdinalIgnoreCase)))
                             Assign(o, p.Key, p.Value);
+                    else if (addMember)
+                    {
+                        if (!(Property(o, "Members")?.Value is JArray members)) o["Members"] = members = new JArray();
+                        members.Add(ToJson(parameters["Member"]));
+                    }
                     else
                         Assign(o, "Status", StatusOfVerb[verb]);
                 }
