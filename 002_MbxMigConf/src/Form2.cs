@@ -43,11 +43,12 @@ namespace MbxMigConf
             lblThird.Visible = false;
             txtThird.Visible = false;
 
-            // A cloud source has no root path; its tenant settings must be filled in first.
+            // A cloud source has no root path; the tenant and its authentication user and password
+            // must be filled in first.
             if (fromCloudSource)
             {
                 txtSecond.Enabled = false;
-                if (cloudSettings == null || cloudSettings.Length < 6 || string.IsNullOrEmpty(cloudSettings[0]) || string.IsNullOrEmpty(cloudSettings[1]) || string.IsNullOrEmpty(cloudSettings[2]))
+                if (cloudSettings == null || cloudSettings.Length < 6 || string.IsNullOrEmpty(cloudSettings[0]) || string.IsNullOrEmpty(cloudSettings[3]) || string.IsNullOrEmpty(cloudSettings[4]))
                 {
                     err = true;
                     errMsg = "The tenant settings of the cloud source are not filled in.";

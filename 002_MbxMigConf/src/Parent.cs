@@ -164,7 +164,9 @@ namespace MbxMigConf
             bool isConfigured;
             ComboBoxItem comboBoxItem;
 
-            MyDialog = new Form2(new string[] { orr9FG2S8k.TargetExchange, orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.TargetDCadmin, orr9FG2S8k.TargetDCadminPwd, orr9FG2S8k.InstallationPath }, orr9FG2S8k, orr9FG2S8k.SourceServerType != 0);
+            // The tenant is the target Exchange that the preparation below connects to; no setting
+            // holds an app id or app secret.
+            MyDialog = new Form2(new string[] { orr9FG2S8k.TargetExchange, "", "", orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.InstallationPath }, orr9FG2S8k, orr9FG2S8k.SourceServerType != 0);
             MyDialog.ShowInTaskbar = false;
             MyDialog.StartPosition = FormStartPosition.CenterParent;
 
