@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -5,6 +8,7 @@ using MbxMigConf;
 using MbxMigLib;
 using MbxMigService;
 using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MbxMig.Tests
@@ -53,6 +57,190 @@ namespace MbxMig.Tests
                 Assert.Equal("S3cret", CryptoHelper.Decrypt((string)key.GetValue("SourceDCadminPwd"), "admin@example.test"));
                 Assert.Equal("example.test", key.GetValue("SourceDomain"));
             }
+        }
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Click(Parent parent, string menuItem)
+        {
+            Field<ToolStripMenuItem>(parent, menuItem).PerformClick();
+        }
+
+        // Parent's own settings come from a key named by a hidden string; a test gives them here.
+        private static RegistryValues Settings(Parent parent)
+        {
+            return Field<RegistryValues>(parent, "registryValues");
+        }
+
+        private static void CloseAll()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                form.Dispose();
+        }
+
+        // The string literals a method loads (ldstr).
+        private static IEnumerable<string> Strings(string method)
+        {
+            MethodInfo info = typeof(Parent).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
+            byte[] il = info.GetMethodBody().GetILAsByteArray();
+            for (int i = 0; i + 4 < il.Length; i++)
+                if (il[i] == 0x72 && il[i + 4] == 0x70)
+                    yield return info.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+        }
+
+        [Fact]
+        public void Target_FromFileSettings_SavesTheSettingsTheServiceReads()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(SyncJob.APPREG, false);
+            using (Parent parent = new Parent())
+            {
+                Click(parent, "mnuFileSettings");
+                Target target = Field<Target>(parent, "targetForm");
+                Type(target, "eLFYMGcXZH", "dc02");
+                Type(target, "JZhYAEoLmN", "admin@target.test");
+                Type(target, "VJRY2OoO7R", "T4rget");
+                Type(target, "PwhYSA72MB", "dc02.target.test");
+                Type(target, "qqe3Ji2yYn", "target.test");
+                Type(target, "TtbYrwiLx8", "mail.target.test");
+                Field<CheckBox>(target, "fiE3CGyFBm").Checked = true;
+
+                // What the connection worker runs once the form's input is valid.
+                typeof(Target).GetMethod("SaveTargetSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { 0 });
+            }
+            CloseAll();
+
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SyncJob.APPREG))
+            {
+                Assert.Equal("mail.target.test", key.GetValue("TargetExchange"));
+                Assert.Equal("admin@target.test", key.GetValue("TargetExchangeAdmin"));
+                Assert.Equal("T4rget", CryptoHelper.Decrypt((string)key.GetValue("TargetExchangeAdminPwd"), "admin@target.test"));
+                Assert.Equal("target.test", key.GetValue("TargetDomain"));
+            }
+        }
+
+        [Fact]
+        public void MigrationStartAndStop_NameTheService_AndEndInTheirCatch()
+        {
+            using (Parent parent = new Parent())
+            {
+                // Mono's ServiceController throws; each handler's catch leaves the captions that start it.
+                Click(parent, "mnuMigrationStart");
+                Click(parent, "mnuMigrationStop");
+                Assert.Equal("Start", Field<ToolStripMenuItem>(parent, "mnuMigrationStart").Text);
+                Assert.Equal("Run", Field<ToolStripMenuItem>(parent, "mnuMigrationStop").Text);
+            }
+            foreach (string handler in new[] { "Start", "startServiceToolStripMenuItem_Click", "RefreshView" })
+                Assert.Contains(new Service1().ServiceName, Strings(handler));
+        }
+
+        [Fact]
+        public void FileGroups_MigratesTwoCheckedGroupsWithTheirMembersIntoTheTarget()
+        {
+            string exchange = Path.Combine(Path.GetTempPath(), "mbxmig-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(exchange);
+            // The properties Get-ADGroup's reader takes by hidden-string name stand under those markers.
+            File.WriteAllText(Path.Combine(exchange, "target.json"), @"{
+  ""Credential"": { ""UserName"": ""admin"", ""Password"": ""S3cret"" },
+  ""ADGroup"": [
+    { ""[#5232]"": ""Sales"", ""[#5698]"": ""sales"", ""[#5730]"": ""example.test/Users/alice"", ""[#4700]"": ""sales@example.test"", ""[#5752]"": true, ""[#5824]"": ""Universal,all"", ""[#5274]"": ""CN=Sales,OU=School"" },
+    { ""[#5232]"": ""Staff"", ""[#5698]"": ""staff"", ""[#5730]"": ""example.test/Users/bob"", ""[#4700]"": ""staff@example.test"", ""[#5752]"": false, ""[#5824]"": ""Global,sec"", ""[#5274]"": ""CN=Staff,OU=School"" } ],
+  ""ADGroupMember"": [ { ""[#4382]"": ""Sales"", ""Name"": ""alice"" }, { ""[#4382]"": ""Sales"", ""Name"": ""carol"" }, { ""[#4382]"": ""Staff"", ""Name"": ""bob"" } ],
+  ""User"": [ { ""Name"": ""alice"" }, { ""Name"": ""bob"" }, { ""Name"": ""carol"" } ],
+  ""Group"": [], ""DistributionGroup"": [] }");
+            Environment.SetEnvironmentVariable("MBXMIG_EXCHANGE_DIR", exchange);
+            using (Parent parent = new Parent())
+            {
+                RegistryValues settings = Settings(parent);
+                settings.InstallationPath = Store.Create("INSERT INTO tbl_AcceptedDomains VALUES ('example.test', 'OU=School')");
+                settings.TargetExchange = "target";
+                settings.TargetExchangeAdmin = "admin";
+                settings.TargetExchangeAdminPwd = "S3cret";
+
+                Click(parent, "mnuFileGroups");
+                Form10 groups = Field<Form10>(parent, "form10");
+                Field<ComboBox>(groups, "cbSource").SelectedIndex = 1;
+                foreach (TreeNode branch in Field<TreeView>(groups, "tvwSchoolClasses").Nodes)
+                    branch.Nodes[0].Checked = true;
+                Field<Button>(groups, "btnPushGroups").PerformClick();
+            }
+            CloseAll();
+
+            JObject target = JObject.Parse(File.ReadAllText(Path.Combine(exchange, "target.json")));
+            Assert.Equal(new[] { "Sales: alice carol", "Staff: bob" }, target["DistributionGroup"].Select(g => g["Name"] + ": " + string.Join(" ", g["Members"])));
+        }
+
+        [Fact]
+        public void HelpViewLog_ListsTheLogFolderByLevel_AndSavesAChangedLevel()
+        {
+            string logs = Path.Combine(Path.GetTempPath(), "mbxmig-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(logs);
+            foreach (string name in new[] { "sync.ERROR.log", "sync.DEBUG.log", "sync.log" })
+                File.WriteAllText(Path.Combine(logs, name), "");
+            using (Parent parent = new Parent())
+            {
+                // The viewer takes the level as the index of its box.
+                Settings(parent).LogType = "1";
+                Settings(parent).LogPath = logs;
+                Click(parent, "mnuHelpLog");
+                Form viewer = Field<MbxMigConf.Logging>(parent, "loggingForm");
+                Field<ComboBox>(viewer, "comboLogFilter").SelectedIndex = 1;
+                Assert.Equal(new[] { "sync.ERROR.log" }, Field<ListView>(viewer, "listView1").Items.Cast<ListViewItem>().Select(item => item.Text));
+
+                Field<ComboBox>(viewer, "comboLogType").SelectedIndex = 2;
+            }
+            CloseAll();
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(SyncJob.APPREG))
+                Assert.Equal(2, key.GetValue("LogType"));
+        }
+
+        [Fact]
+        public void HelpAbout_WithAKey_ReportsTheRefusal()
+        {
+            using (Parent parent = new Parent())
+            {
+                Click(parent, "mnuHelpAbout");
+                About about = Field<About>(parent, "aboutForm");
+                Type(about, "ValKey", "ABCDE-12345-FGHIJ");
+                Field<Button>(about, "updateKeyButton").PerformClick();
+                // The menu opens About for the tray, so the answer is the tray icon's balloon.
+                Assert.Contains(Application.OpenForms.Cast<Form>(), form => form.Text.Contains("not licensed"));
+            }
+            CloseAll();
+        }
+
+        [Fact]
+        public void FileNew_TheAddDomainDialogRefusesAnEmptyDomain()
+        {
+            Form box = null;
+            bool refused = false;
+            Timer press = new Timer { Interval = 100 }, answer = new Timer { Interval = 100 };
+            press.Tick += (sender, e) =>
+            {
+                Form2 dialog = Application.OpenForms.OfType<Form2>().FirstOrDefault();
+                if (dialog == null) return;
+                press.Stop();
+                answer.Start();
+                Field<Button>(dialog, "btnOk").PerformClick();
+                refused = box != null && dialog.DialogResult == DialogResult.None;
+                dialog.Close();
+            };
+            // Closes the message box OK shows over the dialog.
+            answer.Tick += (sender, e) =>
+            {
+                box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => !(form is Form2) && form.Text == "Add domain");
+                if (box == null) return;
+                answer.Stop();
+                box.Close();
+            };
+            using (Parent parent = new Parent())
+            {
+                press.Start();
+                Click(parent, "mnuFileNew");
+            }
+            CloseAll();
+            Assert.True(refused);
         }
     }
 }
