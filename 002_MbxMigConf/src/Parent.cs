@@ -58,7 +58,7 @@ namespace MbxMigConf
                     try
                     {
                         // The service name must match the installed Windows service name exactly.
-                        var service = new ServiceController("MigrationMonitoringService");
+                        var service = new ServiceController("MbxMigrationService");
                         service.Start();
                         service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                         service.Close();
@@ -70,7 +70,7 @@ namespace MbxMigConf
                 case "Stop":
                     try
                     {
-                        var service = new ServiceController("MigrationMonitoringService");
+                        var service = new ServiceController("MbxMigrationService");
                         service.Stop();
                         service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                         service.Close();
@@ -164,7 +164,9 @@ namespace MbxMigConf
             bool isConfigured;
             ComboBoxItem comboBoxItem;
 
-            MyDialog = new Form2(new string[] { orr9FG2S8k.TargetExchange, orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.TargetDCadmin, orr9FG2S8k.TargetDCadminPwd, orr9FG2S8k.InstallationPath }, orr9FG2S8k, orr9FG2S8k.SourceServerType != 0);
+            // The tenant is the target Exchange that the preparation below connects to; no setting
+            // holds an app id or app secret.
+            MyDialog = new Form2(new string[] { orr9FG2S8k.TargetExchange, "", "", orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.InstallationPath }, orr9FG2S8k, orr9FG2S8k.SourceServerType != 0);
             MyDialog.ShowInTaskbar = false;
             MyDialog.StartPosition = FormStartPosition.CenterParent;
 
@@ -330,7 +332,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    var service = new ServiceController("MigrationMonitoringService");
+                    var service = new ServiceController("MbxMigrationService");
                     service.Stop();
                     service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                     service.Close();
@@ -342,7 +344,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    var service = new ServiceController("MigrationMonitoringService");
+                    var service = new ServiceController("MbxMigrationService");
                     service.Start();
                     service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                     service.Close();
