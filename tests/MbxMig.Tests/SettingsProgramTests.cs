@@ -206,6 +206,9 @@ namespace MbxMig.Tests
                 Field<Button>(about, "updateKeyButton").PerformClick();
                 // The menu opens About for the tray, so the answer is the tray icon's balloon.
                 Assert.Contains(Application.OpenForms.Cast<Form>(), form => form.Text.Contains("not licensed"));
+                // The icon that shows the balloon is not in Parent's components: closed here while the
+                // display is open, not by its finalizer.
+                Field<NotifyIcon>(parent, "notifyIcon").Dispose();
             }
             CloseAll();
         }
