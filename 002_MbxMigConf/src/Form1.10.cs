@@ -19,7 +19,7 @@ namespace MbxMigConf
             // with the selected domain.
             upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
 
-            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
+            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
             {
 
                 if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
@@ -92,7 +92,7 @@ namespace MbxMigConf
             // ahead unchecked.
             if (a1qX5elFMq.SourceDC != "" && a1qX5elFMq.SourceDomain != "" && a1qX5elFMq.TargetServerType == 0)
             {
-                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
+                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
                 {
                     userStatus = mySqliteDB.GetSAMaccountName(upn, DX3Xp2fehh.SelectedItem.ToString());
                 }
@@ -125,7 +125,7 @@ namespace MbxMigConf
 
             if (canMove)
             {
-                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
+                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
                 {
                     moveParameters = JsonConvert.DeserializeObject<MoveParameters>(mySqliteDB.GetMoveParameters(upn, DX3Xp2fehh.SelectedItem.ToString()));
 
@@ -196,7 +196,7 @@ namespace MbxMigConf
                     // when the deletion itself failed.
                     if (mbxMigOperations.DeleteUser(upn, DX3Xp2fehh.SelectedItem.ToString(), ref error))
                     {
-                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
+                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
                         {
                             if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
                             {
@@ -229,7 +229,7 @@ namespace MbxMigConf
 
                     if (mbxMigOperations.RemoveUser(upn, DX3Xp2fehh.SelectedItem.ToString()))
                     {
-                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
+                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
                         {
                             if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
                             {
@@ -270,7 +270,7 @@ namespace MbxMigConf
 
             upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
 
-            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate))
+            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
             {
 
 

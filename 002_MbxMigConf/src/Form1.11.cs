@@ -97,7 +97,7 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                 sqlite.SetBatchMoveDatabase(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString());
                 UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
                 sqlite.Close();
@@ -114,7 +114,7 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
 
                 // The stored profile JSON is loaded and only the archive database is changed before
                 // it is written back, so the other saved parameters are kept.
@@ -162,7 +162,7 @@ namespace MbxMigConf
         private void extraOperationLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
 
             MbxMigOperations OptsM = new MbxMigOperations(a1qX5elFMq);
 

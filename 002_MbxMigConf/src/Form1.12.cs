@@ -13,7 +13,7 @@ namespace MbxMigConf
         private void StartBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             // Batch parameters are stored as JSON in the database, keyed by batch name and the
             // selected domain. The same object is passed to both the prepare and start calls.
             BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>((string)database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
@@ -86,7 +86,7 @@ namespace MbxMigConf
         private void StopBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             MbxMigOperations mbxMigOperations = new MbxMigOperations(a1qX5elFMq);
             bool flag = false;
             if (a1qX5elFMq.MigrationMethod == 0)
@@ -124,7 +124,7 @@ namespace MbxMigConf
             // whichever fires second finds them equal and skips a repeat write.
             if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
             {
-                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                 database.SetMailboxMoveDatabase(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
                 database.Close();
             }
@@ -142,7 +142,7 @@ namespace MbxMigConf
             // value, so the following Leave does nothing more than hide the combo.
             if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
             {
-                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                 database.SetMailboxMoveDatabase(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
                 database.Close();
             }
@@ -171,7 +171,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DomainSettingsLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             string domainDetail = (string)database.GetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString());
             Form2 domainForm = new Form2(DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq, JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDetail));
             domainForm.ShowInTaskbar = false;
@@ -203,7 +203,7 @@ namespace MbxMigConf
                 return;
             }
 
-            SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             // New mailboxes are inserted as Queued, with the value of the selected combo item and
             // the batch from the selected row.
             database.AddMailboxEx(addForm.toBeAdd, DX3Xp2fehh.SelectedItem.ToString(), GetComboValue(qTjMrD9IcY.SelectedIndex), _MoveStatus.Queued, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);

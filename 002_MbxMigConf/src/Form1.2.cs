@@ -16,7 +16,7 @@ namespace MbxMigConf
 
         private void AddSafeDomainsToCombobox(int filter)
         {
-            SQLite dbGetSafeDomains = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite dbGetSafeDomains = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
 
             List<DatabaseItem> SafeDomains = null;
 

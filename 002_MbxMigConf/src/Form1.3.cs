@@ -60,7 +60,7 @@ namespace MbxMigConf
 
                             // The connection is closed before the form is touched and a new one is
                             // opened later, so no connection stays open across UI updates.
-                            SQLite sqic = new SQLite(registry.SolutionPath, registry.LogDir, registry.Certificate);
+                            SQLite sqic = new SQLite(registry.InstallationPath, registry.LogType, registry.LogPath);
                             bool deleted = sqic.DeleteAcceptedDomain(item.SubItems[1].Text.ToString());
                             sqic.Close();
                             // On a failed delete the list, combo box and config stay unchanged, so
@@ -97,7 +97,7 @@ namespace MbxMigConf
 
                             listView1.Items.Remove(item);
 
-                            sqic = new SQLite(registry.SolutionPath, registry.LogDir, registry.Certificate);
+                            sqic = new SQLite(registry.InstallationPath, registry.LogType, registry.LogPath);
                             // Accepted domains are reloaded after the delete, since removing a
                             // user can change them.
                             registry.AcceptedDomains = sqic.GetAllAcceptedDomains();
@@ -107,7 +107,7 @@ namespace MbxMigConf
                         }
                     case 8:
                         {
-                            SQLite sqlite = new SQLite(registry.SolutionPath, registry.LogDir, registry.Certificate);
+                            SQLite sqlite = new SQLite(registry.InstallationPath, registry.LogType, registry.LogPath);
                             string ignored = sqlite.GetAcceptedDomainExceptions(item.SubItems[1].Text.ToString());
                             Form8 toBeUpdated = new Form8(item.SubItems[1].Text.ToString(), registry, ignored);
                             toBeUpdated.ShowInTaskbar = false;

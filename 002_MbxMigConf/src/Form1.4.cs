@@ -89,7 +89,7 @@ namespace MbxMigConf
             {
                 b04XhawdHQ.Enabled = true;
 
-                SQLite db = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite db = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
 
                 iMigrated = 0;
                 iMigrating = 0;

@@ -45,7 +45,7 @@ namespace MbxMigConf
 
             if (DX3Xp2fehh.Items.Count > 0)
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
 
                 int startIndex = 0, pageSize = 0;
                 int totalResult = 0, totalSize = 0, totalResultForMigJob = 0;

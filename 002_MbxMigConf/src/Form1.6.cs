@@ -38,7 +38,7 @@ namespace MbxMigConf
 
             List<DatabaseItem> dbItems = new List<DatabaseItem>();
 
-            var _sqlite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            var _sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             dbItems = _sqlite.GetAllMailboxDatabases();
 
             BatchParameters _bParams = JsonConvert.DeserializeObject<BatchParameters>(_sqlite.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));

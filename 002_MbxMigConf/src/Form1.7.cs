@@ -53,7 +53,7 @@ namespace MbxMigConf
 
         private void RunMigration()
         {
-            SQLite sQLite = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+            SQLite sQLite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
             int num = sQLite.GetTotalMailboxCount();
             sQLite.Close();
             try

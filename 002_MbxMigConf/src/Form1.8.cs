@@ -200,7 +200,7 @@ namespace MbxMigConf
                         return;
                     }
                     string mailbox = listViewItem.SubItems[1].Text;
-                    SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                    SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                     string dependencies = database.GetMailboxJobTagDetail(mailbox, DX3Xp2fehh.SelectedItem.ToString());
                     // An empty string means no dependencies, so no dialog opens.
                     if (dependencies != string.Empty)

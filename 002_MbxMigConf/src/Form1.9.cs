@@ -49,7 +49,7 @@ namespace MbxMigConf
             // the new move request.
             if (operations.MoveMailboxEx(mailbox, DX3Xp2fehh.SelectedItem.ToString(), "", a1qX5elFMq.TargetDomain, a1qX5elFMq.SourceHostName, a1qX5elFMq.SourceDC, new MoveParameters(), false, false, a1qX5elFMq.SourceMFA != 0))
             {
-                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                 // Defaults to false, so a mailbox with neither move nor batch parameters stored
                 // gets its new request suspended.
                 bool startImmediately = false;
@@ -154,7 +154,7 @@ namespace MbxMigConf
             // success.
             if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.SourceMFA != 0))
             {
-                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                 // A failed status write leaves the list as it was, even though cut-over has
                 // already started remotely.
                 if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.ToCutOver))
@@ -184,7 +184,7 @@ namespace MbxMigConf
             // leaves the database untouched.
             if (MessageBox.Show(DecodeString(5358) + mailbox, DecodeString(3160), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                SQLite database = new SQLite(a1qX5elFMq.SolutionPath, a1qX5elFMq.LogDir, a1qX5elFMq.Certificate);
+                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
                 // Removal and both refreshes happen only when the mailbox is tracked under the
                 // selected entry.
                 if (database.MailboxExists(mailbox, DX3Xp2fehh.SelectedItem.ToString()))

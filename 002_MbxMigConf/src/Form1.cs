@@ -137,7 +137,7 @@ namespace MbxMigConf
             {
                 try
                 {
-                    SQLite sql = new SQLite(regis.SolutionPath, regis.LogDir, regis.Certificate);
+                    SQLite sql = new SQLite(regis.InstallationPath, regis.LogType, regis.LogPath);
 
                     if (sql.IsUpdated(comboBox1.SelectedItem.ToString()))
                     {
@@ -173,21 +173,21 @@ namespace MbxMigConf
                 // outer catch then makes CheckLicense return false, so every value read without
                 // its own try is required.
                 regis.License = key.GetValue("License").ToString();
-                regis.LicSN = key.GetValue("LicSN").ToString();
-                regis.SolutionPath = key.GetValue("SolutionPath").ToString();
-                regis.Certificate = key.GetValue("Certificate").ToString();
-                regis.LogDir = key.GetValue("LogDir").ToString();
+                regis.GUID = key.GetValue("GUID").ToString();
+                regis.InstallationPath = key.GetValue("InstallationPath").ToString();
+                regis.LogPath = key.GetValue("LogPath").ToString();
+                regis.LogType = key.GetValue("LogType").ToString();
 
                 // Registration part..
-                if (regis.LicSN == "")
+                if (regis.GUID == "")
                 {
                     RegistryKey baseKey = Registry.LocalMachine;
                     RegistryKey rkey = (RegistryKey)baseKey.OpenSubKey(APPREG, true);
 
                     Guid productID = Guid.NewGuid();
                     // First...Registration
-                    regis.LicSN = productID.ToString();
-                    rkey.SetValue("LicSN", regis.LicSN.ToString());
+                    regis.GUID = productID.ToString();
+                    rkey.SetValue("GUID", regis.GUID.ToString());
 
                     // Get some registration information....
                     string computerName = Environment.MachineName;
@@ -203,7 +203,7 @@ namespace MbxMigConf
                         // Any failure to create or call the licensing component is ignored, so
                         // registration never blocks loading the settings.
                         Licensing licensing = new ElvoTra.Licensing();
-                        licensing.SetLicenseKey(regis.LicSN, string.Concat("ID-", computerName, ipAddress), "PRODUCT_ID", "");
+                        licensing.SetLicenseKey(regis.GUID, string.Concat("ID-", computerName, ipAddress), "PRODUCT_ID", "");
                     }
                     catch (Exception)
                     {
@@ -212,103 +212,103 @@ namespace MbxMigConf
                     baseKey.Close();
                 }
 
-                // Migration hours and other..
+                // Source server..
                 try
                 {
                     // Convert.ToInt32 returns 0 for a missing value. The catch only handles a
                     // stored value that is not a number.
-                    regis.CMutHour = Convert.ToInt32(key.GetValue("CMILimit"));
+                    regis.SourceServerType = Convert.ToInt32(key.GetValue("SourceServerType"));
                 }
                 catch
                 {
-                    regis.CMutHour = 0;
+                    regis.SourceServerType = 0;
                 }
 
                 try
                 {
-                    regis.CMiLimit = Convert.ToInt32(key.GetValue("CMutLimit"));
+                    regis.SourceMFA = Convert.ToInt32(key.GetValue("SourceMFA"));
                 }
                 catch
                 {
-                    regis.CMiLimit = 0;
+                    regis.SourceMFA = 0;
                 }
 
-                regis.CType = key.GetValue("CPolicy").ToString();
-                regis.DOneDrives = key.GetValue("DefaultOD").ToString();
-                regis.CSPass = CryptoHelper.Decrypt(key.GetValue("SourcePass").ToString(), regis.CSPass);
-                regis.CSou = key.GetValue("CSou").ToString();
-                regis.CSTLS = Convert.ToInt32(key.GetValue("SourceTLS"));
-                regis.CSSkipCert = Convert.ToInt32(key.GetValue("SkipCertSource"));
-                regis.Language = key.GetValue("Language").ToString();
-                regis.CTPass = CryptoHelper.Decrypt(key.GetValue("TargetPass").ToString(), regis.CTPass);
-                regis.TryMigrate = key.GetValue("TryMigrate").ToString();
-                regis.MigrateTo = key.GetValue("MigrateTo").ToString();
-                regis.SkipEntra = key.GetValue("SkipEntra").ToString();
+                regis.SourceDC = key.GetValue("SourceDC").ToString();
+                regis.SourceDCadmin = key.GetValue("SourceDCadmin").ToString();
+                regis.SourceDCadminPwd = CryptoHelper.Decrypt(key.GetValue("SourceDCadminPwd").ToString(), regis.SourceDCadmin);
+                regis.SourceExchange = key.GetValue("SourceExchange").ToString();
+                regis.SourceCredentialsSame = Convert.ToInt32(key.GetValue("SourceCredentialsSame"));
+                regis.MigrateSID = Convert.ToInt32(key.GetValue("MigrateSID"));
+                regis.SourceExchangeAdmin = key.GetValue("SourceExchangeAdmin").ToString();
+                regis.SourceExchangeAdminPwd = CryptoHelper.Decrypt(key.GetValue("SourceExchangeAdminPwd").ToString(), regis.SourceExchangeAdmin);
+                regis.SourceHostName = key.GetValue("SourceHostName").ToString();
+                regis.SourceDomain = key.GetValue("SourceDomain").ToString();
+                regis.SourceSMTP = key.GetValue("SourceSMTP").ToString();
 
                 // The domain lookup runs only while one of the two values is empty. A failed
                 // lookup leaves them empty rather than failing the load.
-                if (regis.SkipSourceLookup == 0)
+                if (regis.SourceServerType == 0)
                 {
-                    if (regis.TryMigrate == "" || regis.MigrateTo == "")
+                    if (regis.SourceHostName == "" || regis.SourceDomain == "")
                     {
                         MbxMigOperations mo = new MbxMigOperations(regis);
                         string destination = "";
                         string suffix = "";
                         if (mo.GetSourceDomain(ref destination, ref suffix))
                         {
-                            regis.TryMigrate = destination;
-                            regis.MigrateTo = suffix;
+                            regis.SourceHostName = destination;
+                            regis.SourceDomain = suffix;
                         }
                         mo.Dispose();
                     }
                 }
 
-                // New options again...
+                // Target server...
                 try
                 {
-                    regis.SkipMFolders = Convert.ToInt32(key.GetValue("SkipFolderAndSize"));
+                    regis.TargetServerType = Convert.ToInt32(key.GetValue("TargetServerType"));
                 }
                 catch
                 {
-                    regis.SkipMFolders = 0;
+                    regis.TargetServerType = 0;
                 }
                 try
                 {
-                    regis.DefaultPolicy = Convert.ToInt32(key.GetValue("DefaultPolicy"));
+                    regis.TargetMFA = Convert.ToInt32(key.GetValue("TargetMFA"));
                 }
                 catch
                 {
-                    regis.DefaultPolicy = 0;
+                    regis.TargetMFA = 0;
                 }
 
-                regis.PolicyName = key.GetValue("PolicyName").ToString();
-                regis.ProxyServer = key.GetValue("ProxyServer").ToString();
-                regis.ProxyPass = CryptoHelper.Decrypt(key.GetValue("ProxyPass").ToString(), regis.ProxyPass);
-                regis.Timeout = key.GetValue("Delay").ToString();
-                regis.CTTLS = Convert.ToInt32(key.GetValue("TLS"));
-                regis.RetainLogDays = key.GetValue("RetainLogDays").ToString();
-                regis.ServicePass = CryptoHelper.Decrypt(key.GetValue("ServicePass").ToString(), regis.ServicePass);
-                regis.ServiceUser = key.GetValue("ServiceUser").ToString();
-                regis.ResultsDir = key.GetValue("ResultsDir").ToString();
+                regis.TargetDC = key.GetValue("TargetDC").ToString();
+                regis.TargetDCadmin = key.GetValue("TargetDCadmin").ToString();
+                regis.TargetDCadminPwd = CryptoHelper.Decrypt(key.GetValue("TargetDCadminPwd").ToString(), regis.TargetDCadmin);
+                regis.TargetExchange = key.GetValue("TargetExchange").ToString();
+                regis.TargetCredentialsSame = Convert.ToInt32(key.GetValue("TargetCredentialsSame"));
+                regis.TargetExchangeAdmin = key.GetValue("TargetExchangeAdmin").ToString();
+                regis.TargetExchangeAdminPwd = CryptoHelper.Decrypt(key.GetValue("TargetExchangeAdminPwd").ToString(), regis.TargetExchangeAdmin);
+                regis.TargetPES = key.GetValue("TargetPES").ToString();
+                regis.TargetADMTexe = key.GetValue("TargetADMTexe").ToString();
 
                 // This value alone may be missing without failing the load; an empty string then
                 // triggers the lookup below.
                 try
                 {
-                    regis.PSPass = key.GetValue("PSPass").ToString();
+                    regis.TargetHostName = key.GetValue("TargetHostName").ToString();
                 }
                 catch
                 {
-                    regis.PSPass = "";
+                    regis.TargetHostName = "";
                 }
-                regis.PTPass = key.GetValue("PTPass").ToString();
-                regis.TargetServer = key.GetValue("TargetServer").ToString();
+                regis.TargetDomain = key.GetValue("TargetDomain").ToString();
+                regis.TargetSMTP = key.GetValue("TargetSMTP").ToString();
 
                 // As above, the lookup fills both values only on success and otherwise leaves what
                 // was read.
-                if (regis.SkipTargetLookup == 0)
+                if (regis.TargetServerType == 0)
                 {
-                    if (regis.PSPass == "" || regis.PTPass == "")
+                    if (regis.TargetHostName == "" || regis.TargetDomain == "")
                     {
                         MbxMigOperations mo = new MbxMigOperations(regis);
                         string PT = "";
@@ -316,15 +316,15 @@ namespace MbxMigConf
 
                         if (mo.GetTargetDomain(ref PT, ref PS))
                         {
-                            regis.PSPass = PT;
-                            regis.PTPass = PS;
+                            regis.TargetHostName = PT;
+                            regis.TargetDomain = PS;
                         }
                         mo.Dispose();
                     }
                 }
 
                 // Get all accepted domain into a list string
-                SQLite sql = new SQLite(regis.SolutionPath, regis.LogDir, regis.Certificate);
+                SQLite sql = new SQLite(regis.InstallationPath, regis.LogType, regis.LogPath);
                 // Accepted domains are read from the database on each settings load, not from the
                 // registry.
                 regis.AcceptedDomains = sql.GetAllAcceptedDomains();
@@ -334,9 +334,9 @@ namespace MbxMigConf
                 regKey.Close();
 
                 // Fall back to the first known value
-                if (regis.LogDir != "ModeA" && regis.LogDir != "ModeB" && regis.LogDir != "ModeC")
+                if (regis.LogType != "ModeA" && regis.LogType != "ModeB" && regis.LogType != "ModeC")
                 {
-                    regis.Certificate = "ModeA";
+                    regis.LogType = "ModeA";
                 }
                 // This is reached only after every required value has been read, so true means the
                 // settings are complete.
@@ -388,7 +388,7 @@ namespace MbxMigConf
             }
             catch (Exception) { }
 
-            SQLite sql = new SQLite(regis.SolutionPath, regis.LogDir, regis.Certificate);
+            SQLite sql = new SQLite(regis.InstallationPath, regis.LogType, regis.LogPath);
             // Clear listitem box here
             batchListView.Items.Clear();
 
