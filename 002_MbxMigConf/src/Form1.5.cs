@@ -71,7 +71,7 @@ namespace MbxMigConf
                                 detail = null;
 
                             /* Add/update list view item */
-                            ListViewItem mbxItem = new ListViewItem(new string[] { (++iterateIndex).ToString(), migration.Alias, migration.Mailbox, migration.SourceServer, migration.TargetServer,
+                            ListViewItem mbxItem = new ListViewItem(new string[] { (++iterateIndex).ToString(), migration.Mailbox, migration.Mailbox, migration.SourceServer, migration.TargetServer,
                             (migration.SystemStatus == _SystemStatus.Allocated && migration.MoveStatus == _MoveStatus.Pending) ? a1qX5elFMq.MigrationType == 0 ? "Select Migration Type" : "Full/Delta" : migration.CompletionPercentageOutOfBytes > 0 ? (migration.MoveStatus == _MoveStatus.Success && migration.JobStatus == _JobStatus.Success) ? "Sync Completed" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : "") : (migration.MoveStatus == _MoveStatus.Completed) ? "Completed" : (migration.MoveStatus == _MoveStatus.Failed) ? "Errored" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : ""),
                             migration.DataSynced, (detail != null ? string.Concat("Context", detail.Context) : ""), (migration.MoveStatus == _MoveStatus.Success ? migration.CompletionTimestamp : detail == null ? "" : string.Concat("Name: ", detail.Reason, detail.StatusDetail)) });
 
