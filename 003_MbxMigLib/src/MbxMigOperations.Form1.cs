@@ -37,14 +37,12 @@ namespace MbxMigLib
 
                 if (connected)
                 {
-                    Command psCommand = new Command("Stop-MigrationBatch");
-                    psCommand.Parameters.Add("Identity", szBatchName);
-                    psCommand.Parameters.Add("Confirm", false);
-
-                    ICollection<PSObject> psObject = RunCommand(psCommand);
+                    // The script form of RunCommand answers null on any PowerShell error and leaves
+                    // the errors in statusMessage.
+                    ICollection<PSObject> psObject = RunCommand("Stop-MigrationBatch -Identity '" + szBatchName.Replace("'", "''") + "' -Confirm:$false");
 
                     if (psObject == null)
-                        statusMessage = "The migration batch " + szBatchName + " could not be stopped: " + (string)GetErrorMessage(powerShellEngine);
+                        statusMessage = "The migration batch " + szBatchName + " could not be stopped: " + statusMessage;
                     else
                         success = true;
                 }
