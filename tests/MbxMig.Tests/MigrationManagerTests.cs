@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using MbxMigConf;
+using MbxMigLib;
+using Microsoft.Win32;
+using Xunit;
+
+namespace MbxMig.Tests
+{
+    /// <summary>
+    /// The migration manager (Form1) as Parent's File > Open makes it, on the settings the README
+    /// lists, a store made from the schema and an Exchange stand-in file for the target server.
+    /// </summary>
+    public class MigrationManagerTests
+    {
+        private const string Plan = "{\"BadItemLimit\":\"7\",\"LargeItemLimit\":\"3\",\"ArchiveDatabase\":\"\"}";
+
+        private static string exchangeFile;
+
+        // Parent shown, File > Open clicked, the test run on the migration manager; the manager
+        // closes before Parent.
+        private static void Open(Action<Form1> test)
+        {
+            string store = Store.Create(
+                "INSERT INTO tbl_AcceptedDomains(szAcceptedDomain, szRootOU) VALUES ('example.test', 'OU=Sales,DC=example,DC=test')",
+                "INSERT INTO BatchTable(id, batch_name, status, endpoint_id, totalcnt, syncedcnt, finalizedcnt, failedcnt) VALUES (1, 'batch1', 'Syncing', 0, 1, 0, 0, 0)",
+                "INSERT INTO BatchList(id, emailAddress, batchId, domainName) VALUES (1, 'ann@example.test', 1, 'example.test')",
+                "INSERT INTO tbl_migrationData(id, domainName, mailboxName, mailboxState, systemStatus, batchId, batchName, targetDatabase, moveParmId, batchParmId, moveStatusDetail) " +
+                "VALUES (1, 'example.test', 'ann@example.test', 0, 0, 1, 'batch1', '', '" + Plan + "', '" + Plan + "', '')",
+                "INSERT INTO tblMailboxDatabases(szMailboxDatabase, szDatabaseSize, bIsMounted) VALUES ('DB01', '10 GB', 1)",
+                "INSERT INTO DomainUpdateStatus(domain_name, has_updated) VALUES ('example.test', 1)");
+            string exchange = Path.Combine(Path.GetTempPath(), "mbxmig-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(exchange);
+            exchangeFile = Path.Combine(exchange, "ex01.example.test.json");
+            File.WriteAllText(exchangeFile, "{\"Credential\": {\"UserName\": \"admin@example.test\", \"Password\": \"S3cret\"}, " +
+                                            "\"MigrationBatch\": [{\"Identity\": \"batch1\", \"Status\": \"Syncing\"}]}");
+            Environment.SetEnvironmentVariable("MBXMIG_EXCHANGE_DIR", exchange);
+
+            Registry.LocalMachine.DeleteSubKeyTree(Form1.APPREG, false);
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Form1.APPREG))
+            {
+                foreach (string name in new[] { "License", "GUID", "LogType", "SourceDC", "SourceExchange", "SourceHostName", "SourceDomain", "SourceSMTP",
+                                                 "TargetDC", "TargetPES", "TargetADMTexe", "TargetHostName", "TargetSMTP" })
+                    key.SetValue(name, name + ".example.test");
+                foreach (string name in new[] { "SourceDCadmin", "SourceExchangeAdmin", "TargetDCadmin", "TargetExchangeAdmin" })
+                {
+                    key.SetValue(name, "admin@example.test");
+                    key.SetValue(name + "Pwd", CryptoHelper.Encrypt("S3cret", "admin@example.test"));
+                }
+                foreach (string name in new[] { "SourceCredentialsSame", "MigrateSID", "TargetCredentialsSame" })
+                    key.SetValue(name, 0);
+                key.SetValue("TargetExchange", "ex01.example.test");
+                key.SetValue("TargetDomain", "example.test");
+                key.SetValue("LogPath", Path.GetTempPath());
+                key.SetValue("Path", Path.GetTempPath());
+                key.SetValue("InstallationPath", store);
+            }
+
+            Parent parent = new Parent();
+            parent.Show();
+            ((ToolStripMenuItem)Field(parent, "mnuFileOpen")).PerformClick();
+            Form1 form = parent.MdiChildren.OfType<Form1>().Single();
+            try
+            {
+                test(form);
+            }
+            finally
+            {
+                form.Close();
+                parent.Dispose();
+            }
+        }
+
+        private static object Field(object form, string name)
+        {
+            return form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private static ListView List(Form1 form, string name)
+        {
+            return (ListView)Field(form, name);
+        }
+
+        // Closes each dialog the form opens, as a user would, after handing it to look.
+        private static Timer Dismiss(Action<Form> look)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(form => form.Modal).ToList())
+                {
+                    look(dialog);
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        // The domain chosen, the batch list's refresh, the batch row chosen and Modify.
+        private static void ShowBatch(Form1 form)
+        {
+            ((ComboBox)Field(form, "DX3Xp2fehh")).SelectedIndex = 1;
+            ((ContextMenu)Field(form, "batchContextMenu")).MenuItems[0].PerformClick();
+            List(form, "NX5XHVHSHd").Items["batch1"].Selected = true;
+            ((Button)Field(form, "button1")).PerformClick();
+        }
+
+        [Fact]
+        public void FileOpen_ShowsTheStoresDomains()
+        {
+            Open(form =>
+            {
+                Assert.Equal(new[] { "All Domains", "example.test" }, ((ComboBox)Field(form, "DX3Xp2fehh")).Items.Cast<object>().Select(item => item.ToString()));
+            });
+        }
+
+        [Fact]
+        public void BatchRefresh_ListsTheBatches_AndTheBatchsMailboxesByName()
+        {
+            Open(form =>
+            {
+                ShowBatch(form);
+
+                Assert.Equal(new[] { "Default batch", "batch1" }, List(form, "NX5XHVHSHd").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
+                Assert.Equal(new[] { "ann@example.test" }, List(form, "E15XwKIfAF").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
+            });
+        }
+
+        [Fact]
+        public void StopBatch_StopsTheBatchOnTheTarget()
+        {
+            Open(form =>
+            {
+                ShowBatch(form);
+
+                using (Dismiss(dialog => { }))
+                    typeof(Form1).GetMethod("StopBatchLink_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+
+                Assert.Contains("\"Status\": \"Stopped\"", File.ReadAllText(exchangeFile));
+            });
+        }
+
+        [Fact]
+        public void StopBatch_ABatchTheTargetLacks_IsReportedAsAFailure()
+        {
+            Open(form =>
+            {
+                ShowBatch(form);
+                File.WriteAllText(exchangeFile, File.ReadAllText(exchangeFile).Replace("\"batch1\"", "\"batch2\""));
+                bool reported = false;
+
+                using (Dismiss(dialog => reported = true))
+                    typeof(Form1).GetMethod("StopBatchLink_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+
+                Assert.True(reported);
+            });
+        }
+
+        [Fact]
+        public void EditPlan_OpensForm7OnTheMailboxsStoredPlan()
+        {
+            Open(form =>
+            {
+                ShowBatch(form);
+                List(form, "E15XwKIfAF").Items[0].Selected = true;
+                string badItemLimit = null;
+
+                using (Dismiss(dialog => badItemLimit = dialog is Form7 ? ((TextBox)Field(dialog, "tboxBadItemLimit")).Text : dialog.Text))
+                    typeof(Form1).GetMethod("simpleButton3_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { 0 });
+
+                Assert.Equal("7", badItemLimit);
+            });
+        }
+    }
+}
