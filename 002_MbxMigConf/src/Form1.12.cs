@@ -48,7 +48,7 @@ namespace MbxMigConf
                 bool flag = false;
                 if (a1qX5elFMq.MigrationMethod == 0)
                 {
-                    // The server argument is ExchangeServer in connection mode 0. In any other
+                    // The server argument is TargetExchange in connection mode 0. In any other
                     // mode the selected domain name is passed instead.
                     flag = mbxMigOperations.MigrationBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.TargetExchange : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
                 }

@@ -18,7 +18,7 @@ namespace MbxMigConf
             // resized below.
             if (hSt3LP5a0d != null)
             {
-                // Only TargetType 1 selects the second entry; any other stored value falls back to
+                // Only TargetServerType 1 selects the second entry; any other stored value falls back to
                 // index 0.
                 ruVY009o4X.SelectedIndex = hSt3LP5a0d.TargetServerType == 1 ? 1 : 0;
                 PotYdqWhUb.Checked = Convert.ToBoolean(hSt3LP5a0d.TargetMFA);
