@@ -178,57 +178,10 @@ namespace MbxMigLib
         /// </summary>
         public bool RemoveRecipient(string szDomainName, string szMailbox, bool msOnline = false, bool mfaEnabled = false)
         {
-            bool success = false;
-            statusMessage = string.Empty;
-            WriteLog(szDomainName);
-
-            try
-            {
-                bool connected;
-
-                if (!mfaEnabled)
-                    connected = OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline);
-                else
-                    connected = OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues));
-
-                if (connected)
-                {
-                    Command psCommand = new Command("Remove-MailUser");
-                    psCommand.Parameters.Add("Identity", szMailbox);
-                    psCommand.Parameters.Add("Confirm", false);
-
-                    if (RunCommand(psCommand) == null)
-                    {
-                        statusMessage = "The mail user " + szMailbox + " could not be removed: " + (string)GetErrorMessage(powerShellEngine);
-                        if (logger != null)
-                            logger.Log(Logging.actType.SystemOps, "Remove-MailUser", "Identity " + szMailbox, Logging.resType.Error, statusMessage);
-                    }
-                    else
-                    {
-                        success = true;
-                        if (logger != null)
-                            logger.Log(Logging.actType.SystemOps, "Remove-MailUser", "Identity " + szMailbox, Logging.resType.Success);
-                    }
-                }
-                else
-                {
-                    statusMessage = (string)GetErrorMessage(powerShellEngine);
-                    if (logger != null)
-                        logger.Log(Logging.actType.SystemOps, "Connect-Exchange", (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
-                }
-            }
-            catch (Exception ex)
-            {
-                success = false;
-                statusMessage = ex.Message;
-                if (logger != null)
-                    logger.Log(Logging.actType.SystemOps, "Remove-MailUser", "Identity " + szMailbox, Logging.resType.Exception, statusMessage);
-            }
-
-            if (logger != null)
-                CloseLog(logger);
-
-            return success;
+            Command psCommand = new Command("Remove-MailUser");
+            psCommand.Parameters.Add("Identity", szMailbox);
+            psCommand.Parameters.Add("Confirm", false);
+            return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline, mfaEnabled);
         }
 
         /// <summary>
