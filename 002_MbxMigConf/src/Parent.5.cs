@@ -128,11 +128,12 @@ namespace MbxMigConf
         }
 
         /// <summary>
-        /// No wizard form exists: the setup starts with its first step, the Source settings.
+        /// No wizard form exists: the setup opens its two connection windows, Source and Target.
         /// </summary>
         private void WizardPopup(bool visible)
         {
             SourcePopup(visible);
+            TargetPopup(visible);
         }
 
         void SourceForm(object sender, FormClosedEventArgs e)

@@ -126,8 +126,7 @@ namespace MbxMigConf
             this.mnuFileSettings.Name = "mnuFileSettings";
             this.mnuFileSettings.Size = new System.Drawing.Size(320, 34);
             this.mnuFileSettings.Text = "&Settings";
-            this.mnuFileSettings.Click += new System.EventHandler(this.LaunchSource);
-            this.mnuFileSettings.Click += new System.EventHandler(this.LaunchTarget);
+            this.mnuFileSettings.Click += new System.EventHandler(this.LaunchWizard);
             this.mnuFileSettings.MouseEnter += new System.EventHandler(this.ConfigButton_MouseEnter);
             this.mnuFileSettings.MouseLeave += new System.EventHandler(this.ConfigButton_MouseLeave);
             this.mnuFileSettings.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ConfigButton_MouseDown);
@@ -325,7 +324,8 @@ namespace MbxMigConf
             this.mnuTraySettings.Name = "mnuTraySettings";
             this.mnuTraySettings.Size = new System.Drawing.Size(269, 32);
             this.mnuTraySettings.Text = "&Settings";
-            this.mnuTraySettings.Click += new System.EventHandler(this.LaunchWizard);
+            this.mnuTraySettings.Click += new System.EventHandler(this.LaunchSource);
+            this.mnuTraySettings.Click += new System.EventHandler(this.LaunchTarget);
             // 
             // mnuTraySeparator1
             // 

@@ -185,15 +185,15 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             mbxmig = new MbxMigOperations(orr9FG2S8k.TargetExchange, orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
             status = false;
-            // A nonzero destination passes the selected tenant's id to the preparation; the
-            // destination at index 0 prepares without one.
+            // A cloud target (nonzero TargetServerType) has the domain checked online; the
+            // on-premises target at index 0 has it checked on its own Exchange.
             if (orr9FG2S8k.TargetServerType != 0)
             {
                 status = mbxmig.AcceptedDomainExistsOnline(MyDialog.acceptedDomain, orr9FG2S8k.TargetMFA != 0);
             }
             else
             {
-                status = mbxmig.AcceptedDomainExistsOnline(MyDialog.acceptedDomain, false);
+                status = mbxmig.AcceptedDomainExists(MyDialog.acceptedDomain);
             }
 
             if (!status)

@@ -245,7 +245,7 @@ namespace MbxMigConf
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.Name = "Source";
-            this.StartPosition = FormStartPosition.CenterParent;
+            this.StartPosition = FormStartPosition.Manual;
             this.ResumeLayout(false);
             this.PerformLayout();
         }

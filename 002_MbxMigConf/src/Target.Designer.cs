@@ -206,7 +206,7 @@ namespace MbxMigConf
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.Name = "Target";
-            this.StartPosition = FormStartPosition.CenterParent;
+            this.StartPosition = FormStartPosition.Manual;
             this.ResumeLayout(false);
             this.PerformLayout();
         }

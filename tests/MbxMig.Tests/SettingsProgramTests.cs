@@ -245,5 +245,43 @@ namespace MbxMig.Tests
             CloseAll();
             Assert.True(refused);
         }
+    
+
+        // File > New with an on-premises target (TargetServerType 0): the domain is looked up on the
+        // target's Exchange; a held domain goes on to the store write, whose SQL is a hidden string.
+        [Theory]
+        [InlineData("contoso.com", "Unable to save the configuration for this domain.")]
+        [InlineData("fabrikam.com", "Unable to prepare the migration for this domain.")]
+        public void FileNew_ChecksTheDomainOnTheOnPremisesTarget(string domain, string status)
+        {
+            string exchange = Path.Combine(Path.GetTempPath(), "mbxmig-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(exchange);
+            File.WriteAllText(Path.Combine(exchange, "target.json"), @"{
+  ""Credential"": { ""UserName"": ""admin"", ""Password"": ""S3cret"" },
+  ""AcceptedDomain"": [ { ""Name"": ""contoso.com"", ""DomainName"": ""contoso.com"" } ] }");
+            Environment.SetEnvironmentVariable("MBXMIG_EXCHANGE_DIR", exchange);
+            Timer press = new Timer { Interval = 100 };
+            press.Tick += (sender, e) =>
+            {
+                Form2 dialog = Application.OpenForms.OfType<Form2>().FirstOrDefault();
+                if (dialog == null) return;
+                press.Stop();
+                Type(dialog, "txtDomain", domain);
+                Type(dialog, "txtSecond", "OU=School");
+                Field<Button>(dialog, "btnOk").PerformClick();
+            };
+            using (Parent parent = new Parent())
+            {
+                RegistryValues settings = Settings(parent);
+                settings.InstallationPath = Store.Create();
+                settings.TargetExchange = "target";
+                settings.TargetExchangeAdmin = "admin";
+                settings.TargetExchangeAdminPwd = "S3cret";
+                press.Start();
+                Click(parent, "mnuFileNew");
+                Assert.Equal(status, Field<Label>(parent, "lblInfo").Text);
+            }
+            CloseAll();
+        }
     }
 }
