@@ -75,9 +75,9 @@ namespace MbxMigConf
                     else if (action == "Activate")
                     {
                         // Length must equal the number of items added: 4 in mode 0, 5 otherwise,
-                        // because "Pause sync" is added only when Mode is not 0. A mismatch leaves
-                        // a null entry or overflows the array.
-                        MenuItem[] array = new MenuItem[a1qX5elFMq.Mode == 0 ? 4 : 5];
+                        // because "Pause sync" is added only when TargetServerType is not 0. A
+                        // mismatch leaves a null entry or overflows the array.
+                        MenuItem[] array = new MenuItem[a1qX5elFMq.TargetServerType == 0 ? 4 : 5];
                         int index = 0;
                         array[index] = new MenuItem("Activate", new EventHandler(spPieiCpK));
                         // The postfix increment tags the item just created and then moves to the
@@ -85,7 +85,7 @@ namespace MbxMigConf
                         array[index++].Tag = listViewItem.Name;
                         array[index] = new MenuItem("Deactivate", new EventHandler(spPieiCpK));
                         array[index++].Tag = listViewItem.Name;
-                        if (a1qX5elFMq.Mode != 0)
+                        if (a1qX5elFMq.TargetServerType != 0)
                         {
                             array[index] = new MenuItem("Pause sync", new EventHandler(spPieiCpK));
                             array[index++].Tag = listViewItem.Name;
@@ -123,7 +123,7 @@ namespace MbxMigConf
                 {
                     // In-place editing of column 6 is allowed only in mode 0, for "Exchange" or
                     // "*Free" tasks that have an action in column 5.
-                    if (a1qX5elFMq.Mode != 0)
+                    if (a1qX5elFMq.TargetServerType != 0)
                     {
                         return;
                     }

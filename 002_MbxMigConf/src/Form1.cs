@@ -323,6 +323,35 @@ namespace MbxMigConf
                     }
                 }
 
+                // Optional values of the migration manager and the move dialog: missing is "" or 0.
+                regis.LicenseState = Convert.ToInt32(key.GetValue("LicenseState"));
+                regis.ThrottleState = Convert.ToInt32(key.GetValue("ThrottleState"));
+                regis.MigrationType = Convert.ToInt32(key.GetValue("MigrationType"));
+                regis.SkipFullSyncBeforeCutover = Convert.ToInt32(key.GetValue("SkipFullSyncBeforeCutover"));
+                regis.MigType = Convert.ToInt32(key.GetValue("MigType"));
+                regis.MbxExchange = Convert.ToString(key.GetValue("MbxExchange"));
+                regis.AccessToken = Convert.ToString(key.GetValue("AccessToken"));
+                regis.TenantID = Convert.ToString(key.GetValue("TenantID"));
+                regis.UseSsl = Convert.ToInt32(key.GetValue("UseSsl")) != 0;
+                regis.MigrationEngine = Convert.ToInt32(key.GetValue("MigrationEngine"));
+                regis.ExchangeAuthentication = Convert.ToString(key.GetValue("ExchangeAuthentication"));
+                regis.ExtraOperationType = Convert.ToInt32(key.GetValue("ExtraOperationType"));
+                regis.ExtraOperationMode = Convert.ToInt32(key.GetValue("ExtraOperationMode"));
+                regis.ExtraOperationOption = Convert.ToInt32(key.GetValue("ExtraOperationOption"));
+                regis.ExtraOperationAlternateOption = Convert.ToInt32(key.GetValue("ExtraOperationAlternateOption"));
+                regis.MigrationMethod = Convert.ToInt32(key.GetValue("MigrationMethod"));
+                regis.ConnectionMode = Convert.ToInt32(key.GetValue("ConnectionMode"));
+                regis.UseModernAuth = Convert.ToInt32(key.GetValue("UseModernAuth"));
+                regis.IgnoreWarnings = Convert.ToInt32(key.GetValue("IgnoreWarnings"));
+                regis.ForceOrganizationalUnit = Convert.ToString(key.GetValue("ForceOrganizationalUnit"));
+                regis.RemoteUserName = Convert.ToString(key.GetValue("RemoteUserName"));
+                regis.RemotePassword = key.GetValue("RemotePassword") == null ? "" : CryptoHelper.Decrypt(key.GetValue("RemotePassword").ToString(), regis.RemoteUserName);
+                regis.MigrationGroup = Convert.ToString(key.GetValue("MigrationGroup"));
+                regis.preMigrationScript = Convert.ToString(key.GetValue("preMigrationScript"));
+                regis.UpdateTargetAddresses = Convert.ToInt32(key.GetValue("UpdateTargetAddresses"));
+                regis.CheckLicenses = Convert.ToInt32(key.GetValue("CheckLicenses"));
+                regis.SvcRUserAllowMailboxRegex = Convert.ToInt32(key.GetValue("SvcRUserAllowMailboxRegex"));
+
                 // Get all accepted domain into a list string
                 SQLite sql = new SQLite(regis.InstallationPath, regis.LogType, regis.LogPath);
                 // Accepted domains are read from the database on each settings load, not from the

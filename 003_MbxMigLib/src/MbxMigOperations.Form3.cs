@@ -591,13 +591,13 @@ namespace MbxMigLib
         }
 
         /// <summary>
-        /// Adds the source mailbox to the migration group szGroup on the source Exchange
-        /// (Add-DistributionGroupMember).
+        /// Adds the source mailbox to the migration group, the MigrationGroup setting, on the source
+        /// Exchange (Add-DistributionGroupMember). szExchange is the move dialog's Exchange text.
         /// </summary>
-        public bool AddToMigrationGroup(string szMailbox, string szDomainName, string szGroup)
+        public bool AddToMigrationGroup(string szMailbox, string szDomainName, string szExchange)
         {
             Command psCommand = new Command("Add-DistributionGroupMember");
-            psCommand.Parameters.Add("Identity", szGroup);
+            psCommand.Parameters.Add("Identity", registryValues.MigrationGroup);
             psCommand.Parameters.Add("Member", szMailbox);
             psCommand.Parameters.Add("Confirm", false);
             return RunOnExchange(psCommand, szDomainName, szMailbox, (string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), false, false);
@@ -696,7 +696,7 @@ namespace MbxMigLib
         /// <summary>
         /// Connects to szServer with the given admin (MFA session when mfaEnabled, else a remote
         /// runspace, online when msOnline), runs one command and logs it. True when the command
-        /// ran without error.
+        /// wrote no PowerShell error; otherwise false, with the errors in statusMessage.
         /// </summary>
         private bool RunOnExchange(Command psCommand, string szDomainName, string szMailbox, string szAdmin, string szAdminPwd, string szServer, bool msOnline, bool mfaEnabled)
         {
@@ -708,9 +708,11 @@ namespace MbxMigLib
             {
                 if (mfaEnabled ? OpenMfaRemoteRunspace(szAdmin, szAdminPwd, szServer) : OpenRemoteRunspace(szAdmin, szAdminPwd, szServer, msOnline))
                 {
-                    if (RunCommand(psCommand) == null)
+                    // The errors come back as text, so a command that wrote any fails.
+                    string szErrors;
+                    if (powerShellEngine.PipelineInvokeRemotePS(psCommand, out szErrors) == null || !String.IsNullOrEmpty(szErrors))
                     {
-                        statusMessage = psCommand.CommandText + " failed for " + szMailbox + ": " + (string)GetErrorMessage(powerShellEngine);
+                        statusMessage = psCommand.CommandText + " failed for " + szMailbox + ": " + (szErrors ?? (string)GetErrorMessage(powerShellEngine));
                         if (logger != null)
                             logger.Log(Logging.actType.SystemOps, psCommand.CommandText, "Identity " + szMailbox, Logging.resType.Error, statusMessage);
                     }

@@ -1,8 +1,7 @@
 namespace MbxMigLib
 {
-    // Settings of the migration manager (Form1). License is read from HKLM
-    // SOFTWARE\EffluxMigrator; nothing loads the others, so they keep their start: strings empty,
-    // flags 0.
+    // Settings of the migration manager (Form1), loaded by Form1.CheckLicense from HKLM
+    // SOFTWARE\EffluxMigrator; License is required, the others are optional (missing: "" or 0).
     public partial class RegistryValues
     {
         public string License { get; set; } = "";
@@ -10,7 +9,6 @@ namespace MbxMigLib
         public int ThrottleState { get; set; }
         public int MigrationType { get; set; }
         public int SkipFullSyncBeforeCutover { get; set; }
-        public int Mode { get; set; }
         public int MigType { get; set; }
         public string MbxExchange { get; set; } = "";
         public string AccessToken { get; set; } = "";

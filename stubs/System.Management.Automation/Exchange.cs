@@ -102,6 +102,13 @@ namespace System.Management.Automation
                 case "remove-pssession":
                     if (SessionHost(parameters) == runspace.Server) runspace.Server = runspace.Home;
                     return output;
+                case "connect-msolservice":
+                    // The cloud directory's sign-in takes the credential of the connected server's file.
+                    parameters.TryGetValue("Credential", out object signIn);
+                    if (!(Load(FileOf(runspace.Server))["Credential"] is JObject account) || !(signIn is PSCredential user) ||
+                        !string.Equals((string)account["UserName"], user.UserName, StringComparison.OrdinalIgnoreCase) || (string)account["Password"] != user.Password)
+                        writeError(Error("Authentication Error: Bad username or password."));
+                    return output;
                 case "get-command":
                     return Load(FileOf(runspace.Server)).Properties().Where(p => p.Value is JArray)
                         .SelectMany(p => Verbs.Select(v => new PSObject(new[] { Pair("Name", v + "-" + p.Name) }))).ToList();
@@ -175,16 +182,22 @@ namespace System.Management.Automation
                 {
                     if (verb.Equals("Remove", StringComparison.OrdinalIgnoreCase))
                         o.Remove();
-                    else if (verb.Equals("Set", StringComparison.OrdinalIgnoreCase))
-                        foreach (var p in parameters.Where(p => !IsCommon(p.Key) && !p.Key.Equals("Identity", StringComparison.OrdinalIgnoreCase)))
-                            Assign(o, p.Key, p.Value);
                     else if (addMember)
                     {
                         if (!(Property(o, "Members")?.Value is JArray members)) o["Members"] = members = new JArray();
                         members.Add(ToJson(parameters["Member"]));
                     }
                     else
-                        Assign(o, "Status", StatusOfVerb[verb]);
+                    {
+                        if (verb.Equals("Set", StringComparison.OrdinalIgnoreCase))
+                            foreach (var p in parameters.Where(p => !IsCommon(p.Key) && !p.Key.Equals("Identity", StringComparison.OrdinalIgnoreCase)))
+                                if (p.Value is IDictionary change && (change.Contains("Add") || change.Contains("Remove"))) Change(o, p.Key, change);
+                                else Assign(o, p.Key, p.Value);
+                        else
+                            Assign(o, "Status", StatusOfVerb[verb]);
+                        // The verbs that change an object answer with it.
+                        output.Add(ToPSObject(o));
+                    }
                 }
             }
             Save(file, org);
@@ -263,6 +276,23 @@ namespace System.Management.Automation
             if (existing != null) existing.Value = token;
             else o.Add(name, token);
         }
+
+        // A multivalued property given @{Add=...; Remove=...} gains and loses those values.
+        private static void Change(JObject o, string name, IDictionary change)
+        {
+            JToken held = Property(o, name)?.Value;
+            JArray list = held is JArray items ? new JArray(items.Children()) : new JArray(held is JValue single && single.Value != null ? new[] { single } : new JToken[0]);
+            foreach (JToken item in Values(change["Remove"]))
+                foreach (JToken gone in list.Where(h => string.Equals(h.ToString(), item.ToString(), StringComparison.OrdinalIgnoreCase)).ToList())
+                    gone.Remove();
+            foreach (JToken item in Values(change["Add"]))
+                list.Add(item);
+            if (Property(o, name) != null) Property(o, name).Value = list;
+            else o.Add(name, list);
+        }
+
+        private static IEnumerable<JToken> Values(object value) =>
+            value == null ? Enumerable.Empty<JToken>() : ToJson(value) is JArray items ? (IEnumerable<JToken>)items : new[] { ToJson(value) };
 
         // A credential is stored as its user name; a password is not stored at all.
         private static JToken ToJson(object value)

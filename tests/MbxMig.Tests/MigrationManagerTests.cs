@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using MbxMigConf;
 using MbxMigLib;
 using Microsoft.Win32;
@@ -18,13 +20,13 @@ namespace MbxMig.Tests
     {
         private const string Plan = "{\"BadItemLimit\":\"7\",\"LargeItemLimit\":\"3\",\"ArchiveDatabase\":\"\"}";
 
-        private static string exchangeFile;
+        private static string exchangeFile, sourceFile, store;
 
         // Parent shown, File > Open clicked, the test run on the migration manager; the manager
-        // closes before Parent.
-        private static void Open(Action<Form1> test)
+        // closes before Parent. setting adds to the settings.
+        private static void Open(Action<Form1> test, Action<RegistryKey> setting = null)
         {
-            string store = Store.Create(
+            store = Store.Create(
                 "INSERT INTO tbl_AcceptedDomains(szAcceptedDomain, szRootOU) VALUES ('example.test', 'OU=Sales,DC=example,DC=test')",
                 "INSERT INTO BatchTable(id, batch_name, status, endpoint_id, totalcnt, syncedcnt, finalizedcnt, failedcnt) VALUES (1, 'batch1', 'Syncing', 0, 1, 0, 0, 0)",
                 "INSERT INTO BatchList(id, emailAddress, batchId, domainName) VALUES (1, 'ann@example.test', 1, 'example.test')",
@@ -36,7 +38,13 @@ namespace MbxMig.Tests
             Directory.CreateDirectory(exchange);
             exchangeFile = Path.Combine(exchange, "ex01.example.test.json");
             File.WriteAllText(exchangeFile, "{\"Credential\": {\"UserName\": \"admin@example.test\", \"Password\": \"S3cret\"}, " +
-                                            "\"MigrationBatch\": [{\"Identity\": \"batch1\", \"Status\": \"Syncing\"}]}");
+                                            "\"MigrationBatch\": [{\"Identity\": \"batch1\", \"Status\": \"Syncing\"}], " +
+                                            "\"User\": [], \"MailUser\": [], \"MailboxDatabase\": [], \"MoveRequest\": []}");
+            sourceFile = Path.Combine(exchange, "SourceExchange.example.test.json");
+            File.WriteAllText(sourceFile, "{\"Credential\": {\"UserName\": \"admin@example.test\", \"Password\": \"S3cret\"}, " +
+                                          "\"Mailbox\": [{\"Identity\": \"ann\", \"UserPrincipalName\": \"ann@example.test\"}], \"MailboxPermission\": [], " +
+                                          "\"MoveRequest\": [{\"Identity\": \"ann@example.test\", \"Status\": \"Suspended\"}], " +
+                                          "\"DistributionGroup\": [{\"Name\": \"Movers\"}]}");
             Environment.SetEnvironmentVariable("MBXMIG_EXCHANGE_DIR", exchange);
 
             Registry.LocalMachine.DeleteSubKeyTree(Form1.APPREG, false);
@@ -57,6 +65,7 @@ namespace MbxMig.Tests
                 key.SetValue("LogPath", Path.GetTempPath());
                 key.SetValue("Path", Path.GetTempPath());
                 key.SetValue("InstallationPath", store);
+                setting?.Invoke(key);
             }
 
             Parent parent = new Parent();
@@ -160,8 +169,13 @@ namespace MbxMig.Tests
             });
         }
 
+        private static MenuItem MailboxMenu(Form1 form, int item)
+        {
+            return ((ContextMenu)Field(form, "mailboxContextMenu")).MenuItems[item];
+        }
+
         [Fact]
-        public void EditPlan_OpensForm7OnTheMailboxsStoredPlan()
+        public void EditPlan_FromTheMailboxMenu_OpensForm7OnTheMailboxsStoredPlan()
         {
             Open(form =>
             {
@@ -170,10 +184,59 @@ namespace MbxMig.Tests
                 string badItemLimit = null;
 
                 using (Dismiss(dialog => badItemLimit = dialog is Form7 ? ((TextBox)Field(dialog, "tboxBadItemLimit")).Text : dialog.Text))
-                    typeof(Form1).GetMethod("simpleButton3_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { 0 });
+                    MailboxMenu(form, 10).PerformClick();
 
                 Assert.Equal("7", badItemLimit);
             });
+        }
+
+        // The store records the cut-over through SQL behind a hidden string; holding that status
+        // already, it answers at once and the window reloads the batch's mailboxes.
+        [Fact]
+        public void CutOver_FromTheMailboxMenu_ResumesTheMoveRequest_AndReloadsTheMailboxes()
+        {
+            Open(form =>
+            {
+                ShowBatch(form);
+                ListViewItem shown = List(form, "E15XwKIfAF").Items[0];
+                shown.Selected = true;
+                MoveDialogTests.Scalar(store, "INSERT INTO MailboxStatus(mailbox, move_staus) VALUES ('ann@example.test', 'ToCutOver')");
+
+                MailboxMenu(form, 7).PerformClick();
+
+                Assert.Contains("\"Status\": \"InProgress\"", File.ReadAllText(sourceFile));
+                Assert.NotSame(shown, List(form, "E15XwKIfAF").Items[0]);
+            });
+        }
+
+        // Account Setup opens the move dialog on the settings Form1 loaded: for a cloud target,
+        // MigrationGroup switches on the step that adds the source mailbox to that group.
+        [Fact]
+        public void AccountSetup_WithMigrationGroupInTheRegistry_AddsTheMovedMailboxToThatGroup()
+        {
+            Open(form =>
+            {
+                ((ComboBox)Field(form, "DX3Xp2fehh")).SelectedIndex = 1;
+                // A stored root OU is read back as the domain's JSON detail and ends the program.
+                MoveDialogTests.Scalar(store, "UPDATE tbl_AcceptedDomains SET szRootOU = ''");
+                Timer start = new Timer { Interval = 100 };
+                start.Tick += (sender, e) =>
+                {
+                    Form3 dialog = Application.OpenForms.OfType<Form3>().FirstOrDefault();
+                    if (dialog == null) return;
+                    start.Stop();
+                    ((TextBox)Field(dialog, "jBLjZjoDj8")).Text = "ann";
+                    ((CheckBox)Field(dialog, "SqQAqjKqVO")).Checked = false;
+                    typeof(Form3).GetMethod("btnStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { dialog, EventArgs.Empty });
+                    for (Thread worker = (Thread)Field(dialog, "YG5jIUqipm"); worker.IsAlive; Thread.Sleep(20))
+                        Application.DoEvents();
+                    dialog.Close();
+                };
+                start.Start();
+                typeof(Form1).GetMethod("PLigYJfSr", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new MenuItem("Account Setup"), EventArgs.Empty });
+            }, key => { key.SetValue("MigrationGroup", "Movers"); key.SetValue("TargetServerType", 1); });
+
+            Assert.Contains("\"Members\": [\n        \"ann\"", File.ReadAllText(sourceFile).Replace("\r", ""));
         }
     }
 }

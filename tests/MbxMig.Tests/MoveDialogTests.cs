@@ -74,7 +74,7 @@ namespace MbxMig.Tests
         private static void Call(Form3 form, string name) =>
             typeof(Form3).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
 
-        private static object Scalar(string store, string sql)
+        internal static object Scalar(string store, string sql)
         {
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + store + ";Version=3;"))
             {
@@ -125,12 +125,12 @@ namespace MbxMig.Tests
             JObject source = Read("source.example.test"), target = Read("target.example.test");
             // Checking mailbox removes the explicit permissions of both.
             Assert.Empty((JArray)source["MailboxPermission"]);
-            // anna still had a recipient in the target: it is removed. Her move request needs the
-            // cloud directory's Connect-MsolService, which the stand-in does not serve; the domain
-            // detail is read by SQL behind a hidden string, so the address steps stop there; the
-            // move is stored as started.
+            // anna still had a recipient in the target: it is removed. Her move request is made
+            // after the sign-in to the cloud directory; the store holds no domain detail, so the
+            // address steps are skipped; the move is stored as started.
             Assert.Equal(new[] { "Checking mailbox: DONE", "Checking target recipient: DONE", "Removing target recipient: DONE", "Fix access: DONE", "Prepare data for move: DONE" }, anna);
             Assert.Empty((JArray)target["MailUser"]);
+            Assert.Equal("anna", (string)Assert.Single(target["MoveRequest"])["Identity"]);
             Assert.Equal("anna", Scalar(settings.InstallationPath, "SELECT emailAddress FROM BatchList WHERE moveStatus = 4"));
             // bob had none, so his source user is to be marked as moved: that is written through the
             // directory, and there is no directory server here.
@@ -153,6 +153,27 @@ namespace MbxMig.Tests
             Assert.Equal("anna@example.test", Scalar(settings.InstallationPath, "SELECT emailAddress FROM BatchList JOIN BatchTable ON BatchTable.id = BatchList.batchId WHERE move_parameters LIKE '%Wave1%'"));
         }
     
+
+        // The single-command steps report a PowerShell error as a failure; a multivalued change
+        // keeps the values it does not name.
+        [Fact]
+        public void ExchangeSteps_ReportErrors_AndAddAnAddressBesideTheOthers()
+        {
+            JObject source = Read("source.example.test");
+            source["DistributionGroup"] = new JArray(new JObject { ["Name"] = "Staff" });
+            Write("source.example.test", source);
+            MbxMigOperations operations = new MbxMigOperations(settings);
+            settings.MigrationGroup = "Movers";
+            Assert.False(operations.AddToMigrationGroup("anna", "example.test", ""));
+            Assert.Contains("Movers", operations.GetError());
+
+            JObject target = Read("target.example.test");
+            target["MailUser"][0]["EmailAddresses"] = new JArray("SMTP:anna@example.test");
+            Write("target.example.test", target);
+            operations = new MbxMigOperations(settings);
+            Assert.True(operations.AddSmtpAddress("example.test", "anna", "example.org"));
+            Assert.Equal(new[] { "SMTP:anna@example.test", "smtp:anna@example.org" }, Read("target.example.test")["MailUser"][0]["EmailAddresses"].Select(a => (string)a));
+        }
 
         // Form1.10's automatic move (MigrationEngine 1) with CheckLicenses: only a licensed target user is moved.
         [Fact]

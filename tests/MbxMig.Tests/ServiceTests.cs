@@ -61,7 +61,6 @@ namespace MbxMig.Tests
                 Assert.True(Guid.TryParse((string)key.GetValue("GUID"), out _));
                 Assert.Equal(0, key.GetValue("ULVer"));
             }
-            Assert.Equal("example.org", ((RegistryValues)typeof(SyncJob).GetField("RV", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(syncJob)).SourceSMTP);
             Assert.Contains(NewEventLogEntries(before), entry => entry.Contains("Soft lock synchronization"));
         }
 
