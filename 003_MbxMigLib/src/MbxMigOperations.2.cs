@@ -36,7 +36,7 @@ namespace MbxMigLib
                 // The MFA path does not take msOnline, so when mfaEnabled is true the
                 // cloud/on-premises choice is decided entirely by
                 // OpenMfaRemoteRunspace. Both paths use the same stored
-                // on-premises admin credentials and server.
+                // target admin credentials and server.
                 if (!mfaEnabled)
                 {
                     status = OpenRemoteRunspace(registryValues.TargetExchangeAdmin,
