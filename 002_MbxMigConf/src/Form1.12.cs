@@ -163,7 +163,7 @@ namespace MbxMigConf
             }
             else if (key == (char)27)
             {
-                x3WM0nP3Mf.Text = w1ZXsTlhcP.Text;
+                x3WM0nP3Mf.Text = w1ZXsTlhcP.SubItems[6].Text;
                 x3WM0nP3Mf.Visible = false;
             }
         }
