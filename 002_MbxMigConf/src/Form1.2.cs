@@ -47,7 +47,7 @@ namespace MbxMigConf
                     arr[0] = (i + 1).ToString();
                     arr[1] = a1qX5elFMq.AcceptedDomains[i].AcceptedDomain;
                     arr[2] = a1qX5elFMq.AcceptedDomains[i].RootOU;
-                    arr[3] = Complete.ToString();
+                    arr[3] = RecipientCount.ToString();
                     arr[4] = Complete.ToString();
                     arr[5] = Incomplete.ToString();
                     arr[6] = Pending.ToString();
