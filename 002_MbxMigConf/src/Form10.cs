@@ -16,7 +16,7 @@ namespace MbxMigConf
         public const string APPREG = @"SOFTWARE\EffluxMigrator";
         private readonly Parent _parentForm;
         private bool _startMinimized;
-        List<GroupItem> GroupsAndMembers;
+        List<GroupItem> GroupsAndMembers = new List<GroupItem>();
         private IContainer components = null;
 
         /// <summary>
@@ -286,8 +286,8 @@ namespace MbxMigConf
             bool trgMFA = toCloud && Convert.ToBoolean(regVal.TargetMFA);
             MbxMigOperations amo = new MbxMigOperations(regVal);
             bool addEmAll = false;
-            // The orgUnit passed on below is "all" only for an exact lowercase GroupType of "all".
-            // This is stricter than the case-insensitive check used when building the tree.
+            // The orgUnit passed on below is "all" for a GroupType of "all", ignoring case.
+            // This matches the case-insensitive check used when building the tree.
             foreach (string nodeName in new[] { "all", "sec" })
             {
                 TreeNode[] nd = tvwSchoolClasses.Nodes.Find(nodeName, true);
@@ -299,7 +299,7 @@ namespace MbxMigConf
                         {
                             if (c.Text.ToLower() == item.Group.ToLower())
                             {
-                                string orgUnit = item.GroupType == "all" ? "all" : "sec";
+                                string orgUnit = item.GroupType.ToLower() == "all" ? "all" : "sec";
                                 amo.AddGroup(aux, rootOU, item.Group, item.SAMaccountName, item.ManagedBy, orgUnit, item.PrimarySMTPaddress, item.SenderAuth, toCloud, trgMFA);
                                 foreach (string mem in item.Members)
                                 {

@@ -171,6 +171,23 @@ namespace MbxMig.Tests
             Assert.Equal(new[] { "Sales: alice carol", "Staff: bob" }, target["DistributionGroup"].Select(g => g["Name"] + ": " + string.Join(" ", g["Members"])));
         }
 
+        // With no source domain chosen, a checked "(empty)" entry migrates nothing.
+        [Fact]
+        public void FileGroups_WithNoSourceChosen_MigratesNothing()
+        {
+            using (Parent parent = new Parent())
+            {
+                Settings(parent).InstallationPath = Store.Create("INSERT INTO tbl_AcceptedDomains VALUES ('example.test', 'OU=School')");
+                Click(parent, "mnuFileGroups");
+                Form10 groups = Field<Form10>(parent, "form10");
+                foreach (TreeNode branch in Field<TreeView>(groups, "tvwSchoolClasses").Nodes)
+                    branch.Nodes[0].Checked = true;
+                Field<Button>(groups, "btnPushGroups").PerformClick();
+                Assert.Equal("(empty)", Field<TreeView>(groups, "tvwSchoolClasses").Nodes[0].Nodes[0].Text);
+            }
+            CloseAll();
+        }
+
         [Fact]
         public void HelpViewLog_ListsTheLogFolderByLevel_AndSavesAChangedLevel()
         {
