@@ -159,8 +159,13 @@ namespace MbxMigConf {
                 Wait(500);
             }
             Wait(2000);
-            operations.StartNewMoveRequest(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
-                Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex));
+            if (!operations.StartNewMoveRequest(uZrA4dGi9e.Text, mailbox2Move, moveRequest, "MigFnf_", true, true,
+                Convert.ToBoolean(E1KjegUpDM.SvcRUserAllowMailboxRegex))) {
+                lv1item_update(false, ListViewItem(ajCjWMnnwB.Items.Count - 1), "ERROR", operations.GetError());
+                operations.Dispose();
+                SetControlsEnabled(true);
+                return;
+            }
             var domainDatabase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
             // Null when the stored detail deserializes to nothing. In that case both address steps
             // are skipped.
