@@ -491,14 +491,14 @@ namespace MbxMigConf
                         proc.StartInfo.FileName = "notepad.exe";
                         // The path is quoted so that folder or file names with spaces reach the
                         // editor as one argument.
-                        proc.StartInfo.Arguments = "\"" + MySett.InstallationPath + @"\" + listView1.Items[idx].Text + "\"";
+                        proc.StartInfo.Arguments = "\"" + Path.Combine(MySett.LogPath, listView1.Items[idx].Text) + "\"";
                         proc.Start();
                     }
                     else if (col == 4)
                     {
                         // The flags suppress the confirmation, error and progress dialogs, so the
                         // file goes to the recycle bin without any prompt.
-                        Send(MySett.InstallationPath + @"\" + listView1.Items[idx].Text, FileOperationFlags.FOF_SILENT | FileOperationFlags.FOF_NOCONFIRMATION | FileOperationFlags.FOF_NOERRORUI);
+                        Send(Path.Combine(MySett.LogPath, listView1.Items[idx].Text), FileOperationFlags.FOF_SILENT | FileOperationFlags.FOF_NOCONFIRMATION | FileOperationFlags.FOF_NOERRORUI);
                         // The list is rebuilt afterwards so that the recycled file disappears from
                         // it.
                         listView1.Items.Clear();
