@@ -49,8 +49,8 @@ namespace MbxMigLib
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolver);
 
             // An empty module name selects the Exchange snap-in path; a module name selects the
-            // module path. Any other module name creates no runspace, so myRunSpace is still null
-            // when Open is called below.
+            // module path. Any other module name creates no runspace, so initialization fails and
+            // szError holds the reason.
             if (String.IsNullOrEmpty(this.m_szModule))
             {
                 // create the runspace configuration
@@ -85,6 +85,11 @@ namespace MbxMigLib
                 iss.ImportPSModule(new string[] { this.Module });
                 myRunSpace = RunspaceFactory.CreateRunspace(iss);
             }
+            else
+            {
+                this.szError = "Unknown PowerShell module: " + this.Module;
+                return false;
+            }
 
             myRunSpace.Open();
             return true;
@@ -102,6 +107,7 @@ namespace MbxMigLib
                     // builds a fresh one from the current Module and ExchangeVerion values.
                     rc = null;
                     myRunSpace = null;
+                    ri = null;
                 }
             }
             catch (Exception ex)
@@ -384,9 +390,9 @@ namespace MbxMigLib
         {
             if (myRunSpace == null)
             {
-                // The result of initialization is ignored, so a failed start leaves myRunSpace
-                // null and RunspaceInvoke is built on a null runspace.
-                InitializeRunspace();
+                // A failed start leaves ri null and szError holds the reason.
+                if (!InitializeRunspace())
+                    return;
             }
 
             ri = new RunspaceInvoke(myRunSpace);
@@ -395,10 +401,12 @@ namespace MbxMigLib
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ICollection<PSObject> RunspaceInvoke(string PSCommand)
         {
-            // The RunspaceInvoke wrapper is created once and reused. Dispose does not clear it.
+            // The RunspaceInvoke wrapper is created once and reused. Dispose clears it.
             if (ri == null)
             {
                 InitializeRunspaceInvoke();
+                if (ri == null)
+                    return null;
             }
 
             return ri.Invoke(PSCommand);
@@ -410,6 +418,8 @@ namespace MbxMigLib
             if (ri == null)
             {
                 InitializeRunspaceInvoke();
+                if (ri == null)
+                    return null;
             }
 
             return ri.Invoke(PSCommand, input);
@@ -428,6 +438,11 @@ namespace MbxMigLib
             if (ri == null)
             {
                 InitializeRunspaceInvoke();
+                if (ri == null)
+                {
+                    errors = null;
+                    return null;
+                }
             }
 
             return ri.Invoke(PSCommand, input, out errors);
