@@ -166,7 +166,7 @@ namespace MbxMigLib
 
                PSCommand x1 = new PSCommand()
                    .AddCommand("Import-PSSession")
-                   .AddParameter("AllowClobber", "True")
+                   .AddParameter("AllowClobber", true)
                    .AddParameter("Session", _psTempSessionID);
                 _PowerShell.Commands = x1;
                 _PowerShell.Runspace = myRunSpace;
