@@ -41,7 +41,7 @@ namespace MbxMigLib
 
                 searcher.SizeLimit = Int32.MaxValue;	// unlimited sizelimit for returned Entries
 
-		        searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + szMailbox + ")(!msExchMailboxGuid=*))";
+		        searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + EscapeLdapFilterValue(szMailbox) + ")(!msExchMailboxGuid=*))";
 
 		        SearchResult SearchResult = searcher.FindOne();
 
@@ -119,7 +119,7 @@ namespace MbxMigLib
 
                     searcher.SizeLimit = Int32.MaxValue;	// unlimited sizelimit for returned Entries
 
-	                searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + szMailbox + ")(msExchMailboxGuid=*))";
+	                searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + EscapeLdapFilterValue(szMailbox) + ")(msExchMailboxGuid=*))";
 
 		            SearchResult ADsearchResult = searcher.FindOne();
 
@@ -142,7 +142,7 @@ namespace MbxMigLib
         		        foreach (object oPA in UserPropColl["proxyAddresses"]) 
                         {
                             string szPA = oPA.ToString();
-                            int iPrefixPos = szPA.IndexOf("sip:");
+                            int iPrefixPos = szPA.IndexOf("x500:", StringComparison.OrdinalIgnoreCase);
                             int iLegacyDNPos = szPA.IndexOf(szLegacyDN);
 					        if (iPrefixPos != 0 || iLegacyDNPos <= 0) {
 							    addresses.Add(szPA);
@@ -200,7 +200,7 @@ namespace MbxMigLib
 
                 searcher.SizeLimit = Int32.MaxValue;	// unlimited sizelimit for returned Entries
 
-                searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + szMailbox + ")(msExchMailboxGuid=*))";
+                searcher.Filter = "(&(objectClass=user)(objectCategory=person)(mailNickname=" + EscapeLdapFilterValue(szMailbox) + ")(msExchMailboxGuid=*))";
 
                 SearchResult ADsearchResult = searcher.FindOne();
 
@@ -286,13 +286,13 @@ namespace MbxMigLib
                 
                 myprocess.StartInfo = startInfo;
                 myprocess.Start();
-                myprocess.WaitForExit();
 
                 string result = "";
                 while (!myprocess.StandardOutput.EndOfStream)
                 {
                     result += myprocess.StandardOutput.ReadLine(); 
                 }
+                myprocess.WaitForExit();
 
                 if (logger != null) logger.Log(Logging.actType.SystemOps, "ADMTv3", startInfo.Arguments, Logging.resType.Information);
 
