@@ -66,6 +66,9 @@ namespace MbxMigLib
                 success = powerShellEngine.InitializeRemoteRunspaceAndImport(user, pass, adminUri, false, false);
 
                 statusMessage = (string)GetErrorMessage(powerShellEngine);
+
+                if (!success)
+                    powerShellEngine = null;
             }
             else
             {

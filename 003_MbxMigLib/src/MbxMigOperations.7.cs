@@ -110,7 +110,6 @@ namespace MbxMigLib
                 {
                     //Failed to create Remote Powershell
                     bRetVal = false;
-                    this.statusMessage = this.powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
                         this.logger.Log(Logging.actType.SystemOps,
@@ -226,7 +225,6 @@ namespace MbxMigLib
                 {
                     //Failed to create Remote Powershell
                     bRetVal = false;
-                    this.statusMessage = this.powerShellEngine.ErrorMsg;
                     if (logger != null)
                     {
                         this.logger.Log(Logging.actType.SystemOps,
