@@ -235,13 +235,15 @@ namespace MbxMigLib
 
                                 szIdentityName = psObject.Members[(string)GetResourceString(5274)].Value.ToString();
 
+                                string szGroupIdentity = szIdentityName;
+
                                 equalPos = szIdentityName.IndexOf('=');
 
                                 commaPos = szIdentityName.IndexOf(',');
 
                                 // Same first-value extraction as for mailboxes:
-                                // "CN=Admins,OU=Groups" becomes "Admins". This short name, not the
-                                // full identity, is what the member query is given.
+                                // "CN=Admins,OU=Groups" becomes "Admins". This short name is stored
+                                // as the group name; the member query is given the full identity.
                                 if (commaPos != -1 && equalPos != -1)
                                     szIdentityName = szIdentityName.Substring(equalPos + 1, commaPos - (equalPos + 1));
                                 ///Get the Group Name
@@ -261,7 +263,7 @@ namespace MbxMigLib
                                 // GetGroupMembers clears and rewrites statusMessage and flushes
                                 // the log, the status left after this method reflects the last
                                 // member query unless a later step overwrites it.
-                                if (GetGroupMembers(szDomainName, szIdentityName, ref groupMemberList, true, msOnline,mfaEnabled))
+                                if (GetGroupMembers(szDomainName, szGroupIdentity, ref groupMemberList, true, msOnline,mfaEnabled))
                                 {
                                     groupInfo.Members = groupMemberList;
                                 }
@@ -345,7 +347,7 @@ namespace MbxMigLib
                     ///Now execute the command                    
                     Command execCommand = new Command("Get-ADGroupMember");
                     // The group is passed by name under a resource-defined parameter name;
-                    // GetAllGroups supplies the short name taken from the distinguished name.
+                    // GetAllGroups supplies the full distinguished name.
                     execCommand.Parameters.Add((string)GetResourceString(4382), szGroupName);
 
                     ICollection<PSObject> results = RunCommand(execCommand);

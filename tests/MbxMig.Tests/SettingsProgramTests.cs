@@ -146,7 +146,7 @@ namespace MbxMig.Tests
   ""ADGroup"": [
     { ""[#5232]"": ""Sales"", ""[#5698]"": ""sales"", ""[#5730]"": ""example.test/Users/alice"", ""[#4700]"": ""sales@example.test"", ""[#5752]"": true, ""[#5824]"": ""Universal,all"", ""[#5274]"": ""CN=Sales,OU=School"" },
     { ""[#5232]"": ""Staff"", ""[#5698]"": ""staff"", ""[#5730]"": ""example.test/Users/bob"", ""[#4700]"": ""staff@example.test"", ""[#5752]"": false, ""[#5824]"": ""Global,sec"", ""[#5274]"": ""CN=Staff,OU=School"" } ],
-  ""ADGroupMember"": [ { ""[#4382]"": ""Sales"", ""Name"": ""alice"" }, { ""[#4382]"": ""Sales"", ""Name"": ""carol"" }, { ""[#4382]"": ""Staff"", ""Name"": ""bob"" } ],
+  ""ADGroupMember"": [ { ""[#4382]"": ""CN=Sales,OU=School"", ""Name"": ""alice"" }, { ""[#4382]"": ""CN=Sales,OU=School"", ""Name"": ""carol"" }, { ""[#4382]"": ""CN=Staff,OU=School"", ""Name"": ""bob"" } ],
   ""User"": [ { ""Name"": ""alice"" }, { ""Name"": ""bob"" }, { ""Name"": ""carol"" } ],
   ""Group"": [], ""DistributionGroup"": [] }");
             Environment.SetEnvironmentVariable("MBXMIG_EXCHANGE_DIR", exchange);
