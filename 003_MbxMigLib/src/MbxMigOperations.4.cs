@@ -26,8 +26,8 @@ namespace MbxMigLib
                 if ((mfaEnabled == true) ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
                 {
                     Command command = new Command("New-DistributionGroup");
-                    // With msOnline set, no parameters are added and the cmdlet runs bare; the
-                    // group arguments are then used only in log text.
+                    // With msOnline set, only the parameters that the online service accepts are
+                    // added.
                     if (!msOnline)
                     {
                         command.Parameters.Add("Name", szGroupName);
@@ -40,6 +40,14 @@ namespace MbxMigLib
                         command.Parameters.Add("PrimarySmtpAddress", szPrimarySMTPaddress);
                         command.Parameters.Add("RequireSenderAuthenticationEnabled", bSenderAuth);
                         command.Parameters.Add((string)GetResourceString(6574), false);
+                    }
+                    else
+                    {
+                        command.Parameters.Add("Name", szGroupName);
+                        command.Parameters.Add("ManagedBy", szManagedBy);
+                        command.Parameters.Add("Type", szGroupType);
+                        command.Parameters.Add("PrimarySmtpAddress", szPrimarySMTPaddress);
+                        command.Parameters.Add("RequireSenderAuthenticationEnabled", bSenderAuth);
                     }
                     // A null result and an empty result are reported with different resource
                     // messages, so keep the two branches apart.
@@ -119,8 +127,8 @@ namespace MbxMigLib
                 if ((mfaEnabled == true) ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
                 {
                     Command command = new Command("Add-DistributionGroupMember");
-                    // With msOnline set, Add-DistributionGroupMember runs with no Identity or
-                    // Member, so the arguments reach only the log.
+                    // With msOnline set, only Identity, Member and the manager check bypass are
+                    // passed, as the online service accepts no domain controller.
                     if (!msOnline)
                     {
                         command.Parameters.Add("Identity", szGroupName);
@@ -130,6 +138,12 @@ namespace MbxMigLib
                         // as a manager of the group.
                         command.Parameters.Add("BypassSecurityGroupManagerCheck", true);
                         command.Parameters.Add((string)GetResourceString(6574), false);
+                    }
+                    else
+                    {
+                        command.Parameters.Add("Identity", szGroupName);
+                        command.Parameters.Add("Member", szMember);
+                        command.Parameters.Add("BypassSecurityGroupManagerCheck", true);
                     }
                     ICollection<PSObject> group = RunCommand(command);
                     if (group != null)

@@ -135,8 +135,11 @@ namespace MbxMig.Tests
                 Assert.Contains(new Service1().ServiceName, Strings(handler));
         }
 
-        [Fact]
-        public void FileGroups_MigratesTwoCheckedGroupsWithTheirMembersIntoTheTarget()
+        // An on-premises target (0) and a cloud one (1), which takes fewer parameters.
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void FileGroups_MigratesTwoCheckedGroupsWithTheirMembersIntoTheTarget(int targetServerType)
         {
             string exchange = Path.Combine(Path.GetTempPath(), "mbxmig-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(exchange);
@@ -157,6 +160,7 @@ namespace MbxMig.Tests
                 settings.TargetExchange = "target";
                 settings.TargetExchangeAdmin = "admin";
                 settings.TargetExchangeAdminPwd = "S3cret";
+                settings.TargetServerType = targetServerType;
 
                 Click(parent, "mnuFileGroups");
                 Form10 groups = Field<Form10>(parent, "form10");
