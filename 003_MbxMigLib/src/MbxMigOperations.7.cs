@@ -431,7 +431,7 @@ namespace MbxMigLib
 
         /// <summary>
         /// Runs locally in a new default runspace rather than in the remote session. Success means
-        /// the script wrote nothing to the error stream, and only the first error is kept in
+        /// the script wrote nothing to the error stream and every result is green. Only the first error is kept in
         /// statusMessage.
         /// </summary>
         public bool CheckSourceExchangePreReqRepService()
@@ -482,12 +482,17 @@ namespace MbxMigLib
                     }
                     else
                     {
-                        // Each result is compared with the green value, but the comparison result
-                        // is not used. Reading Members on a row that lacks the member, or has a
+                        // Each result is compared with the green value, and any other value makes
+                        // the check fail. Reading Members on a row that lacks the member, or has a
                         // null value, throws, and the catch turns that into a false return.
                         foreach (System.Management.Automation.PSObject s in results)
                         {
-                            string.Equals(s.Members[AppConstants.pNameOutValue].Value.ToString(), AppConstants.color_green);
+                            if (!string.Equals(s.Members[AppConstants.pNameOutValue].Value.ToString(), AppConstants.color_green))
+                            {
+                                this.statusMessage = s.Members[AppConstants.pNameOutValue].Value.ToString();
+                                objPowershell.Dispose();
+                                return false;
+                            }
                         }
                         this.statusMessage = string.Empty;
                         objPowershell.Dispose();
@@ -504,7 +509,7 @@ namespace MbxMigLib
 
         /// <summary>
         /// Same check as the source version, always in the host-name form against the target server
-        /// and with no credential step. Success means nothing was written to the error stream.
+        /// and with no credential step. Success means nothing was written to the error stream and every result is green.
         /// </summary>
         public bool CheckTargetExchangePreReqRepService()
         {
@@ -532,7 +537,12 @@ namespace MbxMigLib
                     {
                         foreach (System.Management.Automation.PSObject s in results)
                         {
-                            string.Equals(s.Members[AppConstants.pNameOutValue].Value.ToString(), AppConstants.color_green);
+                            if (!string.Equals(s.Members[AppConstants.pNameOutValue].Value.ToString(), AppConstants.color_green))
+                            {
+                                this.statusMessage = s.Members[AppConstants.pNameOutValue].Value.ToString();
+                                objPowershell.Dispose();
+                                return false;
+                            }
                         }
                         this.statusMessage = string.Empty;
                         objPowershell.Dispose();
