@@ -74,8 +74,8 @@ namespace MbxMigLib
           // This entry is a separate object from the root entry, so it is committed, closed and
           // disposed on its own before the root is cleaned up.
           DirectoryEntry objDirectoryEntryResult = (DirectoryEntry)GetSearchResultEntry(objSearchResult);
-          // Set the first value of the account attribute to -1.
-          SetPropertyValueAt(GetPropertyByName(GetEntryProperties(objDirectoryEntryResult), GetResourceString(11710)), 0, -1);
+          // Set the first value of the account attribute to 0.
+          SetPropertyValueAt(GetPropertyByName(GetEntryProperties(objDirectoryEntryResult), GetResourceString(11710)), 0, 0);
 
           // Commit changes for objDirectoryEntry object instance.
           CommitDirectoryEntry(objDirectoryEntryResult);
