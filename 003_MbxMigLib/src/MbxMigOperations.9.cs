@@ -39,15 +39,19 @@ namespace MbxMigLib
                 {
                     if (oErrorReader.Count > 0)
                     {
-                        // Only the first read from the error reader is examined, and only when it
-                        // is an ErrorRecord collection. The messages are concatenated with no
+                        // Every pending object in the error reader is examined, and only the
+                        // ErrorRecord ones are used. The messages are concatenated with no
                         // separator.
-                        Collection<ErrorRecord> cErrors = oErrorReader.Read() as Collection<ErrorRecord>;
+                        Collection<object> cErrors = oErrorReader.ReadToEnd();
                         if (cErrors != null)
                         {
-                            foreach (ErrorRecord ehError in cErrors)
+                            foreach (object oError in cErrors)
                             {
-                                statusMessage += ehError.Exception.Message;
+                                ErrorRecord ehError = (oError is PSObject ? ((PSObject)oError).BaseObject : oError) as ErrorRecord;
+                                if (ehError != null)
+                                {
+                                    statusMessage += ehError.Exception.Message;
+                                }
                             }
                         }
                     }
@@ -130,6 +134,10 @@ namespace MbxMigLib
 
         private string BuildLdapPath(string szDN, string szADServer)
         {
+            if (szDN.StartsWith("LDAP://", StringComparison.OrdinalIgnoreCase))
+            {
+                szDN = szDN.Substring("LDAP://".Length);
+            }
             return "LDAP://" + szADServer + "/" + szDN;
         }
 
@@ -270,15 +278,34 @@ namespace MbxMigLib
                                     string szUser;
                                     int iFinish;
                                     MailboxDependencyItem oMailboxDependencyItem;
-                                    // The delegate list arrives as a single string and is split on
-                                    // single spaces, so two spaces in a row give an empty token. A
-                                    // delegate name that itself contains a space is split into two
-                                    // tokens.
-                                    arrGrantSends = oReturn.Members["GrantSendOnBehalfTo"].Value.ToString().Split(new char[] { ' ' });
+                                    // The delegate list is read item by item when it arrives as a
+                                    // collection. Only a plain string value is split on single
+                                    // spaces.
+                                    object oGrantSends = oReturn.Members["GrantSendOnBehalfTo"].Value;
+                                    if (oGrantSends is PSObject)
+                                    {
+                                        oGrantSends = ((PSObject)oGrantSends).BaseObject;
+                                    }
+                                    List<string> lGrantSends = new List<string>();
+                                    if (oGrantSends is System.Collections.IEnumerable && !(oGrantSends is string))
+                                    {
+                                        foreach (object oGrantSend in (System.Collections.IEnumerable)oGrantSends)
+                                        {
+                                            if (oGrantSend != null)
+                                            {
+                                                lGrantSends.Add(oGrantSend.ToString());
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        lGrantSends.AddRange(oGrantSends.ToString().Split(new char[] { ' ' }));
+                                    }
+                                    arrGrantSends = lGrantSends.ToArray();
                                     iLengthArraySends = arrGrantSends.Length;
                                     for (iGrantSends = 0; iGrantSends < iLengthArraySends; iGrantSends++)
                                     {
-                                        // Each token of the space-split GrantSendOnBehalfTo text
+                                        // Each GrantSendOnBehalfTo entry
                                         // is taken as a canonical name and keeps only what follows
                                         // the last '/'. With no '/' in the token, LastIndexOf
                                         // gives -1 and iFinish is 0, so the whole token is kept.

@@ -25,6 +25,9 @@ namespace System.Management.Automation
 
         public PSMemberInfoCollection<PSMemberInfo> Members { get; }
 
+        // The wrapped list of a multi-valued property; an organisation object is its own base.
+        public object BaseObject => items != null ? (object)items : this;
+
         // Like PowerShell: a list joins its items with spaces; an object shows its Identity when it
         // has one, otherwise its members as @{Name=Value; ...}.
         public override string ToString()

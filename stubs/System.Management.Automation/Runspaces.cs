@@ -159,6 +159,8 @@ namespace System.Management.Automation.Runspaces
             while (items.Count > 0) read.Add(items.Dequeue());
             return read;
         }
+
+        public Collection<T> ReadToEnd() => NonBlockingRead();
     }
 
     public sealed class CommandCollection : Collection<Command>
