@@ -333,12 +333,16 @@ namespace MbxMigLib
             if ((errList != null) && (errList.Count > 0))
             {
                 // Error messages are appended with no separator between them.
-                Collection<ErrorRecord> ec = errList.Read() as Collection<ErrorRecord>;
+                Collection<object> ec = errList.ReadToEnd();
                 if (ec != null)
                 {
-                    foreach (ErrorRecord er in ec)
+                    foreach (object item in ec)
                     {
-                        statusMessage += er.Exception.Message;
+                        ErrorRecord er = (item is PSObject ? ((PSObject)item).BaseObject : item) as ErrorRecord;
+                        if (er != null)
+                        {
+                            statusMessage += er.Exception.Message;
+                        }
                     }
                 }
 
