@@ -44,11 +44,9 @@ namespace MbxMigLib
                                     continue;
                                 }
 
-                                // This converts the RemoteServer value itself to Boolean and uses
-                                // that as the connection result. A non-null value that cannot be
-                                // converted, such as a host name string, throws and is reported
-                                // through the catch as false.
-                                isConnectColudOK = Convert.ToBoolean(encepp.Members["RemoteServer"].Value);
+                                // A non-null RemoteServer value, such as a host name string, marks
+                                // the endpoint as configured and gives a true result.
+                                isConnectColudOK = true;
                                 break;
                             }
                             // Success is logged whenever rows came back, even when every

@@ -92,6 +92,23 @@ namespace MbxMig.Tests
             Assert.Contains("target.example.test", operations.GetError());
         }
 
+        // The source screen's checks, made as Source.CheckPreRequisites makes them: an endpoint that
+        // names its remote server passes; a failed sign-in is reported with its own error.
+        [Fact]
+        public void SourceChecks_PassAnEndpointWithItsServer_AndReportAFailedSignIn()
+        {
+            JObject target = ReadOrganisation("target.example.test");
+            target["MigrationEndpoint"] = new JArray(new JObject { ["Identity"] = "Hybrid", ["RemoteServer"] = "mail.example.test" });
+            WriteOrganisation("target.example.test", target);
+            Assert.True(new MbxMigOperations("target.example.test", "admin@target.example.test", "TargetPwd1", "ERROR", Path.GetTempPath()).CheckSourceExchangePreReqMRSProxy());
+
+            MbxMigOperations operations = new MbxMigOperations("target.example.test", "admin@target.example.test", "wrong", "ERROR", Path.GetTempPath());
+            int count = 0;
+            List<DatabaseItem> databases = new List<DatabaseItem>();
+            Assert.False(operations.GetAllMailboxDatabases(ref count, ref databases));
+            Assert.Contains("target.example.test", operations.GetError());
+        }
+
         [Fact]
         public void GetAllMoveMailboxes_ReadsTheMoveRequestsOfTheOrganisationalUnit()
         {
