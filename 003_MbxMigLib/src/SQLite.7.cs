@@ -212,7 +212,7 @@ namespace MbxMigLib
             try
             {
                 // object for sqlite command
-                SQLiteCommand cmdcheckmigrated = new SQLiteCommand(string.Format(DBStatements.szGetMoveOptionIdByName, EscapeSqlValue(szDomainName.ToLower())), connection);
+                SQLiteCommand cmdcheckmigrated = new SQLiteCommand(string.Format(DBStatements.szGetMoveOptionIdByName, EscapeSqlValue(szMoveOption.ToLower())), connection);
                 // Convert.ToInt32 turns a DBNull or null scalar, such as an empty result, into 0
                 // instead of throwing. A missing row is therefore stored as id 0.
                 int iMoveId = Convert.ToInt32(cmdcheckmigrated.ExecuteScalar());

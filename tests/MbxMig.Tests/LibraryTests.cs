@@ -11,7 +11,9 @@ namespace MbxMig.Tests
         [Fact]
         public void Store_KeepsAcceptedDomainsMailboxJobsAndBatches()
         {
-            SQLite store = new SQLite(Store.Create("INSERT INTO tbl_AcceptedDomains(szAcceptedDomain, szRootOU) VALUES ('example.test', 'OU=Sales,DC=example,DC=test')"), "ERROR", Path.GetTempPath());
+            string file = Store.Create("INSERT INTO tbl_AcceptedDomains(szAcceptedDomain, szRootOU) VALUES ('example.test', 'OU=Sales,DC=example,DC=test')",
+                "INSERT INTO tbl_Lookups(szType, szLongName, szLookupShort) VALUES ('MoveOption', 'standard', '3')");
+            SQLite store = new SQLite(file, "ERROR", Path.GetTempPath());
 
             AcceptedDomainItem domain = Assert.Single(store.GetAllAcceptedDomains());
             Assert.Equal("example.test", domain.AcceptedDomain);
@@ -29,6 +31,8 @@ namespace MbxMig.Tests
             int firstBatch = store.CreateBatch("example.test", "standard", 1, "DB01");
             Assert.True(firstBatch > 0);
             Assert.Equal(firstBatch + 1, store.CreateBatch("example.test", "standard", 2, "DB02"));
+            // A batch keeps the id of its move option.
+            Assert.Equal(3L, MoveDialogTests.Scalar(file, "SELECT move_option_id FROM BatchTable WHERE id = " + firstBatch));
             store.Close();
         }
 
