@@ -231,7 +231,7 @@ namespace MbxMigLib
             try
             {
                 SQLiteCommand sqlite_cmd = new SQLiteCommand(@"SELECT COUNT(`" + columnName + @"`) FROM `" + tableName + @"` WHERE `" + columnName + @"` = @rowName", connection);
-                sqlite_cmd.Parameters.AddWithValue("@rowName", rowName.ToLower());
+                sqlite_cmd.Parameters.AddWithValue("@rowName", rowName);
 
                 int iRes = Convert.ToInt32(sqlite_cmd.ExecuteScalar());
 
@@ -375,8 +375,9 @@ namespace MbxMigLib
 
                 sqlite_cmd.Dispose();
 
-                sqlite_cmd = new SQLiteCommand(@"INSERT INTO BatchList (id, emailAddress, mailboxDatabase, moveStatus, moveParameters, batchId) VALUES (" + iCount + @", @mailbox, @mailboxDatabase, " + iMoveStatus + @", @moveParameters, " + iBatchId + @")", connection);
+                sqlite_cmd = new SQLiteCommand(@"INSERT INTO BatchList (id, emailAddress, domainName, mailboxDatabase, moveStatus, moveParameters, batchId) VALUES (" + iCount + @", @mailbox, @domainName, @mailboxDatabase, " + iMoveStatus + @", @moveParameters, " + iBatchId + @")", connection);
                 sqlite_cmd.Parameters.AddWithValue("@mailbox", szMailbox);
+                sqlite_cmd.Parameters.AddWithValue("@domainName", szDomainName.ToLower());
                 sqlite_cmd.Parameters.AddWithValue("@mailboxDatabase", szMailboxDatabase);
                 sqlite_cmd.Parameters.AddWithValue("@moveParameters", moveParameters);
                 sqlite_cmd.ExecuteScalar();

@@ -131,7 +131,7 @@ namespace MbxMig.Tests
             Assert.Equal(new[] { "Checking mailbox: DONE", "Checking target recipient: DONE", "Removing target recipient: DONE", "Fix access: DONE", "Prepare data for move: DONE" }, anna);
             Assert.Empty((JArray)target["MailUser"]);
             Assert.Equal("anna", (string)Assert.Single(target["MoveRequest"])["Identity"]);
-            Assert.Equal("anna", Scalar(settings.InstallationPath, "SELECT emailAddress FROM BatchList WHERE moveStatus = 4"));
+            Assert.Equal("anna", Scalar(settings.InstallationPath, "SELECT emailAddress FROM BatchList WHERE moveStatus = 4 AND domainName = 'example.test'"));
             // bob had none, so his source user is to be marked as moved: that is written through the
             // directory, and there is no directory server here.
             Assert.Equal(new[] { "Checking mailbox: DONE", "Checking target recipient: DONE", "Fix access: DONE", "Prepare data for move: ERROR" }, bob);
