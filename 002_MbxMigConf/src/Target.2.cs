@@ -16,30 +16,30 @@ namespace MbxMigConf
         {
             // With no stored settings every field keeps its current content, but the form is still
             // resized below.
-            if (hSt3LP5a0d != null)
+            if (targetSettings != null)
             {
                 // Only TargetServerType 1 selects the second entry; any other stored value falls back to
                 // index 0.
-                ruVY009o4X.SelectedIndex = hSt3LP5a0d.TargetServerType == 1 ? 1 : 0;
-                PotYdqWhUb.Checked = Convert.ToBoolean(hSt3LP5a0d.TargetMFA);
-                eLFYMGcXZH.Text = hSt3LP5a0d.TargetDC.ToString();
+                cmbTargetServerType.SelectedIndex = targetSettings.TargetServerType == 1 ? 1 : 0;
+                chkTargetMfa.Checked = Convert.ToBoolean(targetSettings.TargetMFA);
+                txtTargetServer.Text = targetSettings.TargetDC.ToString();
                 // A stored domain controller marks the target as configured; an empty one leaves
-                // N1d3g5SJca unchanged rather than clearing it.
-                if (eLFYMGcXZH.Text.Length > 0)
+                // isAlreadyConfigured unchanged rather than clearing it.
+                if (txtTargetServer.Text.Length > 0)
                 {
-                    N1d3g5SJca = true;
+                    isAlreadyConfigured = true;
                 }
-                JZhYAEoLmN.Text = hSt3LP5a0d.TargetDCadmin.ToString();
-                VJRY2OoO7R.Text = hSt3LP5a0d.TargetDCadminPwd.ToString();
-                qqe3Ji2yYn.Text = hSt3LP5a0d.TargetDomain;
-                PwhYSA72MB.Text = hSt3LP5a0d.TargetHostName;
-                iw13BapGJH.Text = hSt3LP5a0d.TargetSMTP;
-                Qmi3Ptsais.Text = hSt3LP5a0d.TargetADMTexe;
-                GLJ3edOHB5.Text = hSt3LP5a0d.TargetPES;
-                TtbYrwiLx8.Text = hSt3LP5a0d.TargetExchange.ToString();
-                fiE3CGyFBm.Checked = Convert.ToBoolean(hSt3LP5a0d.TargetCredentialsSame);
-                oXc3z59ejD.Text = hSt3LP5a0d.TargetExchangeAdmin.ToString();
-                UYa3uPO3Kk.Text = hSt3LP5a0d.TargetExchangeAdminPwd.ToString();
+                txtTargetAdminUser.Text = targetSettings.TargetDCadmin.ToString();
+                txtTargetAdminPassword.Text = targetSettings.TargetDCadminPwd.ToString();
+                txtTargetDomain.Text = targetSettings.TargetDomain;
+                txtTargetHostName.Text = targetSettings.TargetHostName;
+                txtTargetSmtp.Text = targetSettings.TargetSMTP;
+                txtTargetAdmtExe.Text = targetSettings.TargetADMTexe;
+                txtTargetPasswordExportServer.Text = targetSettings.TargetPES;
+                txtTargetExchangeServer.Text = targetSettings.TargetExchange.ToString();
+                chkTargetSameCredentials.Checked = Convert.ToBoolean(targetSettings.TargetCredentialsSame);
+                txtTargetExchangeAdmin.Text = targetSettings.TargetExchangeAdmin.ToString();
+                txtTargetExchangeAdminPassword.Text = targetSettings.TargetExchangeAdminPwd.ToString();
             }
             Size = new Size(507, 498);
         }
@@ -62,87 +62,87 @@ namespace MbxMigConf
         }
         private void _uiGoodValues()
         {
-            StyleComboBox(ruVY009o4X, pFqYqi6opR, false);
-            StyleTextBox(eLFYMGcXZH, false);
-            StyleTextBox(JZhYAEoLmN, false);
-            StyleTextBox(VJRY2OoO7R, false);
-            StyleTextBox(qqe3Ji2yYn, false);
-            StyleTextBox(PwhYSA72MB, false);
-            StyleTextBox(iw13BapGJH, false);
+            StyleComboBox(cmbTargetServerType, lblTargetServerType, false);
+            StyleTextBox(txtTargetServer, false);
+            StyleTextBox(txtTargetAdminUser, false);
+            StyleTextBox(txtTargetAdminPassword, false);
+            StyleTextBox(txtTargetDomain, false);
+            StyleTextBox(txtTargetHostName, false);
+            StyleTextBox(txtTargetSmtp, false);
             // A lone "*" in this field is cleared before restyling, so the placeholder is not left
-            // as a real value. GLJ3edOHB5 gets the same treatment below.
-            if (Qmi3Ptsais.Text == "*")
+            // as a real value. txtTargetPasswordExportServer gets the same treatment below.
+            if (txtTargetAdmtExe.Text == "*")
             {
-                Qmi3Ptsais.Text = string.Empty;
+                txtTargetAdmtExe.Text = string.Empty;
             }
             // This is the only field styled with uiMessage = true, which makes it read-only with a
             // pale yellow background.
-            StyleTextBox(Qmi3Ptsais, true);
+            StyleTextBox(txtTargetAdmtExe, true);
             // These two controls are shown only while the first combo entry is selected.
-            KZY3ikxx0M.Visible = ruVY009o4X.SelectedIndex == 0;
-            IrQ3yfxvJf.Visible = ruVY009o4X.SelectedIndex == 0;
-            StyleTextBox(GLJ3edOHB5, false);
-            if (GLJ3edOHB5.Text == "*")
+            btnBrowseAdmt.Visible = cmbTargetServerType.SelectedIndex == 0;
+            btnClearAdmt.Visible = cmbTargetServerType.SelectedIndex == 0;
+            StyleTextBox(txtTargetPasswordExportServer, false);
+            if (txtTargetPasswordExportServer.Text == "*")
             {
-                GLJ3edOHB5.Text = string.Empty;
+                txtTargetPasswordExportServer.Text = string.Empty;
             }
-            StyleTextBox(TtbYrwiLx8, false);
-            fiE3CGyFBm.Enabled = true;
-            StyleTextBox(oXc3z59ejD, false);
-            oXc3z59ejD.Enabled = !fiE3CGyFBm.Checked;
-            StyleTextBox(UYa3uPO3Kk, false);
-            UYa3uPO3Kk.Enabled = !fiE3CGyFBm.Checked;
-            enableCheckBox(PotYdqWhUb, true);
+            StyleTextBox(txtTargetExchangeServer, false);
+            chkTargetSameCredentials.Enabled = true;
+            StyleTextBox(txtTargetExchangeAdmin, false);
+            txtTargetExchangeAdmin.Enabled = !chkTargetSameCredentials.Checked;
+            StyleTextBox(txtTargetExchangeAdminPassword, false);
+            txtTargetExchangeAdminPassword.Enabled = !chkTargetSameCredentials.Checked;
+            enableCheckBox(chkTargetMfa, true);
         }
         private void ResetLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             _uiGoodValues();
-            NVG3xHhnSe.Visible = false;
+            lnkChangeSettings.Visible = false;
         }
         private bool _IsValid(int i)
         {
-            if (String.IsNullOrEmpty(eLFYMGcXZH.Text))
+            if (String.IsNullOrEmpty(txtTargetServer.Text))
             {
-                FocusTextBox(eLFYMGcXZH);
-                // In a save (i == 1) with PotYdqWhUb checked the message has no suffix; every
+                FocusTextBox(txtTargetServer);
+                // In a save (i == 1) with chkTargetMfa checked the message has no suffix; every
                 // other case appends a "testing" or "saving" suffix. Only emptiness is checked, so
                 // a non-numeric port still passes.
-                if (i == 1 && PotYdqWhUb.Checked)
+                if (i == 1 && chkTargetMfa.Checked)
                 {
-                    ShowErrorToolTip("Listening Port should be filled", aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip("Listening Port should be filled", tipMessage, lblTargetMessage);
                 }
                 else
                 {
-                    ShowErrorToolTip("Listening Port should be filled" + ((i == 0) ? " before testing" : " before saving"), aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip("Listening Port should be filled" + ((i == 0) ? " before testing" : " before saving"), tipMessage, lblTargetMessage);
                 }
                 return false;
             }
             // Empty text fails. Otherwise any text containing "." or ":" passes, so no real
-            // address parsing happens; with PotYdqWhUb checked, any non-empty text passes, e.g. a
+            // address parsing happens; with chkTargetMfa checked, any non-empty text passes, e.g. a
             // bare host name.
-            if (String.IsNullOrEmpty(JZhYAEoLmN.Text) || !(JZhYAEoLmN.Text.Contains(".") || JZhYAEoLmN.Text.Contains(":") || PotYdqWhUb.Checked))
+            if (String.IsNullOrEmpty(txtTargetAdminUser.Text) || !(txtTargetAdminUser.Text.Contains(".") || txtTargetAdminUser.Text.Contains(":") || chkTargetMfa.Checked))
             {
-                FocusTextBox(JZhYAEoLmN);
-                if (i == 1 && PotYdqWhUb.Checked)
+                FocusTextBox(txtTargetAdminUser);
+                if (i == 1 && chkTargetMfa.Checked)
                 {
-                    ShowErrorToolTip("Listening Host should be filled", aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip("Listening Host should be filled", tipMessage, lblTargetMessage);
                 }
                 else
                 {
-                    ShowErrorToolTip("Listening Address should be a valid IP address" + ((i == 0) ? " to test the target" : " to save the target"), aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip("Listening Address should be a valid IP address" + ((i == 0) ? " to test the target" : " to save the target"), tipMessage, lblTargetMessage);
                 }
                 return false;
             }
-            if (String.IsNullOrEmpty(VJRY2OoO7R.Text))
+            if (String.IsNullOrEmpty(txtTargetAdminPassword.Text))
             {
-                FocusTextBox(VJRY2OoO7R);
-                if (i == 1 && PotYdqWhUb.Checked)
+                FocusTextBox(txtTargetAdminPassword);
+                if (i == 1 && chkTargetMfa.Checked)
                 {
-                    ShowErrorToolTip("DNS Listening Port should be filled", aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip("DNS Listening Port should be filled", tipMessage, lblTargetMessage);
                 }
                 else
                 {
-                    ShowErrorToolTip("DNS Listening Port should be filled" + ((i == 0) ? " to test the target" : " to save the target"), aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip("DNS Listening Port should be filled" + ((i == 0) ? " to test the target" : " to save the target"), tipMessage, lblTargetMessage);
                 }
                 return false;
             }
@@ -150,27 +150,27 @@ namespace MbxMigConf
             // them.
             if (i == 0)
             {
-                if (String.IsNullOrEmpty(TtbYrwiLx8.Text))
+                if (String.IsNullOrEmpty(txtTargetExchangeServer.Text))
                 {
-                    FocusTextBox(TtbYrwiLx8);
-                    ShowErrorToolTip("DHCP Option should be filled", aGyY3DZ82b, Qht3WY7wCk);
+                    FocusTextBox(txtTargetExchangeServer);
+                    ShowErrorToolTip("DHCP Option should be filled", tipMessage, lblTargetMessage);
                     return false;
                 }
-                // The gateway address and port are required only when fiE3CGyFBm is unchecked,
+                // The gateway address and port are required only when chkTargetSameCredentials is unchecked,
                 // matching the fields _uiGoodValues enables. The address only needs to contain a
                 // ".".
-                if (!fiE3CGyFBm.Checked)
+                if (!chkTargetSameCredentials.Checked)
                 {
-                    if (String.IsNullOrEmpty(oXc3z59ejD.Text) || !oXc3z59ejD.Text.Contains("."))
+                    if (String.IsNullOrEmpty(txtTargetExchangeAdmin.Text) || !txtTargetExchangeAdmin.Text.Contains("."))
                     {
-                        FocusTextBox(oXc3z59ejD);
-                        ShowErrorToolTip("Gateway Address should be a valid IP address", aGyY3DZ82b, Qht3WY7wCk);
+                        FocusTextBox(txtTargetExchangeAdmin);
+                        ShowErrorToolTip("Gateway Address should be a valid IP address", tipMessage, lblTargetMessage);
                         return false;
                     }
-                    if (String.IsNullOrEmpty(UYa3uPO3Kk.Text))
+                    if (String.IsNullOrEmpty(txtTargetExchangeAdminPassword.Text))
                     {
-                        FocusTextBox(UYa3uPO3Kk);
-                        ShowErrorToolTip("Gateway Port should be filled", aGyY3DZ82b, Qht3WY7wCk);
+                        FocusTextBox(txtTargetExchangeAdminPassword);
+                        ShowErrorToolTip("Gateway Port should be filled", tipMessage, lblTargetMessage);
                         return false;
                     }
                 }
@@ -196,20 +196,20 @@ namespace MbxMigConf
 
         private void CheckTargetConfiguration()
         {
-            MbxMigOperations m_MbxMigOperations = new MbxMigOperations(hSt3LP5a0d);
+            MbxMigOperations m_MbxMigOperations = new MbxMigOperations(targetSettings);
             // Sleep(1500) runs before the configuration query, so its effect is in place
             // while CheckTargetExchangePreReqRepService runs.
             Sleep(1500);
             bool isConfigured = m_MbxMigOperations.CheckTargetExchangePreReqRepService();
-            showPicture(D7dY5F25MA, true);
+            showPicture(picConfigurationResult, true);
             if (!isConfigured)
             {
-                setPicture(D7dY5F25MA, Properties.Resources.NotConfigured);
-                ShowErrorToolTip("Target is not configured", aGyY3DZ82b, Qht3WY7wCk);
+                setPicture(picConfigurationResult, Properties.Resources.NotConfigured);
+                ShowErrorToolTip("Target is not configured", tipMessage, lblTargetMessage);
             }
             else
             {
-                setPicture(D7dY5F25MA, Properties.Resources.Configured);
+                setPicture(picConfigurationResult, Properties.Resources.Configured);
             }
             // Dispose is not in a finally block, so an exception from CheckTargetExchangePreReqRepService skips it.
             m_MbxMigOperations.Dispose();

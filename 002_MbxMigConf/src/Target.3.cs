@@ -21,8 +21,8 @@ namespace MbxMigConf
             ret = false;
             try
             {
-                if (hSt3LP5a0d == null)
-                    hSt3LP5a0d = new MbxMigLib.RegistryValues();
+                if (targetSettings == null)
+                    targetSettings = new MbxMigLib.RegistryValues();
 
                 //Make sure the target key exists
                 lmKey = Microsoft.Win32.Registry.LocalMachine;
@@ -34,91 +34,91 @@ namespace MbxMigConf
                 checkKey.Close();
                 lmKey.Close();
 
-                hSt3LP5a0d.TargetServerType = mode;
+                targetSettings.TargetServerType = mode;
                 // Mode 0 always stores a non-secure connection flag, whatever the checkbox shows.
-                hSt3LP5a0d.TargetMFA = mode == 0 ? 0 : (PotYdqWhUb.Checked ? 1 : 0);
-                hSt3LP5a0d.TargetDC = eLFYMGcXZH.Text;
-                hSt3LP5a0d.TargetDCadmin = JZhYAEoLmN.Text;
-                hSt3LP5a0d.TargetDCadminPwd = VJRY2OoO7R.Text;
+                targetSettings.TargetMFA = mode == 0 ? 0 : (chkTargetMfa.Checked ? 1 : 0);
+                targetSettings.TargetDC = txtTargetServer.Text;
+                targetSettings.TargetDCadmin = txtTargetAdminUser.Text;
+                targetSettings.TargetDCadminPwd = txtTargetAdminPassword.Text;
                 if (mode == 0)
                 {
-                    hSt3LP5a0d.TargetHostName = PwhYSA72MB.Text;
-                    hSt3LP5a0d.TargetDomain = qqe3Ji2yYn.Text;
-                    hSt3LP5a0d.TargetExchange = TtbYrwiLx8.Text;
-                    hSt3LP5a0d.TargetCredentialsSame = fiE3CGyFBm.Checked ? 1 : 0;
+                    targetSettings.TargetHostName = txtTargetHostName.Text;
+                    targetSettings.TargetDomain = txtTargetDomain.Text;
+                    targetSettings.TargetExchange = txtTargetExchangeServer.Text;
+                    targetSettings.TargetCredentialsSame = chkTargetSameCredentials.Checked ? 1 : 0;
                     // With the same-credentials box checked, the separate mail account fields are
                     // ignored.
-                    if (fiE3CGyFBm.Checked)
+                    if (chkTargetSameCredentials.Checked)
                     {
-                        hSt3LP5a0d.TargetExchangeAdmin = JZhYAEoLmN.Text;
-                        hSt3LP5a0d.TargetExchangeAdminPwd = VJRY2OoO7R.Text;
+                        targetSettings.TargetExchangeAdmin = txtTargetAdminUser.Text;
+                        targetSettings.TargetExchangeAdminPwd = txtTargetAdminPassword.Text;
                     }
                     else
                     {
-                        hSt3LP5a0d.TargetExchangeAdmin = oXc3z59ejD.Text;
-                        hSt3LP5a0d.TargetExchangeAdminPwd = UYa3uPO3Kk.Text;
+                        targetSettings.TargetExchangeAdmin = txtTargetExchangeAdmin.Text;
+                        targetSettings.TargetExchangeAdminPwd = txtTargetExchangeAdminPassword.Text;
                     }
                 }
                 else if (mode == 1)
                 {
                     // Mode 1 uses the target server as the mail server and always reuses the
                     // administrator account for mail.
-                    hSt3LP5a0d.TargetExchange = eLFYMGcXZH.Text;
-                    hSt3LP5a0d.TargetCredentialsSame = 1;
-                    hSt3LP5a0d.TargetExchangeAdmin = JZhYAEoLmN.Text;
-                    hSt3LP5a0d.TargetExchangeAdminPwd = VJRY2OoO7R.Text;
+                    targetSettings.TargetExchange = txtTargetServer.Text;
+                    targetSettings.TargetCredentialsSame = 1;
+                    targetSettings.TargetExchangeAdmin = txtTargetAdminUser.Text;
+                    targetSettings.TargetExchangeAdminPwd = txtTargetAdminPassword.Text;
                 }
 
                 if (mode == 0)
                 {
                     // Only when the domain server or domain name is blank is the lookup tried;
                     // filled entries are kept as typed.
-                    if (PwhYSA72MB.Text == "" || qqe3Ji2yYn.Text == "")
+                    if (txtTargetHostName.Text == "" || txtTargetDomain.Text == "")
                     {
-                        MbxMigLib.MbxMigOperations ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d);
+                        MbxMigLib.MbxMigOperations ops = new MbxMigLib.MbxMigOperations(targetSettings);
                         string srcServerName = "";
                         string srcDomain = "";
                         // A found domain is written both to the form fields and to the settings
                         // object, so the user sees what will be saved.
                         if (ops.GetTargetDomain(ref srcServerName, ref srcDomain))
                         {
-                            PwhYSA72MB.Text = srcServerName;
-                            hSt3LP5a0d.TargetHostName = srcServerName;
-                            qqe3Ji2yYn.Text = srcDomain;
-                            hSt3LP5a0d.TargetDomain = srcDomain;
+                            txtTargetHostName.Text = srcServerName;
+                            targetSettings.TargetHostName = srcServerName;
+                            txtTargetDomain.Text = srcDomain;
+                            targetSettings.TargetDomain = srcDomain;
                         }
                         ops.Dispose();
                         // A blank domain server is an error only when the stored server type is 1;
                         // the domain name is required for any type.
-                        if (PwhYSA72MB.Text == "" && hSt3LP5a0d.TargetServerType == 1)
+                        if (txtTargetHostName.Text == "" && targetSettings.TargetServerType == 1)
                         {
-                            FocusTextBox(PwhYSA72MB);
-                            ShowErrorToolTip(Msg.TargetSrvNameNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                            FocusTextBox(txtTargetHostName);
+                            ShowErrorToolTip(Msg.TargetSrvNameNotFilled, tipMessage, lblTargetMessage);
                             return false;
                         }
-                        if (qqe3Ji2yYn.Text == "")
+                        if (txtTargetDomain.Text == "")
                         {
-                            FocusTextBox(qqe3Ji2yYn);
-                            ShowErrorToolTip(Msg.TargetDomainNameNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                            FocusTextBox(txtTargetDomain);
+                            ShowErrorToolTip(Msg.TargetDomainNameNotFilled, tipMessage, lblTargetMessage);
                             return false;
                         }
                     }
 
-                    hSt3LP5a0d.TargetADMTexe = Qmi3Ptsais.Text;
-                    hSt3LP5a0d.TargetPES = GLJ3edOHB5.Text;
-                    hSt3LP5a0d.TargetSMTP = iw13BapGJH.Text;
-                    if (Qmi3Ptsais.Text != "" && GLJ3edOHB5.Text == "")
+                    targetSettings.TargetADMTexe = txtTargetAdmtExe.Text;
+                    targetSettings.TargetPES = txtTargetPasswordExportServer.Text;
+                    targetSettings.TargetSMTP = txtTargetSmtp.Text;
+                    if (txtTargetAdmtExe.Text != "" && txtTargetPasswordExportServer.Text == "")
                     {
                         // A proxy server without a port, or a port without a server, is rejected;
                         // both empty is allowed.
-                        FocusTextBox(GLJ3edOHB5);
-                        ShowErrorToolTip(Msg.TargetProxyPortNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                        FocusTextBox(txtTargetPasswordExportServer);
+                        ShowErrorToolTip(Msg.TargetProxyPortNotFilled, tipMessage, lblTargetMessage);
                         return false;
                     }
-                    if (Qmi3Ptsais.Text == "" && GLJ3edOHB5.Text != "")
+                    if (txtTargetAdmtExe.Text == "" && txtTargetPasswordExportServer.Text != "")
                     {
-                        FocusTextBox(Qmi3Ptsais);
-                        ShowErrorToolTip(Msg.TargetProxyServerNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                        FocusTextBox(txtTargetAdmtExe);
+                        ShowErrorToolTip(Msg.TargetProxyServerNotFilled, tipMessage, lblTargetMessage);
                         return false;
                     }
                 }
@@ -128,43 +128,43 @@ namespace MbxMigConf
                 mbxMigTgtKey = rootKey.OpenSubKey(APPREG, true);
                 if (mbxMigTgtKey == null)
                     mbxMigTgtKey = rootKey.CreateSubKey(APPREG);
-                mbxMigTgtKey.SetValue("TargetServerType", hSt3LP5a0d.TargetServerType);
-                mbxMigTgtKey.SetValue("TargetMFA", hSt3LP5a0d.TargetMFA);
-                mbxMigTgtKey.SetValue("TargetDC", hSt3LP5a0d.TargetDC.ToString());
-                mbxMigTgtKey.SetValue("TargetDCadmin", hSt3LP5a0d.TargetDCadmin.ToString());
+                mbxMigTgtKey.SetValue("TargetServerType", targetSettings.TargetServerType);
+                mbxMigTgtKey.SetValue("TargetMFA", targetSettings.TargetMFA);
+                mbxMigTgtKey.SetValue("TargetDC", targetSettings.TargetDC.ToString());
+                mbxMigTgtKey.SetValue("TargetDCadmin", targetSettings.TargetDCadmin.ToString());
                 // Each password is encrypted with its own user id as the second argument, so
                 // changing the uid without resaving the password leaves the stored value tied to
                 // the old uid.
-                mbxMigTgtKey.SetValue("TargetDCadminPwd", CryptoHelper.Encrypt(hSt3LP5a0d.TargetDCadminPwd.ToString(), hSt3LP5a0d.TargetDCadmin));
-                mbxMigTgtKey.SetValue("TargetHostName", hSt3LP5a0d.TargetHostName.ToString());
-                mbxMigTgtKey.SetValue("TargetDomain", hSt3LP5a0d.TargetDomain.ToString());
-                mbxMigTgtKey.SetValue("TargetADMTexe", hSt3LP5a0d.TargetADMTexe.ToString());
-                mbxMigTgtKey.SetValue("TargetPES", hSt3LP5a0d.TargetPES.ToString());
-                mbxMigTgtKey.SetValue("TargetSMTP", hSt3LP5a0d.TargetSMTP.ToString());
-                mbxMigTgtKey.SetValue("TargetExchange", hSt3LP5a0d.TargetExchange.ToString());
-                mbxMigTgtKey.SetValue("TargetCredentialsSame", hSt3LP5a0d.TargetCredentialsSame);
-                mbxMigTgtKey.SetValue("TargetExchangeAdmin", hSt3LP5a0d.TargetExchangeAdmin.ToString());
-                mbxMigTgtKey.SetValue("TargetExchangeAdminPwd", CryptoHelper.Encrypt(hSt3LP5a0d.TargetExchangeAdminPwd.ToString(), hSt3LP5a0d.TargetExchangeAdmin));
+                mbxMigTgtKey.SetValue("TargetDCadminPwd", CryptoHelper.Encrypt(targetSettings.TargetDCadminPwd.ToString(), targetSettings.TargetDCadmin));
+                mbxMigTgtKey.SetValue("TargetHostName", targetSettings.TargetHostName.ToString());
+                mbxMigTgtKey.SetValue("TargetDomain", targetSettings.TargetDomain.ToString());
+                mbxMigTgtKey.SetValue("TargetADMTexe", targetSettings.TargetADMTexe.ToString());
+                mbxMigTgtKey.SetValue("TargetPES", targetSettings.TargetPES.ToString());
+                mbxMigTgtKey.SetValue("TargetSMTP", targetSettings.TargetSMTP.ToString());
+                mbxMigTgtKey.SetValue("TargetExchange", targetSettings.TargetExchange.ToString());
+                mbxMigTgtKey.SetValue("TargetCredentialsSame", targetSettings.TargetCredentialsSame);
+                mbxMigTgtKey.SetValue("TargetExchangeAdmin", targetSettings.TargetExchangeAdmin.ToString());
+                mbxMigTgtKey.SetValue("TargetExchangeAdminPwd", CryptoHelper.Encrypt(targetSettings.TargetExchangeAdminPwd.ToString(), targetSettings.TargetExchangeAdmin));
                 mbxMigTgtKey.Close();
                 rootKey.Close();
                 // Success is set before the connection test, so a failed test still returns true;
                 // the settings stay saved and only a message is shown.
                 ret = true;
 
-                if (VerifyConnection(mode, PotYdqWhUb.Checked))
+                if (VerifyConnection(mode, chkTargetMfa.Checked))
                 {
-                    ShowInfoToolTip(Msg.TargetConnectionSucceeded, aGyY3DZ82b, Qht3WY7wCk);
-                    if (!NVG3xHhnSe.Visible)
+                    ShowInfoToolTip(Msg.TargetConnectionSucceeded, tipMessage, lblTargetMessage);
+                    if (!lnkChangeSettings.Visible)
                     {
                         LockControls();
-                        showLL(NVG3xHhnSe, true);
+                        showLL(lnkChangeSettings, true);
                     }
                 }
             }
             catch (System.Exception)
             {
                 ret = false;
-                ShowErrorToolTip(Msg.TargetValueNotFilled, aGyY3DZ82b, Qht3WY7wCk);
+                ShowErrorToolTip(Msg.TargetValueNotFilled, tipMessage, lblTargetMessage);
             }
             return ret;
         }
@@ -191,7 +191,7 @@ namespace MbxMigConf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool VerifyConnection(int mode, bool useSecureLdap)
         {
-            MbxMigLib.MbxMigOperations ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d.TargetDC, hSt3LP5a0d.TargetDCadmin, hSt3LP5a0d.TargetDCadminPwd, hSt3LP5a0d.LogType, hSt3LP5a0d.LogPath);
+            MbxMigLib.MbxMigOperations ops = new MbxMigLib.MbxMigOperations(targetSettings.TargetDC, targetSettings.TargetDCadmin, targetSettings.TargetDCadminPwd, targetSettings.LogType, targetSettings.LogPath);
             bool result = false;
             if (mode == 0)
             {
@@ -201,38 +201,38 @@ namespace MbxMigConf
                 if (result)
                 {
                     ops.Dispose();
-                    ops = new MbxMigLib.MbxMigOperations(hSt3LP5a0d.TargetExchange, hSt3LP5a0d.TargetExchangeAdmin, hSt3LP5a0d.TargetExchangeAdminPwd, hSt3LP5a0d.LogType, hSt3LP5a0d.LogPath);
+                    ops = new MbxMigLib.MbxMigOperations(targetSettings.TargetExchange, targetSettings.TargetExchangeAdmin, targetSettings.TargetExchangeAdminPwd, targetSettings.LogType, targetSettings.LogPath);
                     result = ops.CheckExchangeConnectivity(false);
                     if (!result)
-                        ShowErrorToolTip(Msg.MailConnectionFailed, aGyY3DZ82b, Qht3WY7wCk);
+                        ShowErrorToolTip(Msg.MailConnectionFailed, tipMessage, lblTargetMessage);
                 }
                 else if (ops.GetError() != string.Empty)
                 {
                     // The library's own error text is shown when it gave one, otherwise a generic
                     // failure message.
-                    ShowErrorToolTip(Msg.ConnectionFailedReason + ops.GetError(), aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip(Msg.ConnectionFailedReason + ops.GetError(), tipMessage, lblTargetMessage);
                 }
                 else
                 {
-                    ShowErrorToolTip(Msg.ConnectionFailed, aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip(Msg.ConnectionFailed, tipMessage, lblTargetMessage);
                 }
             }
             else if (mode == 1)
             {
-                string srv = hSt3LP5a0d.TargetDC;
-                int index = hSt3LP5a0d.TargetDC.ToLower().IndexOf("https://");
+                string srv = targetSettings.TargetDC;
+                int index = targetSettings.TargetDC.ToLower().IndexOf("https://");
                 if (index != -1)
                 {
-                    srv = hSt3LP5a0d.TargetDC.Substring(index + 8, hSt3LP5a0d.TargetDC.Length - (index + 8));
+                    srv = targetSettings.TargetDC.Substring(index + 8, targetSettings.TargetDC.Length - (index + 8));
                 }
                 else
                 {
-                    index = hSt3LP5a0d.TargetDC.ToLower().IndexOf("http://");
+                    index = targetSettings.TargetDC.ToLower().IndexOf("http://");
                     if (index != -1)
-                        srv = hSt3LP5a0d.TargetDC.Substring(index + 7, hSt3LP5a0d.TargetDC.Length - (index + 7));
+                        srv = targetSettings.TargetDC.Substring(index + 7, targetSettings.TargetDC.Length - (index + 7));
                 }
                 ops.Dispose();
-                ops = new MbxMigLib.MbxMigOperations(srv, hSt3LP5a0d.TargetDCadmin, hSt3LP5a0d.TargetDCadminPwd, hSt3LP5a0d.LogType, hSt3LP5a0d.LogPath);
+                ops = new MbxMigLib.MbxMigOperations(srv, targetSettings.TargetDCadmin, targetSettings.TargetDCadminPwd, targetSettings.LogType, targetSettings.LogPath);
                 // With the secure option on, the cloud check through the MFA session
                 // (CheckO365Connectivity) is used instead of the plain remote session.
                 if (useSecureLdap)
@@ -240,7 +240,7 @@ namespace MbxMigConf
                 else
                     result = ops.CheckExchangeConnectivity(true);
                 if (!result)
-                    ShowErrorToolTip(Msg.ldapfail, aGyY3DZ82b, Qht3WY7wCk);
+                    ShowErrorToolTip(Msg.ldapfail, tipMessage, lblTargetMessage);
             }
             ops.Dispose();
             return result;
@@ -253,20 +253,20 @@ namespace MbxMigConf
             state.bh = this;
             // Choosing type 1 again when it is already the stored type only shows help and starts
             // no new check.
-            if (hSt3LP5a0d.TargetServerType == ruVY009o4X.SelectedIndex && ruVY009o4X.SelectedIndex == 1)
+            if (targetSettings.TargetServerType == cmbTargetServerType.SelectedIndex && cmbTargetServerType.SelectedIndex == 1)
             {
-                ShowErrorToolTip(Msg.ToolTipHelp11, aGyY3DZ82b, Qht3WY7wCk);
+                ShowErrorToolTip(Msg.ToolTipHelp11, tipMessage, lblTargetMessage);
                 return;
             }
-            D7dY5F25MA.Visible = false;
-            QUS3KUF0Eg.Visible = true;
-            state.serverType = ruVY009o4X.SelectedIndex;
+            picConfigurationResult.Visible = false;
+            picTargetProgress.Visible = true;
+            state.serverType = cmbTargetServerType.SelectedIndex;
             // The server type check runs on its own thread so the form stays responsive; the timer
             // polls every 100 ms, presumably to pick up the result.
-            syO3hWNfxm = new System.Threading.Thread(new System.Threading.ThreadStart(state.bi));
-            syO3hWNfxm.Start();
-            NoBYccdu4f.Interval = 100;
-            NoBYccdu4f.Start();
+            applySettingsThread = new System.Threading.Thread(new System.Threading.ThreadStart(state.bi));
+            applySettingsThread.Start();
+            tmrWorker.Interval = 100;
+            tmrWorker.Start();
         }
     }
 }

@@ -46,19 +46,19 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void sDbvBKnZbnj3xrOC1wD(object control, bool visible)
+        internal static void SetVisible(object control, bool visible)
         {
             ((Control)control).Visible = visible;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object YQtWg0nuse87qjoaACm(int id)
+        internal static object GetHiddenString(int id)
         {
             return LlPTYryf8B2DhuRPoZ.RPYgfl2FdYcpd0paqQ.xSr0Y51Lom(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void TW7sBZnz6oZrhiEAlN6(object control, object text)
+        internal static void SetTextValue(object control, object text)
         {
             ((Control)control).Text = (string)text;
         }
@@ -82,7 +82,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void Q3bPxuLRYwZS77hMYMn(object control, Point location)
+        internal static void SetLocation(object control, Point location)
         {
             ((Control)control).Location = location;
         }
@@ -123,8 +123,8 @@ namespace MbxMigConf
         internal static bool GetInvokeRequired(object control)
         {
             // This is true when the caller is on a different thread from the one that created the
-            // control's handle. In that case, property setters such as TW7sBZnz6oZrhiEAlN6 (text)
-            // and sDbvBKnZbnj3xrOC1wD (visible) must be routed through InvokeOnControl instead of
+            // control's handle. In that case, property setters such as SetTextValue (text)
+            // and SetVisible (visible) must be routed through InvokeOnControl instead of
             // being called directly.
             return ((Control)control).InvokeRequired;
         }
@@ -208,7 +208,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void d34xDgLHKlOWkElxgtY(object control, bool enabled)
+        internal static void SetEnabled(object control, bool enabled)
         {
             ((Control)control).Enabled = enabled;
         }
@@ -220,7 +220,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object UqmwsGLN26ji4tAKORP(object control)
+        internal static object GetTextValue(object control)
         {
             return ((Control)control).Text;
         }
@@ -341,7 +341,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void LIVt9GLUnnaLNDJD7v2(object form, Size size)
+        internal static void SetFormSize(object form, Size size)
         {
             ((Form)form).Size = size;
         }
@@ -359,7 +359,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int UymJkELaJI7sLrpU3LT(object listControl)
+        internal static int GetListSelectedIndex(object listControl)
         {
             // SelectedIndex is -1 when nothing is selected. Setting an index outside the list
             // range throws ArgumentOutOfRangeException.
@@ -367,7 +367,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool ePoGxVLoly9MGyjKcKY(object checkBox)
+        internal static bool GetChecked(object checkBox)
         {
             return ((CheckBox)checkBox).Checked;
         }

@@ -4,7 +4,7 @@ namespace MbxMigConf
     {
         /// <summary>
         /// The closure class behind OnServerTypeSelected: the background job that
-        /// runs on syO3hWNfxm for the chosen server type. It runs the form's own chain,
+        /// runs on applySettingsThread for the chosen server type. It runs the form's own chain,
         /// ApplyTargetSettings - _IsValid, SaveTargetSettings (which writes the settings and
         /// verifies the connection through VerifyConnection) and, for type 0,
         /// CheckTargetConfiguration. Those methods show their results themselves through the
@@ -25,7 +25,7 @@ namespace MbxMigConf
                 }
                 catch (System.Exception e)
                 {
-                    bh.ShowErrorToolTip(e.Message, bh.aGyY3DZ82b, bh.Qht3WY7wCk);
+                    bh.ShowErrorToolTip(e.Message, bh.tipMessage, bh.lblTargetMessage);
                 }
             }
         }

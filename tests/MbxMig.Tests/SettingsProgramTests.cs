@@ -98,13 +98,13 @@ namespace MbxMig.Tests
             {
                 Click(parent, "mnuFileSettings");
                 Target target = Field<Target>(parent, "targetForm");
-                Type(target, "eLFYMGcXZH", "dc02");
-                Type(target, "JZhYAEoLmN", "admin@target.test");
-                Type(target, "VJRY2OoO7R", "T4rget");
-                Type(target, "PwhYSA72MB", "dc02.target.test");
-                Type(target, "qqe3Ji2yYn", "target.test");
-                Type(target, "TtbYrwiLx8", "mail.target.test");
-                Field<CheckBox>(target, "fiE3CGyFBm").Checked = true;
+                Type(target, "txtTargetServer", "dc02");
+                Type(target, "txtTargetAdminUser", "admin@target.test");
+                Type(target, "txtTargetAdminPassword", "T4rget");
+                Type(target, "txtTargetHostName", "dc02.target.test");
+                Type(target, "txtTargetDomain", "target.test");
+                Type(target, "txtTargetExchangeServer", "mail.target.test");
+                Field<CheckBox>(target, "chkTargetSameCredentials").Checked = true;
 
                 // What the connection worker runs once the form's input is valid.
                 typeof(Target).GetMethod("SaveTargetSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { 0 });
