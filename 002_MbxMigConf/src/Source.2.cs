@@ -13,27 +13,27 @@ namespace MbxMigConf
     {
         private void CfgFromReg()
         {
-            if (iPQc0ui3K9 != null)
+            if (currentSettings != null)
             {
                 // Only SyncMethod 1 selects the second entry. Any other value falls back to the
                 // first.
-                v8DcW4Rckk.SelectedIndex = (iPQc0ui3K9.SourceServerType == 1) ? 1 : 0;
-                NkScbSn76C.Checked = Convert.ToBoolean(iPQc0ui3K9.SourceMFA);
-                Q5hc1dKtdU.Text = iPQc0ui3K9.SourceDC.ToString();
+                cmbSourceServerType.SelectedIndex = (currentSettings.SourceServerType == 1) ? 1 : 0;
+                chkMfa.Checked = Convert.ToBoolean(currentSettings.SourceMFA);
+                txtSourceServer.Text = currentSettings.SourceDC.ToString();
                 // A stored domain controller marks the source as configured; an empty one leaves
                 // the flag unset.
-                if (Q5hc1dKtdU.Text.Length > 0)
-                    AjlcsA7lYp = true;
-                yuAcKdoKfd.Text = iPQc0ui3K9.SourceDCadmin.ToString();
-                VhlcxeqDDa.Text = iPQc0ui3K9.SourceDCadminPwd.ToString();
-                gIZcaAuAm0.Text = iPQc0ui3K9.SourceDomain;
-                kK6cna6F1K.Text = iPQc0ui3K9.SourceHostName;
-                tyscOQLZqm.Text = iPQc0ui3K9.SourceSMTP;
-                V2qctPOd1e.Text = iPQc0ui3K9.SourceExchange.ToString();
-                TwicGJPWFL.Checked = Convert.ToBoolean(iPQc0ui3K9.SourceCredentialsSame);
-                wYwcmN1P7t.Checked = Convert.ToBoolean(iPQc0ui3K9.MigrateSID);
-                kXFclCOY1N.Text = iPQc0ui3K9.SourceExchangeAdmin.ToString();
-                WrJcFtDOip.Text = iPQc0ui3K9.SourceExchangeAdminPwd.ToString();
+                if (txtSourceServer.Text.Length > 0)
+                    hasSavedServer = true;
+                txtSourceUserName.Text = currentSettings.SourceDCadmin.ToString();
+                VhlcxeqDDa.Text = currentSettings.SourceDCadminPwd.ToString();
+                txtSourceDomain.Text = currentSettings.SourceDomain;
+                txtDomainController.Text = currentSettings.SourceHostName;
+                txtSmtpDomain.Text = currentSettings.SourceSMTP;
+                txtExchangeServer.Text = currentSettings.SourceExchange.ToString();
+                chkSameExchangeCredentials.Checked = Convert.ToBoolean(currentSettings.SourceCredentialsSame);
+                chkMigrateSid.Checked = Convert.ToBoolean(currentSettings.MigrateSID);
+                txtExchangeAdmin.Text = currentSettings.SourceExchangeAdmin.ToString();
+                txtExchangeAdminPassword.Text = currentSettings.SourceExchangeAdminPwd.ToString();
             }
             // The size is applied whether or not any values were loaded.
             this.Size = new Size(507, 498);
@@ -59,29 +59,29 @@ namespace MbxMigConf
 
         private void UnlockControls()
         {
-            ShowCombo(v8DcW4Rckk, B36cCGDnHH, false);
-            StyleTextBox(Q5hc1dKtdU, false);
-            StyleTextBox(yuAcKdoKfd, false);
+            ShowCombo(cmbSourceServerType, lblServerTypeText, false);
+            StyleTextBox(txtSourceServer, false);
+            StyleTextBox(txtSourceUserName, false);
             StyleTextBox(VhlcxeqDDa, false);
-            StyleTextBox(kK6cna6F1K, false);
-            StyleTextBox(gIZcaAuAm0, false);
-            StyleTextBox(tyscOQLZqm, false);
-            wYwcmN1P7t.Enabled = true;
-            StyleTextBox(V2qctPOd1e, false);
-            TwicGJPWFL.Enabled = true;
-            StyleTextBox(kXFclCOY1N, false);
+            StyleTextBox(txtDomainController, false);
+            StyleTextBox(txtSourceDomain, false);
+            StyleTextBox(txtSmtpDomain, false);
+            chkMigrateSid.Enabled = true;
+            StyleTextBox(txtExchangeServer, false);
+            chkSameExchangeCredentials.Enabled = true;
+            StyleTextBox(txtExchangeAdmin, false);
             // The target credential boxes can be edited only while the source credentials are not
             // being reused.
-            kXFclCOY1N.Enabled = !TwicGJPWFL.Checked;
-            StyleTextBox(WrJcFtDOip, false);
-            WrJcFtDOip.Enabled = !TwicGJPWFL.Checked;
-            StripCheckbox(NkScbSn76C, true);
+            txtExchangeAdmin.Enabled = !chkSameExchangeCredentials.Checked;
+            StyleTextBox(txtExchangeAdminPassword, false);
+            txtExchangeAdminPassword.Enabled = !chkSameExchangeCredentials.Checked;
+            StripCheckbox(chkMfa, true);
         }
 
         private void TgUgSrc_Click(object sender, LinkLabelLinkClickedEventArgs e)
         {
             UnlockControls();
-            St5cTsm0r9.Visible = false;
+            lnkChangeSettings.Visible = false;
         }
 
         private void btMoreDetails_Click(object sender, LinkLabelLinkClickedEventArgs e)
@@ -112,8 +112,8 @@ namespace MbxMigConf
             {
                 // If nothing was loaded, a new set of values is started so the assignments below
                 // have somewhere to go.
-                if (iPQc0ui3K9 == null)
-                    iPQc0ui3K9 = new RegistryValues();
+                if (currentSettings == null)
+                    currentSettings = new RegistryValues();
                 RegistryKey root = Registry.LocalMachine;
                 // This makes sure the key exists, creating it if absent, before any field is
                 // changed.
@@ -123,98 +123,98 @@ namespace MbxMigConf
                 checkKey.Close();
                 root.Close();
 
-                iPQc0ui3K9.SourceServerType = mode;
+                currentSettings.SourceServerType = mode;
                 // Mode 0 always stores 0 for this setting, whatever the checkbox shows.
-                iPQc0ui3K9.SourceMFA = mode == 0 ? 0 : (NkScbSn76C.Checked ? 1 : 0);
-                iPQc0ui3K9.SourceDC = Q5hc1dKtdU.Text;
-                iPQc0ui3K9.SourceDCadmin = yuAcKdoKfd.Text;
-                iPQc0ui3K9.SourceDCadminPwd = VhlcxeqDDa.Text;
+                currentSettings.SourceMFA = mode == 0 ? 0 : (chkMfa.Checked ? 1 : 0);
+                currentSettings.SourceDC = txtSourceServer.Text;
+                currentSettings.SourceDCadmin = txtSourceUserName.Text;
+                currentSettings.SourceDCadminPwd = VhlcxeqDDa.Text;
                 if (mode == 0)
                 {
-                    iPQc0ui3K9.SourceDomain = gIZcaAuAm0.Text;
-                    iPQc0ui3K9.SourceHostName = kK6cna6F1K.Text;
-                    iPQc0ui3K9.SourceExchange = V2qctPOd1e.Text;
-                    iPQc0ui3K9.SourceCredentialsSame = TwicGJPWFL.Checked ? 1 : 0;
+                    currentSettings.SourceDomain = txtSourceDomain.Text;
+                    currentSettings.SourceHostName = txtDomainController.Text;
+                    currentSettings.SourceExchange = txtExchangeServer.Text;
+                    currentSettings.SourceCredentialsSame = chkSameExchangeCredentials.Checked ? 1 : 0;
                     // When the source credentials are reused, the target fields are ignored and
                     // the source user and password are copied over them.
-                    if (TwicGJPWFL.Checked)
+                    if (chkSameExchangeCredentials.Checked)
                     {
-                        iPQc0ui3K9.SourceExchangeAdmin = yuAcKdoKfd.Text;
-                        iPQc0ui3K9.SourceExchangeAdminPwd = VhlcxeqDDa.Text;
+                        currentSettings.SourceExchangeAdmin = txtSourceUserName.Text;
+                        currentSettings.SourceExchangeAdminPwd = VhlcxeqDDa.Text;
                     }
                     else
                     {
-                        iPQc0ui3K9.SourceExchangeAdmin = kXFclCOY1N.Text;
-                        iPQc0ui3K9.SourceExchangeAdminPwd = WrJcFtDOip.Text;
+                        currentSettings.SourceExchangeAdmin = txtExchangeAdmin.Text;
+                        currentSettings.SourceExchangeAdminPwd = txtExchangeAdminPassword.Text;
                     }
-                    iPQc0ui3K9.MigrateSID = wYwcmN1P7t.Checked ? 1 : 0;
+                    currentSettings.MigrateSID = chkMigrateSid.Checked ? 1 : 0;
                 }
                 else if (mode == 1)
                 {
                     // Mode 1 has no separate import count. It reuses the export count and always
                     // takes the source credentials as the target ones.
-                    iPQc0ui3K9.SourceExchange = Q5hc1dKtdU.Text;
-                    iPQc0ui3K9.SourceCredentialsSame = 1;
-                    iPQc0ui3K9.SourceExchangeAdmin = yuAcKdoKfd.Text;
-                    iPQc0ui3K9.SourceExchangeAdminPwd = VhlcxeqDDa.Text;
+                    currentSettings.SourceExchange = txtSourceServer.Text;
+                    currentSettings.SourceCredentialsSame = 1;
+                    currentSettings.SourceExchangeAdmin = txtSourceUserName.Text;
+                    currentSettings.SourceExchangeAdminPwd = VhlcxeqDDa.Text;
                 }
 
                 // Discovery runs only in mode 0 and only when the domain or the controller is
                 // blank. A value the user typed is kept unless discovery succeeds, in which case
                 // both fields are overwritten.
-                if (mode == 0 && (gIZcaAuAm0.Text == "" || kK6cna6F1K.Text == ""))
+                if (mode == 0 && (txtSourceDomain.Text == "" || txtDomainController.Text == ""))
                 {
-                    MbxMigOperations ops = new MbxMigOperations(iPQc0ui3K9);
+                    MbxMigOperations ops = new MbxMigOperations(currentSettings);
                     string domain = "";
                     string controller = "";
                     if (ops.GetSourceDomain(ref controller, ref domain))
                     {
-                        gIZcaAuAm0.Text = domain;
-                        iPQc0ui3K9.SourceDomain = domain;
-                        kK6cna6F1K.Text = controller;
-                        iPQc0ui3K9.SourceHostName = controller;
+                        txtSourceDomain.Text = domain;
+                        currentSettings.SourceDomain = domain;
+                        txtDomainController.Text = controller;
+                        currentSettings.SourceHostName = controller;
                     }
                     ops.Dispose();
                     // These checks still run after discovery. Returning false here exits before
                     // the second registry block, so nothing is written on a failed check.
-                    if (gIZcaAuAm0.Text == "")
+                    if (txtSourceDomain.Text == "")
                     {
-                        FocusControl(gIZcaAuAm0);
-                        SetMouseEnterTxtToolTip("The source domain is not specified", i98cemavae, saucvoOZxT);
+                        FocusControl(txtSourceDomain);
+                        SetMouseEnterTxtToolTip("The source domain is not specified", i98cemavae, lblStatusMessage);
                         return false;
                     }
-                    if (kK6cna6F1K.Text == "")
+                    if (txtDomainController.Text == "")
                     {
-                        FocusControl(kK6cna6F1K);
-                        SetMouseEnterTxtToolTip("The source domain controller is not specified", i98cemavae, saucvoOZxT);
+                        FocusControl(txtDomainController);
+                        SetMouseEnterTxtToolTip("The source domain controller is not specified", i98cemavae, lblStatusMessage);
                         return false;
                     }
                 }
                 // In mode 1 the container keeps its previous in-memory value, and that value is
                 // written back unchanged.
                 if (mode == 0)
-                    iPQc0ui3K9.SourceSMTP = tyscOQLZqm.Text;
+                    currentSettings.SourceSMTP = txtSmtpDomain.Text;
 
                 RegistryKey baseKey = Registry.LocalMachine;
                 RegistryKey key = baseKey.OpenSubKey(APPREG, true);
                 if (key == null)
                     key = baseKey.CreateSubKey(APPREG);
-                key.SetValue("SourceServerType", iPQc0ui3K9.SourceServerType);
-                key.SetValue("SourceMFA", iPQc0ui3K9.SourceMFA);
-                key.SetValue("SourceDC", iPQc0ui3K9.SourceDC.ToString());
-                key.SetValue("SourceDCadmin", iPQc0ui3K9.SourceDCadmin.ToString());
+                key.SetValue("SourceServerType", currentSettings.SourceServerType);
+                key.SetValue("SourceMFA", currentSettings.SourceMFA);
+                key.SetValue("SourceDC", currentSettings.SourceDC.ToString());
+                key.SetValue("SourceDCadmin", currentSettings.SourceDCadmin.ToString());
                 // The user name is passed to the encryption call alongside the password, so the
                 // stored password is written together with the user value that is saved beside it.
                 // The same applies to the target password.
-                key.SetValue("SourceDCadminPwd", CryptoHelper.Encrypt(iPQc0ui3K9.SourceDCadminPwd.ToString(), iPQc0ui3K9.SourceDCadmin));
-                key.SetValue("SourceDomain", iPQc0ui3K9.SourceDomain.ToString());
-                key.SetValue("SourceHostName", iPQc0ui3K9.SourceHostName.ToString());
-                key.SetValue("SourceExchange", iPQc0ui3K9.SourceExchange.ToString());
-                key.SetValue("SourceSMTP", iPQc0ui3K9.SourceSMTP.ToString());
-                key.SetValue("SourceCredentialsSame", iPQc0ui3K9.SourceCredentialsSame);
-                key.SetValue("MigrateSID", iPQc0ui3K9.MigrateSID);
-                key.SetValue("SourceExchangeAdmin", iPQc0ui3K9.SourceExchangeAdmin.ToString());
-                key.SetValue("SourceExchangeAdminPwd", CryptoHelper.Encrypt(iPQc0ui3K9.SourceExchangeAdminPwd.ToString(), iPQc0ui3K9.SourceExchangeAdmin));
+                key.SetValue("SourceDCadminPwd", CryptoHelper.Encrypt(currentSettings.SourceDCadminPwd.ToString(), currentSettings.SourceDCadmin));
+                key.SetValue("SourceDomain", currentSettings.SourceDomain.ToString());
+                key.SetValue("SourceHostName", currentSettings.SourceHostName.ToString());
+                key.SetValue("SourceExchange", currentSettings.SourceExchange.ToString());
+                key.SetValue("SourceSMTP", currentSettings.SourceSMTP.ToString());
+                key.SetValue("SourceCredentialsSame", currentSettings.SourceCredentialsSame);
+                key.SetValue("MigrateSID", currentSettings.MigrateSID);
+                key.SetValue("SourceExchangeAdmin", currentSettings.SourceExchangeAdmin.ToString());
+                key.SetValue("SourceExchangeAdminPwd", CryptoHelper.Encrypt(currentSettings.SourceExchangeAdminPwd.ToString(), currentSettings.SourceExchangeAdmin));
                 key.Close();
                 baseKey.Close();
                 // The flag is set as soon as the registry write ends. An exception thrown by the
@@ -222,20 +222,20 @@ namespace MbxMigConf
                 // false.
                 saved = true;
 
-                if (InitPowerShellAndVerifyConnection(mode, NkScbSn76C.Checked))
+                if (InitPowerShellAndVerifyConnection(mode, chkMfa.Checked))
                 {
-                    SetMouseEnterTxtInfoToolTip("Source settings have been saved", i98cemavae, saucvoOZxT);
-                    if (!St5cTsm0r9.Visible)
+                    SetMouseEnterTxtInfoToolTip("Source settings have been saved", i98cemavae, lblStatusMessage);
+                    if (!lnkChangeSettings.Visible)
                     {
                         ResetForm();
-                        ShowLink(St5cTsm0r9, true);
+                        ShowLink(lnkChangeSettings, true);
                     }
                 }
             }
             catch (Exception)
             {
                 saved = false;
-                SetMouseEnterTxtToolTip("An unexpected error occured when saving configuration data", i98cemavae, saucvoOZxT);
+                SetMouseEnterTxtToolTip("An unexpected error occured when saving configuration data", i98cemavae, lblStatusMessage);
             }
             return saved;
         }

@@ -24,7 +24,7 @@ namespace MbxMigConf
 
             #region Initialize PowerShell And Verify Connection
 
-            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.SourceExchange, iPQc0ui3K9.SourceExchangeAdmin, iPQc0ui3K9.SourceExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
+            mbxMigOperations = new MbxMigOperations(currentSettings.SourceExchange, currentSettings.SourceExchangeAdmin, currentSettings.SourceExchangeAdminPwd, currentSettings.LogType, currentSettings.LogPath);
 
             if (account == (int)AdminAccount.Source)
             {
@@ -33,34 +33,34 @@ namespace MbxMigConf
                 {
                     mbxMigOperations.Dispose();
 
-                    mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.TargetExchange, iPQc0ui3K9.TargetExchangeAdmin, iPQc0ui3K9.TargetExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
+                    mbxMigOperations = new MbxMigOperations(currentSettings.TargetExchange, currentSettings.TargetExchangeAdmin, currentSettings.TargetExchangeAdminPwd, currentSettings.LogType, currentSettings.LogPath);
 
                     connected = mbxMigOperations.CheckExchangeConnectivity(false);
                     if (connected == false)
-                        SetMouseEnterTxtToolTip(StringTable.Get(24278), i98cemavae, saucvoOZxT);
+                        SetMouseEnterTxtToolTip(StringTable.Get(24278), i98cemavae, lblStatusMessage);
                 }
                 else if (mbxMigOperations.GetError() != string.Empty)
-                    SetMouseEnterTxtToolTip(StringTable.Get(4018) + mbxMigOperations.GetError(), i98cemavae, saucvoOZxT);
+                    SetMouseEnterTxtToolTip(StringTable.Get(4018) + mbxMigOperations.GetError(), i98cemavae, lblStatusMessage);
                 else
-                    SetMouseEnterTxtToolTip(StringTable.Get(24150), i98cemavae, saucvoOZxT);
+                    SetMouseEnterTxtToolTip(StringTable.Get(24150), i98cemavae, lblStatusMessage);
             }
             else if (account == (int)AdminAccount.Target)
             {
-                sourceAdmin = iPQc0ui3K9.SourceExchange;
+                sourceAdmin = currentSettings.SourceExchange;
 
-                prefixIndex = iPQc0ui3K9.SourceExchange.ToLower().IndexOf(StringTable.Get(24402));
+                prefixIndex = currentSettings.SourceExchange.ToLower().IndexOf(StringTable.Get(24402));
                 if (prefixIndex != -1)
-                    sourceAdmin = iPQc0ui3K9.SourceExchange.Substring(prefixIndex + 8, iPQc0ui3K9.SourceExchange.Length - (prefixIndex + 8));
+                    sourceAdmin = currentSettings.SourceExchange.Substring(prefixIndex + 8, currentSettings.SourceExchange.Length - (prefixIndex + 8));
                 else
                 {
-                    prefixIndex = iPQc0ui3K9.SourceExchange.ToLower().IndexOf(StringTable.Get(24422));
+                    prefixIndex = currentSettings.SourceExchange.ToLower().IndexOf(StringTable.Get(24422));
                     if (prefixIndex != -1)
-                        sourceAdmin = iPQc0ui3K9.SourceExchange.Substring(prefixIndex + 7, iPQc0ui3K9.SourceExchange.Length - (prefixIndex + 7));
+                        sourceAdmin = currentSettings.SourceExchange.Substring(prefixIndex + 7, currentSettings.SourceExchange.Length - (prefixIndex + 7));
                 }
 
                 mbxMigOperations.Dispose();
 
-                mbxMigOperations = new MbxMigOperations(sourceAdmin, iPQc0ui3K9.SourceExchangeAdmin, iPQc0ui3K9.SourceExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
+                mbxMigOperations = new MbxMigOperations(sourceAdmin, currentSettings.SourceExchangeAdmin, currentSettings.SourceExchangeAdminPwd, currentSettings.LogType, currentSettings.LogPath);
 
                 if (savePassword)
                     connected = mbxMigOperations.CheckO365Connectivity();
@@ -68,7 +68,7 @@ namespace MbxMigConf
                     connected = mbxMigOperations.CheckExchangeConnectivity(true);
 
                 if (connected == false)
-                    SetMouseEnterTxtToolTip(StringTable.Get(24440), i98cemavae, saucvoOZxT);
+                    SetMouseEnterTxtToolTip(StringTable.Get(24440), i98cemavae, lblStatusMessage);
             }
 
             #endregion
@@ -88,52 +88,52 @@ namespace MbxMigConf
             int mrsProxyResult;
             int lastSlash;
 
-            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9.TargetExchange, iPQc0ui3K9.TargetExchangeAdmin, iPQc0ui3K9.TargetExchangeAdminPwd, iPQc0ui3K9.LogType, iPQc0ui3K9.LogPath);
+            mbxMigOperations = new MbxMigOperations(currentSettings.TargetExchange, currentSettings.TargetExchangeAdmin, currentSettings.TargetExchangeAdminPwd, currentSettings.LogType, currentSettings.LogPath);
             Wait(1500);
 
             bool exchangePreReqOk = mbxMigOperations.CheckSourceExchangePreReqMRSProxy();
-            SetPictureBoxVisible(vaHcQKPA4j, true);
+            SetPictureBoxVisible(picMrsProxyCheck, true);
             if (exchangePreReqOk)
             {
-                SetPictureBoxImage(vaHcQKPA4j, Properties.Resources.GreenTick);
+                SetPictureBoxImage(picMrsProxyCheck, Properties.Resources.GreenTick);
 
                 mrsProxyResult = 0;
                 if (mbxMigOperations.CheckSourceExchangePreReqMRSProxyConn(ref mrsProxyResult))
                 {
-                    UcKcIcJGrF.Text = StringTable.Get(24710) + mrsProxyResult.ToString();
-                    SetLabelVisible(UcKcIcJGrF, true);
+                    lblMrsProxyResult.Text = StringTable.Get(24710) + mrsProxyResult.ToString();
+                    SetLabelVisible(lblMrsProxyResult, true);
 
                     if (mrsProxyResult >= 320)
-                        UcKcIcJGrF.ForeColor = Color.Green;
+                        lblMrsProxyResult.ForeColor = Color.Green;
                     else
                     {
-                        SetMouseEnterTxtToolTip(StringTable.Get(24762), i98cemavae, saucvoOZxT);
-                        UcKcIcJGrF.ForeColor = Color.Red;
+                        SetMouseEnterTxtToolTip(StringTable.Get(24762), i98cemavae, lblStatusMessage);
+                        lblMrsProxyResult.ForeColor = Color.Red;
                     }
                 }
                 else
-                    SetLabelVisible(UcKcIcJGrF, false);
+                    SetLabelVisible(lblMrsProxyResult, false);
             }
             else
             {
-                SetPictureBoxImage(vaHcQKPA4j, Properties.Resources.RedCross);
-                SetMouseEnterTxtToolTip(StringTable.Get(24560), i98cemavae, saucvoOZxT);
+                SetPictureBoxImage(picMrsProxyCheck, Properties.Resources.RedCross);
+                SetMouseEnterTxtToolTip(StringTable.Get(24560), i98cemavae, lblStatusMessage);
             }
 
-            ewsUrl = mbxMigOperations.GetEWS(iPQc0ui3K9.TargetServerType, "");
+            ewsUrl = mbxMigOperations.GetEWS(currentSettings.TargetServerType, "");
             mbxMigOperations.Dispose();
 
-            mbxMigOperations = new MbxMigOperations(iPQc0ui3K9);
+            mbxMigOperations = new MbxMigOperations(currentSettings);
             Wait(1500);
 
             bool permissionsPreReqOk = mbxMigOperations.CheckSourceExchangePreReqRepService();
-            SetPictureBoxVisible(msJcHrKjd4, true);
+            SetPictureBoxVisible(picRepServiceCheck, true);
             if (permissionsPreReqOk)
-                SetPictureBoxImage(msJcHrKjd4, Properties.Resources.GreenTick);
+                SetPictureBoxImage(picRepServiceCheck, Properties.Resources.GreenTick);
             else
             {
-                SetPictureBoxImage(msJcHrKjd4, Properties.Resources.RedCross);
-                SetMouseEnterTxtToolTip(StringTable.Get(24922), i98cemavae, saucvoOZxT);
+                SetPictureBoxImage(picRepServiceCheck, Properties.Resources.RedCross);
+                SetMouseEnterTxtToolTip(StringTable.Get(24922), i98cemavae, lblStatusMessage);
             }
 
             mbxMigOperations.Dispose();
@@ -150,7 +150,7 @@ namespace MbxMigConf
             }
             catch (Exception)
             {
-                ewsUrl = StringTable.Get(25116) + iPQc0ui3K9.TargetExchange;
+                ewsUrl = StringTable.Get(25116) + currentSettings.TargetExchange;
             }
 
             request = (HttpWebRequest)WebRequest.Create(ewsUrl);
@@ -178,14 +178,14 @@ namespace MbxMigConf
                 }
             }
 
-            SetPictureBoxVisible(XndcZRp7Os, true);
+            SetPictureBoxVisible(picEwsCheck, true);
             if (reachable)
-                SetPictureBoxImage(XndcZRp7Os, Properties.Resources.GreenTick);
+                SetPictureBoxImage(picEwsCheck, Properties.Resources.GreenTick);
             else
             {
-                SetPictureBoxImage(XndcZRp7Os, Properties.Resources.RedCross);
+                SetPictureBoxImage(picEwsCheck, Properties.Resources.RedCross);
                 if (errorMessage != string.Empty)
-                    SetMouseEnterTxtToolTip(errorMessage, i98cemavae, saucvoOZxT);
+                    SetMouseEnterTxtToolTip(errorMessage, i98cemavae, lblStatusMessage);
             }
         }
 

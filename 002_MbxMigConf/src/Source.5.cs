@@ -9,27 +9,27 @@ namespace MbxMigConf
         private void UpdateLabels(object sender, EventArgs e)
         {
             // The checkbox takes precedence, so the list selection is ignored while it is ticked.
-            if (NkScbSn76C.Checked)
+            if (chkMfa.Checked)
             {
-                dqYcBZ8GcZ.Text = "KwAvAC8ALwAvACsA";
-                bLecy89Xg0.Text = "LQAvAC8ALwAvAC8A";
-                TurcEXFHZF.Text = "LwAvAC8ALwAvACsA";
+                lblServerNote.Text = "KwAvAC8ALwAvACsA";
+                lblUserNameNote.Text = "LQAvAC8ALwAvAC8A";
+                lblPasswordNote.Text = "LwAvAC8ALwAvACsA";
             }
             else
             {
                 // Any index other than 0 or 1, such as -1 when nothing is selected, leaves this
                 // label's text unchanged while the other two labels are still reset.
-                if (v8DcW4Rckk.SelectedIndex == 0)
+                if (cmbSourceServerType.SelectedIndex == 0)
                 {
-                    dqYcBZ8GcZ.Text = "KgAuACoAKgAqACoA";
+                    lblServerNote.Text = "KgAuACoAKgAqACoA";
                 }
-                else if (v8DcW4Rckk.SelectedIndex == 1)
+                else if (cmbSourceServerType.SelectedIndex == 1)
                 {
-                    dqYcBZ8GcZ.Text = "KwAvAC8ALwAvACsA";
+                    lblServerNote.Text = "KwAvAC8ALwAvACsA";
                 }
 
-                bLecy89Xg0.Text = "KgAuACoAKgAqACoA";
-                TurcEXFHZF.Text = "LwAvAC8ALwAv";
+                lblUserNameNote.Text = "KgAuACoAKgAqACoA";
+                lblPasswordNote.Text = "LwAvAC8ALwAv";
             }
         }
 
@@ -40,9 +40,9 @@ namespace MbxMigConf
         protected override void Dispose(bool disposing)
         {
             // Only dispose managed objects when disposing is true.
-            if (disposing && (POYcdka1XE != null))
+            if (disposing && (formComponents != null))
             {
-                POYcdka1XE.Dispose();
+                formComponents.Dispose();
             }
 
             // Runs on every path.

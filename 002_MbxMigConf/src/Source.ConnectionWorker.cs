@@ -24,7 +24,7 @@ namespace MbxMigConf
                 }
                 catch (System.Exception e)
                 {
-                    owner.SetMouseEnterTxtToolTip(e.Message, owner.i98cemavae, owner.saucvoOZxT);
+                    owner.SetMouseEnterTxtToolTip(e.Message, owner.i98cemavae, owner.lblStatusMessage);
                 }
             }
         }

@@ -18,35 +18,35 @@ namespace MbxMigConf
     public partial class Source : Form
     {
         // state (Source.2/5)
-        private RegistryValues iPQc0ui3K9;
-        private bool AjlcsA7lYp;
-        private IContainer POYcdka1XE;
+        private RegistryValues currentSettings;
+        private bool hasSavedServer;
+        private IContainer formComponents;
 
         // obfuscated control names (Source.2/3/5)
-        private ComboBox v8DcW4Rckk;
-        private Label B36cCGDnHH;
-        private TextBox Q5hc1dKtdU;
-        private TextBox yuAcKdoKfd;
+        private ComboBox cmbSourceServerType;
+        private Label lblServerTypeText;
+        private TextBox txtSourceServer;
+        private TextBox txtSourceUserName;
         private TextBox VhlcxeqDDa;
-        private TextBox kK6cna6F1K;
-        private TextBox gIZcaAuAm0;
-        private TextBox tyscOQLZqm;
-        private CheckBox wYwcmN1P7t;
-        private TextBox V2qctPOd1e;
-        private CheckBox TwicGJPWFL;
-        private TextBox kXFclCOY1N;
-        private TextBox WrJcFtDOip;
-        private CheckBox NkScbSn76C;
-        private LinkLabel St5cTsm0r9;
+        private TextBox txtDomainController;
+        private TextBox txtSourceDomain;
+        private TextBox txtSmtpDomain;
+        private CheckBox chkMigrateSid;
+        private TextBox txtExchangeServer;
+        private CheckBox chkSameExchangeCredentials;
+        private TextBox txtExchangeAdmin;
+        private TextBox txtExchangeAdminPassword;
+        private CheckBox chkMfa;
+        private LinkLabel lnkChangeSettings;
         private ToolTip i98cemavae;
-        private Label saucvoOZxT;
-        private PictureBox vaHcQKPA4j;
-        private PictureBox msJcHrKjd4;
-        private PictureBox XndcZRp7Os;
-        private Label UcKcIcJGrF;
-        private Label dqYcBZ8GcZ;
-        private Label bLecy89Xg0;
-        private Label TurcEXFHZF;
+        private Label lblStatusMessage;
+        private PictureBox picMrsProxyCheck;
+        private PictureBox picRepServiceCheck;
+        private PictureBox picEwsCheck;
+        private Label lblMrsProxyResult;
+        private Label lblServerNote;
+        private Label lblUserNameNote;
+        private Label lblPasswordNote;
 
         // readable control names (Source.4)
         private ComboBox cmbServerType;
@@ -95,7 +95,7 @@ namespace MbxMigConf
         private void InitializeComponent()
         {
             this.components = new Container();
-            this.POYcdka1XE = this.components;
+            this.formComponents = this.components;
             this.SuspendLayout();
 
             // server type (index 0: on-premises, full layout; index 1: the short layout)
@@ -121,9 +121,9 @@ namespace MbxMigConf
             this.textBox8 = NewTextBox(150, 60, false);
             this.label4 = NewLabel(12, 89, 130, "Password");
             this.textBox7 = NewTextBox(150, 86, true);
-            this.dqYcBZ8GcZ = NewLabel(455, 37, 45, "");
-            this.bLecy89Xg0 = NewLabel(455, 63, 45, "");
-            this.TurcEXFHZF = NewLabel(455, 89, 45, "");
+            this.lblServerNote = NewLabel(455, 37, 45, "");
+            this.lblUserNameNote = NewLabel(455, 63, 45, "");
+            this.lblPasswordNote = NewLabel(455, 89, 45, "");
             this.ctlAltLogin = NewLabel(12, 115, 40, "MFA");
             this.ctlAltLogin.Visible = false;
             this.checkBox3 = new CheckBox();
@@ -167,11 +167,11 @@ namespace MbxMigConf
             this.ctlTarget18 = NewLabel(0, 0, 0, "");
 
             // results of CheckPreRequisites
-            this.vaHcQKPA4j = NewPicture(12, 346);
-            this.msJcHrKjd4 = NewPicture(40, 346);
-            this.XndcZRp7Os = NewPicture(68, 346);
-            this.UcKcIcJGrF = NewLabel(100, 349, 350, "");
-            this.UcKcIcJGrF.Visible = false;
+            this.picMrsProxyCheck = NewPicture(12, 346);
+            this.picRepServiceCheck = NewPicture(40, 346);
+            this.picEwsCheck = NewPicture(68, 346);
+            this.lblMrsProxyResult = NewLabel(100, 349, 350, "");
+            this.lblMrsProxyResult.Visible = false;
             this.label1 = NewLabel(12, 372, 60, "Source");
 
             // progress, primary button, unlock link, message line
@@ -192,29 +192,29 @@ namespace MbxMigConf
             this.timer1 = new System.Windows.Forms.Timer(this.components);
 
             // the names the other parts of the class use for the same controls
-            this.v8DcW4Rckk = this.cmbServerType = this.comboBox1;
-            this.B36cCGDnHH = this.lblServerType = this.label19;
-            this.Q5hc1dKtdU = this.txtServer = this.textBox9;
-            this.yuAcKdoKfd = this.txtUserName = this.textBox8;
+            this.cmbSourceServerType = this.cmbServerType = this.comboBox1;
+            this.lblServerTypeText = this.lblServerType = this.label19;
+            this.txtSourceServer = this.txtServer = this.textBox9;
+            this.txtSourceUserName = this.txtUserName = this.textBox8;
             this.VhlcxeqDDa = this.txtPassword = this.textBox7;
-            this.kK6cna6F1K = this.textBox1;
-            this.gIZcaAuAm0 = this.textBox3;
-            this.tyscOQLZqm = this.textBox2;
-            this.wYwcmN1P7t = this.checkBox1;
-            this.V2qctPOd1e = this.txtAdditionalInfo = this.textBox6;
-            this.TwicGJPWFL = this.chkSameCredentials = this.checkBox2;
-            this.kXFclCOY1N = this.txtTargetUserName = this.textBox5;
-            this.WrJcFtDOip = this.txtTargetPassword = this.textBox4;
-            this.NkScbSn76C = this.chkAltLogin = this.checkBox3;
-            this.St5cTsm0r9 = this.btnSecondary = this.linkLabel1;
+            this.txtDomainController = this.textBox1;
+            this.txtSourceDomain = this.textBox3;
+            this.txtSmtpDomain = this.textBox2;
+            this.chkMigrateSid = this.checkBox1;
+            this.txtExchangeServer = this.txtAdditionalInfo = this.textBox6;
+            this.chkSameExchangeCredentials = this.chkSameCredentials = this.checkBox2;
+            this.txtExchangeAdmin = this.txtTargetUserName = this.textBox5;
+            this.txtExchangeAdminPassword = this.txtTargetPassword = this.textBox4;
+            this.chkMfa = this.chkAltLogin = this.checkBox3;
+            this.lnkChangeSettings = this.btnSecondary = this.linkLabel1;
             this.btnPrimary = this.button1;
             this.connectTimer = this.timer1;
             this.i98cemavae = this.messageIcon = this.toolTip1;
-            this.saucvoOZxT = this.lblMessage;
-            this.ctlResult1 = this.vaHcQKPA4j;
-            this.ctlResult2 = this.msJcHrKjd4;
-            this.ctlResult3 = this.XndcZRp7Os;
-            this.ctlResult4 = this.UcKcIcJGrF;
+            this.lblStatusMessage = this.lblMessage;
+            this.ctlResult1 = this.picMrsProxyCheck;
+            this.ctlResult2 = this.picRepServiceCheck;
+            this.ctlResult3 = this.picEwsCheck;
+            this.ctlResult4 = this.lblMrsProxyResult;
 
             // event handlers
             this.btnPrimary.Click += new EventHandler(this.btnConnect_Click);
@@ -223,20 +223,20 @@ namespace MbxMigConf
             this.cmbServerType.SelectedIndexChanged += new EventHandler(this.UpdateLabels);
             this.chkAltLogin.CheckedChanged += new EventHandler(this.UpdateLabels);
             this.chkSameCredentials.CheckedChanged += new EventHandler(this.chkSameCredentials_CheckedChanged);
-            this.St5cTsm0r9.LinkClicked += new LinkLabelLinkClickedEventHandler(this.TgUgSrc_Click);
+            this.lnkChangeSettings.LinkClicked += new LinkLabelLinkClickedEventHandler(this.TgUgSrc_Click);
             this.toolTip1.Popup += new PopupEventHandler(this.toolTip_Popup);
             this.toolTip1.Draw += new DrawToolTipEventHandler(this.toolTip_Draw);
 
             this.Controls.AddRange(new Control[] {
                 this.label20, this.comboBox1, this.label19, this.lblServerHint,
                 this.label2, this.textBox9, this.label3, this.textBox8, this.label4, this.textBox7,
-                this.dqYcBZ8GcZ, this.bLecy89Xg0, this.TurcEXFHZF, this.ctlAltLogin, this.checkBox3,
+                this.lblServerNote, this.lblUserNameNote, this.lblPasswordNote, this.ctlAltLogin, this.checkBox3,
                 this.ctlTarget01, this.textBox3, this.ctlTarget02, this.textBox1, this.ctlTarget03, this.textBox2,
                 this.ctlTarget04, this.textBox6, this.ctlTarget05, this.checkBox1, this.checkBox2,
                 this.ctlTarget06, this.textBox5, this.ctlTarget07, this.textBox4,
                 this.ctlTarget08, this.ctlTarget09, this.ctlTarget10, this.ctlTarget11, this.ctlTarget12, this.ctlTarget13,
                 this.ctlTarget14, this.ctlTarget15, this.ctlTarget16, this.ctlTarget17, this.ctlTarget18,
-                this.vaHcQKPA4j, this.msJcHrKjd4, this.XndcZRp7Os, this.UcKcIcJGrF, this.label1,
+                this.picMrsProxyCheck, this.picRepServiceCheck, this.picEwsCheck, this.lblMrsProxyResult, this.label1,
                 this.picProgress, this.button1, this.linkLabel1, this.lblMessage });
 
             this.AutoScaleDimensions = new SizeF(6F, 13F);
@@ -285,9 +285,9 @@ namespace MbxMigConf
         /// </summary>
         private void PrepareForm()
         {
-            iPQc0ui3K9 = regValues;
+            currentSettings = regValues;
             CfgFromReg();
-            migStarted = AjlcsA7lYp;
+            migStarted = hasSavedServer;
         }
 
         /// <summary>Hidden string by id, through the obfuscator runtime's stand-in.</summary>

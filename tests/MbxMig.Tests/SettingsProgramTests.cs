@@ -37,13 +37,13 @@ namespace MbxMig.Tests
             Registry.LocalMachine.DeleteSubKeyTree(SyncJob.APPREG, false);
             using (Source source = new Source(new RegistryValues()))
             {
-                Type(source, "gIZcaAuAm0", "example.test");
-                Type(source, "kK6cna6F1K", "dc01.example.test");
-                Type(source, "Q5hc1dKtdU", "dc01");
-                Type(source, "yuAcKdoKfd", "admin@example.test");
+                Type(source, "txtSourceDomain", "example.test");
+                Type(source, "txtDomainController", "dc01.example.test");
+                Type(source, "txtSourceServer", "dc01");
+                Type(source, "txtSourceUserName", "admin@example.test");
                 Type(source, "VhlcxeqDDa", "S3cret");
-                Type(source, "V2qctPOd1e", "mail.example.test");
-                ((CheckBox)typeof(Source).GetField("TwicGJPWFL", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source)).Checked = true;
+                Type(source, "txtExchangeServer", "mail.example.test");
+                ((CheckBox)typeof(Source).GetField("chkSameExchangeCredentials", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source)).Checked = true;
 
                 // What the connection worker runs once the form's input is valid.
                 typeof(Source).GetMethod("SaveConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(source, new object[] { 0 });
