@@ -17,16 +17,16 @@ namespace MbxMigConf
 
             // Assumes one user is selected; column 1 holds the UPN used as the record key together
             // with the selected domain.
-            upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
+            upn = mailboxListView.SelectedItems[0].SubItems[1].Text;
 
-            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
+            using (SQLite mySqliteDB = new MbxMigLib.SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath))
             {
 
-                if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                if (mySqliteDB.DeleteMailbox(upn, domainComboBox.SelectedItem.ToString()))
                 {
                     // The status filter is passed as empty when the selected entry is the
                     // pending-deleted one, so the refresh is not narrowed to it.
-                    this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                    this.UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                 }
             }
 
@@ -38,9 +38,9 @@ namespace MbxMigConf
         {
             string upn;
 
-            upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
+            upn = mailboxListView.SelectedItems[0].SubItems[1].Text;
 
-            Form7 editPlan = new Form7(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), upn, "", false, false);
+            Form7 editPlan = new Form7(MigrationSettings, domainComboBox.SelectedItem.ToString(), upn, "", false, false);
 
             editPlan.set_license_override( false);
             editPlan.StartPosition = FormStartPosition.CenterParent;
@@ -49,7 +49,7 @@ namespace MbxMigConf
             // as it was.
             if (editPlan.ShowDialog() == DialogResult.OK)
             {
-                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                this.UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
             }
         }
 
@@ -63,8 +63,8 @@ namespace MbxMigConf
 
             Cursor.Current = Cursors.WaitCursor;
 
-            upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
-            emailAdress = E15XwKIfAF.SelectedItems[0].SubItems[6].Text;
+            upn = mailboxListView.SelectedItems[0].SubItems[1].Text;
+            emailAdress = mailboxListView.SelectedItems[0].SubItems[6].Text;
 
             MoveParameters moveParameters;
 
@@ -83,18 +83,18 @@ namespace MbxMigConf
                 emailAdress = emailAdress.Substring(p + 2);
             }
 
-            mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq);
+            mbxMigOperations = new MbxMigLib.MbxMigOperations(MigrationSettings);
 
             canMove = true;
 
             // Target-domain validation runs only for an on-premises target with both source
             // controller and source domain set; otherwise canMove stays true and the move goes
             // ahead unchecked.
-            if (a1qX5elFMq.SourceDC != "" && a1qX5elFMq.SourceDomain != "" && a1qX5elFMq.TargetServerType == 0)
+            if (MigrationSettings.SourceDC != "" && MigrationSettings.SourceDomain != "" && MigrationSettings.TargetServerType == 0)
             {
-                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
+                using (SQLite mySqliteDB = new MbxMigLib.SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath))
                 {
-                    userStatus = mySqliteDB.GetSAMaccountName(upn, DX3Xp2fehh.SelectedItem.ToString());
+                    userStatus = mySqliteDB.GetSAMaccountName(upn, domainComboBox.SelectedItem.ToString());
                 }
 
                 ssn = "";
@@ -103,56 +103,56 @@ namespace MbxMigConf
                 // the database holds nothing for this user.
                 if (userStatus == "")
                 {
-                    mbxMigOperations.GetUserSystemStatusByUPN(upn, DX3Xp2fehh.SelectedItem.ToString(), ref userStatus, ref ssn);
+                    mbxMigOperations.GetUserSystemStatusByUPN(upn, domainComboBox.SelectedItem.ToString(), ref userStatus, ref ssn);
                 }
 
                 domain = "";
 
                 // Accepted domains are matched case-insensitively against the selected domain and
                 // the first match wins; with no match the domain passed on stays empty.
-                for (int i = 0; i < a1qX5elFMq.AcceptedDomains.Count; i++)
+                for (int i = 0; i < MigrationSettings.AcceptedDomains.Count; i++)
                 {
-                    if (a1qX5elFMq.AcceptedDomains[i].AcceptedDomain.ToLower() == DX3Xp2fehh.SelectedItem.ToString().ToLower())
+                    if (MigrationSettings.AcceptedDomains[i].AcceptedDomain.ToLower() == domainComboBox.SelectedItem.ToString().ToLower())
                     {
-                        domain = a1qX5elFMq.AcceptedDomains[i].TargetDomain;
+                        domain = MigrationSettings.AcceptedDomains[i].TargetDomain;
                         break;
                     }
                 }
 
-                canMove = mbxMigOperations.CheckIfTargetDomainValid(userStatus, DX3Xp2fehh.SelectedItem.ToString(), domain, a1qX5elFMq.SourceDC, a1qX5elFMq.SourceDomain);
+                canMove = mbxMigOperations.CheckIfTargetDomainValid(userStatus, domainComboBox.SelectedItem.ToString(), domain, MigrationSettings.SourceDC, MigrationSettings.SourceDomain);
             }
 
 
             if (canMove)
             {
-                using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
+                using (SQLite mySqliteDB = new MbxMigLib.SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath))
                 {
-                    moveParameters = JsonConvert.DeserializeObject<MoveParameters>(mySqliteDB.GetMoveParameters(upn, DX3Xp2fehh.SelectedItem.ToString()));
+                    moveParameters = JsonConvert.DeserializeObject<MoveParameters>(mySqliteDB.GetMoveParameters(upn, domainComboBox.SelectedItem.ToString()));
 
                     bool moved = false;
 
                     // Engine 0 goes through approval and engine 1 moves automatically; any other
                     // engine value leaves moved false and shows the last error.
-                    if (a1qX5elFMq.MigrationEngine == 0)
+                    if (MigrationSettings.MigrationEngine == 0)
                     {
                         // For an on-premises target the default target domain is used; for other
                         // targets the selected domain itself is the target.
-                        moved = mbxMigOperations.moveApproved(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
-                            a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
-                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, a1qX5elFMq.TargetServerType != 0);
+                        moved = mbxMigOperations.moveApproved(upn, domainComboBox.SelectedItem.ToString(), emailAdress,
+                            MigrationSettings.TargetServerType == 0 ? MigrationSettings.TargetDomain : domainComboBox.SelectedItem.ToString(),
+                            MigrationSettings.ExchangeAuthentication, MigrationSettings.TargetExchange, moveParameters, forceMove, MigrationSettings.TargetServerType != 0);
                     }
-                    else if (a1qX5elFMq.MigrationEngine == 1)
+                    else if (MigrationSettings.MigrationEngine == 1)
                     {
-                        moved = mbxMigOperations.moveAutomatic(upn, DX3Xp2fehh.SelectedItem.ToString(), emailAdress,
-                            a1qX5elFMq.TargetServerType == 0 ? a1qX5elFMq.TargetDomain : DX3Xp2fehh.SelectedItem.ToString(),
-                            a1qX5elFMq.ExchangeAuthentication, a1qX5elFMq.TargetExchange, moveParameters, forceMove, true, Convert.ToBoolean(a1qX5elFMq.CheckLicenses));
+                        moved = mbxMigOperations.moveAutomatic(upn, domainComboBox.SelectedItem.ToString(), emailAdress,
+                            MigrationSettings.TargetServerType == 0 ? MigrationSettings.TargetDomain : domainComboBox.SelectedItem.ToString(),
+                            MigrationSettings.ExchangeAuthentication, MigrationSettings.TargetExchange, moveParameters, forceMove, true, Convert.ToBoolean(MigrationSettings.CheckLicenses));
                     }
 
                     if (moved)
                     {
-                        if (mySqliteDB.UpdateMailbox(upn, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.Pending))
+                        if (mySqliteDB.UpdateMailbox(upn, domainComboBox.SelectedItem.ToString(), _MoveStatus.Pending))
                         {
-                            this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                            this.UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                         }
                     }
                     else
@@ -181,26 +181,26 @@ namespace MbxMigConf
 
             Cursor.Current = Cursors.WaitCursor;
 
-            upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
+            upn = mailboxListView.SelectedItems[0].SubItems[1].Text;
 
             // Nothing is deleted unless the user confirms; declining only resets the cursor.
             if (MessageBox.Show(string.Format(Properties.Resources.UG2JX_IrD, upn), Properties.Resources.SecurityAndCompliance, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                if (a1qX5elFMq.TargetServerType == 0)
+                if (MigrationSettings.TargetServerType == 0)
                 {
-                    mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq.TargetExchange, a1qX5elFMq.TargetExchangeAdmin, a1qX5elFMq.TargetExchangeAdminPwd, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                    mbxMigOperations = new MbxMigLib.MbxMigOperations(MigrationSettings.TargetExchange, MigrationSettings.TargetExchangeAdmin, MigrationSettings.TargetExchangeAdminPwd, MigrationSettings.LogType, MigrationSettings.LogPath);
 
                     error = string.Empty;
 
                     // The legacy DN filled in here is passed to DeleteX500FromSourceMailbox below,
                     // even when the deletion itself failed.
-                    if (mbxMigOperations.DeleteUser(upn, DX3Xp2fehh.SelectedItem.ToString(), ref error))
+                    if (mbxMigOperations.DeleteUser(upn, domainComboBox.SelectedItem.ToString(), ref error))
                     {
-                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
+                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath))
                         {
-                            if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                            if (mySqliteDB.DeleteMailbox(upn, domainComboBox.SelectedItem.ToString()))
                             {
-                                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                                this.UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                             }
                         }
                     }
@@ -214,26 +214,26 @@ namespace MbxMigConf
                     // With engine 0 the deletion is finished whether or not DeleteUser succeeded,
                     // using a fresh operations object built from the full settings rather than the
                     // Exchange credentials.
-                    if (a1qX5elFMq.MigrationEngine == 0)
+                    if (MigrationSettings.MigrationEngine == 0)
                     {
-                        mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq);
+                        mbxMigOperations = new MbxMigLib.MbxMigOperations(MigrationSettings);
 
-                        mbxMigOperations.DeleteX500FromSourceMailbox(upn, DX3Xp2fehh.SelectedItem.ToString(), error);
+                        mbxMigOperations.DeleteX500FromSourceMailbox(upn, domainComboBox.SelectedItem.ToString(), error);
 
                         mbxMigOperations.Dispose();
                     }
                 }
-                else if (a1qX5elFMq.TargetServerType == 1)
+                else if (MigrationSettings.TargetServerType == 1)
                 {
-                    mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq);
+                    mbxMigOperations = new MbxMigLib.MbxMigOperations(MigrationSettings);
 
-                    if (mbxMigOperations.RemoveUser(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                    if (mbxMigOperations.RemoveUser(upn, domainComboBox.SelectedItem.ToString()))
                     {
-                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
+                        using (SQLite mySqliteDB = new MbxMigLib.SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath))
                         {
-                            if (mySqliteDB.DeleteMailbox(upn, DX3Xp2fehh.SelectedItem.ToString()))
+                            if (mySqliteDB.DeleteMailbox(upn, domainComboBox.SelectedItem.ToString()))
                             {
-                                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                                this.UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                             }
                         }
                     }
@@ -268,36 +268,36 @@ namespace MbxMigConf
 
             Cursor.Current = Cursors.WaitCursor;
 
-            upn = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
+            upn = mailboxListView.SelectedItems[0].SubItems[1].Text;
 
-            using (SQLite mySqliteDB = new MbxMigLib.SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath))
+            using (SQLite mySqliteDB = new MbxMigLib.SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath))
             {
 
 
                // The stored domain details decide which logs run; a null result skips both logs
                // and the status refresh.
-               acceptedDomain = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(mySqliteDB.GetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString()));
+               acceptedDomain = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(mySqliteDB.GetAcceptedDomainDetail(domainComboBox.SelectedItem.ToString()));
             }
 
 
             if (acceptedDomain != null)
             {
-                MbxMigOperations mbxMigOperations = new MbxMigLib.MbxMigOperations(a1qX5elFMq);
+                MbxMigOperations mbxMigOperations = new MbxMigLib.MbxMigOperations(MigrationSettings);
 
 
 
                 // The source log passes the global update-addresses setting, while the cloud log
                 // below always passes false for it.
                 if (acceptedDomain.Source != string.Empty)
-                    mbxMigOperations.LogTargetUpdate(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.Source, true, Convert.ToBoolean(a1qX5elFMq.UpdateTargetAddresses));
+                    mbxMigOperations.LogTargetUpdate(domainComboBox.SelectedItem.ToString(), upn, acceptedDomain.Source, true, Convert.ToBoolean(MigrationSettings.UpdateTargetAddresses));
 
                 // Half a second separates the source log from the cloud log.
                 waitWithEvents(500);
 
                 if (acceptedDomain.SourceCloud != string.Empty)
-                    mbxMigOperations.LogUpdateQueueCloud(DX3Xp2fehh.SelectedItem.ToString(), upn, acceptedDomain.SourceCloud, true, false);
+                    mbxMigOperations.LogUpdateQueueCloud(domainComboBox.SelectedItem.ToString(), upn, acceptedDomain.SourceCloud, true, false);
 
-                this.UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                this.UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Properties.Resources.PendingDeleted ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
 
                 mbxMigOperations.Dispose();
             }

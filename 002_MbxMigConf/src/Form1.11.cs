@@ -11,7 +11,7 @@ namespace MbxMigConf
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void operationsListView_MouseMove(object sender, MouseEventArgs e)
         {
-            ListViewHitTestInfo hitTest = E15XwKIfAF.HitTest(e.Location);
+            ListViewHitTestInfo hitTest = mailboxListView.HitTest(e.Location);
             bool showHand = false;
             // Only column 5 and column 8 can show the hand. Column 5 shows it for any of the
             // listed action texts. Column 8 shows it only while column 5 reads MsgDetails.
@@ -36,16 +36,16 @@ namespace MbxMigConf
                 {
                     // If building this cursor throws, the catch falls back to the stock hand
                     // cursor.
-                    E15XwKIfAF.Cursor = new System.Windows.Forms.Cursor(LoadCursorHandle(IntPtr.Zero, 32649));
+                    mailboxListView.Cursor = new System.Windows.Forms.Cursor(LoadCursorHandle(IntPtr.Zero, 32649));
                 }
                 catch (Exception)
                 {
-                    E15XwKIfAF.Cursor = System.Windows.Forms.Cursors.Hand;
+                    mailboxListView.Cursor = System.Windows.Forms.Cursors.Hand;
                 }
             }
             else
             {
-                E15XwKIfAF.Cursor = System.Windows.Forms.Cursors.Default;
+                mailboxListView.Cursor = System.Windows.Forms.Cursors.Default;
             }
         }
 
@@ -56,13 +56,13 @@ namespace MbxMigConf
             {
                 // The placeholder MsgSelect in the first row's second column counts as no
                 // selection and is passed as "".
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
             }
             catch (Exception)
             {
                 // Reading the first row can throw, for example when the list is empty; the view is
                 // then refreshed with no selection.
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, "");
             }
         }
 
@@ -73,19 +73,19 @@ namespace MbxMigConf
             {
                 // Text of one to three characters skips the refresh; an empty box still refreshes,
                 // so clearing the field updates the view.
-                if (vnXXypCUte.Text.Length <= 3 && vnXXypCUte.Text.Length != 0)
+                if (mailboxSearchTextBox.Text.Length <= 3 && mailboxSearchTextBox.Text.Length != 0)
                 {
                     return;
                 }
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
             }
             catch (Exception)
             {
                 // Same length rule as above, so a failed read of the first row never refreshes for
                 // one to three characters.
-                if (vnXXypCUte.Text.Length > 3 || vnXXypCUte.Text.Length == 0)
+                if (mailboxSearchTextBox.Text.Length > 3 || mailboxSearchTextBox.Text.Length == 0)
                 {
-                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, "");
+                    UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, "");
                 }
             }
         }
@@ -97,9 +97,9 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
-                sqlite.SetBatchMoveDatabase(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString());
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                SQLite sqlite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
+                sqlite.SetBatchMoveDatabase(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), ((ComboBoxItem)moveDatabaseComboBox.SelectedItem).Value.ToString());
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
                 sqlite.Close();
             }
             catch (Exception)
@@ -114,26 +114,26 @@ namespace MbxMigConf
             Cursor.Current = Cursors.WaitCursor;
             try
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                SQLite sqlite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
 
                 // The stored profile JSON is loaded and only the archive database is changed before
                 // it is written back, so the other saved parameters are kept.
-                BatchParameters pbp = JsonConvert.DeserializeObject<BatchParameters>(sqlite.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
+                BatchParameters pbp = JsonConvert.DeserializeObject<BatchParameters>(sqlite.GetBatchParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString()));
                 BatchParameters p = new BatchParameters();
                 p = pbp;
 
                 // Entry 0 is read through its display text rather than as a ComboBoxItem; every
                 // other entry stores its Value.
-                if (esgMj0LXBC.SelectedIndex == 0)
+                if (archiveDatabaseComboBox.SelectedIndex == 0)
                 {
-                    p.ArchiveDatabase = esgMj0LXBC.SelectedItem.ToString();
+                    p.ArchiveDatabase = archiveDatabaseComboBox.SelectedItem.ToString();
                 }
                 else
                 {
-                    p.ArchiveDatabase = ((ComboBoxItem)esgMj0LXBC.SelectedItem).Value.ToString();
+                    p.ArchiveDatabase = ((ComboBoxItem)archiveDatabaseComboBox.SelectedItem).Value.ToString();
                 }
 
-                sqlite.SetBatchMoveParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(p));
+                sqlite.SetBatchMoveParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), JsonConvert.SerializeObject(p));
 
                 sqlite.Close();
             }
@@ -147,13 +147,13 @@ namespace MbxMigConf
         {
             // A placeholder or empty profile name is passed as "". The fifth argument is true only
             // while the link reads LinkPrev. The focused row of the operations list must exist.
-            Form7 form7 = new Form7(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), E15XwKIfAF.FocusedItem.SubItems[1].Text, tEGM26ddfu.Text == Resources.Main.Strings.MsgSelect || tEGM26ddfu.Text == "" ? "" : tEGM26ddfu.Text, mB8MMlc8fy.Text == Resources.Main.Strings.LinkPrev ? true : false, false);
+            Form7 form7 = new Form7(MigrationSettings, domainComboBox.SelectedItem.ToString(), mailboxListView.FocusedItem.SubItems[1].Text, batchNameLabel.Text == Resources.Main.Strings.MsgSelect || batchNameLabel.Text == "" ? "" : batchNameLabel.Text, editProfileLinkLabel.Text == Resources.Main.Strings.LinkPrev ? true : false, false);
             form7.ShowInTaskbar = false;
             form7.StartPosition = FormStartPosition.CenterParent;
             if (form7.ShowDialog() == DialogResult.OK)
             {
                 // The views are refreshed only when the dialog returns OK.
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
                 LoadBatches();
             }
         }
@@ -162,29 +162,29 @@ namespace MbxMigConf
         private void extraOperationLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            SQLite sqlite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
 
-            MbxMigOperations OptsM = new MbxMigOperations(a1qX5elFMq);
+            MbxMigOperations OptsM = new MbxMigOperations(MigrationSettings);
 
             bool performed = false;
             // Only types 0 and 1 run an operation; any other type leaves performed false, which
             // shows the error box.
-            if (a1qX5elFMq.ExtraOperationType == 0)
+            if (MigrationSettings.ExtraOperationType == 0)
             {
                 // The option flag applies only when the mode is nonzero; with mode 0 both flags
                 // are false.
-                performed = OptsM.StartBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ExtraOperationMode != 0, a1qX5elFMq.ExtraOperationMode != 0 && Convert.ToBoolean(a1qX5elFMq.ExtraOperationOption));
+                performed = OptsM.StartBatch(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), MigrationSettings.ExtraOperationMode != 0, MigrationSettings.ExtraOperationMode != 0 && Convert.ToBoolean(MigrationSettings.ExtraOperationOption));
             }
-            else if (a1qX5elFMq.ExtraOperationType == 1)
+            else if (MigrationSettings.ExtraOperationType == 1)
             {
-                performed = OptsM.StartBatchEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.ExtraOperationAlternateOption));
+                performed = OptsM.StartBatchEx(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), true, Convert.ToBoolean(MigrationSettings.ExtraOperationAlternateOption));
             }
 
             if (performed)
             {
-                sqlite.AddLogEntry(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, Resources.Main.Strings.MsgExtraOpPerformed);
+                sqlite.AddLogEntry(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), batchNameLabel.Text, Resources.Main.Strings.MsgExtraOpPerformed);
                 // This needs at least one selected item in the list, or the index throws.
-                LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
+                LoadBatches(true, migrationBatchListView.SelectedItems[0].Index);
                 LoadBatches();
             }
             else

@@ -13,24 +13,24 @@ namespace MbxMigConf
         private void StartBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
             // Batch parameters are stored as JSON in the database, keyed by batch name and the
             // selected domain. The same object is passed to both the prepare and start calls.
-            BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>((string)database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
-            MbxMigOperations mbxMigOperations = new MbxMigOperations(a1qX5elFMq);
+            BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>((string)database.GetBatchParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString()));
+            MbxMigOperations mbxMigOperations = new MbxMigOperations(MigrationSettings);
             bool prepared = false;
-            if (a1qX5elFMq.MigrationMethod == 0)
+            if (MigrationSettings.MigrationMethod == 0)
             {
                 // The on-premises path passes true as the first flag only for connection mode 0.
                 // SSL is taken into account only when the mode is nonzero, so UseSsl is ignored in
                 // mode 0.
-                prepared = mbxMigOperations.MigrationEndpoint(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+                prepared = mbxMigOperations.MigrationEndpoint(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), batchParameters, MigrationSettings.ConnectionMode == 0, MigrationSettings.ConnectionMode != 0 && Convert.ToBoolean(MigrationSettings.UseSsl));
             }
-            else if (a1qX5elFMq.MigrationMethod == 1)
+            else if (MigrationSettings.MigrationMethod == 1)
             {
                 // The cloud path always passes true for the first flag and uses UseModernAuth in
                 // place of the SSL setting.
-                prepared = mbxMigOperations.MigrationEndpointEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+                prepared = mbxMigOperations.MigrationEndpointEx(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), batchParameters, true, Convert.ToBoolean(MigrationSettings.UseModernAuth));
             }
 
             // Starting is attempted only after preparation succeeds. Either failure shows the
@@ -39,30 +39,30 @@ namespace MbxMigConf
             {
                 List<string> list = new List<string>();
                 list.Add("");
-                for (int i = 0; i < E15XwKIfAF.Items.Count; i++)
+                for (int i = 0; i < mailboxListView.Items.Count; i++)
                 {
-                    list.Add(E15XwKIfAF.Items[i].SubItems[1].Text);
+                    list.Add(mailboxListView.Items[i].SubItems[1].Text);
                 }
 
                 string mailboxCsv = string.Join("", list);
                 bool flag = false;
-                if (a1qX5elFMq.MigrationMethod == 0)
+                if (MigrationSettings.MigrationMethod == 0)
                 {
                     // The server argument is TargetExchange in connection mode 0. In any other
                     // mode the selected domain name is passed instead.
-                    flag = mbxMigOperations.MigrationBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.TargetExchange : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+                    flag = mbxMigOperations.MigrationBatch(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)moveDatabaseComboBox.SelectedItem).Value.ToString(), (MigrationSettings.ConnectionMode == 0) ? MigrationSettings.TargetExchange : domainComboBox.SelectedItem.ToString(), MigrationSettings.TargetDomain, batchParameters, MigrationSettings.ConnectionMode == 0, MigrationSettings.ConnectionMode != 0 && Convert.ToBoolean(MigrationSettings.UseSsl));
                 }
-                else if (a1qX5elFMq.MigrationMethod == 1)
+                else if (MigrationSettings.MigrationMethod == 1)
                 {
-                    flag = mbxMigOperations.MigrationBatchEx(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)qTjMrD9IcY.SelectedItem).Value.ToString(), (a1qX5elFMq.ConnectionMode == 0) ? a1qX5elFMq.TargetExchange : DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.TargetDomain, batchParameters, true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+                    flag = mbxMigOperations.MigrationBatchEx(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), mailboxCsv, ((ComboBoxItem)moveDatabaseComboBox.SelectedItem).Value.ToString(), (MigrationSettings.ConnectionMode == 0) ? MigrationSettings.TargetExchange : domainComboBox.SelectedItem.ToString(), MigrationSettings.TargetDomain, batchParameters, true, Convert.ToBoolean(MigrationSettings.UseModernAuth));
                 }
 
                 if (flag)
                 {
                     // The stored batch record is updated before the screen is refreshed, so the
                     // refresh reads the new state.
-                    database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
-                    LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
+                    database.UpdateBatch(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), batchNameLabel.Text, "");
+                    LoadBatches(true, migrationBatchListView.SelectedItems[0].Index);
                     updateDatabaseDropdownValues();
                 }
                 else
@@ -86,24 +86,24 @@ namespace MbxMigConf
         private void StopBatchLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Cursor.Current = Cursors.WaitCursor;
-            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
-            MbxMigOperations mbxMigOperations = new MbxMigOperations(a1qX5elFMq);
+            SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
+            MbxMigOperations mbxMigOperations = new MbxMigOperations(MigrationSettings);
             bool flag = false;
-            if (a1qX5elFMq.MigrationMethod == 0)
+            if (MigrationSettings.MigrationMethod == 0)
             {
-                flag = mbxMigOperations.StopOnPremisesBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.ConnectionMode == 0, a1qX5elFMq.ConnectionMode != 0 && Convert.ToBoolean(a1qX5elFMq.UseSsl));
+                flag = mbxMigOperations.StopOnPremisesBatch(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), MigrationSettings.ConnectionMode == 0, MigrationSettings.ConnectionMode != 0 && Convert.ToBoolean(MigrationSettings.UseSsl));
             }
-            else if (a1qX5elFMq.MigrationMethod == 1)
+            else if (MigrationSettings.MigrationMethod == 1)
             {
-                flag = mbxMigOperations.StopCloudBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), true, Convert.ToBoolean(a1qX5elFMq.UseModernAuth));
+                flag = mbxMigOperations.StopCloudBatch(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), true, Convert.ToBoolean(MigrationSettings.UseModernAuth));
             }
 
             if (flag)
             {
                 // This follows the same order as starting a batch: update the record, then refresh
                 // the selected row and the view.
-                database.UpdateBatch(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString(), tEGM26ddfu.Text, "");
-                LoadBatches(true, NX5XHVHSHd.SelectedItems[0].Index);
+                database.UpdateBatch(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), batchNameLabel.Text, "");
+                LoadBatches(true, migrationBatchListView.SelectedItems[0].Index);
                 updateDatabaseDropdownValues();
             }
             else
@@ -122,17 +122,17 @@ namespace MbxMigConf
             // The database is written only when the chosen licence differs from the row's sixth
             // subitem. Leave and SelectedIndexChanged both copy the value into that subitem, so
             // whichever fires second finds them equal and skips a repeat write.
-            if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
+            if (editedMailboxItem.SubItems[6].Text != licenseComboBox.Text)
             {
-                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
-                database.SetMailboxMoveDatabase(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
+                SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
+                database.SetMailboxMoveDatabase(editedMailboxItem.SubItems[1].Text, domainComboBox.SelectedItem.ToString(), licenseComboBox.Text);
                 database.Close();
             }
 
             // The row is updated even when nothing changed, which keeps the list and the combo in
             // step before the combo is hidden.
-            w1ZXsTlhcP.SubItems[6].Text = x3WM0nP3Mf.Text;
-            x3WM0nP3Mf.Visible = false;
+            editedMailboxItem.SubItems[6].Text = licenseComboBox.Text;
+            licenseComboBox.Visible = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -140,15 +140,15 @@ namespace MbxMigConf
         {
             // Same rule as the Leave handler. After this runs, the row already holds the new
             // value, so the following Leave does nothing more than hide the combo.
-            if (w1ZXsTlhcP.SubItems[6].Text != x3WM0nP3Mf.Text)
+            if (editedMailboxItem.SubItems[6].Text != licenseComboBox.Text)
             {
-                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
-                database.SetMailboxMoveDatabase(w1ZXsTlhcP.SubItems[1].Text, DX3Xp2fehh.SelectedItem.ToString(), x3WM0nP3Mf.Text);
+                SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
+                database.SetMailboxMoveDatabase(editedMailboxItem.SubItems[1].Text, domainComboBox.SelectedItem.ToString(), licenseComboBox.Text);
                 database.Close();
             }
 
-            w1ZXsTlhcP.SubItems[6].Text = x3WM0nP3Mf.Text;
-            x3WM0nP3Mf.Visible = false;
+            editedMailboxItem.SubItems[6].Text = licenseComboBox.Text;
+            licenseComboBox.Visible = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -159,21 +159,21 @@ namespace MbxMigConf
             // handlers.
             if (key == '\r')
             {
-                x3WM0nP3Mf.Visible = false;
+                licenseComboBox.Visible = false;
             }
             else if (key == (char)27)
             {
-                x3WM0nP3Mf.Text = w1ZXsTlhcP.SubItems[6].Text;
-                x3WM0nP3Mf.Visible = false;
+                licenseComboBox.Text = editedMailboxItem.SubItems[6].Text;
+                licenseComboBox.Visible = false;
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DomainSettingsLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
-            string domainDetail = (string)database.GetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString());
-            Form2 domainForm = new Form2(DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq, JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDetail));
+            SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
+            string domainDetail = (string)database.GetAcceptedDomainDetail(domainComboBox.SelectedItem.ToString());
+            Form2 domainForm = new Form2(domainComboBox.SelectedItem.ToString(), MigrationSettings, JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDetail));
             domainForm.ShowInTaskbar = false;
             domainForm.StartPosition = FormStartPosition.CenterParent;
             // err is checked before ShowDialog, so the dialog is never shown if Form2 reported an
@@ -185,7 +185,7 @@ namespace MbxMigConf
                 AcceptedDomainDetailItem detail = new AcceptedDomainDetailItem();
                 detail.UsageLocation = domainForm.usageLocation;
                 detail.DefaultUserLicense = domainForm.defaultLicense;
-                database.SetAcceptedDomainDetail(DX3Xp2fehh.SelectedItem.ToString(), JsonConvert.SerializeObject(detail));
+                database.SetAcceptedDomainDetail(domainComboBox.SelectedItem.ToString(), JsonConvert.SerializeObject(detail));
             }
 
             database.Close();
@@ -194,7 +194,7 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AddMailboxesLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Form9 addForm = new Form9(DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            Form9 addForm = new Form9(domainComboBox.SelectedItem.ToString(), MigrationSettings, migrationBatchListView.SelectedItems[0].SubItems[1].Text);
             addForm.ShowInTaskbar = false;
             addForm.StartPosition = FormStartPosition.CenterParent;
             // On cancel the method returns before any database connection is opened.
@@ -203,14 +203,14 @@ namespace MbxMigConf
                 return;
             }
 
-            SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
             // New mailboxes are inserted as Queued, with the value of the selected combo item and
             // the batch from the selected row.
-            database.AddMailboxEx(addForm.toBeAdd, DX3Xp2fehh.SelectedItem.ToString(), GetComboValue(qTjMrD9IcY.SelectedIndex), _MoveStatus.Queued, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+            database.AddMailboxEx(addForm.toBeAdd, domainComboBox.SelectedItem.ToString(), GetComboValue(moveDatabaseComboBox.SelectedIndex), _MoveStatus.Queued, migrationBatchListView.SelectedItems[0].SubItems[1].Text);
             database.Close();
             // The mailbox list is reloaded after the insert so the added mailboxes appear.
-            UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, (NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == "") ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
-            Helpers.SetText(YkVXdmcmKF, "", false, sJrXTJpBKD, "");
+            UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, (migrationBatchListView.SelectedItems[0].SubItems[1].Text == "") ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
+            Helpers.SetText(accountPolicyStatsCheckBox, "", false, accountPolicyStatsToolTip, "");
         }
 
         /// <summary>
@@ -223,7 +223,7 @@ namespace MbxMigConf
         {
             int position = 0;
             string value = "";
-            foreach (object item in qTjMrD9IcY.Items)
+            foreach (object item in moveDatabaseComboBox.Items)
             {
                 value = (string)((ComboBoxItem)item).Value;
                 if (position == index)

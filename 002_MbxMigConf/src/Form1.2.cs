@@ -16,37 +16,37 @@ namespace MbxMigConf
 
         private void AddSafeDomainsToCombobox(int filter)
         {
-            SQLite dbGetSafeDomains = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            SQLite dbGetSafeDomains = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
 
             List<DatabaseItem> SafeDomains = null;
 
-            // Guarantees a selection in BGnXEtsjxX before the lists are rebuilt.
-            if (BGnXEtsjxX.SelectedIndex == -1)
+            // Guarantees a selection in moveStatusFilterComboBox before the lists are rebuilt.
+            if (moveStatusFilterComboBox.SelectedIndex == -1)
             {
-                BGnXEtsjxX.SelectedIndex = 0;
+                moveStatusFilterComboBox.SelectedIndex = 0;
             }
 
-            DX3Xp2fehh.Items.Clear();
+            domainComboBox.Items.Clear();
 
             // The "All Domains" entry always comes first, with Tag "0".
             ComboBoxItem item = new ComboBoxItem();
             item.Text = "All Domains";
             item.Tag = "0";
-            DX3Xp2fehh.Items.Add(item);
+            domainComboBox.Items.Add(item);
 
             try
             {
-                for (int i = 0; i < a1qX5elFMq.AcceptedDomains.Count; i++)
+                for (int i = 0; i < MigrationSettings.AcceptedDomains.Count; i++)
                 {
                     int CurrentCount = 0, RecipientCount = 0, Complete = 0, Incomplete = 0, Pending = 0;
 
-                    bool CheckAD = dbGetSafeDomains.GetAcceptedDomainStats(a1qX5elFMq.AcceptedDomains[i].AcceptedDomain, ref CurrentCount, ref RecipientCount, ref Complete, ref Incomplete, ref Pending);
+                    bool CheckAD = dbGetSafeDomains.GetAcceptedDomainStats(MigrationSettings.AcceptedDomains[i].AcceptedDomain, ref CurrentCount, ref RecipientCount, ref Complete, ref Incomplete, ref Pending);
 
                     string[] arr = new string[10];
 
                     arr[0] = (i + 1).ToString();
-                    arr[1] = a1qX5elFMq.AcceptedDomains[i].AcceptedDomain;
-                    arr[2] = a1qX5elFMq.AcceptedDomains[i].RootOU;
+                    arr[1] = MigrationSettings.AcceptedDomains[i].AcceptedDomain;
+                    arr[2] = MigrationSettings.AcceptedDomains[i].RootOU;
                     arr[3] = RecipientCount.ToString();
                     arr[4] = Complete.ToString();
                     arr[5] = Incomplete.ToString();
@@ -70,14 +70,14 @@ namespace MbxMigConf
 
                     // Striping is based on how many rows the list already holds. The list is not
                     // cleared here, so the alternation carries on from any rows already present.
-                    aditem.BackColor = (PWGXfgiVmL.Items.Count % 2) == 0 ? Color.WhiteSmoke : Color.White;
+                    aditem.BackColor = (acceptedDomainsListView.Items.Count % 2) == 0 ? Color.WhiteSmoke : Color.White;
 
-                    PWGXfgiVmL.Items.Add(aditem);
+                    acceptedDomainsListView.Items.Add(aditem);
 
                     item = new ComboBoxItem();
-                    item.Text = a1qX5elFMq.AcceptedDomains[i].AcceptedDomain;
+                    item.Text = MigrationSettings.AcceptedDomains[i].AcceptedDomain;
                     item.Tag = (i + 1).ToString();
-                    DX3Xp2fehh.Items.Add(item);
+                    domainComboBox.Items.Add(item);
                 }
             }
             catch (Exception)
@@ -88,11 +88,11 @@ namespace MbxMigConf
             // filter indexes the combo. 0 is "All Domains" and domain i is i + 1, matching the row
             // number in column 0 and the item's Tag. It must be below the number of items added,
             // or SelectedIndex throws.
-            DX3Xp2fehh.SelectedIndex = filter;
+            domainComboBox.SelectedIndex = filter;
 
-            x3WM0nP3Mf.Items.Clear();
+            licenseComboBox.Items.Clear();
 
-            // Only the database IDs are listed. A null or empty result leaves x3WM0nP3Mf empty.
+            // Only the database IDs are listed. A null or empty result leaves licenseComboBox empty.
             SafeDomains = dbGetSafeDomains.GetAllMailboxDatabases();
 
             if (SafeDomains != null && SafeDomains.Count > 0)
@@ -102,7 +102,7 @@ namespace MbxMigConf
                     ComboBoxItem dbItem = new ComboBoxItem();
                     dbItem.Text = SafeD.MailboxDatabase.ToString();
                     dbItem.Tag = SafeD.MailboxDatabase.ToString();
-                    x3WM0nP3Mf.Items.Add(dbItem);
+                    licenseComboBox.Items.Add(dbItem);
                 }
             }
 
@@ -163,17 +163,17 @@ namespace MbxMigConf
         {
             if (!ufNXSaU7Am)
             {
-                Helpers.SetText(YkVXdmcmKF, "         Detailed Account Policy Stats", true, sJrXTJpBKD, "Complete collection of stats");
+                Helpers.SetText(accountPolicyStatsCheckBox, "         Detailed Account Policy Stats", true, accountPolicyStatsToolTip, "Complete collection of stats");
             }
             else
             {
-                Helpers.SetText(YkVXdmcmKF, "         Account Policy Stats", false, sJrXTJpBKD, "Complete collection of stats");
+                Helpers.SetText(accountPolicyStatsCheckBox, "         Account Policy Stats", false, accountPolicyStatsToolTip, "Complete collection of stats");
             }
         }
 
         private void ListView_DomainSyncStats_MouseMove(object sender, MouseEventArgs e)
         {
-            var hitTest = (ListViewHitTestInfo)PWGXfgiVmL.HitTest(e.Location);
+            var hitTest = (ListViewHitTestInfo)acceptedDomainsListView.HitTest(e.Location);
 
             // The hand cursor appears only over the two status columns (8 and 9), and over column
             // 7 only when it is red from a failed query. This assumes every row has at least 10
@@ -187,16 +187,16 @@ namespace MbxMigConf
             {
                 try
                 {
-                    PWGXfgiVmL.Cursor = new Cursor(LoadCursorHandle(IntPtr.Zero, 32649));
+                    acceptedDomainsListView.Cursor = new Cursor(LoadCursorHandle(IntPtr.Zero, 32649));
                 }
                 catch (Exception)
                 {
-                    PWGXfgiVmL.Cursor = Cursors.Arrow;
+                    acceptedDomainsListView.Cursor = Cursors.Arrow;
                 }
             }
             else
             {
-                PWGXfgiVmL.Cursor = Cursors.Default;
+                acceptedDomainsListView.Cursor = Cursors.Default;
             }
         }
         #endregion

@@ -18,7 +18,7 @@ namespace MbxMigConf
         void UpdateUI(string sSortColumn, int iSortOrder, string sStatus = "")
         {
             // With no status text given, "Ready" is shown only when a real database is selected.
-            tEGM26ddfu.Text = (sStatus == string.Empty ? (DX3Xp2fehh.SelectedIndex > 0 ? "Ready" : "") : sStatus);
+            batchNameLabel.Text = (sStatus == string.Empty ? (domainComboBox.SelectedIndex > 0 ? "Ready" : "") : sStatus);
 
             int Counter = 0;
             int iMigrating = 0;
@@ -36,12 +36,12 @@ namespace MbxMigConf
                 // and EnsureVisible(50) later scrolls just far enough to bring that row in again.
                 // A missing TopItem (empty list) or non-numeric text throws, and iTopRow then
                 // stays 0.
-                iTopRow = Convert.ToInt32(E15XwKIfAF.TopItem.SubItems[0].Text) + 10;
+                iTopRow = Convert.ToInt32(mailboxListView.TopItem.SubItems[0].Text) + 10;
 
                 // Clamp to the old row count so the reloaded list is not asked for a row far past
                 // its end.
-                if (iTopRow > E15XwKIfAF.Items.Count)
-                    iTopRow = E15XwKIfAF.Items.Count;
+                if (iTopRow > mailboxListView.Items.Count)
+                    iTopRow = mailboxListView.Items.Count;
             }
             catch (Exception)
             {
@@ -49,15 +49,15 @@ namespace MbxMigConf
 
             // This must come after TopItem has been read, because clearing the list discards the
             // scroll position.
-            E15XwKIfAF.Items.Clear();
+            mailboxListView.Items.Clear();
 
-            RmtXBgEyLW.Rows.Clear();
+            mailboxCountsDataGridView.Rows.Clear();
             // The grid holds a single summary row, so the scroll bars and the new-row line are
             // turned off.
-            RmtXBgEyLW.ScrollBars = ScrollBars.None;
-            RmtXBgEyLW.AllowUserToAddRows = false;
+            mailboxCountsDataGridView.ScrollBars = ScrollBars.None;
+            mailboxCountsDataGridView.AllowUserToAddRows = false;
 
-            foreach (DataGridViewColumn column in RmtXBgEyLW.Columns)
+            foreach (DataGridViewColumn column in mailboxCountsDataGridView.Columns)
             {
                 column.ValueType = typeof(int);
                 column.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
@@ -78,18 +78,18 @@ namespace MbxMigConf
 
             // Index 0 counts as no database, the same as no selection, so no database query is
             // made.
-            if (DX3Xp2fehh.SelectedIndex == 0 || DX3Xp2fehh.SelectedIndex == -1)
+            if (domainComboBox.SelectedIndex == 0 || domainComboBox.SelectedIndex == -1)
             {
-                b04XhawdHQ.Enabled = false;
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Enabled = false;
-                ut9MXxCMWu.Enabled = false;
+                setupButton.Enabled = false;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Enabled = false;
+                extraOperationLinkLabel.Enabled = false;
             }
             else
             {
-                b04XhawdHQ.Enabled = true;
+                setupButton.Enabled = true;
 
-                SQLite db = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                SQLite db = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
 
                 iMigrated = 0;
                 iMigrating = 0;
@@ -97,10 +97,10 @@ namespace MbxMigConf
                 iStaged = 0;
                 iRetries = 0;
 
-                bool result = db.GetAllMailboxCounts(DX3Xp2fehh.SelectedValue.ToString(), ref iMigrated, ref iMigrating, ref iQueued, ref iStaged, ref iRetries);
+                bool result = db.GetAllMailboxCounts(domainComboBox.SelectedValue.ToString(), ref iMigrated, ref iMigrating, ref iQueued, ref iStaged, ref iRetries);
 
                 if (result)
-                    RmtXBgEyLW.Rows.Add(new object[] { iMigrating.ToString(), iQueued.ToString(), iStaged.ToString(), iRetries.ToString(), iMigrated.ToString() });
+                    mailboxCountsDataGridView.Rows.Add(new object[] { iMigrating.ToString(), iQueued.ToString(), iStaged.ToString(), iRetries.ToString(), iMigrated.ToString() });
 
                 // Both calls fill the same ref counters, so they are zeroed again here. The counts
                 // from the second call are not shown.
@@ -112,7 +112,7 @@ namespace MbxMigConf
 
                 List<MailboxItem> mItems = new List<MailboxItem>();
 
-                result = db.GetAllMoveMailboxes(DX3Xp2fehh.SelectedValue.ToString(), sSortColumn, iSortOrder, ref iMigrated, ref iMigrating, ref iQueued, ref iStaged, ref iRetries, ref mItems, sStatus);
+                result = db.GetAllMoveMailboxes(domainComboBox.SelectedValue.ToString(), sSortColumn, iSortOrder, ref iMigrated, ref iMigrating, ref iQueued, ref iStaged, ref iRetries, ref mItems, sStatus);
 
                 if (result)
                 {
@@ -140,11 +140,11 @@ namespace MbxMigConf
                         m.OrderNumber,
                         m.Ticket,
                         m.TargetDeliveryDomain,
-                        (m.SystemStatus == _SystemStatus.Job && m.MoveStatus == _MoveStatus.WaitingToResume ? (a1qX5elFMq.LicenseState == 0 ? "Licensed Throughput" : "Delayed") : 
-                    (m.RetryCount > 0 ? (m.MoveStatus == _MoveStatus.Completed && m.JobStatus == _JobStatus.FailParent ? "Retry Limit Exceeded" : ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.StatusDetail.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : "")) :
+                        (m.SystemStatus == _SystemStatus.Job && m.MoveStatus == _MoveStatus.WaitingToResume ? (MigrationSettings.LicenseState == 0 ? "Licensed Throughput" : "Delayed") : 
+                    (m.RetryCount > 0 ? (m.MoveStatus == _MoveStatus.Completed && m.JobStatus == _JobStatus.FailParent ? "Retry Limit Exceeded" : ((MigrationSettings.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.StatusDetail.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : "")) :
                     (m.MoveStatus == _MoveStatus.InProgress ? "Migrating" :
                     (m.MoveStatus == _MoveStatus.Failed ? "Failed" :
-                    ((a1qX5elFMq.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.StatusDetail.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : ""))))),
+                    ((MigrationSettings.ThrottleState == 1) && (m.MoveStatus == _MoveStatus.Queued) && (md != null) && (md.StatusDetail.IndexOf("Estimating Import Time...") >= 0) ? "Delayed" : ""))))),
                         m.StartTime,
                         (md == null ? "" : String.Format("{0}", md.PercentComplete)),
                         (m.MoveStatus == _MoveStatus.Completed ? m.FinalComplete : (md == null ? "" : String.Format("{0} {1}", md.StatusTime, md.StatusDetail)))
@@ -180,28 +180,28 @@ namespace MbxMigConf
                                 break;
                         }
 
-                        E15XwKIfAF.Items.Add(li);
+                        mailboxListView.Items.Add(li);
                     }
 
                     // The placeholder row is numbered 0. On the next refresh it gives 0 + 10,
                     // which the clamp then cuts to 1.
                     if (Counter == 0)
-                        E15XwKIfAF.Items.Add(new ListViewItem(new string[] { 0.ToString(), "No mailboxes found", "", "", "", "", "", "", "" }));
+                        mailboxListView.Items.Add(new ListViewItem(new string[] { 0.ToString(), "No mailboxes found", "", "", "", "", "", "", "" }));
                 }
 
                 db.Close();
             }
 
             // Clear the default cell selection so the summary row does not look highlighted.
-            if (RmtXBgEyLW.Rows.Count > 0 && RmtXBgEyLW.CurrentCell != null)
-                RmtXBgEyLW.CurrentCell.Selected = false;
+            if (mailboxCountsDataGridView.Rows.Count > 0 && mailboxCountsDataGridView.CurrentCell != null)
+                mailboxCountsDataGridView.CurrentCell.Selected = false;
 
             try
             {
                 // Scrolling down to this row keeps roughly the same rows in view after reloading.
                 // When iTopRow is 0 the index is -1 and the call throws, and that exception is
                 // ignored here.
-                E15XwKIfAF.EnsureVisible(iTopRow - 1);
+                mailboxListView.EnsureVisible(iTopRow - 1);
             }
             catch (Exception)
             {

@@ -18,7 +18,7 @@ namespace MbxMigConf
         {
             // A non-empty p replaces the header text. Otherwise the header shows "Migration jobs"
             // only when there is at least one job to choose from.
-            tEGM26ddfu.Text = p == string.Empty ? DX3Xp2fehh.Items.Count > 0 ? "Migration jobs" : "" : p;
+            batchNameLabel.Text = p == string.Empty ? domainComboBox.Items.Count > 0 ? "Migration jobs" : "" : p;
 
             int scrollIndex = 0;
             // The first column holds the 1-based row number, so the top visible row's number is
@@ -30,22 +30,22 @@ namespace MbxMigConf
             try
             {
                 // PERSIST EXISTING SCROLL INDEX.
-                scrollIndex = int.Parse(E15XwKIfAF.TopItem.SubItems[0].Text) + 10;
+                scrollIndex = int.Parse(mailboxListView.TopItem.SubItems[0].Text) + 10;
 
                 // Clamp so the restore never targets a row beyond the ones present before the
                 // refresh.
-                if (scrollIndex > E15XwKIfAF.Items.Count)
-                    scrollIndex = E15XwKIfAF.Items.Count;
+                if (scrollIndex > mailboxListView.Items.Count)
+                    scrollIndex = mailboxListView.Items.Count;
             }
             catch (Exception) { }
 
             // Cleared only after the scroll position has been read, because TopItem is gone
             // afterwards.
-            E15XwKIfAF.Items.Clear();
+            mailboxListView.Items.Clear();
 
-            if (DX3Xp2fehh.Items.Count > 0)
+            if (domainComboBox.Items.Count > 0)
             {
-                SQLite sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                SQLite sqlite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
 
                 int startIndex = 0, pageSize = 0;
                 int totalResult = 0, totalSize = 0, totalResultForMigJob = 0;
@@ -53,7 +53,7 @@ namespace MbxMigConf
 
                 // The paging and total counters are filled by the call through ref. Rows are added
                 // only when it returns true.
-                if (sqlite.GetAllMoveMailboxes(DX3Xp2fehh.SelectedItem.ToString(), resultSet, migJobId, ref startIndex, ref pageSize, ref totalResult, ref totalSize, ref totalResultForMigJob, ref mailboxes, p))
+                if (sqlite.GetAllMoveMailboxes(domainComboBox.SelectedItem.ToString(), resultSet, migJobId, ref startIndex, ref pageSize, ref totalResult, ref totalSize, ref totalResultForMigJob, ref mailboxes, p))
                 {
                     int iterateIndex = 0;
 
@@ -72,7 +72,7 @@ namespace MbxMigConf
 
                             /* Add/update list view item */
                             ListViewItem mbxItem = new ListViewItem(new string[] { (++iterateIndex).ToString(), migration.Mailbox, migration.Mailbox, migration.SourceServer, migration.TargetServer,
-                            (migration.SystemStatus == _SystemStatus.Allocated && migration.MoveStatus == _MoveStatus.Pending) ? a1qX5elFMq.MigrationType == 0 ? "Select Migration Type" : "Full/Delta" : migration.CompletionPercentageOutOfBytes > 0 ? (migration.MoveStatus == _MoveStatus.Success && migration.JobStatus == _JobStatus.Success) ? "Sync Completed" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : "") : (migration.MoveStatus == _MoveStatus.Completed) ? "Completed" : (migration.MoveStatus == _MoveStatus.Failed) ? "Errored" : ((a1qX5elFMq.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : ""),
+                            (migration.SystemStatus == _SystemStatus.Allocated && migration.MoveStatus == _MoveStatus.Pending) ? MigrationSettings.MigrationType == 0 ? "Select Migration Type" : "Full/Delta" : migration.CompletionPercentageOutOfBytes > 0 ? (migration.MoveStatus == _MoveStatus.Success && migration.JobStatus == _JobStatus.Success) ? "Sync Completed" : ((MigrationSettings.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : "") : (migration.MoveStatus == _MoveStatus.Completed) ? "Completed" : (migration.MoveStatus == _MoveStatus.Failed) ? "Errored" : ((MigrationSettings.SkipFullSyncBeforeCutover == 1 && migration.MoveStatus == _MoveStatus.Running) && (detail != null && detail.StatusDetail.IndexOf("Initial Synchronization") >= 0) ? "Full Seeding Started" : ""),
                             migration.DataSynced, (detail != null ? string.Concat("Context", detail.Context) : ""), (migration.MoveStatus == _MoveStatus.Success ? migration.CompletionTimestamp : detail == null ? "" : string.Concat("Name: ", detail.Reason, detail.StatusDetail)) });
 
                             // The database id is kept on the row so a selected row can be traced
@@ -111,7 +111,7 @@ namespace MbxMigConf
                                     break;
                             }
 
-                            E15XwKIfAF.Items.Add(mbxItem);
+                            mailboxListView.Items.Add(mbxItem);
                         }
                     }
                     finally
@@ -123,7 +123,7 @@ namespace MbxMigConf
                     if (iterateIndex == 0)
                     {
                         ListViewItem totalsRow = new ListViewItem(new string[] { 0.ToString(), "TOTALS", "", "", "", "", "", "", "" });
-                        E15XwKIfAF.Items.Add(totalsRow);
+                        mailboxListView.Items.Add(totalsRow);
                     }
                 }
 
@@ -136,7 +136,7 @@ namespace MbxMigConf
                 // With scrollIndex 0 this asks for index -1, or for an index beyond the rebuilt
                 // list when fewer rows come back. The resulting exception is ignored, so the list
                 // simply stays at the top.
-                E15XwKIfAF.EnsureVisible(scrollIndex - 1);
+                mailboxListView.EnsureVisible(scrollIndex - 1);
             }
             catch (Exception) { }
         }

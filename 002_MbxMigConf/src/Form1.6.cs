@@ -21,28 +21,28 @@ namespace MbxMigConf
         {
             // With no job chosen, everything is cleared and disabled, and the method returns
             // before the local store is opened.
-            if (tEGM26ddfu.Text == "LABEL_TEXT_1" || tEGM26ddfu.Text == "")
+            if (batchNameLabel.Text == "LABEL_TEXT_1" || batchNameLabel.Text == "")
             {
-                esgMj0LXBC.SelectedIndex = -1;
-                qTjMrD9IcY.SelectedIndex = -1;
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Enabled = false;
-                ut9MXxCMWu.Enabled = false;
-                mB8MMlc8fy.Visible = false;
-                J7nMNQhOAN.Enabled = false;
-                esgMj0LXBC.Enabled = false;
-                qTjMrD9IcY.Enabled = false;
+                archiveDatabaseComboBox.SelectedIndex = -1;
+                moveDatabaseComboBox.SelectedIndex = -1;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Enabled = false;
+                extraOperationLinkLabel.Enabled = false;
+                editProfileLinkLabel.Visible = false;
+                startBatchLinkLabel.Enabled = false;
+                archiveDatabaseComboBox.Enabled = false;
+                moveDatabaseComboBox.Enabled = false;
                 return;
             }
-            mB8MMlc8fy.Visible = true;
+            editProfileLinkLabel.Visible = true;
 
             List<DatabaseItem> dbItems = new List<DatabaseItem>();
 
-            var _sqlite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            var _sqlite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
             dbItems = _sqlite.GetAllMailboxDatabases();
 
-            BatchParameters _bParams = JsonConvert.DeserializeObject<BatchParameters>(_sqlite.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
-            string selectedDb = _sqlite.GetBatchTargetDatabase(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString());
+            BatchParameters _bParams = JsonConvert.DeserializeObject<BatchParameters>(_sqlite.GetBatchParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString()));
+            string selectedDb = _sqlite.GetBatchTargetDatabase(batchNameLabel.Text, domainComboBox.SelectedItem.ToString());
 
             int total = 0;
             int completed = 0;
@@ -50,14 +50,14 @@ namespace MbxMigConf
             int queued = 0;
             int failed = 0;
             List<MailboxItem> mbi = new List<MailboxItem>();
-            _sqlite.GetAllMoveMailboxes(DX3Xp2fehh.SelectedItem.ToString(), "", 0, ref total, ref completed, ref running, ref queued, ref failed, ref mbi, tEGM26ddfu.Text);
+            _sqlite.GetAllMoveMailboxes(domainComboBox.SelectedItem.ToString(), "", 0, ref total, ref completed, ref running, ref queued, ref failed, ref mbi, batchNameLabel.Text);
             // All store reads happen before this point, so the store is closed before any list is
             // rebuilt.
             _sqlite.Close();
 
             // update (available) databases list
-            esgMj0LXBC.Items.Clear();
-            qTjMrD9IcY.Items.Clear();
+            archiveDatabaseComboBox.Items.Clear();
+            moveDatabaseComboBox.Items.Clear();
             if (dbItems != null && dbItems.Count > 0)
             {
                 // The archive list always starts with this fixed entry. It is the fallback
@@ -65,7 +65,7 @@ namespace MbxMigConf
                 ComboBoxItem a = new ComboBoxItem();
                 a.Text = "DATABASE_ITEM_TEXT_1";
                 a.Value = "1";
-                esgMj0LXBC.Items.Add(a);
+                archiveDatabaseComboBox.Items.Add(a);
 
                 bool dbExists = false;
                 foreach (DatabaseItem dbItem in dbItems)
@@ -80,25 +80,25 @@ namespace MbxMigConf
                     ComboBoxItem _a = new ComboBoxItem();
                     _a.Text = string.Format("{0} [{1}]", dbItem.MailboxDatabase, dbItem.DatabaseSize.ToString());
                     _a.Value = dbItem.MailboxDatabase;
-                    esgMj0LXBC.Items.Add(_a);
+                    archiveDatabaseComboBox.Items.Add(_a);
 
                     // select archive database
                     if (_bParams.ArchiveDatabase.ToLower() == dbItem.MailboxDatabase.ToLower())
                     {
-                        esgMj0LXBC.SelectedIndex = esgMj0LXBC.Items.Count - 1;
+                        archiveDatabaseComboBox.SelectedIndex = archiveDatabaseComboBox.Items.Count - 1;
                         dbExists = true;
                     }
 
                     // The same item object is shared by both lists.
-                    qTjMrD9IcY.Items.Add(_a);
+                    moveDatabaseComboBox.Items.Add(_a);
                     if (selectedDb.ToLower() == dbItem.MailboxDatabase.ToLower())
                     {
-                        qTjMrD9IcY.SelectedIndex = qTjMrD9IcY.Items.Count - 1;
+                        moveDatabaseComboBox.SelectedIndex = moveDatabaseComboBox.Items.Count - 1;
                     }
                 }
                 if (dbExists == false)
                 {
-                    esgMj0LXBC.SelectedIndex = 0;
+                    archiveDatabaseComboBox.SelectedIndex = 0;
                 }
             }
             else
@@ -108,94 +108,94 @@ namespace MbxMigConf
                 ComboBoxItem a = new ComboBoxItem();
                 a.Text = "DATABASE_ITEM_PREFIX_1" + selectedDb;
                 a.Value = selectedDb;
-                qTjMrD9IcY.Items.Add(a);
-                qTjMrD9IcY.SelectedIndex = 0;
+                moveDatabaseComboBox.Items.Add(a);
+                moveDatabaseComboBox.SelectedIndex = 0;
 
                 a = new ComboBoxItem();
                 a.Text = "DATABASE_ITEM_PREFIX_1" + _bParams.ArchiveDatabase;
                 a.Value = _bParams.ArchiveDatabase;
-                esgMj0LXBC.Items.Add(a);
-                esgMj0LXBC.SelectedIndex = 0;
+                archiveDatabaseComboBox.Items.Add(a);
+                archiveDatabaseComboBox.SelectedIndex = 0;
             }
 
-            l7NXbqov2j.Text = "LINK_TEXT_1";
+            stopBatchLinkLabel.Text = "LINK_TEXT_1";
             // Resets the position on every refresh because the STATUS_3 branch shifts this control
             // 12 pixels right. Without the reset, each refresh in that state would push it
             // further, e.g. 307, 319, 331.
-            ut9MXxCMWu.Location = new Point(307, 164);
+            extraOperationLinkLabel.Location = new Point(307, 164);
 
             // update states in gui
-            string status = NX5XHVHSHd.SelectedItems[0].SubItems[2].Text;
+            string status = migrationBatchListView.SelectedItems[0].SubItems[2].Text;
             // Empty status means the job is not active. Whether the first control may be enabled
             // then depends only on all moves being completed, e.g. 5 of 5 enables it and 4 of 5
             // does not.
             if (completed != total && status == string.Empty)
             {
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Enabled = false;
-                ut9MXxCMWu.Enabled = false;
-                mB8MMlc8fy.Enabled = true;
-                mB8MMlc8fy.Text = "LINK_TEXT_2";
-                J7nMNQhOAN.Enabled = true;
-                esgMj0LXBC.Enabled = true;
-                qTjMrD9IcY.Enabled = true;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Enabled = false;
+                extraOperationLinkLabel.Enabled = false;
+                editProfileLinkLabel.Enabled = true;
+                editProfileLinkLabel.Text = "LINK_TEXT_2";
+                startBatchLinkLabel.Enabled = true;
+                archiveDatabaseComboBox.Enabled = true;
+                moveDatabaseComboBox.Enabled = true;
             }
             else if (completed == total && status == string.Empty)
             {
-                geSM4h4pQm.Enabled = true;
-                l7NXbqov2j.Enabled = false;
-                ut9MXxCMWu.Enabled = false;
-                mB8MMlc8fy.Enabled = true;
-                mB8MMlc8fy.Text = "LINK_TEXT_2";
-                J7nMNQhOAN.Enabled = true;
-                esgMj0LXBC.Enabled = true;
-                qTjMrD9IcY.Enabled = true;
+                addMailboxesLinkLabel.Enabled = true;
+                stopBatchLinkLabel.Enabled = false;
+                extraOperationLinkLabel.Enabled = false;
+                editProfileLinkLabel.Enabled = true;
+                editProfileLinkLabel.Text = "LINK_TEXT_2";
+                startBatchLinkLabel.Enabled = true;
+                archiveDatabaseComboBox.Enabled = true;
+                moveDatabaseComboBox.Enabled = true;
             }
             else if (status.ToLower() == "STATUS_1".ToLower() || status.ToLower() == "STATUS_2".ToLower())
             {
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Enabled = true;
-                ut9MXxCMWu.Enabled = false;
-                mB8MMlc8fy.Enabled = true;
-                mB8MMlc8fy.Text = "LINK_TEXT_3";
-                J7nMNQhOAN.Enabled = false;
-                esgMj0LXBC.Enabled = false;
-                qTjMrD9IcY.Enabled = false;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Enabled = true;
+                extraOperationLinkLabel.Enabled = false;
+                editProfileLinkLabel.Enabled = true;
+                editProfileLinkLabel.Text = "LINK_TEXT_3";
+                startBatchLinkLabel.Enabled = false;
+                archiveDatabaseComboBox.Enabled = false;
+                moveDatabaseComboBox.Enabled = false;
             }
             else if (status.ToLower() == "STATUS_3".ToLower())
             {
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Text = "LINK_TEXT_4";
-                l7NXbqov2j.Enabled = true;
-                ut9MXxCMWu.Location = new Point(ut9MXxCMWu.Location.X + 12, ut9MXxCMWu.Location.Y);
-                ut9MXxCMWu.Enabled = true;
-                mB8MMlc8fy.Enabled = true;
-                mB8MMlc8fy.Text = "LINK_TEXT_3";
-                J7nMNQhOAN.Enabled = false;
-                esgMj0LXBC.Enabled = false;
-                qTjMrD9IcY.Enabled = false;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Text = "LINK_TEXT_4";
+                stopBatchLinkLabel.Enabled = true;
+                extraOperationLinkLabel.Location = new Point(extraOperationLinkLabel.Location.X + 12, extraOperationLinkLabel.Location.Y);
+                extraOperationLinkLabel.Enabled = true;
+                editProfileLinkLabel.Enabled = true;
+                editProfileLinkLabel.Text = "LINK_TEXT_3";
+                startBatchLinkLabel.Enabled = false;
+                archiveDatabaseComboBox.Enabled = false;
+                moveDatabaseComboBox.Enabled = false;
             }
             else if (status.ToLower() == "STATUS_4".ToLower() || status.ToLower() == "STATUS_5".ToLower())
             {
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Enabled = false;
-                ut9MXxCMWu.Enabled = true;
-                mB8MMlc8fy.Enabled = true;
-                mB8MMlc8fy.Text = "LINK_TEXT_3";
-                J7nMNQhOAN.Enabled = false;
-                esgMj0LXBC.Enabled = false;
-                qTjMrD9IcY.Enabled = false;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Enabled = false;
+                extraOperationLinkLabel.Enabled = true;
+                editProfileLinkLabel.Enabled = true;
+                editProfileLinkLabel.Text = "LINK_TEXT_3";
+                startBatchLinkLabel.Enabled = false;
+                archiveDatabaseComboBox.Enabled = false;
+                moveDatabaseComboBox.Enabled = false;
             }
             else if (status.ToLower() != "STATUS_4".ToLower())
             {
-                geSM4h4pQm.Enabled = false;
-                l7NXbqov2j.Enabled = false;
-                ut9MXxCMWu.Enabled = false;
-                mB8MMlc8fy.Enabled = true;
-                mB8MMlc8fy.Text = "LINK_TEXT_3";
-                J7nMNQhOAN.Enabled = false;
-                esgMj0LXBC.Enabled = false;
-                qTjMrD9IcY.Enabled = false;
+                addMailboxesLinkLabel.Enabled = false;
+                stopBatchLinkLabel.Enabled = false;
+                extraOperationLinkLabel.Enabled = false;
+                editProfileLinkLabel.Enabled = true;
+                editProfileLinkLabel.Text = "LINK_TEXT_3";
+                startBatchLinkLabel.Enabled = false;
+                archiveDatabaseComboBox.Enabled = false;
+                moveDatabaseComboBox.Enabled = false;
             }
         }
 

@@ -9,27 +9,27 @@ namespace MbxMigConf
     {
         public int GetListAcceptedDomainsCount()
         {
-            return PWGXfgiVmL.Items.Count;
+            return acceptedDomainsListView.Items.Count;
         }
 
         public void ListAcceptedDomainsItemsAdd(ListViewItem lvi)
         {
-            PWGXfgiVmL.Items.Add(lvi);
+            acceptedDomainsListView.Items.Add(lvi);
         }
 
         public void AcceptedDomainsItemsAdd(ComboBoxItem item)
         {
-            DX3Xp2fehh.Items.Add(item);
+            domainComboBox.Items.Add(item);
         }
 
         public void ListAcceptedDomainsItemsRemove(ListViewItem lvi)
         {
-            PWGXfgiVmL.Items.Remove(lvi);
+            acceptedDomainsListView.Items.Remove(lvi);
         }
 
         public void AcceptedDomainsItemsRemove(ComboBoxItem item)
         {
-            DX3Xp2fehh.Items.Remove(item);
+            domainComboBox.Items.Remove(item);
         }
 
         private void IgnoreEvent(object sender, EventArgs e)
@@ -41,9 +41,9 @@ namespace MbxMigConf
             try
             {
                 new ContextMenu(new MenuItem[] {
-                    new MenuItem("Account Setup", PLigYJfSr),
-                    new MenuItem("Active Directory", PLigYJfSr)
-                }).Show(b04XhawdHQ, b04XhawdHQ.PointToClient(Cursor.Position));
+                    new MenuItem("Account Setup", SetupMenuItem_Click),
+                    new MenuItem("Active Directory", SetupMenuItem_Click)
+                }).Show(setupButton, setupButton.PointToClient(Cursor.Position));
             }
             catch (Exception)
             {
@@ -53,13 +53,13 @@ namespace MbxMigConf
 
         private void RunMigration()
         {
-            SQLite sQLite = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+            SQLite sQLite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
             int num = sQLite.GetTotalMailboxCount();
             sQLite.Close();
             try
             {
                 ElvoTra.Licensing licensing = new ElvoTra.Licensing();
-                if (Convert.ToBoolean(licensing.CheckLicenseKey((string)a1qX5elFMq.License)))
+                if (Convert.ToBoolean(licensing.CheckLicenseKey((string)MigrationSettings.License)))
                 {
                     int limit = 0;
                     bool isFree = licensing.IsFree;
@@ -99,7 +99,7 @@ namespace MbxMigConf
                     return;
                 }
             }
-            Form3 form = new Form3(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), (string)((0 == a1qX5elFMq.MigType) ? a1qX5elFMq.MbxExchange : DX3Xp2fehh.SelectedItem.ToString()), (string)a1qX5elFMq.AccessToken, (string)a1qX5elFMq.TenantID, false);
+            Form3 form = new Form3(MigrationSettings, domainComboBox.SelectedItem.ToString(), (string)((0 == MigrationSettings.MigType) ? MigrationSettings.MbxExchange : domainComboBox.SelectedItem.ToString()), (string)MigrationSettings.AccessToken, (string)MigrationSettings.TenantID, false);
             form.ShowInTaskbar = false;
             form.StartPosition = FormStartPosition.CenterParent;
             form.Text = "Account Setup";
@@ -108,12 +108,12 @@ namespace MbxMigConf
             {
                 return;
             }
-            UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == "1" ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+            UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == "1" ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
         }
 
         private void RunDirectorySetup()
         {
-            Form3 form = new Form3(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), (string)((0 == a1qX5elFMq.MigType) ? a1qX5elFMq.MbxExchange : DX3Xp2fehh.SelectedItem.ToString()), (string)a1qX5elFMq.AccessToken, (string)a1qX5elFMq.TenantID, true);
+            Form3 form = new Form3(MigrationSettings, domainComboBox.SelectedItem.ToString(), (string)((0 == MigrationSettings.MigType) ? MigrationSettings.MbxExchange : domainComboBox.SelectedItem.ToString()), (string)MigrationSettings.AccessToken, (string)MigrationSettings.TenantID, true);
             form.ShowInTaskbar = false;
             form.StartPosition = FormStartPosition.CenterParent;
             form.Text = "Active Directory";
@@ -124,7 +124,7 @@ namespace MbxMigConf
             LoadBatches(false, 0);
             try
             {
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.Items[0].SubItems[1].Text == "1" ? "" : NX5XHVHSHd.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == "1" ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
             }
             catch (Exception) { }
             updateDatabaseDropdownValues();

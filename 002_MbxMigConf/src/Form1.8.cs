@@ -16,14 +16,14 @@ namespace MbxMigConf
         /// </summary>
         private void TaskListView_MouseClick(object e, EventArgs o)
         {
-            Point point = E15XwKIfAF.PointToClient(Cursor.Position);
-            ListViewHitTestInfo listViewHitTestInfo = E15XwKIfAF.HitTest(point);
+            Point point = mailboxListView.PointToClient(Cursor.Position);
+            ListViewHitTestInfo listViewHitTestInfo = mailboxListView.HitTest(point);
             try
             {
                 // IndexOf gives the clicked subitem's column; the action then uses the first
                 // selected item, not necessarily the hit item.
                 int column = listViewHitTestInfo.Item.SubItems.IndexOf(listViewHitTestInfo.SubItem);
-                ListViewItem listViewItem = E15XwKIfAF.SelectedItems[0];
+                ListViewItem listViewItem = mailboxListView.SelectedItems[0];
                 if (column == 0)
                 {
                     string source = listViewItem.SubItems[1].Text;
@@ -53,11 +53,11 @@ namespace MbxMigConf
                     string action = listViewItem.SubItems[5].Text;
                     if (action == "Start")
                     {
-                        StartMoveForSelected(E15XwKIfAF);
+                        StartMoveForSelected(mailboxListView);
                     }
                     else if (action == "Edit item")
                     {
-                        ShowMoveParametersDialog(E15XwKIfAF);
+                        ShowMoveParametersDialog(mailboxListView);
                     }
                     else if (action == "Copy to clipboard")
                     {
@@ -70,14 +70,14 @@ namespace MbxMigConf
                         // Convert.ToInt32.
                         menuItems[0].Tag = listViewItem.Name;
                         menuItems[1].Tag = listViewItem.Name;
-                        new ContextMenu(menuItems).Show(E15XwKIfAF, E15XwKIfAF.PointToClient(Cursor.Position));
+                        new ContextMenu(menuItems).Show(mailboxListView, mailboxListView.PointToClient(Cursor.Position));
                     }
                     else if (action == "Activate")
                     {
                         // Length must equal the number of items added: 4 in mode 0, 5 otherwise,
                         // because "Pause sync" is added only when TargetServerType is not 0. A
                         // mismatch leaves a null entry or overflows the array.
-                        MenuItem[] array = new MenuItem[a1qX5elFMq.TargetServerType == 0 ? 4 : 5];
+                        MenuItem[] array = new MenuItem[MigrationSettings.TargetServerType == 0 ? 4 : 5];
                         int index = 0;
                         array[index] = new MenuItem("Activate", new EventHandler(spPieiCpK));
                         // The postfix increment tags the item just created and then moves to the
@@ -85,7 +85,7 @@ namespace MbxMigConf
                         array[index++].Tag = listViewItem.Name;
                         array[index] = new MenuItem("Deactivate", new EventHandler(spPieiCpK));
                         array[index++].Tag = listViewItem.Name;
-                        if (a1qX5elFMq.TargetServerType != 0)
+                        if (MigrationSettings.TargetServerType != 0)
                         {
                             array[index] = new MenuItem("Pause sync", new EventHandler(spPieiCpK));
                             array[index++].Tag = listViewItem.Name;
@@ -94,36 +94,36 @@ namespace MbxMigConf
                         array[index++].Tag = listViewItem.Name;
                         array[index] = new MenuItem("Uninstall", new EventHandler(spPieiCpK));
                         array[index++].Tag = listViewItem.Name;
-                        new ContextMenu(array).Show(E15XwKIfAF, E15XwKIfAF.PointToClient(Cursor.Position));
+                        new ContextMenu(array).Show(mailboxListView, mailboxListView.PointToClient(Cursor.Position));
                     }
                     else if (action == "Retry")
                     {
                         MenuItem[] menuItems = new MenuItem[]
                         {
-                            new MenuItem("Delete problematic task", new EventHandler(qMte7ewvH)),
-                            new MenuItem("Retry", new EventHandler(qMte7ewvH))
+                            new MenuItem("Delete problematic task", new EventHandler(RetryMenuItem_Click)),
+                            new MenuItem("Retry", new EventHandler(RetryMenuItem_Click))
                         };
                         menuItems[0].Tag = listViewItem.Name;
                         menuItems[1].Tag = listViewItem.Name;
-                        new ContextMenu(menuItems).Show(E15XwKIfAF, E15XwKIfAF.PointToClient(Cursor.Position));
+                        new ContextMenu(menuItems).Show(mailboxListView, mailboxListView.PointToClient(Cursor.Position));
                     }
                     else if (action == "Repair...")
                     {
                         MenuItem[] menuItems = new MenuItem[]
                         {
-                            new MenuItem("Repair...", new EventHandler(F1BIuBe3g)),
-                            new MenuItem("Delete task", new EventHandler(F1BIuBe3g))
+                            new MenuItem("Repair...", new EventHandler(RepairMenuItem_Click)),
+                            new MenuItem("Delete task", new EventHandler(RepairMenuItem_Click))
                         };
                         menuItems[0].Tag = listViewItem.Name;
                         menuItems[1].Tag = listViewItem.Name;
-                        new ContextMenu(menuItems).Show(E15XwKIfAF, E15XwKIfAF.PointToClient(Cursor.Position));
+                        new ContextMenu(menuItems).Show(mailboxListView, mailboxListView.PointToClient(Cursor.Position));
                     }
                 }
                 else if (column == 6)
                 {
                     // In-place editing of column 6 is allowed only in mode 0, for "Exchange" or
                     // "*Free" tasks that have an action in column 5.
-                    if (a1qX5elFMq.TargetServerType != 0)
+                    if (MigrationSettings.TargetServerType != 0)
                     {
                         return;
                     }
@@ -136,14 +136,14 @@ namespace MbxMigConf
                     {
                         return;
                     }
-                    w1ZXsTlhcP = E15XwKIfAF.SelectedItems[0];
-                    if (w1ZXsTlhcP == null)
+                    editedMailboxItem = mailboxListView.SelectedItems[0];
+                    if (editedMailboxItem == null)
                     {
                         return;
                     }
-                    Rectangle bounds = w1ZXsTlhcP.SubItems[6].Bounds;
-                    int columnWidth = E15XwKIfAF.Columns[6].Width;
-                    int listWidth = E15XwKIfAF.ClientRectangle.Width;
+                    Rectangle bounds = editedMailboxItem.SubItems[6].Bounds;
+                    int columnWidth = mailboxListView.Columns[6].Width;
+                    int listWidth = mailboxListView.ClientRectangle.Width;
                     // The column has scrolled fully off the left edge, so there is nothing to
                     // overlay.
                     if (bounds.Left + columnWidth < 0)
@@ -177,20 +177,20 @@ namespace MbxMigConf
                     }
                     // Moves from list coordinates to form coordinates by adding the list's own
                     // offset.
-                    bounds.Y += E15XwKIfAF.Top;
+                    bounds.Y += mailboxListView.Top;
                     // The X position is rebuilt from the widths of columns 0 to 5, so it assumes
                     // those columns come before column 6 in display order and that the list is not
                     // scrolled horizontally.
-                    bounds.X += E15XwKIfAF.Left + E15XwKIfAF.Columns[0].Width + E15XwKIfAF.Columns[1].Width +
-                                E15XwKIfAF.Columns[2].Width + E15XwKIfAF.Columns[3].Width +
-                                E15XwKIfAF.Columns[4].Width + E15XwKIfAF.Columns[5].Width;
-                    x3WM0nP3Mf.Bounds = bounds;
-                    x3WM0nP3Mf.Text = w1ZXsTlhcP.SubItems[6].Text;
-                    x3WM0nP3Mf.Visible = true;
-                    x3WM0nP3Mf.Enabled = true;
-                    x3WM0nP3Mf.BringToFront();
+                    bounds.X += mailboxListView.Left + mailboxListView.Columns[0].Width + mailboxListView.Columns[1].Width +
+                                mailboxListView.Columns[2].Width + mailboxListView.Columns[3].Width +
+                                mailboxListView.Columns[4].Width + mailboxListView.Columns[5].Width;
+                    licenseComboBox.Bounds = bounds;
+                    licenseComboBox.Text = editedMailboxItem.SubItems[6].Text;
+                    licenseComboBox.Visible = true;
+                    licenseComboBox.Enabled = true;
+                    licenseComboBox.BringToFront();
                     // Focus goes to the editor so typing goes straight into the task target.
-                    x3WM0nP3Mf.Focus();
+                    licenseComboBox.Focus();
                 }
                 else if (column == 8)
                 {
@@ -200,8 +200,8 @@ namespace MbxMigConf
                         return;
                     }
                     string mailbox = listViewItem.SubItems[1].Text;
-                    SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
-                    string dependencies = database.GetMailboxJobTagDetail(mailbox, DX3Xp2fehh.SelectedItem.ToString());
+                    SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
+                    string dependencies = database.GetMailboxJobTagDetail(mailbox, domainComboBox.SelectedItem.ToString());
                     // An empty string means no dependencies, so no dialog opens.
                     if (dependencies != string.Empty)
                     {
@@ -232,11 +232,11 @@ namespace MbxMigConf
             }
             if (menuItem.Text == "Copy to clipboard")
             {
-                CopyItemsToClipboard(E15XwKIfAF);
+                CopyItemsToClipboard(mailboxListView);
             }
             if (menuItem.Text == "Edit item")
             {
-                ShowMoveParametersDialog(E15XwKIfAF);
+                ShowMoveParametersDialog(mailboxListView);
             }
         }
     }

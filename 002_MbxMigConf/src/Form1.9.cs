@@ -17,8 +17,8 @@ namespace MbxMigConf
         {
             Cursor.Current = Cursors.WaitCursor;
             // Needs at least one selected item, or indexing SelectedItems throws.
-            ListViewItem item = E15XwKIfAF.SelectedItems[0];
-            if (Convert.ToBoolean(a1qX5elFMq.MigrateSID))
+            ListViewItem item = mailboxListView.SelectedItems[0];
+            if (Convert.ToBoolean(MigrationSettings.MigrateSID))
             {
                 try
                 {
@@ -28,14 +28,14 @@ namespace MbxMigConf
                     // CloneSid takes the passwords as SecureString, so each stored plain string is
                     // copied into one character by character.
                     SecureString sourcePassword = new SecureString();
-                    string password = a1qX5elFMq.SourceDCadminPwd;
+                    string password = MigrationSettings.SourceDCadminPwd;
                     for (int i = 0; i < password.Length; i++)
                         sourcePassword.AppendChar(password[i]);
                     SecureString targetPassword = new SecureString();
-                    password = a1qX5elFMq.TargetDCadminPwd;
+                    password = MigrationSettings.TargetDCadminPwd;
                     for (int i = 0; i < password.Length; i++)
                         targetPassword.AppendChar(password[i]);
-                    SidCloner.CloneSid(principal, a1qX5elFMq.SourceDomain, a1qX5elFMq.SourceDC, a1qX5elFMq.SourceDCadmin, sourcePassword, principal, a1qX5elFMq.TargetDomain, a1qX5elFMq.TargetDC, a1qX5elFMq.TargetDCadmin, targetPassword);
+                    SidCloner.CloneSid(principal, MigrationSettings.SourceDomain, MigrationSettings.SourceDC, MigrationSettings.SourceDCadmin, sourcePassword, principal, MigrationSettings.TargetDomain, MigrationSettings.TargetDC, MigrationSettings.TargetDCadmin, targetPassword);
                 }
                 catch (Exception ex)
                 {
@@ -44,30 +44,30 @@ namespace MbxMigConf
             }
 
             string mailbox = item.SubItems[1].Text;
-            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
+            MbxMigOperations operations = new MbxMigOperations(MigrationSettings);
             // Everything below, including the database writes, runs only when the target accepted
             // the new move request.
-            if (operations.NewMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString()))
+            if (operations.NewMoveRequest(mailbox, domainComboBox.SelectedItem.ToString()))
             {
-                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
                 // Defaults to false, so a mailbox with neither move nor batch parameters stored
                 // gets its new request suspended.
                 bool startImmediately = false;
-                MoveParameters moveParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<MoveParameters>(database.GetMoveParameters(mailbox, DX3Xp2fehh.SelectedItem.ToString()));
+                MoveParameters moveParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<MoveParameters>(database.GetMoveParameters(mailbox, domainComboBox.SelectedItem.ToString()));
                 if (moveParameters != null)
                     startImmediately = moveParameters.StartImmediately;
                 // Batch parameters are read after move parameters, so when both exist the batch
                 // setting (AutoStart) wins.
-                BatchParameters batchParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<BatchParameters>(database.GetBatchParameters(tEGM26ddfu.Text, DX3Xp2fehh.SelectedItem.ToString()));
+                BatchParameters batchParameters = Newtonsoft.Json.JsonConvert.DeserializeObject<BatchParameters>(database.GetBatchParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString()));
                 if (batchParameters != null)
                     startImmediately = batchParameters.AutoStart;
                 // The request is created first and suspended afterwards, so an unsuspended request
                 // briefly exists on the target.
                 if (!startImmediately)
-                    operations.SuspendMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString());
+                    operations.SuspendMoveRequest(mailbox, domainComboBox.SelectedItem.ToString());
                 // The list is refreshed only when the database records the move as created.
-                if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.Queued))
-                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                if (database.UpdateMailbox(mailbox, domainComboBox.SelectedItem.ToString(), _MoveStatus.Queued))
+                    UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                 database.Close();
             }
             else
@@ -82,22 +82,22 @@ namespace MbxMigConf
 
         private void ShowMoveParametersDialog(ListView listView)
         {
-            string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
-            Form7 dialog = new Form7(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), mailbox);
+            string mailbox = mailboxListView.SelectedItems[0].SubItems[1].Text;
+            Form7 dialog = new Form7(MigrationSettings, domainComboBox.SelectedItem.ToString(), mailbox);
             dialog.ShowInTaskbar = false;
             dialog.StartPosition = FormStartPosition.CenterParent;
             if (dialog.ShowDialog() == DialogResult.OK)
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
         }
 
         private void ShowMailboxDialog(ListView listView)
         {
-            string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
-            Form7 dialog = new Form7(a1qX5elFMq, DX3Xp2fehh.SelectedItem.ToString(), mailbox, "", false, true);
+            string mailbox = mailboxListView.SelectedItems[0].SubItems[1].Text;
+            Form7 dialog = new Form7(MigrationSettings, domainComboBox.SelectedItem.ToString(), mailbox, "", false, true);
             dialog.ShowInTaskbar = false;
             dialog.StartPosition = FormStartPosition.CenterParent;
             if (dialog.ShowDialog() == DialogResult.OK)
-                UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
         }
 
         /// <summary>
@@ -136,11 +136,11 @@ namespace MbxMigConf
         private void ShowMoveStatistics(ListView listView)
         {
             Cursor.Current = Cursors.WaitCursor;
-            string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
+            string mailbox = mailboxListView.SelectedItems[0].SubItems[1].Text;
             // This overload builds the connection from the whole settings object, as when starting
             // a move.
-            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
-            MessageBox.Show(operations.GetDetailMessage(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl), DecodeString(5326), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MbxMigOperations operations = new MbxMigOperations(MigrationSettings);
+            MessageBox.Show(operations.GetDetailMessage(mailbox, domainComboBox.SelectedItem.ToString(), MigrationSettings.UseSsl), DecodeString(5326), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             operations.Dispose();
             Cursor.Current = Cursors.Default;
         }
@@ -148,17 +148,17 @@ namespace MbxMigConf
         private void CutOverSelected(ListView listView)
         {
             Cursor.Current = Cursors.WaitCursor;
-            string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
-            MbxMigOperations operations = new MbxMigOperations(a1qX5elFMq);
+            string mailbox = mailboxListView.SelectedItems[0].SubItems[1].Text;
+            MbxMigOperations operations = new MbxMigOperations(MigrationSettings);
             // The local status changes to ToCutOver only after the remote cut-over call reports
             // success.
-            if (operations.ResumeMoveRequest(mailbox, DX3Xp2fehh.SelectedItem.ToString(), a1qX5elFMq.UseSsl))
+            if (operations.ResumeMoveRequest(mailbox, domainComboBox.SelectedItem.ToString(), MigrationSettings.UseSsl))
             {
-                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
                 // A failed status write leaves the list as it was, even though cut-over has
                 // already started remotely.
-                if (database.UpdateMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString(), _MoveStatus.ToCutOver))
-                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                if (database.UpdateMailbox(mailbox, domainComboBox.SelectedItem.ToString(), _MoveStatus.ToCutOver))
+                    UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                 database.Close();
             }
             operations.Dispose();
@@ -179,18 +179,18 @@ namespace MbxMigConf
         private void RemoveSelectedMailbox(ListView listView)
         {
             Cursor.Current = Cursors.WaitCursor;
-            string mailbox = E15XwKIfAF.SelectedItems[0].SubItems[1].Text;
+            string mailbox = mailboxListView.SelectedItems[0].SubItems[1].Text;
             // The wait cursor is already set while the confirmation box is open. Answering No
             // leaves the database untouched.
             if (MessageBox.Show(DecodeString(5358) + mailbox, DecodeString(3160), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                SQLite database = new SQLite(a1qX5elFMq.InstallationPath, a1qX5elFMq.LogType, a1qX5elFMq.LogPath);
+                SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
                 // Removal and both refreshes happen only when the mailbox is tracked under the
                 // selected entry.
-                if (database.MailboxExists(mailbox, DX3Xp2fehh.SelectedItem.ToString()))
+                if (database.MailboxExists(mailbox, domainComboBox.SelectedItem.ToString()))
                 {
-                    database.DeleteMailbox(mailbox, DX3Xp2fehh.SelectedItem.ToString());
-                    UpdateMigrationJobs(vnXXypCUte.Text, BGnXEtsjxX.SelectedIndex, NX5XHVHSHd.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : NX5XHVHSHd.SelectedItems[0].SubItems[1].Text);
+                    database.DeleteMailbox(mailbox, domainComboBox.SelectedItem.ToString());
+                    UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == DecodeString(1514) ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                     // The batch list is refreshed as well as the mailbox list after a removal.
                     LoadBatches();
                 }

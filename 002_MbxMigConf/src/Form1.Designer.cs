@@ -4,8 +4,8 @@ namespace MbxMigConf {
   public partial class Form1: Form {
     [MethodImpl(MethodImplOptions.NoInlining)]
     protected override void Dispose(bool disposing) {
-      if (disposing && this.mlDXmf4ojy != null) {
-        this.mlDXmf4ojy.Dispose();
+      if (disposing && this.ComponentContainer != null) {
+        this.ComponentContainer.Dispose();
       }
 
       base.Dispose(disposing);

@@ -12,7 +12,7 @@ namespace MbxMigConf
     {
         // Setup button menu: "Account Setup" runs the migration, "Active Directory" the directory
         // setup.
-        private void PLigYJfSr(object sender, EventArgs e)
+        private void SetupMenuItem_Click(object sender, EventArgs e)
         {
             MenuItem menuItem = sender as MenuItem;
             if (menuItem == null)
@@ -61,7 +61,7 @@ namespace MbxMigConf
         }
 
         // Task menu of the "Retry" action.
-        private void qMte7ewvH(object sender, EventArgs e)
+        private void RetryMenuItem_Click(object sender, EventArgs e)
         {
             MenuItem menuItem = sender as MenuItem;
             if (menuItem == null)
@@ -80,7 +80,7 @@ namespace MbxMigConf
         }
 
         // Task menu of the "Repair..." action.
-        private void F1BIuBe3g(object sender, EventArgs e)
+        private void RepairMenuItem_Click(object sender, EventArgs e)
         {
             MenuItem menuItem = sender as MenuItem;
             if (menuItem == null)

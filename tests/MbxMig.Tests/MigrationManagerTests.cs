@@ -112,9 +112,9 @@ namespace MbxMig.Tests
         // The domain chosen, the batch list's refresh, the batch row chosen and Modify.
         private static void ShowBatch(Form1 form)
         {
-            ((ComboBox)Field(form, "DX3Xp2fehh")).SelectedIndex = 1;
+            ((ComboBox)Field(form, "domainComboBox")).SelectedIndex = 1;
             ((ContextMenu)Field(form, "batchContextMenu")).MenuItems[0].PerformClick();
-            List(form, "NX5XHVHSHd").Items["batch1"].Selected = true;
+            List(form, "migrationBatchListView").Items["batch1"].Selected = true;
             ((Button)Field(form, "button1")).PerformClick();
         }
 
@@ -123,7 +123,7 @@ namespace MbxMig.Tests
         {
             Open(form =>
             {
-                Assert.Equal(new[] { "All Domains", "example.test" }, ((ComboBox)Field(form, "DX3Xp2fehh")).Items.Cast<object>().Select(item => item.ToString()));
+                Assert.Equal(new[] { "All Domains", "example.test" }, ((ComboBox)Field(form, "domainComboBox")).Items.Cast<object>().Select(item => item.ToString()));
             });
         }
 
@@ -134,8 +134,8 @@ namespace MbxMig.Tests
             {
                 ShowBatch(form);
 
-                Assert.Equal(new[] { "Default batch", "batch1" }, List(form, "NX5XHVHSHd").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
-                Assert.Equal(new[] { "ann@example.test" }, List(form, "E15XwKIfAF").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
+                Assert.Equal(new[] { "Default batch", "batch1" }, List(form, "migrationBatchListView").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
+                Assert.Equal(new[] { "ann@example.test" }, List(form, "mailboxListView").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
             });
         }
 
@@ -180,7 +180,7 @@ namespace MbxMig.Tests
             Open(form =>
             {
                 ShowBatch(form);
-                List(form, "E15XwKIfAF").Items[0].Selected = true;
+                List(form, "mailboxListView").Items[0].Selected = true;
                 string badItemLimit = null;
 
                 using (Dismiss(dialog => badItemLimit = dialog is Form7 ? ((TextBox)Field(dialog, "tboxBadItemLimit")).Text : dialog.Text))
@@ -198,14 +198,14 @@ namespace MbxMig.Tests
             Open(form =>
             {
                 ShowBatch(form);
-                ListViewItem shown = List(form, "E15XwKIfAF").Items[0];
+                ListViewItem shown = List(form, "mailboxListView").Items[0];
                 shown.Selected = true;
                 MoveDialogTests.Scalar(store, "INSERT INTO MailboxStatus(mailbox, move_staus) VALUES ('ann@example.test', 'ToCutOver')");
 
                 MailboxMenu(form, 7).PerformClick();
 
                 Assert.Contains("\"Status\": \"InProgress\"", File.ReadAllText(sourceFile));
-                Assert.NotSame(shown, List(form, "E15XwKIfAF").Items[0]);
+                Assert.NotSame(shown, List(form, "mailboxListView").Items[0]);
             });
         }
 
@@ -216,7 +216,7 @@ namespace MbxMig.Tests
         {
             Open(form =>
             {
-                ((ComboBox)Field(form, "DX3Xp2fehh")).SelectedIndex = 1;
+                ((ComboBox)Field(form, "domainComboBox")).SelectedIndex = 1;
                 // A stored root OU is read back as the domain's JSON detail and ends the program.
                 MoveDialogTests.Scalar(store, "UPDATE tbl_AcceptedDomains SET szRootOU = ''");
                 Timer start = new Timer { Interval = 100 };
@@ -233,7 +233,7 @@ namespace MbxMig.Tests
                     dialog.Close();
                 };
                 start.Start();
-                typeof(Form1).GetMethod("PLigYJfSr", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new MenuItem("Account Setup"), EventArgs.Empty });
+                typeof(Form1).GetMethod("SetupMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new MenuItem("Account Setup"), EventArgs.Empty });
             }, key => { key.SetValue("MigrationGroup", "Movers"); key.SetValue("TargetServerType", 1); });
 
             Assert.Contains("\"Members\": [\n        \"ann\"", File.ReadAllText(sourceFile).Replace("\r", ""));
