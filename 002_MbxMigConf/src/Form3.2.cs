@@ -15,7 +15,7 @@ namespace MbxMigConf
         /// </summary>
         private ListViewItem ListViewItem(int index)
         {
-            if (this.ajCjWMnnwB.InvokeRequired)
+            if (this.lvMoveSteps.InvokeRequired)
             {
                 Form3.GetListViewItemCallback handler = new Form3.GetListViewItemCallback(this.ListViewItem);
                 // Invoke blocks until the UI thread has run the handler, so the caller gets the
@@ -25,7 +25,7 @@ namespace MbxMigConf
           index
                 });
             }
-            return (ListViewItem)this.ajCjWMnnwB.Items[index];
+            return (ListViewItem)this.lvMoveSteps.Items[index];
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace MbxMigConf
         /// </summary>
         private void lv1item_update(bool success, ListViewItem item, string status, string details)
         {
-            if (this.ajCjWMnnwB.InvokeRequired)
+            if (this.lvMoveSteps.InvokeRequired)
             {
                 Form3.UpdateItemStatusCallback handler = new Form3.UpdateItemStatusCallback(this.lv1item_update);
                 this.Invoke(handler, new object[]
@@ -60,7 +60,7 @@ namespace MbxMigConf
 
         private void lv1item_update(bool success, ListViewItem item, string status, string details, List<MailboxDependencyItem> dependencies)
         {
-            if (this.ajCjWMnnwB.InvokeRequired)
+            if (this.lvMoveSteps.InvokeRequired)
             {
                 Form3.UpdateItemDependenciesCallback handler = new Form3.UpdateItemDependenciesCallback(this.lv1item_update);
                 this.Invoke(handler, new object[]

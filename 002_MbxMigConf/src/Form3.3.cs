@@ -230,7 +230,7 @@ namespace MbxMigConf
                 moperation.Dispose();
 
                 MbxMigLib.SQLite dbPrepared = new MbxMigLib.SQLite(config.InstallationPath, config.LogType, config.LogPath);
-                dbPrepared.AddMailbox(mailbox2Move, accountTextBox.Text, Bg3jawVkcT(operatorComboBox.SelectedIndex), moveStatus, Newtonsoft.Json.JsonConvert.SerializeObject(currentWave), 0);
+                dbPrepared.AddMailbox(mailbox2Move, accountTextBox.Text, GetTargetDatabaseValue(operatorComboBox.SelectedIndex), moveStatus, Newtonsoft.Json.JsonConvert.SerializeObject(currentWave), 0);
                 dbPrepared.Close();
 
                 mailboxMoved = true;
@@ -270,7 +270,7 @@ namespace MbxMigConf
 
             // If the move does not start, moveStatus keeps the last stage reached (Validated or
             // Prepared). That stage is still written to the database below.
-            if (moperation.MoveMailbox(mailbox2Move, accountTextBox.Text, Bg3jawVkcT(operatorComboBox.SelectedIndex), userPrincipalNameTextBox.Text, targetTextBox.Text, migrationId.ToString(), currentWave, false, false))
+            if (moperation.MoveMailbox(mailbox2Move, accountTextBox.Text, GetTargetDatabaseValue(operatorComboBox.SelectedIndex), userPrincipalNameTextBox.Text, targetTextBox.Text, migrationId.ToString(), currentWave, false, false))
             {
                 moveStatus = MbxMigLib._MoveStatus.Started;
                 lv1item_update(true, ListViewItem(Convert.ToInt32(rowNumberTextBox.Text) - 1), getText(5636), getText(12132));
@@ -283,7 +283,7 @@ namespace MbxMigConf
             moperation.Dispose();
 
             MbxMigLib.SQLite db3 = new MbxMigLib.SQLite(config.InstallationPath, config.LogType, config.LogPath);
-            db3.AddMailbox(mailbox2Move, accountTextBox.Text, Bg3jawVkcT(operatorComboBox.SelectedIndex), moveStatus, Newtonsoft.Json.JsonConvert.SerializeObject(currentWave), 0);
+            db3.AddMailbox(mailbox2Move, accountTextBox.Text, GetTargetDatabaseValue(operatorComboBox.SelectedIndex), moveStatus, Newtonsoft.Json.JsonConvert.SerializeObject(currentWave), 0);
             db3.Close();
 
             mailboxMoved = true;

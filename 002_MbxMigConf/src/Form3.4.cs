@@ -33,7 +33,7 @@ namespace MbxMigConf
 			if (!success)
 			{
 				// An empty error message from the check falls back to a generic localized text.
-				this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError() == "" ? GetString(10314) : mbxMigOperations.GetError());
+				this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), mbxMigOperations.GetError() == "" ? GetString(10314) : mbxMigOperations.GetError());
 				mbxMigOperations.Dispose();
 				this.SetControlsEnabled(true);
 				return;
@@ -41,7 +41,7 @@ namespace MbxMigConf
 			// Status only moves forward: Validated, then Prepared, then Queued. Whatever value it
 			// holds is what gets stored.
 			_MoveStatus status = _MoveStatus.Validated;
-			this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(10402));
+			this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(10402));
 			this.Wait(500);
 			// targetDomain stays empty when no accepted domain matches the forest name. Matching
 			// ignores case and surrounding blanks on the configured entry, so " Contoso.com "
@@ -67,38 +67,38 @@ namespace MbxMigConf
 			bool targetMissing = false;
 			if (success)
 			{
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(10554));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(10554));
 				this.Wait(500);
 				this.Exec(this.CreateListViewItem(GetString(10634)));
 				this.Wait(100);
 				if (mbxMigOperations.MailUserExists(this.cmbTargetForest.Text, this.mailbox2Move, false, false))
 				{
-					this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11168));
+					this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11168));
 					this.Wait(500);
 					this.Exec(this.CreateListViewItem(GetString(12180)));
 					this.Wait(100);
 					mbxMigOperations.EnableMailUserEx(this.cmbTargetForest.Text, this.mailbox2Move);
-					this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(12284));
+					this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(12284));
 				}
 				else
 				{
-					this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(10738));
+					this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(10738));
 					this.Wait(500);
 					this.Exec(this.CreateListViewItem(GetString(10846)));
 					this.Wait(100);
 					if (!mbxMigOperations.EnableMailUser(this.cmbTargetForest.Text, this.mailbox2Move))
 					{
-						this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), GetString(10946));
+						this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), GetString(10946));
 						mbxMigOperations.Dispose();
 						this.SetControlsEnabled(true);
 						return;
 					}
-					this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11066));
+					this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11066));
 				}
 			}
 			else
 			{
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11284));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11284));
 				targetMissing = true;
 			}
 			this.Wait(500);
@@ -155,16 +155,16 @@ namespace MbxMigConf
 				}
 				if (!allDependenciesFound)
 				{
-					this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), GetString(11460), pendingDependencies);
+					this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), GetString(11460), pendingDependencies);
 					mbxMigOperations.Dispose();
 					this.SetControlsEnabled(true);
 					return;
 				}
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11540));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11540));
 			}
 			else
 			{
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11642));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11642));
 			}
 			// The config value only switches this step on; the unit passed is the one typed in the
 			// form.
@@ -181,13 +181,13 @@ namespace MbxMigConf
 				this.Wait(100);
 				if (targetMissing && !mbxMigOperations.PrepareMailbox(this.mailbox2Move, this.cmbTargetForest.Text, targetDomain))
 				{
-					this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
+					this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
 					mbxMigOperations.Dispose();
 					this.SetControlsEnabled(true);
 					return;
 				}
 				status = _MoveStatus.Prepared;
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11760));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11760));
 				this.Wait(500);
 			}
 			this.Exec(this.CreateListViewItem(GetString(11820)));
@@ -205,13 +205,13 @@ namespace MbxMigConf
 			mbxMigOperations.CopyMailboxAttributes(this.mailbox2Move, this.cmbTargetForest.Text);
 			if (!prepared)
 			{
-				this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
+				this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
 				mbxMigOperations.Dispose();
 				this.SetControlsEnabled(true);
 				return;
 			}
 			status = _MoveStatus.Prepared;
-			this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11876) + preparedAddress + GetString(11882));
+			this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11876) + preparedAddress + GetString(11882));
 			// Prepare-only mode records the migration as Prepared and leaves the controls enabled
 			// for the next mailbox.
 			if (this.chkPrepareMailbox.Checked && !this.chkStartMove.Checked)
@@ -234,13 +234,13 @@ namespace MbxMigConf
 				this.Wait(100);
 				if (!mbxMigOperations.SetRemoteRouting(routingAddress, this.cmbTargetForest.Text, targetDomain, this.Config.RemoteUserName, this.Config.RemotePassword))
 				{
-					this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
+					this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
 					mbxMigOperations.Dispose();
 					this.SetControlsEnabled(true);
 					return;
 				}
 				status = _MoveStatus.Prepared;
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(11984));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(11984));
 				this.Wait(500);
 			}
 			mbxMigOperations.Dispose();
@@ -253,7 +253,7 @@ namespace MbxMigConf
 				// A queued move is stored and the controls stay disabled, so the form cannot start
 				// a second move.
 				status = _MoveStatus.Queued;
-				this.lv1item_update(true, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(5636), GetString(12132));
+				this.lv1item_update(true, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(5636), GetString(12132));
 				mbxMigOperations.Dispose();
 				SQLite queuedDatabase = new SQLite(this.Config.InstallationPath, this.Config.LogType, this.Config.LogPath);
 				queuedDatabase.AddMailbox(this.mailbox2Move, this.cmbTargetForest.Text, (string)GetComboBoxItemValue(this.cmbSourceServer.SelectedItem), status, Newtonsoft.Json.JsonConvert.SerializeObject(this.NativeScriptCollection), 0);
@@ -264,7 +264,7 @@ namespace MbxMigConf
 			}
 			// A failed move request is still stored with the last status reached, and mailboxMoved
 			// is set as on success.
-			this.lv1item_update(false, this.ListViewItem(this.ajCjWMnnwB.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
+			this.lv1item_update(false, this.ListViewItem(this.lvMoveSteps.Items.Count - 1), GetString(10296), mbxMigOperations.GetError());
 			mbxMigOperations.Dispose();
 			SQLite failedDatabase = new SQLite(this.Config.InstallationPath, this.Config.LogType, this.Config.LogPath);
 			failedDatabase.AddMailbox(this.mailbox2Move, this.cmbTargetForest.Text, (string)GetComboBoxItemValue(this.cmbSourceServer.SelectedItem), status, Newtonsoft.Json.JsonConvert.SerializeObject(this.NativeScriptCollection), 0);

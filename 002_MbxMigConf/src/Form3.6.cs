@@ -15,89 +15,89 @@ namespace MbxMigConf
             SQLite dBase;
             bool alreadyQueued;
 
-            if (jBLjZjoDj8.Text == "")
+            if (txtMailbox.Text == "")
             {
-                jBLjZjoDj8.Focus();
-                lJQAXFUpFs.Enabled = true;
+                txtMailbox.Focus();
+                btnStartMove.Enabled = true;
                 return;
             }
 
             // An entry starting with "Auto" is accepted even with spaces; any other entry
             // containing a space is rejected, and an empty entry passes.
-            if (!bH3ANDdGVe.Text.StartsWith("Auto") && bH3ANDdGVe.Text.ToLower().Contains(" "))
+            if (!txtTargetDatabaseOrBatchName.Text.StartsWith("Auto") && txtTargetDatabaseOrBatchName.Text.ToLower().Contains(" "))
             {
                 MessageBox.Show("Please enter a valid target database.");
-                bH3ANDdGVe.SelectionStart = 0;
-                bH3ANDdGVe.SelectionLength = bH3ANDdGVe.Text.Length;
-                bH3ANDdGVe.Focus();
+                txtTargetDatabaseOrBatchName.SelectionStart = 0;
+                txtTargetDatabaseOrBatchName.SelectionLength = txtTargetDatabaseOrBatchName.Text.Length;
+                txtTargetDatabaseOrBatchName.Focus();
                 return;
             }
 
             // The archive database is checked only when the primary-only option is off, because
             // only then is the archive target used for the move.
-            if (!ASOA64FSiC.Checked)
+            if (!chkPrimaryOnly.Checked)
             {
-                if (!zLCATAm2lc.Text.StartsWith("Auto") && zLCATAm2lc.Text.ToLower().Contains(" "))
+                if (!txtArchiveDatabase.Text.StartsWith("Auto") && txtArchiveDatabase.Text.ToLower().Contains(" "))
                 {
                     MessageBox.Show("Please enter a valid archive database.");
-                    zLCATAm2lc.SelectionStart = 0;
-                    zLCATAm2lc.SelectionLength = zLCATAm2lc.Text.Length;
-                    zLCATAm2lc.Focus();
+                    txtArchiveDatabase.SelectionStart = 0;
+                    txtArchiveDatabase.SelectionLength = txtArchiveDatabase.Text.Length;
+                    txtArchiveDatabase.Focus();
                     return;
                 }
             }
 
-            hYBjDTbpCV = new MoveParameters();
-            hYBjDTbpCV.TargetDatabase = bH3ANDdGVe.Text;
-            hYBjDTbpCV.ArchiveDatabase = zLCATAm2lc.Text;
-            hYBjDTbpCV.PrimaryOnly = ASOA64FSiC.Checked;
-            hYBjDTbpCV.BadItemLimit = gHaAmovv9L.SelectedItem.ToString();
-            hYBjDTbpCV.SuspendWhenReadyToComplete = NCPAU4m0ay.Checked;
-            hYBjDTbpCV.AcceptLargeDataLoss = Dy8AwNsH37.Checked;
+            currentMoveParameters = new MoveParameters();
+            currentMoveParameters.TargetDatabase = txtTargetDatabaseOrBatchName.Text;
+            currentMoveParameters.ArchiveDatabase = txtArchiveDatabase.Text;
+            currentMoveParameters.PrimaryOnly = chkPrimaryOnly.Checked;
+            currentMoveParameters.BadItemLimit = cmbBadItemLimit.SelectedItem.ToString();
+            currentMoveParameters.SuspendWhenReadyToComplete = chkSuspendWhenReadyToComplete.Checked;
+            currentMoveParameters.AcceptLargeDataLoss = chkAcceptLargeDataLoss.Checked;
 
             // Index 0 is a plain text entry, while the other entries are ComboBoxItem objects
             // whose Value is stored instead of their display text.
-            if (hEqALLCh9m.SelectedIndex != 0)
+            if (cmbArchiveDatabase.SelectedIndex != 0)
             {
-                hYBjDTbpCV.Priority = ((ComboBoxItem)hEqALLCh9m.SelectedItem).Value.ToString();
+                currentMoveParameters.Priority = ((ComboBoxItem)cmbArchiveDatabase.SelectedItem).Value.ToString();
             }
             else
             {
-                hYBjDTbpCV.Priority = hEqALLCh9m.SelectedItem.ToString();
+                currentMoveParameters.Priority = cmbArchiveDatabase.SelectedItem.ToString();
             }
 
-            if (kDHAvcLckU.Checked)
+            if (dtpStartAfter.Checked)
             {
-                hYBjDTbpCV.StartAfter = kDHAvcLckU.Value;
+                currentMoveParameters.StartAfter = dtpStartAfter.Value;
             }
             else
             {
                 // DateTime.MinValue marks "no start time" when the picker is unchecked; the same
                 // rule applies to the completion time below.
-                hYBjDTbpCV.StartAfter = DateTime.MinValue;
+                currentMoveParameters.StartAfter = DateTime.MinValue;
             }
 
-            if (o7fAtajIOY.Checked)
+            if (dtpCompleteAfter.Checked)
             {
-                hYBjDTbpCV.CompleteAfter = o7fAtajIOY.Value;
+                currentMoveParameters.CompleteAfter = dtpCompleteAfter.Value;
             }
             else
             {
-                hYBjDTbpCV.CompleteAfter = DateTime.MinValue;
+                currentMoveParameters.CompleteAfter = DateTime.MinValue;
             }
 
             // The queue check opens its own connection and disconnects before any move starts, so
             // the lookup is made once per click and no connection stays open across the background
             // thread.
-            dBase = new SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
-            alreadyQueued = dBase.MailboxExists(jBLjZjoDj8.Text, uZrA4dGi9e.Text);
+            dBase = new SQLite(registrySettings.InstallationPath, registrySettings.LogType, registrySettings.LogPath);
+            alreadyQueued = dBase.MailboxExists(txtMailbox.Text, lblDomainName.Text);
             dBase.Close();
 
             if (alreadyQueued)
             {
                 MessageBox.Show("This mailbox is already queued for a move.", "Mailbox Migration", MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                jBLjZjoDj8.Focus();
-                lJQAXFUpFs.Enabled = true;
+                txtMailbox.Focus();
+                btnStartMove.Enabled = true;
                 return;
             }
 
@@ -106,52 +106,52 @@ namespace MbxMigConf
             // thread ends.
             ControlBox = false;
 
-            lJQAXFUpFs.Enabled = false;
-            joFAkrbUjh.Enabled = false;
-            SqQAqjKqVO.Enabled = false;
-            jSaA0KtlC5.Enabled = false;
-            dIsAdRholL.Enabled = false;
-            aL3Aperbqj.Enabled = false;
-            SDbAhAt4kX.Enabled = false;
-            IviAj8lgal.Enabled = false;
-            hEqALLCh9m.Enabled = false;
-            vxnAYy1Zai.Visible = true;
-            ajCjWMnnwB.Items.Clear();
+            btnStartMove.Enabled = false;
+            btnLoadMailboxes.Enabled = false;
+            chkPrepareOption.Enabled = false;
+            chkStartMoveOption.Enabled = false;
+            grpDatabases.Enabled = false;
+            grpOptions.Enabled = false;
+            grpSchedule.Enabled = false;
+            cmbTargetDatabase.Enabled = false;
+            cmbArchiveDatabase.Enabled = false;
+            picMoveProgress.Visible = true;
+            lvMoveSteps.Items.Clear();
 
             // Only three source and target pairs start a thread; for any other pair no thread is
             // created, and the timer stops on its first tick because the thread field is null.
-            if (E1KjegUpDM.SourceServerType == 0)
+            if (registrySettings.SourceServerType == 0)
             {
-                if (E1KjegUpDM.TargetServerType == 0)
+                if (registrySettings.TargetServerType == 0)
                 {
-                    YG5jIUqipm = new Thread(nextMailbox);
-                    YG5jIUqipm.Start();
+                    moveThread = new Thread(nextMailbox);
+                    moveThread.Start();
                 }
-                else if (E1KjegUpDM.TargetServerType == 1)
+                else if (registrySettings.TargetServerType == 1)
                 {
-                    YG5jIUqipm = new Thread(GZ7jo0rbFs);
-                    YG5jIUqipm.Start();
+                    moveThread = new Thread(StartMoveToCloud);
+                    moveThread.Start();
                 }
             }
-            else if (E1KjegUpDM.SourceServerType == 1)
+            else if (registrySettings.SourceServerType == 1)
             {
-                if (E1KjegUpDM.TargetServerType == 0)
+                if (registrySettings.TargetServerType == 0)
                 {
-                    YG5jIUqipm = new Thread(StartMoveForeground);
-                    YG5jIUqipm.Start();
+                    moveThread = new Thread(StartMoveForeground);
+                    moveThread.Start();
                 }
             }
 
             // Polls the worker thread every 100 milliseconds.
-            MawAsQkbQB.Interval = 100;
-            MawAsQkbQB.Start();
+            tmrMoveThreadPoll.Interval = 100;
+            tmrMoveThreadPoll.Start();
         }
 
         private void lsvMoveQueue_MouseMove(object sender, MouseEventArgs e)
         {
             ListViewHitTestInfo hitInfo;
 
-            hitInfo = ajCjWMnnwB.HitTest(e.Location);
+            hitInfo = lvMoveSteps.HitTest(e.Location);
 
             // The hand cursor marks a clickable detail cell: column 3 of a row whose status cell
             // (column 2) is shown in red.
@@ -159,12 +159,12 @@ namespace MbxMigConf
             {
                 if (hitInfo.Item.SubItems[2].ForeColor == Color.Red)
                 {
-                    ajCjWMnnwB.Cursor = Cursors.Hand;
+                    lvMoveSteps.Cursor = Cursors.Hand;
                     return;
                 }
             }
 
-            ajCjWMnnwB.Cursor = Cursors.Default;
+            lvMoveSteps.Cursor = Cursors.Default;
         }
 
         private void lsvMoveQueue_Click(object sender, EventArgs e)
@@ -174,20 +174,20 @@ namespace MbxMigConf
             ListViewItem entry;
             string mbxAlias, detailField;
 
-            if (ajCjWMnnwB.SelectedItems.Count <= 0)
+            if (lvMoveSteps.SelectedItems.Count <= 0)
             {
                 return;
             }
 
-            clickPoint = ajCjWMnnwB.PointToClient(Cursor.Position);
-            hitInfo = ajCjWMnnwB.HitTest(clickPoint);
+            clickPoint = lvMoveSteps.PointToClient(Cursor.Position);
+            hitInfo = lvMoveSteps.HitTest(clickPoint);
 
             // Any exception from the hit test or the list access, such as a click outside any row,
             // is swallowed so the click does nothing.
             try
             {
                 int columnIndex = hitInfo.Item.SubItems.IndexOf(hitInfo.SubItem);
-                entry = ajCjWMnnwB.SelectedItems[0];
+                entry = lvMoveSteps.SelectedItems[0];
 
                 if (columnIndex == 0)
                 {
@@ -227,64 +227,64 @@ namespace MbxMigConf
         {
             // The start button is enabled when either move option is checked and disabled only
             // when both are unchecked; the migrate handler applies the same rule.
-            if (SqQAqjKqVO.Checked)
+            if (chkPrepareOption.Checked)
             {
-                lJQAXFUpFs.Enabled = true;
+                btnStartMove.Enabled = true;
                 return;
             }
 
-            if (jSaA0KtlC5.Checked)
+            if (chkStartMoveOption.Checked)
             {
-                lJQAXFUpFs.Enabled = true;
+                btnStartMove.Enabled = true;
             }
             else
             {
-                lJQAXFUpFs.Enabled = false;
+                btnStartMove.Enabled = false;
             }
         }
 
         private void chkMigrateOption_CheckedChanged(object sender, EventArgs e)
         {
-            if (SqQAqjKqVO.Checked)
+            if (chkPrepareOption.Checked)
             {
-                lJQAXFUpFs.Enabled = true;
+                btnStartMove.Enabled = true;
                 return;
             }
 
-            if (jSaA0KtlC5.Checked)
+            if (chkStartMoveOption.Checked)
             {
-                lJQAXFUpFs.Enabled = true;
+                btnStartMove.Enabled = true;
             }
             else
             {
-                lJQAXFUpFs.Enabled = false;
+                btnStartMove.Enabled = false;
             }
         }
 
         //The winform timer is used to track task progress and restore the user interface once the move has finished
         private void mdlTimer_Tick(object sender, EventArgs e)
         {
-            if ((YG5jIUqipm == null))
+            if ((moveThread == null))
             {
-                MawAsQkbQB.Stop();
+                tmrMoveThreadPoll.Stop();
                 return;
             }
 
             // The timer keeps running until the worker thread has ended.
-            if ((YG5jIUqipm.IsAlive))
+            if ((moveThread.IsAlive))
             {
                 return;
             }
 
-            MawAsQkbQB.Stop();
-            YG5jIUqipm = null;
-            vxnAYy1Zai.Visible = false;
+            tmrMoveThreadPoll.Stop();
+            moveThread = null;
+            picMoveProgress.Visible = false;
 
             // The start button is re-enabled only when the move did not succeed, so a moved
             // mailbox cannot be queued again from this form.
             if (mailboxMoved == false)
             {
-                lJQAXFUpFs.Enabled = true;
+                btnStartMove.Enabled = true;
             }
 
             ControlBox = true;
@@ -293,10 +293,10 @@ namespace MbxMigConf
         private void chkManageLocal_CheckedChanged(object sender, EventArgs e)
         {
             // The archive database entry stays editable only while primary-only is unchecked,
-            // unless the XhRjQol4JG flag is set.
-            if (XhRjQol4JG == false)
+            // unless the isDirectorySetup flag is set.
+            if (isDirectorySetup == false)
             {
-                zLCATAm2lc.Enabled = !ASOA64FSiC.Checked;
+                txtArchiveDatabase.Enabled = !chkPrimaryOnly.Checked;
             }
         }
     }

@@ -14,48 +14,48 @@ namespace MbxMigConf
 			MbxMigLib.MbxMigOperations operations;
 			// Text holding a backslash or a comma skips the directory lookup. A comma list is
 			// queued as it stands. Text with a backslash only moves the caret.
-			if (W59lFVeTQeQNTp2VaXI(E1KjegUpDM) != 0)
+			if (W59lFVeTQeQNTp2VaXI(registrySettings) != 0)
 			{
-				if (Enumerable.Contains((IEnumerable<char>)jBLjZjoDj8.Text, '\\'))
+				if (Enumerable.Contains((IEnumerable<char>)txtMailbox.Text, '\\'))
 				{
-					G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, 0);
-					nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
-					ihl8SyeNDR8Ymx2iO9o(jBLjZjoDj8);
+					G5T3fEeOg6cKeLRGo3a(txtMailbox, 0);
+					nBUe5ceE940g26Iy0Ad(txtMailbox, OjiVN4eDA3YEOpnf1YI(txtMailbox.Text));
+					ihl8SyeNDR8Ymx2iO9o(txtMailbox);
 					return;
 				}
-				if (Enumerable.Contains((IEnumerable<char>)jBLjZjoDj8.Text, ','))
+				if (Enumerable.Contains((IEnumerable<char>)txtMailbox.Text, ','))
 				{
 					RefreshMailboxQueue();
 					return;
 				}
 			}
 			BapIggm8uM1Yk57Aoc7(uMwEw1mKkqIIugirgcN());
-			operations = new MbxMigLib.MbxMigOperations(E1KjegUpDM.SourceExchange, E1KjegUpDM.SourceExchangeAdmin, E1KjegUpDM.SourceExchangeAdminPwd, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+			operations = new MbxMigLib.MbxMigOperations(registrySettings.SourceExchange, registrySettings.SourceExchangeAdmin, registrySettings.SourceExchangeAdminPwd, registrySettings.LogType, registrySettings.LogPath);
 			int mailboxCount = 0;
 			List<string> mailboxes = new List<string>();
-			bool found = operations.GetAllMailboxes(jBLjZjoDj8.Text, uZrA4dGi9e.Text, ref mailboxCount, ref mailboxes, IntToBoolean(GetSourceMFA(E1KjegUpDM)));
+			bool found = operations.GetAllMailboxes(txtMailbox.Text, lblDomainName.Text, ref mailboxCount, ref mailboxes, IntToBoolean(GetSourceMFA(registrySettings)));
 			BapIggm8uM1Yk57Aoc7(FFmmUheFBPPv4j28PCg());
 			if (found && mailboxCount > 0)
 			{
 				try
 				{
-					if (!hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+					if (!hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
 					{
-						voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+						voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
 					}
 				}
 				catch (Exception)
 				{
 				}
-				tIQ0GpmJZmC9RDu7VwK(cijAGDI5OA, mailboxes);
-				SetSelectedIndex(cijAGDI5OA, 0);
-				ihl8SyeNDR8Ymx2iO9o(cijAGDI5OA);
+				tIQ0GpmJZmC9RDu7VwK(lstFoundMailboxes, mailboxes);
+				SetSelectedIndex(lstFoundMailboxes, 0);
+				ihl8SyeNDR8Ymx2iO9o(lstFoundMailboxes);
 				// Multi-select and the add button are offered only when the flag is set and the
 				// list is showing.
-				if (XhRjQol4JG && hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				if (isDirectorySetup && hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
 				{
-					cijAGDI5OA.SelectionMode = SelectionMode.MultiExtended;
-					SetControlVisible(qiBAxyPGxd, true);
+					lstFoundMailboxes.SelectionMode = SelectionMode.MultiExtended;
+					SetControlVisible(btnAddSelectedMailboxes, true);
 				}
 			}
 			DisposeOperations(operations);
@@ -64,22 +64,22 @@ namespace MbxMigConf
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void MailboxList_ItemChosen(object sender, EventArgs e)
 		{
-			SetControlText(jBLjZjoDj8, eTHN0ummKkddnWeLxL3(cijAGDI5OA).ToString());
-			G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
-			nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, 0);
+			SetControlText(txtMailbox, eTHN0ummKkddnWeLxL3(lstFoundMailboxes).ToString());
+			G5T3fEeOg6cKeLRGo3a(txtMailbox, OjiVN4eDA3YEOpnf1YI(txtMailbox.Text));
+			nBUe5ceE940g26Iy0Ad(txtMailbox, 0);
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
 			{
 			}
-			SetControlVisible(qiBAxyPGxd, false);
+			SetControlVisible(btnAddSelectedMailboxes, false);
 			// A single pick queues at once only under the same flag that enables multi-select.
-			if (XhRjQol4JG)
+			if (isDirectorySetup)
 			{
 				RefreshMailboxQueue();
 			}
@@ -90,9 +90,9 @@ namespace MbxMigConf
 		{
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
@@ -105,9 +105,9 @@ namespace MbxMigConf
 		{
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
@@ -121,28 +121,28 @@ namespace MbxMigConf
 			List<string> selected = new List<string>();
 			// SelectedIndices come in ascending order, so names are joined in list order, not
 			// click order.
-			foreach (int index in cijAGDI5OA.SelectedIndices)
+			foreach (int index in lstFoundMailboxes.SelectedIndices)
 			{
-				string value = cijAGDI5OA.Items[index] as string;
+				string value = lstFoundMailboxes.Items[index] as string;
 				selected.Add(value);
 			}
 			// Must join with the same separator that RefreshMailboxQueue splits on, or the names
 			// will not round-trip.
-			string text = string.Join((string)bpALam1Ge2oTBHpoDln(13006), selected);
-			SetControlText(jBLjZjoDj8, text);
-			G5T3fEeOg6cKeLRGo3a(jBLjZjoDj8, OjiVN4eDA3YEOpnf1YI(jBLjZjoDj8.Text));
-			nBUe5ceE940g26Iy0Ad(jBLjZjoDj8, 0);
+			string text = string.Join((string)GetHiddenString(13006), selected);
+			SetControlText(txtMailbox, text);
+			G5T3fEeOg6cKeLRGo3a(txtMailbox, OjiVN4eDA3YEOpnf1YI(txtMailbox.Text));
+			nBUe5ceE940g26Iy0Ad(txtMailbox, 0);
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(cijAGDI5OA))
+				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(cijAGDI5OA, Effect.Slide, 150, 90);
+					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
 			{
 			}
-			SetControlVisible(qiBAxyPGxd, false);
+			SetControlVisible(btnAddSelectedMailboxes, false);
 			RefreshMailboxQueue();
 		}
 
@@ -151,8 +151,8 @@ namespace MbxMigConf
 		{
 			// Split with StringSplitOptions.None, so an empty box yields one empty name. That
 			// empty name still counts against the limit and still gets a row.
-			string[] names = jBLjZjoDj8.Text.Split(new string[1] { (string)bpALam1Ge2oTBHpoDln(13006) }, StringSplitOptions.None);
-			MbxMigLib.SQLite sQLite = new MbxMigLib.SQLite((string)GetInstallationPath(E1KjegUpDM), E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+			string[] names = txtMailbox.Text.Split(new string[1] { (string)GetHiddenString(13006) }, StringSplitOptions.None);
+			MbxMigLib.SQLite sQLite = new MbxMigLib.SQLite((string)GetInstallationPath(registrySettings), registrySettings.LogType, registrySettings.LogPath);
 			// The count of mailboxes already migrated is read and the connection is closed before
 			// the licence check. An early return below therefore leaves nothing open.
 			int existingCount = JoCg3Wms906Ahf2hkM1(sQLite);
@@ -160,7 +160,7 @@ namespace MbxMigConf
 			try
 			{
 				ElvoTra.Licensing licensing = new ElvoTra.Licensing();
-				if (M4J2aTmNa93BhVihmor(licensing.CheckLicenseKey((string)KWGDXomVtqlCEo5dUX3(E1KjegUpDM))))
+				if (M4J2aTmNa93BhVihmor(licensing.CheckLicenseKey((string)KWGDXomVtqlCEo5dUX3(registrySettings))))
 				{
 					// The limit stays 0 unless the licence reports one. With a limit of 0 the
 					// check below refuses every queue, because the sum is always at least 1.
@@ -176,7 +176,7 @@ namespace MbxMigConf
 					// An expired trial is refused outright, before any limit is compared.
 					if (isTrial && isExpired)
 					{
-						MessageBox.Show((string)bpALam1Ge2oTBHpoDln(4670), (string)bpALam1Ge2oTBHpoDln(4856), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show((string)GetHiddenString(4670), (string)GetHiddenString(4856), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						return;
 					}
 					// A key that is neither trial nor licensed is held to a limit of 2, whatever
@@ -190,7 +190,7 @@ namespace MbxMigConf
 					// one more name is refused.
 					if (existingCount + names.Length >= limit)
 					{
-						MessageBox.Show((string)bpALam1Ge2oTBHpoDln(4416), (string)bpALam1Ge2oTBHpoDln(4622), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show((string)GetHiddenString(4416), (string)GetHiddenString(4622), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 						return;
 					}
 				}
@@ -201,14 +201,14 @@ namespace MbxMigConf
 				// so a failed check never lifts the cap.
 				if (existingCount + names.Length >= 2)
 				{
-					MessageBox.Show((string)bpALam1Ge2oTBHpoDln(4416), (string)bpALam1Ge2oTBHpoDln(4622), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					MessageBox.Show((string)GetHiddenString(4416), (string)GetHiddenString(4622), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					return;
 				}
 			}
 			// Rows are numbered from 1, so number - 1 is the row count after the loop. Three names
 			// give rows 1 to 3 and a count of 3.
 			int number = 1;
-			kyiABtRiao.Items.Clear();
+			lvMailboxQueue.Items.Clear();
 			foreach (string name in names)
 			{
 				ListViewItem item = new ListViewItem(new string[2]
@@ -216,23 +216,23 @@ namespace MbxMigConf
 					number.ToString(),
 					name
 				});
-				YYJpicJwHQbf5ICpbMw(item, false);
-				kyiABtRiao.Items.Add(item);
+				SetListViewItemChecked(item, false);
+				lvMailboxQueue.Items.Add(item);
 				number++;
 			}
 			SetControlsEnabled(true);
-			SetControlText(NIcAKiw5Ng, string.Format((string)bpALam1Ge2oTBHpoDln(13012), number - 1));
-			if (SqQAqjKqVO.Checked)
+			SetControlText(lblQueuedMailboxCount, string.Format((string)GetHiddenString(13012), number - 1));
+			if (chkPrepareOption.Checked)
 			{
-				SetControlEnabled(lJQAXFUpFs, true);
+				SetControlEnabled(btnStartMove, true);
 			}
-			else if (jSaA0KtlC5.Checked)
+			else if (chkStartMoveOption.Checked)
 			{
-				SetControlEnabled(lJQAXFUpFs, true);
+				SetControlEnabled(btnStartMove, true);
 			}
 			else
 			{
-				SetControlEnabled(lJQAXFUpFs, false);
+				SetControlEnabled(btnStartMove, false);
 			}
 		}
 
@@ -241,17 +241,17 @@ namespace MbxMigConf
 		{
 			// With both boxes checked the combined option is returned. With neither checked an
 			// empty string is returned.
-			if (SqQAqjKqVO.Checked && jSaA0KtlC5.Checked)
+			if (chkPrepareOption.Checked && chkStartMoveOption.Checked)
 			{
-				return (string)bpALam1Ge2oTBHpoDln(13054);
+				return (string)GetHiddenString(13054);
 			}
-			if (SqQAqjKqVO.Checked)
+			if (chkPrepareOption.Checked)
 			{
-				return (string)bpALam1Ge2oTBHpoDln(13090);
+				return (string)GetHiddenString(13090);
 			}
-			if (jSaA0KtlC5.Checked)
+			if (chkStartMoveOption.Checked)
 			{
-				return (string)bpALam1Ge2oTBHpoDln(13118);
+				return (string)GetHiddenString(13118);
 			}
 			return string.Empty;
 		}

@@ -15,99 +15,99 @@ namespace MbxMigConf
     /// </summary>
     public partial class Form3 : Form
     {
-        // State. E1KjegUpDM is the RegistryValues the constructor receives. XhRjQol4JG is the
+        // State. registrySettings is the RegistryValues the constructor receives. isDirectorySetup is the
         // "directory setup" flag: the batch mode in which several mailboxes are queued in
-        // kyiABtRiao and okButton creates the batch.
-        private RegistryValues E1KjegUpDM;
-        private BatchParameters cWijPgRSUN;
-        private MoveParameters hYBjDTbpCV;
+        // lvMailboxQueue and okButton creates the batch.
+        private RegistryValues registrySettings;
+        private BatchParameters currentBatchParameters;
+        private MoveParameters currentMoveParameters;
         private string mailbox2Move = string.Empty;
         public bool mailboxMoved = false;
-        private bool XhRjQol4JG = false;
-        private System.Threading.Thread YG5jIUqipm;
-        private System.ComponentModel.IContainer CnWjHKfSyN;
+        private bool isDirectorySetup = false;
+        private System.Threading.Thread moveThread;
+        private System.ComponentModel.IContainer componentContainer;
 
         // Controls used by Form3.cs and Form3.5 to Form3.8.
-        private Label uZrA4dGi9e;
-        private Label N6GA7gn6lh;
-        private Label lCqArH3YKi;
+        private Label lblDomainName;
+        private Label lblExchange;
+        private Label lblTenantId;
         private Label lblMailbox;
-        private TextBox jBLjZjoDj8;
-        private Button joFAkrbUjh;
+        private TextBox txtMailbox;
+        private Button btnLoadMailboxes;
         private Button browseButton;
-        private ListBox cijAGDI5OA;
-        private Button qiBAxyPGxd;
-        private CheckBox SqQAqjKqVO;
-        private CheckBox jSaA0KtlC5;
-        private GroupBox dIsAdRholL;
+        private ListBox lstFoundMailboxes;
+        private Button btnAddSelectedMailboxes;
+        private CheckBox chkPrepareOption;
+        private CheckBox chkStartMoveOption;
+        private GroupBox grpDatabases;
         private Label lblTargetDatabases;
-        private ComboBox IviAj8lgal;
+        private ComboBox cmbTargetDatabase;
         private Label lblArchiveDatabases;
-        private ComboBox hEqALLCh9m;
+        private ComboBox cmbArchiveDatabase;
         private Label lblTargetDatabase;
-        private TextBox bH3ANDdGVe;
+        private TextBox txtTargetDatabaseOrBatchName;
         private Label lblArchiveDatabase;
-        private TextBox zLCATAm2lc;
-        private CheckBox ASOA64FSiC;
-        private GroupBox aL3Aperbqj;
+        private TextBox txtArchiveDatabase;
+        private CheckBox chkPrimaryOnly;
+        private GroupBox grpOptions;
         private Label lblBadItemLimit;
-        private ComboBox gHaAmovv9L;
-        private CheckBox Dy8AwNsH37;
-        private CheckBox NCPAU4m0ay;
+        private ComboBox cmbBadItemLimit;
+        private CheckBox chkAcceptLargeDataLoss;
+        private CheckBox chkSuspendWhenReadyToComplete;
         private Label lblBatchBadItemLimit;
-        private TextBox oJnAPflKgR;
+        private TextBox txtBatchBadItemLimit;
         private Label lblBatchLargeItemLimit;
-        private TextBox W90AJADObO;
+        private TextBox txtBatchLargeItemLimit;
         private Label lblBatchArchiveDatabase;
-        private TextBox nP3AiTsaI3;
+        private TextBox txtBatchArchiveDatabase;
         private Label lblOrganizationalUnit;
         private TextBox txtOrganizationalUnit;
         private Label lblSourceHost;
         private TextBox txtTargetDatabase;
-        private GroupBox SDbAhAt4kX;
+        private GroupBox grpSchedule;
         private Label lblStartAfter;
-        private DateTimePicker kDHAvcLckU;
+        private DateTimePicker dtpStartAfter;
         private Label lblCompleteAfter;
-        private DateTimePicker o7fAtajIOY;
-        private ListView ajCjWMnnwB;
+        private DateTimePicker dtpCompleteAfter;
+        private ListView lvMoveSteps;
         private ColumnHeader colImage;
         private ColumnHeader colStep;
         private ColumnHeader colStatus;
         private ColumnHeader colDetails;
-        private ListView kyiABtRiao;
+        private ListView lvMailboxQueue;
         private ColumnHeader colNumber;
         private ColumnHeader colQueuedMailbox;
-        private Label NIcAKiw5Ng;
-        private PictureBox vxnAYy1Zai;
-        private Button lJQAXFUpFs;
+        private Label lblQueuedMailboxCount;
+        private PictureBox picMoveProgress;
+        private Button btnStartMove;
         private Button okButton;
-        private System.Windows.Forms.Timer MawAsQkbQB;
-        private System.Windows.Forms.Timer r5tA3bXdKb;
+        private System.Windows.Forms.Timer tmrMoveThreadPoll;
+        private System.Windows.Forms.Timer tmrProgressPicturePoll;
         // The 1-based number of the step row Exec added last (Form3.3 nextMailbox updates that row).
         private TextBox rowNumberTextBox = new TextBox();
 
         // The two readable naming schemes (Form3.3 nextMailbox, Form3.4 StartMoveForeground) name
         // the same controls and state; they are declared here as names of the controls above.
-        private RegistryValues config => E1KjegUpDM;
-        private RegistryValues Config => E1KjegUpDM;
-        private TextBox mailboxTextBox => jBLjZjoDj8;
-        private TextBox txtMailbox2Move => jBLjZjoDj8;
-        private Label accountTextBox => uZrA4dGi9e;
-        private Label cmbTargetForest => uZrA4dGi9e;
-        private ComboBox operatorComboBox => IviAj8lgal;
-        private ComboBox cmbSourceServer => IviAj8lgal;
-        private CheckBox prepareCheckBox => SqQAqjKqVO;
-        private CheckBox chkPrepareMailbox => SqQAqjKqVO;
-        private CheckBox continueCheckBox => jSaA0KtlC5;
-        private CheckBox chkStartMove => jSaA0KtlC5;
+        private RegistryValues config => registrySettings;
+        private RegistryValues Config => registrySettings;
+        private TextBox mailboxTextBox => txtMailbox;
+        private TextBox txtMailbox2Move => txtMailbox;
+        private Label accountTextBox => lblDomainName;
+        private Label cmbTargetForest => lblDomainName;
+        private ComboBox operatorComboBox => cmbTargetDatabase;
+        private ComboBox cmbSourceServer => cmbTargetDatabase;
+        private CheckBox prepareCheckBox => chkPrepareOption;
+        private CheckBox chkPrepareMailbox => chkPrepareOption;
+        private CheckBox continueCheckBox => chkStartMoveOption;
+        private CheckBox chkStartMove => chkStartMoveOption;
         private TextBox userPrincipalNameTextBox => txtOrganizationalUnit;
         private TextBox targetTextBox => txtTargetDatabase;
         // The move parameters built in btnStart_Click are what both pipelines hand to the move.
-        private MoveParameters currentWave => hYBjDTbpCV;
-        private MoveParameters NativeScriptCollection => hYBjDTbpCV;
+        private MoveParameters currentWave => currentMoveParameters;
+        private MoveParameters NativeScriptCollection => currentMoveParameters;
         // The domain controller the move request names (MoveMailbox's domainController).
-        private string migrationId => E1KjegUpDM.TargetDC;
-        private string migrationBatch => E1KjegUpDM.TargetDC;
+        private string migrationId => registrySettings.TargetDC;
+        private string migrationBatch => registrySettings.TargetDC;
 
         /// <summary>
         /// Form1.7 RunMigration (directorySetup false: one mailbox, moved by btnStart_Click) and
@@ -116,114 +116,114 @@ namespace MbxMigConf
         public Form3(RegistryValues regValues, string szDomain, string szExchange, string szAccessToken, string szTenantId, bool bolDirectorySetup)
         {
             InitializeComponent();
-            E1KjegUpDM = regValues;
-            XhRjQol4JG = bolDirectorySetup;
+            registrySettings = regValues;
+            isDirectorySetup = bolDirectorySetup;
 
             // Batch mode shows the queue, the file browser and OK; single mode shows the step list
             // and Start.
-            kyiABtRiao.Visible = XhRjQol4JG;
-            NIcAKiw5Ng.Visible = XhRjQol4JG;
-            browseButton.Visible = XhRjQol4JG;
-            okButton.Visible = XhRjQol4JG;
-            ajCjWMnnwB.Visible = !XhRjQol4JG;
-            lJQAXFUpFs.Visible = !XhRjQol4JG;
-            lJQAXFUpFs.Enabled = false;
+            lvMailboxQueue.Visible = isDirectorySetup;
+            lblQueuedMailboxCount.Visible = isDirectorySetup;
+            browseButton.Visible = isDirectorySetup;
+            okButton.Visible = isDirectorySetup;
+            lvMoveSteps.Visible = !isDirectorySetup;
+            btnStartMove.Visible = !isDirectorySetup;
+            btnStartMove.Enabled = false;
 
             GetAllDbValues(regValues, szDomain, szExchange, szTenantId, true, string.Empty, string.Empty);
         }
 
         private void InitializeComponent()
         {
-            CnWjHKfSyN = new System.ComponentModel.Container();
-            uZrA4dGi9e = new Label();
-            N6GA7gn6lh = new Label();
-            lCqArH3YKi = new Label();
+            componentContainer = new System.ComponentModel.Container();
+            lblDomainName = new Label();
+            lblExchange = new Label();
+            lblTenantId = new Label();
             lblMailbox = new Label();
-            jBLjZjoDj8 = new TextBox();
-            joFAkrbUjh = new Button();
+            txtMailbox = new TextBox();
+            btnLoadMailboxes = new Button();
             browseButton = new Button();
-            cijAGDI5OA = new ListBox();
-            qiBAxyPGxd = new Button();
-            SqQAqjKqVO = new CheckBox();
-            jSaA0KtlC5 = new CheckBox();
-            dIsAdRholL = new GroupBox();
+            lstFoundMailboxes = new ListBox();
+            btnAddSelectedMailboxes = new Button();
+            chkPrepareOption = new CheckBox();
+            chkStartMoveOption = new CheckBox();
+            grpDatabases = new GroupBox();
             lblTargetDatabases = new Label();
-            IviAj8lgal = new ComboBox();
+            cmbTargetDatabase = new ComboBox();
             lblArchiveDatabases = new Label();
-            hEqALLCh9m = new ComboBox();
+            cmbArchiveDatabase = new ComboBox();
             lblTargetDatabase = new Label();
-            bH3ANDdGVe = new TextBox();
+            txtTargetDatabaseOrBatchName = new TextBox();
             lblArchiveDatabase = new Label();
-            zLCATAm2lc = new TextBox();
-            ASOA64FSiC = new CheckBox();
-            aL3Aperbqj = new GroupBox();
+            txtArchiveDatabase = new TextBox();
+            chkPrimaryOnly = new CheckBox();
+            grpOptions = new GroupBox();
             lblBadItemLimit = new Label();
-            gHaAmovv9L = new ComboBox();
-            Dy8AwNsH37 = new CheckBox();
-            NCPAU4m0ay = new CheckBox();
+            cmbBadItemLimit = new ComboBox();
+            chkAcceptLargeDataLoss = new CheckBox();
+            chkSuspendWhenReadyToComplete = new CheckBox();
             lblBatchBadItemLimit = new Label();
-            oJnAPflKgR = new TextBox();
+            txtBatchBadItemLimit = new TextBox();
             lblBatchLargeItemLimit = new Label();
-            W90AJADObO = new TextBox();
+            txtBatchLargeItemLimit = new TextBox();
             lblBatchArchiveDatabase = new Label();
-            nP3AiTsaI3 = new TextBox();
+            txtBatchArchiveDatabase = new TextBox();
             lblOrganizationalUnit = new Label();
             txtOrganizationalUnit = new TextBox();
             lblSourceHost = new Label();
             txtTargetDatabase = new TextBox();
-            SDbAhAt4kX = new GroupBox();
+            grpSchedule = new GroupBox();
             lblStartAfter = new Label();
-            kDHAvcLckU = new DateTimePicker();
+            dtpStartAfter = new DateTimePicker();
             lblCompleteAfter = new Label();
-            o7fAtajIOY = new DateTimePicker();
-            ajCjWMnnwB = new ListView();
+            dtpCompleteAfter = new DateTimePicker();
+            lvMoveSteps = new ListView();
             colImage = new ColumnHeader();
             colStep = new ColumnHeader();
             colStatus = new ColumnHeader();
             colDetails = new ColumnHeader();
-            kyiABtRiao = new ListView();
+            lvMailboxQueue = new ListView();
             colNumber = new ColumnHeader();
             colQueuedMailbox = new ColumnHeader();
-            NIcAKiw5Ng = new Label();
-            vxnAYy1Zai = new PictureBox();
-            lJQAXFUpFs = new Button();
+            lblQueuedMailboxCount = new Label();
+            picMoveProgress = new PictureBox();
+            btnStartMove = new Button();
             okButton = new Button();
-            MawAsQkbQB = new System.Windows.Forms.Timer(CnWjHKfSyN);
-            r5tA3bXdKb = new System.Windows.Forms.Timer(CnWjHKfSyN);
-            iwxPSFmqVadVnjRBjQk(dIsAdRholL);
-            iwxPSFmqVadVnjRBjQk(aL3Aperbqj);
-            iwxPSFmqVadVnjRBjQk(SDbAhAt4kX);
-            dmMSOQmrY16VFx4qktK(vxnAYy1Zai);
+            tmrMoveThreadPoll = new System.Windows.Forms.Timer(componentContainer);
+            tmrProgressPicturePoll = new System.Windows.Forms.Timer(componentContainer);
+            iwxPSFmqVadVnjRBjQk(grpDatabases);
+            iwxPSFmqVadVnjRBjQk(grpOptions);
+            iwxPSFmqVadVnjRBjQk(grpSchedule);
+            dmMSOQmrY16VFx4qktK(picMoveProgress);
             UOs071mt0t35SyPdTx9(this);
             // 
-            // uZrA4dGi9e, N6GA7gn6lh, lCqArH3YKi (domain, Exchange or domain, tenant)
+            // lblDomainName, lblExchange, lblTenantId (domain, Exchange or domain, tenant)
             // 
-            uZrA4dGi9e.Location = new Point(12, 9);
-            uZrA4dGi9e.Size = new Size(220, 13);
-            Fd6l8amZ91YOwmdg4g3(uZrA4dGi9e, "uZrA4dGi9e");
-            N6GA7gn6lh.Location = new Point(238, 9);
-            N6GA7gn6lh.Size = new Size(220, 13);
-            Fd6l8amZ91YOwmdg4g3(N6GA7gn6lh, "N6GA7gn6lh");
-            lCqArH3YKi.Location = new Point(464, 9);
-            lCqArH3YKi.Size = new Size(220, 13);
-            Fd6l8amZ91YOwmdg4g3(lCqArH3YKi, "lCqArH3YKi");
+            lblDomainName.Location = new Point(12, 9);
+            lblDomainName.Size = new Size(220, 13);
+            Fd6l8amZ91YOwmdg4g3(lblDomainName, "lblDomainName");
+            lblExchange.Location = new Point(238, 9);
+            lblExchange.Size = new Size(220, 13);
+            Fd6l8amZ91YOwmdg4g3(lblExchange, "lblExchange");
+            lblTenantId.Location = new Point(464, 9);
+            lblTenantId.Size = new Size(220, 13);
+            Fd6l8amZ91YOwmdg4g3(lblTenantId, "lblTenantId");
             // 
-            // lblMailbox, jBLjZjoDj8, joFAkrbUjh, browseButton
+            // lblMailbox, txtMailbox, btnLoadMailboxes, browseButton
             // 
             lblMailbox.Location = new Point(12, 35);
             lblMailbox.Size = new Size(60, 13);
             lblMailbox.Text = "Mailbox:";
-            jBLjZjoDj8.Location = new Point(78, 32);
-            jBLjZjoDj8.Size = new Size(430, 20);
-            SetTabIndex(jBLjZjoDj8, 0);
-            Fd6l8amZ91YOwmdg4g3(jBLjZjoDj8, "jBLjZjoDj8");
-            joFAkrbUjh.Location = new Point(514, 30);
-            joFAkrbUjh.Size = new Size(30, 23);
-            joFAkrbUjh.Text = "...";
-            SetTabIndex(joFAkrbUjh, 1);
-            SetUseVisualStyleBackColor(joFAkrbUjh, true);
-            Fd6l8amZ91YOwmdg4g3(joFAkrbUjh, "joFAkrbUjh");
-            AddClickHandler(joFAkrbUjh, new EventHandler(LoadMailboxesButton_Click));
+            txtMailbox.Location = new Point(78, 32);
+            txtMailbox.Size = new Size(430, 20);
+            SetTabIndex(txtMailbox, 0);
+            Fd6l8amZ91YOwmdg4g3(txtMailbox, "txtMailbox");
+            btnLoadMailboxes.Location = new Point(514, 30);
+            btnLoadMailboxes.Size = new Size(30, 23);
+            btnLoadMailboxes.Text = "...";
+            SetTabIndex(btnLoadMailboxes, 1);
+            SetUseVisualStyleBackColor(btnLoadMailboxes, true);
+            Fd6l8amZ91YOwmdg4g3(btnLoadMailboxes, "btnLoadMailboxes");
+            AddClickHandler(btnLoadMailboxes, new EventHandler(LoadMailboxesButton_Click));
             browseButton.Location = new Point(550, 30);
             browseButton.Size = new Size(134, 23);
             browseButton.Text = "Browse...";
@@ -232,82 +232,82 @@ namespace MbxMigConf
             Fd6l8amZ91YOwmdg4g3(browseButton, "browseButton");
             AddClickHandler(browseButton, new EventHandler(browseButton_Click));
             // 
-            // cijAGDI5OA (mailbox pick list, slides in under the mailbox box), qiBAxyPGxd
+            // lstFoundMailboxes (mailbox pick list, slides in under the mailbox box), btnAddSelectedMailboxes
             // 
-            cijAGDI5OA.Location = new Point(78, 54);
-            cijAGDI5OA.Size = new Size(430, 160);
-            cijAGDI5OA.Visible = false;
-            SetFormattingEnabled(cijAGDI5OA, true);
-            Fd6l8amZ91YOwmdg4g3(cijAGDI5OA, "cijAGDI5OA");
-            AddDoubleClickHandler(cijAGDI5OA, new EventHandler(MailboxList_ItemChosen));
-            qiBAxyPGxd.Location = new Point(514, 191);
-            qiBAxyPGxd.Size = new Size(100, 23);
-            qiBAxyPGxd.Text = "Add selected";
-            qiBAxyPGxd.Visible = false;
-            SetUseVisualStyleBackColor(qiBAxyPGxd, true);
-            Fd6l8amZ91YOwmdg4g3(qiBAxyPGxd, "qiBAxyPGxd");
-            AddClickHandler(qiBAxyPGxd, new EventHandler(AddSelectedMailboxes_Click));
+            lstFoundMailboxes.Location = new Point(78, 54);
+            lstFoundMailboxes.Size = new Size(430, 160);
+            lstFoundMailboxes.Visible = false;
+            SetFormattingEnabled(lstFoundMailboxes, true);
+            Fd6l8amZ91YOwmdg4g3(lstFoundMailboxes, "lstFoundMailboxes");
+            AddDoubleClickHandler(lstFoundMailboxes, new EventHandler(MailboxList_ItemChosen));
+            btnAddSelectedMailboxes.Location = new Point(514, 191);
+            btnAddSelectedMailboxes.Size = new Size(100, 23);
+            btnAddSelectedMailboxes.Text = "Add selected";
+            btnAddSelectedMailboxes.Visible = false;
+            SetUseVisualStyleBackColor(btnAddSelectedMailboxes, true);
+            Fd6l8amZ91YOwmdg4g3(btnAddSelectedMailboxes, "btnAddSelectedMailboxes");
+            AddClickHandler(btnAddSelectedMailboxes, new EventHandler(AddSelectedMailboxes_Click));
             // 
-            // SqQAqjKqVO, jSaA0KtlC5 (the two move options)
+            // chkPrepareOption, chkStartMoveOption (the two move options)
             // 
-            SqQAqjKqVO.Location = new Point(78, 60);
-            SqQAqjKqVO.Size = new Size(200, 17);
-            SqQAqjKqVO.Text = "Prepare mailbox";
-            SetTabIndex(SqQAqjKqVO, 3);
-            SetUseVisualStyleBackColor(SqQAqjKqVO, true);
-            Fd6l8amZ91YOwmdg4g3(SqQAqjKqVO, "SqQAqjKqVO");
-            AddCheckedChangedHandler(SqQAqjKqVO, new EventHandler(chkMoveOption_CheckedChanged));
-            jSaA0KtlC5.Location = new Point(290, 60);
-            jSaA0KtlC5.Size = new Size(200, 17);
-            jSaA0KtlC5.Text = "Start move";
-            SetTabIndex(jSaA0KtlC5, 4);
-            SetUseVisualStyleBackColor(jSaA0KtlC5, true);
-            Fd6l8amZ91YOwmdg4g3(jSaA0KtlC5, "jSaA0KtlC5");
-            AddCheckedChangedHandler(jSaA0KtlC5, new EventHandler(chkMigrateOption_CheckedChanged));
+            chkPrepareOption.Location = new Point(78, 60);
+            chkPrepareOption.Size = new Size(200, 17);
+            chkPrepareOption.Text = "Prepare mailbox";
+            SetTabIndex(chkPrepareOption, 3);
+            SetUseVisualStyleBackColor(chkPrepareOption, true);
+            Fd6l8amZ91YOwmdg4g3(chkPrepareOption, "chkPrepareOption");
+            AddCheckedChangedHandler(chkPrepareOption, new EventHandler(chkMoveOption_CheckedChanged));
+            chkStartMoveOption.Location = new Point(290, 60);
+            chkStartMoveOption.Size = new Size(200, 17);
+            chkStartMoveOption.Text = "Start move";
+            SetTabIndex(chkStartMoveOption, 4);
+            SetUseVisualStyleBackColor(chkStartMoveOption, true);
+            Fd6l8amZ91YOwmdg4g3(chkStartMoveOption, "chkStartMoveOption");
+            AddCheckedChangedHandler(chkStartMoveOption, new EventHandler(chkMigrateOption_CheckedChanged));
             // 
-            // dIsAdRholL (databases)
+            // grpDatabases (databases)
             // 
-            dIsAdRholL.Location = new Point(12, 84);
-            dIsAdRholL.Size = new Size(672, 130);
-            dIsAdRholL.Text = "Databases";
-            SetGroupBoxTabStop(dIsAdRholL, false);
-            Fd6l8amZ91YOwmdg4g3(dIsAdRholL, "dIsAdRholL");
+            grpDatabases.Location = new Point(12, 84);
+            grpDatabases.Size = new Size(672, 130);
+            grpDatabases.Text = "Databases";
+            SetGroupBoxTabStop(grpDatabases, false);
+            Fd6l8amZ91YOwmdg4g3(grpDatabases, "grpDatabases");
             lblTargetDatabases.Location = new Point(6, 22);
             lblTargetDatabases.Size = new Size(120, 13);
             lblTargetDatabases.Text = "Target database:";
-            IviAj8lgal.Location = new Point(132, 19);
-            IviAj8lgal.Size = new Size(200, 21);
-            SetDropDownStyle(IviAj8lgal, ComboBoxStyle.DropDownList);
-            SetFormattingEnabled(IviAj8lgal, true);
-            Fd6l8amZ91YOwmdg4g3(IviAj8lgal, "IviAj8lgal");
-            AddEnterHandler(IviAj8lgal, new EventHandler(HideMailboxListOnFocus));
+            cmbTargetDatabase.Location = new Point(132, 19);
+            cmbTargetDatabase.Size = new Size(200, 21);
+            SetDropDownStyle(cmbTargetDatabase, ComboBoxStyle.DropDownList);
+            SetFormattingEnabled(cmbTargetDatabase, true);
+            Fd6l8amZ91YOwmdg4g3(cmbTargetDatabase, "cmbTargetDatabase");
+            AddEnterHandler(cmbTargetDatabase, new EventHandler(HideMailboxListOnFocus));
             lblArchiveDatabases.Location = new Point(340, 22);
             lblArchiveDatabases.Size = new Size(120, 13);
             lblArchiveDatabases.Text = "Archive database:";
-            hEqALLCh9m.Location = new Point(466, 19);
-            hEqALLCh9m.Size = new Size(200, 21);
-            SetDropDownStyle(hEqALLCh9m, ComboBoxStyle.DropDownList);
-            SetFormattingEnabled(hEqALLCh9m, true);
-            Fd6l8amZ91YOwmdg4g3(hEqALLCh9m, "hEqALLCh9m");
+            cmbArchiveDatabase.Location = new Point(466, 19);
+            cmbArchiveDatabase.Size = new Size(200, 21);
+            SetDropDownStyle(cmbArchiveDatabase, ComboBoxStyle.DropDownList);
+            SetFormattingEnabled(cmbArchiveDatabase, true);
+            Fd6l8amZ91YOwmdg4g3(cmbArchiveDatabase, "cmbArchiveDatabase");
             lblTargetDatabase.Location = new Point(6, 49);
             lblTargetDatabase.Size = new Size(120, 13);
             lblTargetDatabase.Text = "Target database:";
-            bH3ANDdGVe.Location = new Point(132, 46);
-            bH3ANDdGVe.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(bH3ANDdGVe, "bH3ANDdGVe");
-            AddEnterHandler(bH3ANDdGVe, new EventHandler(HideMailboxListOnFocus));
+            txtTargetDatabaseOrBatchName.Location = new Point(132, 46);
+            txtTargetDatabaseOrBatchName.Size = new Size(200, 20);
+            Fd6l8amZ91YOwmdg4g3(txtTargetDatabaseOrBatchName, "txtTargetDatabaseOrBatchName");
+            AddEnterHandler(txtTargetDatabaseOrBatchName, new EventHandler(HideMailboxListOnFocus));
             lblArchiveDatabase.Location = new Point(340, 49);
             lblArchiveDatabase.Size = new Size(120, 13);
             lblArchiveDatabase.Text = "Archive database:";
-            zLCATAm2lc.Location = new Point(466, 46);
-            zLCATAm2lc.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(zLCATAm2lc, "zLCATAm2lc");
-            ASOA64FSiC.Location = new Point(132, 72);
-            ASOA64FSiC.Size = new Size(200, 17);
-            ASOA64FSiC.Text = "Primary mailbox only";
-            SetUseVisualStyleBackColor(ASOA64FSiC, true);
-            Fd6l8amZ91YOwmdg4g3(ASOA64FSiC, "ASOA64FSiC");
-            AddCheckedChangedHandler(ASOA64FSiC, new EventHandler(chkManageLocal_CheckedChanged));
+            txtArchiveDatabase.Location = new Point(466, 46);
+            txtArchiveDatabase.Size = new Size(200, 20);
+            Fd6l8amZ91YOwmdg4g3(txtArchiveDatabase, "txtArchiveDatabase");
+            chkPrimaryOnly.Location = new Point(132, 72);
+            chkPrimaryOnly.Size = new Size(200, 17);
+            chkPrimaryOnly.Text = "Primary mailbox only";
+            SetUseVisualStyleBackColor(chkPrimaryOnly, true);
+            Fd6l8amZ91YOwmdg4g3(chkPrimaryOnly, "chkPrimaryOnly");
+            AddCheckedChangedHandler(chkPrimaryOnly, new EventHandler(chkManageLocal_CheckedChanged));
             lblOrganizationalUnit.Location = new Point(6, 98);
             lblOrganizationalUnit.Size = new Size(120, 13);
             lblOrganizationalUnit.Text = "Target delivery domain:";
@@ -320,113 +320,113 @@ namespace MbxMigConf
             txtTargetDatabase.Location = new Point(466, 95);
             txtTargetDatabase.Size = new Size(200, 20);
             Fd6l8amZ91YOwmdg4g3(txtTargetDatabase, "txtTargetDatabase");
-            AddControl(GetControls(dIsAdRholL), lblTargetDatabases);
-            AddControl(GetControls(dIsAdRholL), IviAj8lgal);
-            AddControl(GetControls(dIsAdRholL), lblArchiveDatabases);
-            AddControl(GetControls(dIsAdRholL), hEqALLCh9m);
-            AddControl(GetControls(dIsAdRholL), lblTargetDatabase);
-            AddControl(GetControls(dIsAdRholL), bH3ANDdGVe);
-            AddControl(GetControls(dIsAdRholL), lblArchiveDatabase);
-            AddControl(GetControls(dIsAdRholL), zLCATAm2lc);
-            AddControl(GetControls(dIsAdRholL), ASOA64FSiC);
-            AddControl(GetControls(dIsAdRholL), lblOrganizationalUnit);
-            AddControl(GetControls(dIsAdRholL), txtOrganizationalUnit);
-            AddControl(GetControls(dIsAdRholL), lblSourceHost);
-            AddControl(GetControls(dIsAdRholL), txtTargetDatabase);
+            AddControl(GetControls(grpDatabases), lblTargetDatabases);
+            AddControl(GetControls(grpDatabases), cmbTargetDatabase);
+            AddControl(GetControls(grpDatabases), lblArchiveDatabases);
+            AddControl(GetControls(grpDatabases), cmbArchiveDatabase);
+            AddControl(GetControls(grpDatabases), lblTargetDatabase);
+            AddControl(GetControls(grpDatabases), txtTargetDatabaseOrBatchName);
+            AddControl(GetControls(grpDatabases), lblArchiveDatabase);
+            AddControl(GetControls(grpDatabases), txtArchiveDatabase);
+            AddControl(GetControls(grpDatabases), chkPrimaryOnly);
+            AddControl(GetControls(grpDatabases), lblOrganizationalUnit);
+            AddControl(GetControls(grpDatabases), txtOrganizationalUnit);
+            AddControl(GetControls(grpDatabases), lblSourceHost);
+            AddControl(GetControls(grpDatabases), txtTargetDatabase);
             // 
-            // aL3Aperbqj (move and batch limits)
+            // grpOptions (move and batch limits)
             // 
-            aL3Aperbqj.Location = new Point(12, 220);
-            aL3Aperbqj.Size = new Size(672, 75);
-            aL3Aperbqj.Text = "Options";
-            SetGroupBoxTabStop(aL3Aperbqj, false);
-            Fd6l8amZ91YOwmdg4g3(aL3Aperbqj, "aL3Aperbqj");
+            grpOptions.Location = new Point(12, 220);
+            grpOptions.Size = new Size(672, 75);
+            grpOptions.Text = "Options";
+            SetGroupBoxTabStop(grpOptions, false);
+            Fd6l8amZ91YOwmdg4g3(grpOptions, "grpOptions");
             lblBadItemLimit.Location = new Point(6, 22);
             lblBadItemLimit.Size = new Size(120, 13);
             lblBadItemLimit.Text = "Bad item limit:";
-            gHaAmovv9L.Location = new Point(132, 19);
-            gHaAmovv9L.Size = new Size(80, 21);
-            SetDropDownStyle(gHaAmovv9L, ComboBoxStyle.DropDownList);
-            SetFormattingEnabled(gHaAmovv9L, true);
-            AddComboBoxItems(gHaAmovv9L.Items, new object[] { "0", "10", "50", "100" });
-            gHaAmovv9L.SelectedIndex = 0;
-            Fd6l8amZ91YOwmdg4g3(gHaAmovv9L, "gHaAmovv9L");
-            Dy8AwNsH37.Location = new Point(230, 21);
-            Dy8AwNsH37.Size = new Size(200, 17);
-            Dy8AwNsH37.Text = "Accept large data loss";
-            SetUseVisualStyleBackColor(Dy8AwNsH37, true);
-            Fd6l8amZ91YOwmdg4g3(Dy8AwNsH37, "Dy8AwNsH37");
-            NCPAU4m0ay.Location = new Point(440, 21);
-            NCPAU4m0ay.Size = new Size(226, 17);
-            NCPAU4m0ay.Text = "Suspend when ready to complete";
-            SetUseVisualStyleBackColor(NCPAU4m0ay, true);
-            Fd6l8amZ91YOwmdg4g3(NCPAU4m0ay, "NCPAU4m0ay");
+            cmbBadItemLimit.Location = new Point(132, 19);
+            cmbBadItemLimit.Size = new Size(80, 21);
+            SetDropDownStyle(cmbBadItemLimit, ComboBoxStyle.DropDownList);
+            SetFormattingEnabled(cmbBadItemLimit, true);
+            AddComboBoxItems(cmbBadItemLimit.Items, new object[] { "0", "10", "50", "100" });
+            cmbBadItemLimit.SelectedIndex = 0;
+            Fd6l8amZ91YOwmdg4g3(cmbBadItemLimit, "cmbBadItemLimit");
+            chkAcceptLargeDataLoss.Location = new Point(230, 21);
+            chkAcceptLargeDataLoss.Size = new Size(200, 17);
+            chkAcceptLargeDataLoss.Text = "Accept large data loss";
+            SetUseVisualStyleBackColor(chkAcceptLargeDataLoss, true);
+            Fd6l8amZ91YOwmdg4g3(chkAcceptLargeDataLoss, "chkAcceptLargeDataLoss");
+            chkSuspendWhenReadyToComplete.Location = new Point(440, 21);
+            chkSuspendWhenReadyToComplete.Size = new Size(226, 17);
+            chkSuspendWhenReadyToComplete.Text = "Suspend when ready to complete";
+            SetUseVisualStyleBackColor(chkSuspendWhenReadyToComplete, true);
+            Fd6l8amZ91YOwmdg4g3(chkSuspendWhenReadyToComplete, "chkSuspendWhenReadyToComplete");
             lblBatchBadItemLimit.Location = new Point(6, 49);
             lblBatchBadItemLimit.Size = new Size(80, 13);
             lblBatchBadItemLimit.Text = "Bad items:";
-            oJnAPflKgR.Location = new Point(92, 46);
-            oJnAPflKgR.Size = new Size(60, 20);
-            oJnAPflKgR.Text = "0";
-            SetTextAlign(oJnAPflKgR, HorizontalAlignment.Right);
-            Fd6l8amZ91YOwmdg4g3(oJnAPflKgR, "oJnAPflKgR");
+            txtBatchBadItemLimit.Location = new Point(92, 46);
+            txtBatchBadItemLimit.Size = new Size(60, 20);
+            txtBatchBadItemLimit.Text = "0";
+            SetTextAlign(txtBatchBadItemLimit, HorizontalAlignment.Right);
+            Fd6l8amZ91YOwmdg4g3(txtBatchBadItemLimit, "txtBatchBadItemLimit");
             lblBatchLargeItemLimit.Location = new Point(160, 49);
             lblBatchLargeItemLimit.Size = new Size(80, 13);
             lblBatchLargeItemLimit.Text = "Large items:";
-            W90AJADObO.Location = new Point(246, 46);
-            W90AJADObO.Size = new Size(60, 20);
-            W90AJADObO.Text = "0";
-            SetTextAlign(W90AJADObO, HorizontalAlignment.Right);
-            Fd6l8amZ91YOwmdg4g3(W90AJADObO, "W90AJADObO");
+            txtBatchLargeItemLimit.Location = new Point(246, 46);
+            txtBatchLargeItemLimit.Size = new Size(60, 20);
+            txtBatchLargeItemLimit.Text = "0";
+            SetTextAlign(txtBatchLargeItemLimit, HorizontalAlignment.Right);
+            Fd6l8amZ91YOwmdg4g3(txtBatchLargeItemLimit, "txtBatchLargeItemLimit");
             lblBatchArchiveDatabase.Location = new Point(320, 49);
             lblBatchArchiveDatabase.Size = new Size(140, 13);
             lblBatchArchiveDatabase.Text = "Archive target database:";
-            nP3AiTsaI3.Location = new Point(466, 46);
-            nP3AiTsaI3.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(nP3AiTsaI3, "nP3AiTsaI3");
-            AddControl(GetControls(aL3Aperbqj), lblBadItemLimit);
-            AddControl(GetControls(aL3Aperbqj), gHaAmovv9L);
-            AddControl(GetControls(aL3Aperbqj), Dy8AwNsH37);
-            AddControl(GetControls(aL3Aperbqj), NCPAU4m0ay);
-            AddControl(GetControls(aL3Aperbqj), lblBatchBadItemLimit);
-            AddControl(GetControls(aL3Aperbqj), oJnAPflKgR);
-            AddControl(GetControls(aL3Aperbqj), lblBatchLargeItemLimit);
-            AddControl(GetControls(aL3Aperbqj), W90AJADObO);
-            AddControl(GetControls(aL3Aperbqj), lblBatchArchiveDatabase);
-            AddControl(GetControls(aL3Aperbqj), nP3AiTsaI3);
+            txtBatchArchiveDatabase.Location = new Point(466, 46);
+            txtBatchArchiveDatabase.Size = new Size(200, 20);
+            Fd6l8amZ91YOwmdg4g3(txtBatchArchiveDatabase, "txtBatchArchiveDatabase");
+            AddControl(GetControls(grpOptions), lblBadItemLimit);
+            AddControl(GetControls(grpOptions), cmbBadItemLimit);
+            AddControl(GetControls(grpOptions), chkAcceptLargeDataLoss);
+            AddControl(GetControls(grpOptions), chkSuspendWhenReadyToComplete);
+            AddControl(GetControls(grpOptions), lblBatchBadItemLimit);
+            AddControl(GetControls(grpOptions), txtBatchBadItemLimit);
+            AddControl(GetControls(grpOptions), lblBatchLargeItemLimit);
+            AddControl(GetControls(grpOptions), txtBatchLargeItemLimit);
+            AddControl(GetControls(grpOptions), lblBatchArchiveDatabase);
+            AddControl(GetControls(grpOptions), txtBatchArchiveDatabase);
             // 
-            // SDbAhAt4kX (schedule)
+            // grpSchedule (schedule)
             // 
-            SDbAhAt4kX.Location = new Point(12, 301);
-            SDbAhAt4kX.Size = new Size(672, 50);
-            SDbAhAt4kX.Text = "Schedule";
-            SetGroupBoxTabStop(SDbAhAt4kX, false);
-            Fd6l8amZ91YOwmdg4g3(SDbAhAt4kX, "SDbAhAt4kX");
+            grpSchedule.Location = new Point(12, 301);
+            grpSchedule.Size = new Size(672, 50);
+            grpSchedule.Text = "Schedule";
+            SetGroupBoxTabStop(grpSchedule, false);
+            Fd6l8amZ91YOwmdg4g3(grpSchedule, "grpSchedule");
             lblStartAfter.Location = new Point(6, 23);
             lblStartAfter.Size = new Size(80, 13);
             lblStartAfter.Text = "Start after:";
-            kDHAvcLckU.Location = new Point(92, 19);
-            kDHAvcLckU.Size = new Size(220, 20);
-            SetDateTimePickerFormat(kDHAvcLckU, DateTimePickerFormat.Custom);
-            SetCustomFormat(kDHAvcLckU, "yyyy-MM-dd HH:mm");
-            SetShowCheckBox(kDHAvcLckU, true);
-            SetDateTimePickerChecked(kDHAvcLckU, false);
-            Fd6l8amZ91YOwmdg4g3(kDHAvcLckU, "kDHAvcLckU");
+            dtpStartAfter.Location = new Point(92, 19);
+            dtpStartAfter.Size = new Size(220, 20);
+            SetDateTimePickerFormat(dtpStartAfter, DateTimePickerFormat.Custom);
+            SetCustomFormat(dtpStartAfter, "yyyy-MM-dd HH:mm");
+            SetShowCheckBox(dtpStartAfter, true);
+            SetDateTimePickerChecked(dtpStartAfter, false);
+            Fd6l8amZ91YOwmdg4g3(dtpStartAfter, "dtpStartAfter");
             lblCompleteAfter.Location = new Point(340, 23);
             lblCompleteAfter.Size = new Size(100, 13);
             lblCompleteAfter.Text = "Complete after:";
-            o7fAtajIOY.Location = new Point(446, 19);
-            o7fAtajIOY.Size = new Size(220, 20);
-            SetDateTimePickerFormat(o7fAtajIOY, DateTimePickerFormat.Custom);
-            SetCustomFormat(o7fAtajIOY, "yyyy-MM-dd HH:mm");
-            SetShowCheckBox(o7fAtajIOY, true);
-            SetDateTimePickerChecked(o7fAtajIOY, false);
-            Fd6l8amZ91YOwmdg4g3(o7fAtajIOY, "o7fAtajIOY");
-            AddControl(GetControls(SDbAhAt4kX), lblStartAfter);
-            AddControl(GetControls(SDbAhAt4kX), kDHAvcLckU);
-            AddControl(GetControls(SDbAhAt4kX), lblCompleteAfter);
-            AddControl(GetControls(SDbAhAt4kX), o7fAtajIOY);
+            dtpCompleteAfter.Location = new Point(446, 19);
+            dtpCompleteAfter.Size = new Size(220, 20);
+            SetDateTimePickerFormat(dtpCompleteAfter, DateTimePickerFormat.Custom);
+            SetCustomFormat(dtpCompleteAfter, "yyyy-MM-dd HH:mm");
+            SetShowCheckBox(dtpCompleteAfter, true);
+            SetDateTimePickerChecked(dtpCompleteAfter, false);
+            Fd6l8amZ91YOwmdg4g3(dtpCompleteAfter, "dtpCompleteAfter");
+            AddControl(GetControls(grpSchedule), lblStartAfter);
+            AddControl(GetControls(grpSchedule), dtpStartAfter);
+            AddControl(GetControls(grpSchedule), lblCompleteAfter);
+            AddControl(GetControls(grpSchedule), dtpCompleteAfter);
             // 
-            // ajCjWMnnwB (the step list of a single move: image, step, status, details)
+            // lvMoveSteps (the step list of a single move: image, step, status, details)
             // 
             SetColumnHeaderText(colImage, "");
             SetColumnHeaderWidth(colImage, 24);
@@ -436,55 +436,55 @@ namespace MbxMigConf
             SetColumnHeaderWidth(colStatus, 80);
             SetColumnHeaderText(colDetails, "Details");
             SetColumnHeaderWidth(colDetails, 320);
-            AddColumnHeaders(GetListViewColumns(ajCjWMnnwB), new ColumnHeader[] { colImage, colStep, colStatus, colDetails });
-            ajCjWMnnwB.Location = new Point(12, 357);
-            ajCjWMnnwB.Size = new Size(672, 160);
-            SetFullRowSelect(ajCjWMnnwB, true);
-            SetGridLines(ajCjWMnnwB, true);
-            SetHeaderStyle(ajCjWMnnwB, ColumnHeaderStyle.Nonclickable);
-            SetHideSelection(ajCjWMnnwB, false);
-            SetMultiSelect(ajCjWMnnwB, false);
-            SetUseCompatibleStateImageBehavior(ajCjWMnnwB, false);
-            SetListViewView(ajCjWMnnwB, View.Details);
-            Fd6l8amZ91YOwmdg4g3(ajCjWMnnwB, "ajCjWMnnwB");
-            AddClickHandler(ajCjWMnnwB, new EventHandler(lsvMoveQueue_Click));
-            AddMouseMoveHandler(ajCjWMnnwB, new MouseEventHandler(lsvMoveQueue_MouseMove));
+            AddColumnHeaders(GetListViewColumns(lvMoveSteps), new ColumnHeader[] { colImage, colStep, colStatus, colDetails });
+            lvMoveSteps.Location = new Point(12, 357);
+            lvMoveSteps.Size = new Size(672, 160);
+            SetFullRowSelect(lvMoveSteps, true);
+            SetGridLines(lvMoveSteps, true);
+            SetHeaderStyle(lvMoveSteps, ColumnHeaderStyle.Nonclickable);
+            SetHideSelection(lvMoveSteps, false);
+            SetMultiSelect(lvMoveSteps, false);
+            SetUseCompatibleStateImageBehavior(lvMoveSteps, false);
+            SetListViewView(lvMoveSteps, View.Details);
+            Fd6l8amZ91YOwmdg4g3(lvMoveSteps, "lvMoveSteps");
+            AddClickHandler(lvMoveSteps, new EventHandler(lsvMoveQueue_Click));
+            AddMouseMoveHandler(lvMoveSteps, new MouseEventHandler(lsvMoveQueue_MouseMove));
             // 
-            // kyiABtRiao (the queue of a batch: number, mailbox), NIcAKiw5Ng (count)
+            // lvMailboxQueue (the queue of a batch: number, mailbox), lblQueuedMailboxCount (count)
             // 
             SetColumnHeaderText(colNumber, "#");
             SetColumnHeaderWidth(colNumber, 50);
             SetColumnHeaderText(colQueuedMailbox, "Mailbox");
             SetColumnHeaderWidth(colQueuedMailbox, 600);
-            AddColumnHeaders(GetListViewColumns(kyiABtRiao), new ColumnHeader[] { colNumber, colQueuedMailbox });
-            kyiABtRiao.Location = new Point(12, 357);
-            kyiABtRiao.Size = new Size(672, 160);
-            SetFullRowSelect(kyiABtRiao, true);
-            SetGridLines(kyiABtRiao, true);
-            SetUseCompatibleStateImageBehavior(kyiABtRiao, false);
-            SetListViewView(kyiABtRiao, View.Details);
-            Fd6l8amZ91YOwmdg4g3(kyiABtRiao, "kyiABtRiao");
-            NIcAKiw5Ng.Location = new Point(12, 529);
-            NIcAKiw5Ng.Size = new Size(300, 13);
-            Fd6l8amZ91YOwmdg4g3(NIcAKiw5Ng, "NIcAKiw5Ng");
+            AddColumnHeaders(GetListViewColumns(lvMailboxQueue), new ColumnHeader[] { colNumber, colQueuedMailbox });
+            lvMailboxQueue.Location = new Point(12, 357);
+            lvMailboxQueue.Size = new Size(672, 160);
+            SetFullRowSelect(lvMailboxQueue, true);
+            SetGridLines(lvMailboxQueue, true);
+            SetUseCompatibleStateImageBehavior(lvMailboxQueue, false);
+            SetListViewView(lvMailboxQueue, View.Details);
+            Fd6l8amZ91YOwmdg4g3(lvMailboxQueue, "lvMailboxQueue");
+            lblQueuedMailboxCount.Location = new Point(12, 529);
+            lblQueuedMailboxCount.Size = new Size(300, 13);
+            Fd6l8amZ91YOwmdg4g3(lblQueuedMailboxCount, "lblQueuedMailboxCount");
             // 
-            // vxnAYy1Zai (progress picture, shown while the move thread runs)
+            // picMoveProgress (progress picture, shown while the move thread runs)
             // 
-            SetPictureBoxImage(vxnAYy1Zai, GetResourceImage());
-            vxnAYy1Zai.Location = new Point(420, 527);
-            SetPictureBoxSizeMode(vxnAYy1Zai, PictureBoxSizeMode.AutoSize);
-            SetPictureBoxTabStop(vxnAYy1Zai, false);
-            vxnAYy1Zai.Visible = false;
-            Fd6l8amZ91YOwmdg4g3(vxnAYy1Zai, "vxnAYy1Zai");
+            SetPictureBoxImage(picMoveProgress, GetResourceImage());
+            picMoveProgress.Location = new Point(420, 527);
+            SetPictureBoxSizeMode(picMoveProgress, PictureBoxSizeMode.AutoSize);
+            SetPictureBoxTabStop(picMoveProgress, false);
+            picMoveProgress.Visible = false;
+            Fd6l8amZ91YOwmdg4g3(picMoveProgress, "picMoveProgress");
             // 
-            // lJQAXFUpFs (Start), okButton (create the batch)
+            // btnStartMove (Start), okButton (create the batch)
             // 
-            lJQAXFUpFs.Location = new Point(561, 524);
-            lJQAXFUpFs.Size = new Size(123, 23);
-            lJQAXFUpFs.Text = "Start";
-            SetUseVisualStyleBackColor(lJQAXFUpFs, true);
-            Fd6l8amZ91YOwmdg4g3(lJQAXFUpFs, "lJQAXFUpFs");
-            AddClickHandler(lJQAXFUpFs, new EventHandler(btnStart_Click));
+            btnStartMove.Location = new Point(561, 524);
+            btnStartMove.Size = new Size(123, 23);
+            btnStartMove.Text = "Start";
+            SetUseVisualStyleBackColor(btnStartMove, true);
+            Fd6l8amZ91YOwmdg4g3(btnStartMove, "btnStartMove");
+            AddClickHandler(btnStartMove, new EventHandler(btnStart_Click));
             okButton.Location = new Point(561, 524);
             okButton.Size = new Size(123, 23);
             okButton.Text = "OK";
@@ -492,48 +492,48 @@ namespace MbxMigConf
             Fd6l8amZ91YOwmdg4g3(okButton, "okButton");
             AddClickHandler(okButton, new EventHandler(okButton_Click));
             // 
-            // MawAsQkbQB (polls the move thread from btnStart_Click), r5tA3bXdKb (the other poll)
+            // tmrMoveThreadPoll (polls the move thread from btnStart_Click), tmrProgressPicturePoll (the other poll)
             // 
-            AddTimerTickHandler(MawAsQkbQB, new EventHandler(mdlTimer_Tick));
-            r5tA3bXdKb.Interval = 100;
-            AddTimerTickHandler(r5tA3bXdKb, new EventHandler(McsjRICef8));
+            AddTimerTickHandler(tmrMoveThreadPoll, new EventHandler(mdlTimer_Tick));
+            tmrProgressPicturePoll.Interval = 100;
+            AddTimerTickHandler(tmrProgressPicturePoll, new EventHandler(tmrProgressPicturePoll_Tick));
             // 
             // Form3
             // 
             SetAutoScaleDimensions(this, new SizeF(6F, 13F));
             SetAutoScaleMode(this, AutoScaleMode.Font);
             SetClientSize(this, new Size(696, 559));
-            AddControl(GetFormControls(this), qiBAxyPGxd);
-            AddControl(GetFormControls(this), cijAGDI5OA);
-            AddControl(GetFormControls(this), uZrA4dGi9e);
-            AddControl(GetFormControls(this), N6GA7gn6lh);
-            AddControl(GetFormControls(this), lCqArH3YKi);
+            AddControl(GetFormControls(this), btnAddSelectedMailboxes);
+            AddControl(GetFormControls(this), lstFoundMailboxes);
+            AddControl(GetFormControls(this), lblDomainName);
+            AddControl(GetFormControls(this), lblExchange);
+            AddControl(GetFormControls(this), lblTenantId);
             AddControl(GetFormControls(this), lblMailbox);
-            AddControl(GetFormControls(this), jBLjZjoDj8);
-            AddControl(GetFormControls(this), joFAkrbUjh);
+            AddControl(GetFormControls(this), txtMailbox);
+            AddControl(GetFormControls(this), btnLoadMailboxes);
             AddControl(GetFormControls(this), browseButton);
-            AddControl(GetFormControls(this), SqQAqjKqVO);
-            AddControl(GetFormControls(this), jSaA0KtlC5);
-            AddControl(GetFormControls(this), dIsAdRholL);
-            AddControl(GetFormControls(this), aL3Aperbqj);
-            AddControl(GetFormControls(this), SDbAhAt4kX);
-            AddControl(GetFormControls(this), ajCjWMnnwB);
-            AddControl(GetFormControls(this), kyiABtRiao);
-            AddControl(GetFormControls(this), NIcAKiw5Ng);
-            AddControl(GetFormControls(this), vxnAYy1Zai);
-            AddControl(GetFormControls(this), lJQAXFUpFs);
+            AddControl(GetFormControls(this), chkPrepareOption);
+            AddControl(GetFormControls(this), chkStartMoveOption);
+            AddControl(GetFormControls(this), grpDatabases);
+            AddControl(GetFormControls(this), grpOptions);
+            AddControl(GetFormControls(this), grpSchedule);
+            AddControl(GetFormControls(this), lvMoveSteps);
+            AddControl(GetFormControls(this), lvMailboxQueue);
+            AddControl(GetFormControls(this), lblQueuedMailboxCount);
+            AddControl(GetFormControls(this), picMoveProgress);
+            AddControl(GetFormControls(this), btnStartMove);
             AddControl(GetFormControls(this), okButton);
             // The pick list sits over the options and hides on a click anywhere on the form.
-            BringControlToFront(cijAGDI5OA);
-            BringControlToFront(qiBAxyPGxd);
+            BringControlToFront(lstFoundMailboxes);
+            BringControlToFront(btnAddSelectedMailboxes);
             AddClickHandler(this, new EventHandler(HideMailboxListOnClick));
             SetFormBorderStyle(this, FormBorderStyle.FixedDialog);
             UOiyoImkpaAq31At0se(this, false);
             SetName(this, "Form3");
-            ResumeControlLayout(dIsAdRholL, false);
-            ResumeControlLayout(aL3Aperbqj, false);
-            ResumeControlLayout(SDbAhAt4kX, false);
-            EndInit(vxnAYy1Zai);
+            ResumeControlLayout(grpDatabases, false);
+            ResumeControlLayout(grpOptions, false);
+            ResumeControlLayout(grpSchedule, false);
+            EndInit(picMoveProgress);
             ResumeFormLayout(this, false);
             PerformFormLayout(this);
         }

@@ -12,7 +12,7 @@ namespace MbxMigConf
         private static string GetString(int id) => LlPTYryf8B2DhuRPoZ.RPYgfl2FdYcpd0paqQ.xSr0Y51Lom(id);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object bpALam1Ge2oTBHpoDln(int id)
+        internal static object GetHiddenString(int id)
         {
             return LlPTYryf8B2DhuRPoZ.RPYgfl2FdYcpd0paqQ.xSr0Y51Lom(id);
         }
@@ -21,7 +21,7 @@ namespace MbxMigConf
         /// Proxy wrapper used by RefreshMailboxQueue (Form3.7) for the queued rows' check mark.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void YYJpicJwHQbf5ICpbMw(object e, bool o)
+        internal static void SetListViewItemChecked(object e, bool o)
         {
             ((ListViewItem)e).Checked = o;
         }

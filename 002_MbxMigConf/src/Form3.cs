@@ -9,7 +9,7 @@ namespace MbxMigConf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void UpdateFileIndicator(string msg)
         {
-            if (N6GA7gn6lh.InvokeRequired)
+            if (lblExchange.InvokeRequired)
             {
                 // Invoke runs this same method on the UI thread and blocks until it returns. There
                 // InvokeRequired is false, so the else branch sets the text.
@@ -17,32 +17,32 @@ namespace MbxMigConf
             }
             else
             {
-                N6GA7gn6lh.Text = msg;
+                lblExchange.Text = msg;
             }
 
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void UpdateOverallIndicator(string msg)
         {
-            if (lCqArH3YKi.InvokeRequired)
+            if (lblTenantId.InvokeRequired)
             {
                 Invoke(new Action<string>(UpdateOverallIndicator), new object[] { msg });
             }
             else
             {
-                lCqArH3YKi.Text = msg;
+                lblTenantId.Text = msg;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void UpdateProgressIndicator(string msg)
         {
-            if (uZrA4dGi9e.InvokeRequired)
+            if (lblDomainName.InvokeRequired)
             {
                 Invoke(new Action<string>(UpdateProgressIndicator), new object[] { msg });
             }
             else
             {
-                uZrA4dGi9e.Text = msg;
+                lblDomainName.Text = msg;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -87,23 +87,23 @@ namespace MbxMigConf
         private void SetOptionControlsEnabled(bool en)
         {
             // The other branch assigns Enabled on all five controls directly.
-            if (SqQAqjKqVO.InvokeRequired && jSaA0KtlC5.InvokeRequired && dIsAdRholL.InvokeRequired && aL3Aperbqj.InvokeRequired && SDbAhAt4kX.InvokeRequired)
+            if (chkPrepareOption.InvokeRequired && chkStartMoveOption.InvokeRequired && grpDatabases.InvokeRequired && grpOptions.InvokeRequired && grpSchedule.InvokeRequired)
             {
                 Invoke(new Action<bool>(SetOptionControlsEnabled), new object[] { en });
             }
             else
             {
-                SqQAqjKqVO.Enabled = en;
-                jSaA0KtlC5.Enabled = en;
-                dIsAdRholL.Enabled = en;
-                aL3Aperbqj.Enabled = en;
-                SDbAhAt4kX.Enabled = en;
+                chkPrepareOption.Enabled = en;
+                chkStartMoveOption.Enabled = en;
+                grpDatabases.Enabled = en;
+                grpOptions.Enabled = en;
+                grpSchedule.Enabled = en;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SetControlsEnabled(bool en)
         {
-            if (lJQAXFUpFs.InvokeRequired)
+            if (btnStartMove.InvokeRequired)
             {
                 Invoke(new Action<bool>(SetControlsEnabled), new object[] { en });
             }
@@ -112,15 +112,15 @@ namespace MbxMigConf
                 // Hiding the control box removes the close button, so the window cannot be closed
                 // while controls are disabled.
                 ControlBox = en;
-                lJQAXFUpFs.Enabled = en;
-                joFAkrbUjh.Enabled = en;
-                SqQAqjKqVO.Enabled = en;
-                jSaA0KtlC5.Enabled = en;
-                dIsAdRholL.Enabled = en;
-                aL3Aperbqj.Enabled = en;
-                SDbAhAt4kX.Enabled = en;
-                IviAj8lgal.Enabled = en;
-                hEqALLCh9m.Enabled = en;
+                btnStartMove.Enabled = en;
+                btnLoadMailboxes.Enabled = en;
+                chkPrepareOption.Enabled = en;
+                chkStartMoveOption.Enabled = en;
+                grpDatabases.Enabled = en;
+                grpOptions.Enabled = en;
+                grpSchedule.Enabled = en;
+                cmbTargetDatabase.Enabled = en;
+                cmbArchiveDatabase.Enabled = en;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -131,15 +131,15 @@ namespace MbxMigConf
             UpdateProgressIndicator(fqdn);
             // Only targetMigration values 0 and 1 are handled; any other value leaves both
             // selectors and the enabled state untouched, after the three labels above are updated.
-            if (E1KjegUpDM.TargetServerType == 0)
+            if (registrySettings.TargetServerType == 0)
             {
-                MbxMigLib.MbxMigOperations msex = new MbxMigLib.MbxMigOperations(E1KjegUpDM.TargetExchange, E1KjegUpDM.TargetExchangeAdmin, E1KjegUpDM.TargetExchangeAdminPwd, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+                MbxMigLib.MbxMigOperations msex = new MbxMigLib.MbxMigOperations(registrySettings.TargetExchange, registrySettings.TargetExchangeAdmin, registrySettings.TargetExchangeAdminPwd, registrySettings.LogType, registrySettings.LogPath);
                 int dc = 0;
                 List<MbxMigLib.DatabaseItem> dlist = new List<MbxMigLib.DatabaseItem>();
                 bool dbs = msex.GetAllMailboxDatabases(ref dc, ref dlist);
                 // The fetched list is written to the store before the success check, so a failed
                 // or empty query still overwrites what was stored with whatever dlist holds.
-                MbxMigLib.SQLite reg = new MbxMigLib.SQLite(E1KjegUpDM.InstallationPath, E1KjegUpDM.LogType, E1KjegUpDM.LogPath);
+                MbxMigLib.SQLite reg = new MbxMigLib.SQLite(registrySettings.InstallationPath, registrySettings.LogType, registrySettings.LogPath);
                 reg.SetAllMailboxDatabases(dlist);
                 reg.Close();
                 // Covers both a failed query and a count of zero. Each selector then holds a
@@ -147,16 +147,16 @@ namespace MbxMigConf
                 // close box, are disabled.
                 if (!dbs || dc <= 0)
                 {
-                    ClearComboBox(IviAj8lgal);
-                    ClearComboBox(hEqALLCh9m);
+                    ClearComboBox(cmbTargetDatabase);
+                    ClearComboBox(cmbArchiveDatabase);
                     // The same item instance goes into both selectors.
                     ComboBoxItem noDb = new ComboBoxItem();
                     noDb.Text = "Not available";
                     noDb.Value = "".ToString();
-                    AddComboBoxItem(IviAj8lgal, noDb);
-                    AddComboBoxItem(hEqALLCh9m, noDb);
-                    SetDataIndex(IviAj8lgal, 0);
-                    SetDataIndex(hEqALLCh9m, 0);
+                    AddComboBoxItem(cmbTargetDatabase, noDb);
+                    AddComboBoxItem(cmbArchiveDatabase, noDb);
+                    SetDataIndex(cmbTargetDatabase, 0);
+                    SetDataIndex(cmbArchiveDatabase, 0);
                     // msex is disposed on this early-return path as well as at the end of the
                     // normal path.
                     msex.Dispose();
@@ -166,15 +166,15 @@ namespace MbxMigConf
                 }
                 bool srcFound = false;
                 bool secFound = false;
-                ClearComboBox(IviAj8lgal);
-                ClearComboBox(hEqALLCh9m);
+                ClearComboBox(cmbTargetDatabase);
+                ClearComboBox(cmbArchiveDatabase);
                 ComboBoxItem toExchHost = new ComboBoxItem();
                 toExchHost.Text = "Default";
                 toExchHost.Value = 1.ToString();
                 // Only the second selector gets a "Default" entry at index 0, so a missing saved
                 // choice falls back to "Default" there. In the first selector, index 0 is the
                 // first mounted database.
-                AddComboBoxItem(hEqALLCh9m, toExchHost);
+                AddComboBoxItem(cmbArchiveDatabase, toExchHost);
                 for (int i = 0; i < dlist.Count; i++)
                 {
                     // Unmounted databases are listed in neither selector, so a saved choice naming
@@ -186,29 +186,29 @@ namespace MbxMigConf
                     ComboBoxItem toDb = new ComboBoxItem();
                     toDb.Text = string.Format("{0} ({1})", dlist[i].MailboxDatabase.ToString(), dlist[i].DatabaseSize.ToString());
                     toDb.Value = dlist[i].MailboxDatabase.ToString();
-                    AddComboBoxItem(IviAj8lgal, toDb);
-                    AddComboBoxItem(hEqALLCh9m, toDb);
+                    AddComboBoxItem(cmbTargetDatabase, toDb);
+                    AddComboBoxItem(cmbArchiveDatabase, toDb);
                     // The comparison is case-insensitive. Selecting Items.Count - 1 works only
                     // because the item was added just above. If several entries match, the last
                     // one stays selected.
                     if (toDb.Value.ToString().ToLower() == midb.ToLower())
                     {
-                        SetDataIndex(IviAj8lgal, IviAj8lgal.Items.Count - 1);
+                        SetDataIndex(cmbTargetDatabase, cmbTargetDatabase.Items.Count - 1);
                         srcFound = true;
                     }
                     if (toDb.Value.ToString().ToLower() == db_count.ToLower())
                     {
-                        SetDataIndex(hEqALLCh9m, hEqALLCh9m.Items.Count - 1);
+                        SetDataIndex(cmbArchiveDatabase, cmbArchiveDatabase.Items.Count - 1);
                         secFound = true;
                     }
                 }
                 if (!srcFound)
                 {
-                    SetDataIndex(IviAj8lgal, 0);
+                    SetDataIndex(cmbTargetDatabase, 0);
                 }
                 if (!secFound)
                 {
-                    SetDataIndex(hEqALLCh9m, 0);
+                    SetDataIndex(cmbArchiveDatabase, 0);
                 }
                 // When di is false, the enabled state is left as it was rather than being forced
                 // off.
@@ -219,17 +219,17 @@ namespace MbxMigConf
                 }
                 msex.Dispose();
             }
-            else if (E1KjegUpDM.TargetServerType == 1)
+            else if (registrySettings.TargetServerType == 1)
             {
-                ClearComboBox(IviAj8lgal);
-                ClearComboBox(hEqALLCh9m);
+                ClearComboBox(cmbTargetDatabase);
+                ClearComboBox(cmbArchiveDatabase);
                 ComboBoxItem hybridDb = new ComboBoxItem();
                 hybridDb.Text = "Automatic";
                 hybridDb.Value = "Automatic".ToString();
-                AddComboBoxItem(IviAj8lgal, hybridDb);
-                AddComboBoxItem(hEqALLCh9m, hybridDb);
-                SetDataIndex(IviAj8lgal, 0);
-                SetDataIndex(hEqALLCh9m, 0);
+                AddComboBoxItem(cmbTargetDatabase, hybridDb);
+                AddComboBoxItem(cmbArchiveDatabase, hybridDb);
+                SetDataIndex(cmbTargetDatabase, 0);
+                SetDataIndex(cmbArchiveDatabase, 0);
                 SetControlsEnabled(true);
                 SetOptionControlsEnabled(true);
             }
@@ -261,19 +261,19 @@ namespace MbxMigConf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void PopulateStatusList(ImageList img)
         {
-            if (ajCjWMnnwB.InvokeRequired)
+            if (lvMoveSteps.InvokeRequired)
             {
                 Invoke(new Action<ImageList>(PopulateStatusList), new object[] { img });
             }
             else
             {
-                ajCjWMnnwB.SmallImageList = img;
+                lvMoveSteps.SmallImageList = img;
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Exec(ListViewItem e)
         {
-            if (ajCjWMnnwB.InvokeRequired)
+            if (lvMoveSteps.InvokeRequired)
             {
                 Invoke(new Action<ListViewItem>(Exec), new object[] { e });
             }
@@ -281,8 +281,8 @@ namespace MbxMigConf
             {
                 // Rows are appended in call order, so the list shows statuses in the order Exec is
                 // called.
-                ajCjWMnnwB.Items.Add(e);
-                rowNumberTextBox.Text = ajCjWMnnwB.Items.Count.ToString();
+                lvMoveSteps.Items.Add(e);
+                rowNumberTextBox.Text = lvMoveSteps.Items.Count.ToString();
             }
         }
     }

@@ -225,10 +225,10 @@ namespace MbxMig.Tests
                     Form3 dialog = Application.OpenForms.OfType<Form3>().FirstOrDefault();
                     if (dialog == null) return;
                     start.Stop();
-                    ((TextBox)Field(dialog, "jBLjZjoDj8")).Text = "ann";
-                    ((CheckBox)Field(dialog, "SqQAqjKqVO")).Checked = false;
+                    ((TextBox)Field(dialog, "txtMailbox")).Text = "ann";
+                    ((CheckBox)Field(dialog, "chkPrepareOption")).Checked = false;
                     typeof(Form3).GetMethod("btnStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { dialog, EventArgs.Empty });
-                    for (Thread worker = (Thread)Field(dialog, "YG5jIUqipm"); worker.IsAlive; Thread.Sleep(20))
+                    for (Thread worker = (Thread)Field(dialog, "moveThread"); worker.IsAlive; Thread.Sleep(20))
                         Application.DoEvents();
                     dialog.Close();
                 };

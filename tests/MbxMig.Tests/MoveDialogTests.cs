@@ -89,13 +89,13 @@ namespace MbxMig.Tests
         {
             using (Form3 form = Open(false))
             {
-                ComboBox databases = Field<ComboBox>(form, "IviAj8lgal");
+                ComboBox databases = Field<ComboBox>(form, "cmbTargetDatabase");
                 Assert.True(databases.Enabled);
                 Assert.Equal(new[] { "DB01 (120 GB)" }, databases.Items.Cast<ComboBoxItem>().Select(item => item.Text));
 
-                Field<TextBox>(form, "jBLjZjoDj8").Text = "bob";
+                Field<TextBox>(form, "txtMailbox").Text = "bob";
                 Call(form, "LoadMailboxesButton_Click");
-                Assert.Equal(new[] { "bob@example.test" }, Field<ListBox>(form, "cijAGDI5OA").Items.Cast<object>().Select(item => item.ToString()));
+                Assert.Equal(new[] { "bob@example.test" }, Field<ListBox>(form, "lstFoundMailboxes").Items.Cast<object>().Select(item => item.ToString()));
             }
         }
 
@@ -106,13 +106,13 @@ namespace MbxMig.Tests
             using (Form3 form = Open(false))
             {
                 form.Show();
-                Field<TextBox>(form, "jBLjZjoDj8").Text = mailbox;
-                Field<CheckBox>(form, "SqQAqjKqVO").Checked = true;
-                Field<CheckBox>(form, "jSaA0KtlC5").Checked = false;
+                Field<TextBox>(form, "txtMailbox").Text = mailbox;
+                Field<CheckBox>(form, "chkPrepareOption").Checked = true;
+                Field<CheckBox>(form, "chkStartMoveOption").Checked = false;
                 Call(form, "btnStart_Click");
-                for (Thread worker = Field<Thread>(form, "YG5jIUqipm"); worker.IsAlive; Thread.Sleep(20))
+                for (Thread worker = Field<Thread>(form, "moveThread"); worker.IsAlive; Thread.Sleep(20))
                     Application.DoEvents();
-                return Field<ListView>(form, "ajCjWMnnwB").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text + ": " + item.SubItems[2].Text).ToArray();
+                return Field<ListView>(form, "lvMoveSteps").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text + ": " + item.SubItems[2].Text).ToArray();
             }
         }
 
@@ -142,11 +142,11 @@ namespace MbxMig.Tests
         {
             using (Form3 form = Open(true))
             {
-                Field<TextBox>(form, "jBLjZjoDj8").Text = "anna";
+                Field<TextBox>(form, "txtMailbox").Text = "anna";
                 Call(form, "LoadMailboxesButton_Click");
                 Call(form, "MailboxList_ItemChosen");
-                foreach (string box in new[] { "bH3ANDdGVe", "zLCATAm2lc", "nP3AiTsaI3", "oJnAPflKgR", "W90AJADObO" })
-                    Field<TextBox>(form, box).Text = box == "bH3ANDdGVe" ? "Wave1" : "10";
+                foreach (string box in new[] { "txtTargetDatabaseOrBatchName", "txtArchiveDatabase", "txtBatchArchiveDatabase", "txtBatchBadItemLimit", "txtBatchLargeItemLimit" })
+                    Field<TextBox>(form, box).Text = box == "txtTargetDatabaseOrBatchName" ? "Wave1" : "10";
                 Call(form, "okButton_Click");
                 Assert.Equal(DialogResult.OK, form.DialogResult);
             }

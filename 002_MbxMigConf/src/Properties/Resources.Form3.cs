@@ -16,7 +16,7 @@ namespace MbxMigConf.Properties
         internal static Bitmap StepOk => new Bitmap(16, 16);
         internal static Bitmap StepError => new Bitmap(16, 16);
 
-        // Form3.5 GZ7jo0rbFs: status images 0 processing, 1 done, 2 error.
+        // Form3.5 StartMoveToCloud: status images 0 processing, 1 done, 2 error.
         internal static Bitmap Processing => new Bitmap(16, 16);
         internal static Bitmap Done => new Bitmap(16, 16);
         internal static Bitmap Error => new Bitmap(16, 16);
