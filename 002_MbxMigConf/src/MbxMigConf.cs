@@ -54,7 +54,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SckG2t3Tuy42U8UVciF(object timer)
+        internal static void StopFormsTimer(object timer)
         {
             ((System.Windows.Forms.Timer)timer).Stop();
         }
@@ -66,7 +66,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object eZjvLf3olhJ32WZKj3X(object args)
+        internal static object GetPopupAssociatedControl(object args)
         {
             return ((PopupEventArgs)args).AssociatedControl;
         }
@@ -96,7 +96,7 @@ namespace MbxMigConf
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void u2hlhN32yLPuhtV0IAB(object disposable)
+        internal static void DisposeDisposable(object disposable)
         {
             ((IDisposable)disposable).Dispose();
         }

@@ -142,7 +142,7 @@ namespace MbxMigConf
             // configuration flags and menu state are left untouched.
             if (!registryLoaded)
             {
-                L0f4HH7TW1(DecryptString(1422), toolTip, statusLabel, false, "");
+                ShowErrorStatus(DecryptString(1422), toolTip, statusLabel, false, "");
                 return;
             }
 

@@ -25,33 +25,33 @@ namespace MbxMigConf
                 // is missing, key is null and the SetValue call throws. The catch below then
                 // reports the failure.
                 RegistryKey key = hive.OpenSubKey(Path.RegData, true);
-                if (bfD7jVp6Fi.SelectedIndex == 0) key.SetValue("nummbx", 2);
-                else if (bfD7jVp6Fi.SelectedIndex == 1) key.SetValue("nummbx", 3);
-                else if (bfD7jVp6Fi.SelectedIndex == 2) key.SetValue("nummbx", 4);
+                if (MenuMailboxCountCombo.SelectedIndex == 0) key.SetValue("nummbx", 2);
+                else if (MenuMailboxCountCombo.SelectedIndex == 1) key.SetValue("nummbx", 3);
+                else if (MenuMailboxCountCombo.SelectedIndex == 2) key.SetValue("nummbx", 4);
                 key.Close();
                 hive.Close();
 
                 // The pause and the dropdown hiding run the same way on both paths, so the menu
                 // closes before the status label changes.
                 Thread.Sleep(500);
-                for (int i = 0; i < sdO9iTFln9.Items.Count; i++)
+                for (int i = 0; i < MainMenuBar.Items.Count; i++)
                 {
-                    ((ToolStripDropDownItem)sdO9iTFln9.Items[i]).HideDropDown();
+                    ((ToolStripDropDownItem)MainMenuBar.Items[i]).HideDropDown();
                 }
 
                 // Passes false and an empty string here, while the context-menu variant passes
                 // true and "Green".
-                P4M4Zq0Px3("Settings applied", GG89uprGnE, M8Q9bXg8MV, false, "");
+                ShowSuccessStatus("Settings applied", StatusToolTip, StatusMessageLabel, false, "");
             }
             catch (Exception)
             {
                 Thread.Sleep(500);
-                for (int i = 0; i < sdO9iTFln9.Items.Count; i++)
+                for (int i = 0; i < MainMenuBar.Items.Count; i++)
                 {
-                    ((ToolStripDropDownItem)sdO9iTFln9.Items[i]).HideDropDown();
+                    ((ToolStripDropDownItem)MainMenuBar.Items[i]).HideDropDown();
                 }
 
-                L0f4HH7TW1("Failed to invoke migration", GG89uprGnE, M8Q9bXg8MV, false, "");
+                ShowErrorStatus("Failed to invoke migration", StatusToolTip, StatusMessageLabel, false, "");
             }
             // Runs after either outcome, so the view reflects whatever the registry and service
             // now hold.
@@ -87,7 +87,7 @@ namespace MbxMigConf
         {
             // The button caption decides the action. Any caption other than "Start" or "Stop" only
             // refreshes the view.
-            string value = zxL7YSCStf.Text;
+            string value = ServiceStartStopMenuItem.Text;
             if (value == "Start")
             {
                 try
@@ -99,7 +99,7 @@ namespace MbxMigConf
                     sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                     sc.Close();
 
-                    P4M4Zq0Px3("Currently Running", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                    ShowSuccessStatus("Currently Running", StatusToolTip, StatusMessageLabel, true, "Green");
                 }
                 catch (Exception)
                 {
@@ -117,7 +117,7 @@ namespace MbxMigConf
                     sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                     sc.Close();
 
-                    P4M4Zq0Px3("Waiting for migration to begin", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                    ShowSuccessStatus("Waiting for migration to begin", StatusToolTip, StatusMessageLabel, true, "Green");
                 }
                 catch (Exception)
                 {
@@ -129,7 +129,7 @@ namespace MbxMigConf
 
         /// <summary>
         /// Context-menu twin of MigAccounts. It uses the same index-to-count mapping, but reads a
-        /// different selector and closes gsp78rqHCB instead of hiding dropdowns.
+        /// different selector and closes TrayContextMenu instead of hiding dropdowns.
         /// </summary>
         void ContextMigAccounts(object sender, EventArgs e)
         {
@@ -137,25 +137,25 @@ namespace MbxMigConf
             {
                 RegistryKey hive = Registry.LocalMachine;
                 RegistryKey key = hive.OpenSubKey(Path.RegData, true);
-                if (TFe70s3rFm.SelectedIndex == 0) key.SetValue("nummbx", 2);
-                else if (TFe70s3rFm.SelectedIndex == 1) key.SetValue("nummbx", 3);
-                else if (TFe70s3rFm.SelectedIndex == 2) key.SetValue("nummbx", 4);
+                if (TrayMailboxCountCombo.SelectedIndex == 0) key.SetValue("nummbx", 2);
+                else if (TrayMailboxCountCombo.SelectedIndex == 1) key.SetValue("nummbx", 3);
+                else if (TrayMailboxCountCombo.SelectedIndex == 2) key.SetValue("nummbx", 4);
                 key.Close();
                 hive.Close();
 
                 Thread.Sleep(100);
-                gsp78rqHCB.Close();
-                // The status update is skipped while Rgj9LajkQ6 is set. The flag is cleared
+                TrayContextMenu.Close();
+                // The status update is skipped while suppressTrayStatusMessage is set. The flag is cleared
                 // afterwards on both paths, so it suppresses only one call.
-                if (!Rgj9LajkQ6) P4M4Zq0Px3("Settings applied", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                if (!suppressTrayStatusMessage) ShowSuccessStatus("Settings applied", StatusToolTip, StatusMessageLabel, true, "Green");
             }
             catch (Exception)
             {
                 Thread.Sleep(100);
-                gsp78rqHCB.Close();
-                if (!Rgj9LajkQ6) L0f4HH7TW1("Failed to invoke migration", GG89uprGnE, M8Q9bXg8MV, true, "Green");
+                TrayContextMenu.Close();
+                if (!suppressTrayStatusMessage) ShowErrorStatus("Failed to invoke migration", StatusToolTip, StatusMessageLabel, true, "Green");
             }
-            Rgj9LajkQ6 = false;
+            suppressTrayStatusMessage = false;
             RefreshView();
         }
 
@@ -175,17 +175,17 @@ namespace MbxMigConf
         /// </summary>
         void LoggingForm(object sender, FormClosedEventArgs e)
         {
-            WRx9BWUlGb = null;
+            LoggingWindow = null;
         }
 
         void SaveForm(object sender, FormClosedEventArgs e)
         {
-            n1q9VnSqjN = null;
+            MigrationManagerWindow = null;
         }
 
         void OptionsForm(object sender, FormClosedEventArgs e)
         {
-            Of59vthSwe = null;
+            Form10Window = null;
         }
 
         /// <summary>
@@ -197,27 +197,27 @@ namespace MbxMigConf
         {
             if (visible)
             {
-                if (n1q9VnSqjN != null)
+                if (MigrationManagerWindow != null)
                 {
-                    n1q9VnSqjN.BringToFront();
+                    MigrationManagerWindow.BringToFront();
                     return;
                 }
-                n1q9VnSqjN = new Form1(this, visible);
-                n1q9VnSqjN.MdiParent = this;
-                n1q9VnSqjN.Owner = this;
-                n1q9VnSqjN.FormClosed += new FormClosedEventHandler(SaveForm);
-                n1q9VnSqjN.ShowInTaskbar = false;
-                n1q9VnSqjN.StartPosition = FormStartPosition.CenterParent;
-                n1q9VnSqjN.Show();
+                MigrationManagerWindow = new Form1(this, visible);
+                MigrationManagerWindow.MdiParent = this;
+                MigrationManagerWindow.Owner = this;
+                MigrationManagerWindow.FormClosed += new FormClosedEventHandler(SaveForm);
+                MigrationManagerWindow.ShowInTaskbar = false;
+                MigrationManagerWindow.StartPosition = FormStartPosition.CenterParent;
+                MigrationManagerWindow.Show();
             }
             else
             {
-                n1q9VnSqjN = new Form1(this, visible);
-                n1q9VnSqjN.MdiParent = this;
-                n1q9VnSqjN.FormClosed += new FormClosedEventHandler(SaveForm);
-                n1q9VnSqjN.ShowInTaskbar = false;
-                n1q9VnSqjN.StartPosition = FormStartPosition.CenterScreen;
-                n1q9VnSqjN.Show();
+                MigrationManagerWindow = new Form1(this, visible);
+                MigrationManagerWindow.MdiParent = this;
+                MigrationManagerWindow.FormClosed += new FormClosedEventHandler(SaveForm);
+                MigrationManagerWindow.ShowInTaskbar = false;
+                MigrationManagerWindow.StartPosition = FormStartPosition.CenterScreen;
+                MigrationManagerWindow.Show();
             }
         }
 
@@ -225,25 +225,25 @@ namespace MbxMigConf
         {
             if (visible)
             {
-                if (Of59vthSwe != null)
+                if (Form10Window != null)
                 {
-                    Of59vthSwe.BringToFront();
+                    Form10Window.BringToFront();
                     return;
                 }
-                Of59vthSwe = new Form10(orr9FG2S8k, this, visible);
-                Of59vthSwe.Owner = this;
-                Of59vthSwe.FormClosed += new FormClosedEventHandler(OptionsForm);
-                Of59vthSwe.ShowInTaskbar = false;
-                Of59vthSwe.StartPosition = FormStartPosition.CenterParent;
-                Of59vthSwe.Show();
+                Form10Window = new Form10(RegistrySettings, this, visible);
+                Form10Window.Owner = this;
+                Form10Window.FormClosed += new FormClosedEventHandler(OptionsForm);
+                Form10Window.ShowInTaskbar = false;
+                Form10Window.StartPosition = FormStartPosition.CenterParent;
+                Form10Window.Show();
             }
             else
             {
-                Of59vthSwe = new Form10(orr9FG2S8k, this, visible);
-                Of59vthSwe.FormClosed += new FormClosedEventHandler(OptionsForm);
-                Of59vthSwe.ShowInTaskbar = false;
-                Of59vthSwe.StartPosition = FormStartPosition.CenterScreen;
-                Of59vthSwe.Show();
+                Form10Window = new Form10(RegistrySettings, this, visible);
+                Form10Window.FormClosed += new FormClosedEventHandler(OptionsForm);
+                Form10Window.ShowInTaskbar = false;
+                Form10Window.StartPosition = FormStartPosition.CenterScreen;
+                Form10Window.Show();
             }
         }
 
@@ -251,35 +251,35 @@ namespace MbxMigConf
         {
             if (visible)
             {
-                if (Fmi9K18XQw != null)
+                if (TargetWindow != null)
                 {
-                    Fmi9K18XQw.BringToFront();
+                    TargetWindow.BringToFront();
                     return;
                 }
                 // Owned windows sit at fixed positions. Source sits at x 10 and is 507 wide, so it
                 // ends at 517. Target at x 540 leaves a 23-pixel gap between them.
-                Fmi9K18XQw = new Target(orr9FG2S8k);
-                Fmi9K18XQw.Owner = this;
-                Fmi9K18XQw.FormClosed += new FormClosedEventHandler(TargetForm);
-                Fmi9K18XQw.ShowInTaskbar = false;
-                Fmi9K18XQw.Location = new Point(540, 30);
+                TargetWindow = new Target(RegistrySettings);
+                TargetWindow.Owner = this;
+                TargetWindow.FormClosed += new FormClosedEventHandler(TargetForm);
+                TargetWindow.ShowInTaskbar = false;
+                TargetWindow.Location = new Point(540, 30);
                 // A non-zero ftc gives the short 217-pixel layout. Otherwise the window is 474
                 // pixels tall.
-                if (orr9FG2S8k.TargetServerType != 0) Fmi9K18XQw.ClientSize = new Size(507, 217);
-                else Fmi9K18XQw.ClientSize = new Size(507, 474);
-                Fmi9K18XQw.Show();
+                if (RegistrySettings.TargetServerType != 0) TargetWindow.ClientSize = new Size(507, 217);
+                else TargetWindow.ClientSize = new Size(507, 474);
+                TargetWindow.Show();
             }
             else
             {
-                Fmi9K18XQw = new Target(orr9FG2S8k);
-                Fmi9K18XQw.FormClosed += new FormClosedEventHandler(TargetForm);
-                Fmi9K18XQw.ShowInTaskbar = false;
-                Fmi9K18XQw.StartPosition = FormStartPosition.CenterScreen;
+                TargetWindow = new Target(RegistrySettings);
+                TargetWindow.FormClosed += new FormClosedEventHandler(TargetForm);
+                TargetWindow.ShowInTaskbar = false;
+                TargetWindow.StartPosition = FormStartPosition.CenterScreen;
                 // The screen-centred heights are each 13 pixels taller than the owned ones: 230
                 // against 217, and 487 against 474.
-                if (orr9FG2S8k.TargetServerType != 0) Fmi9K18XQw.ClientSize = new Size(507, 230);
-                else Fmi9K18XQw.ClientSize = new Size(507, 487);
-                Fmi9K18XQw.Show();
+                if (RegistrySettings.TargetServerType != 0) TargetWindow.ClientSize = new Size(507, 230);
+                else TargetWindow.ClientSize = new Size(507, 487);
+                TargetWindow.Show();
             }
         }
 
@@ -287,31 +287,31 @@ namespace MbxMigConf
         {
             if (visible)
             {
-                if (tU79xQwYgj != null)
+                if (SourceWindow != null)
                 {
-                    tU79xQwYgj.BringToFront();
+                    SourceWindow.BringToFront();
                     return;
                 }
-                tU79xQwYgj = new Source(orr9FG2S8k);
-                tU79xQwYgj.Owner = this;
-                tU79xQwYgj.FormClosed += new FormClosedEventHandler(SourceForm);
-                tU79xQwYgj.ShowInTaskbar = false;
-                tU79xQwYgj.Location = new Point(10, 30);
+                SourceWindow = new Source(RegistrySettings);
+                SourceWindow.Owner = this;
+                SourceWindow.FormClosed += new FormClosedEventHandler(SourceForm);
+                SourceWindow.ShowInTaskbar = false;
+                SourceWindow.Location = new Point(10, 30);
                 // A non-zero fsc selects the short layout, as ftc does for Target. Otherwise the
                 // window is 498 pixels tall, or 511 when centred on screen.
-                if (orr9FG2S8k.SourceServerType != 0) tU79xQwYgj.ClientSize = new Size(507, 217);
-                else tU79xQwYgj.ClientSize = new Size(507, 498);
-                tU79xQwYgj.Show();
+                if (RegistrySettings.SourceServerType != 0) SourceWindow.ClientSize = new Size(507, 217);
+                else SourceWindow.ClientSize = new Size(507, 498);
+                SourceWindow.Show();
             }
             else
             {
-                tU79xQwYgj = new Source(orr9FG2S8k);
-                tU79xQwYgj.FormClosed += new FormClosedEventHandler(SourceForm);
-                tU79xQwYgj.ShowInTaskbar = false;
-                tU79xQwYgj.StartPosition = FormStartPosition.CenterScreen;
-                if (orr9FG2S8k.SourceServerType != 0) tU79xQwYgj.ClientSize = new Size(507, 230);
-                else tU79xQwYgj.ClientSize = new Size(507, 511);
-                tU79xQwYgj.Show();
+                SourceWindow = new Source(RegistrySettings);
+                SourceWindow.FormClosed += new FormClosedEventHandler(SourceForm);
+                SourceWindow.ShowInTaskbar = false;
+                SourceWindow.StartPosition = FormStartPosition.CenterScreen;
+                if (RegistrySettings.SourceServerType != 0) SourceWindow.ClientSize = new Size(507, 230);
+                else SourceWindow.ClientSize = new Size(507, 511);
+                SourceWindow.Show();
             }
         }
 
@@ -322,25 +322,25 @@ namespace MbxMigConf
         {
             if (visible)
             {
-                if (J9691LOFpY != null)
+                if (AboutWindow != null)
                 {
-                    J9691LOFpY.BringToFront();
+                    AboutWindow.BringToFront();
                     return;
                 }
-                J9691LOFpY = new About(orr9FG2S8k, this, visible);
-                J9691LOFpY.Owner = this;
-                J9691LOFpY.FormClosed += new FormClosedEventHandler(settingsHeaderPanel_PaintBorderOnly);
-                J9691LOFpY.ShowInTaskbar = false;
-                J9691LOFpY.StartPosition = FormStartPosition.CenterParent;
-                J9691LOFpY.Show();
+                AboutWindow = new About(RegistrySettings, this, visible);
+                AboutWindow.Owner = this;
+                AboutWindow.FormClosed += new FormClosedEventHandler(settingsHeaderPanel_PaintBorderOnly);
+                AboutWindow.ShowInTaskbar = false;
+                AboutWindow.StartPosition = FormStartPosition.CenterParent;
+                AboutWindow.Show();
             }
             else
             {
-                J9691LOFpY = new About(orr9FG2S8k, this, visible);
-                J9691LOFpY.FormClosed += new FormClosedEventHandler(settingsHeaderPanel_PaintBorderOnly);
-                J9691LOFpY.ShowInTaskbar = false;
-                J9691LOFpY.StartPosition = FormStartPosition.CenterScreen;
-                J9691LOFpY.Show();
+                AboutWindow = new About(RegistrySettings, this, visible);
+                AboutWindow.FormClosed += new FormClosedEventHandler(settingsHeaderPanel_PaintBorderOnly);
+                AboutWindow.ShowInTaskbar = false;
+                AboutWindow.StartPosition = FormStartPosition.CenterScreen;
+                AboutWindow.Show();
             }
         }
     }

@@ -10,11 +10,11 @@ namespace MbxMigConf
 
         private void ConfigButton_MouseEnter(object e, EventArgs o)
         {
-            qHL9mLSb0G(true);
+            SetSettingsItemHover(true);
         }
         private void ConfigButton_MouseLeave(object e, EventArgs o)
         {
-            qHL9mLSb0G(false);
+            SetSettingsItemHover(false);
         }
         private void CloseButton_Click(object sender, EventArgs e)
         {
@@ -29,30 +29,30 @@ namespace MbxMigConf
         {
             if (e == true)
             {
-                if (WRx9BWUlGb != null)
+                if (LoggingWindow != null)
                 {
-                    WRx9BWUlGb.Activate();
+                    LoggingWindow.Activate();
                     return;
                 }
 
-                WRx9BWUlGb = new Logging(orr9FG2S8k, this, e);
+                LoggingWindow = new Logging(RegistrySettings, this, e);
                 // Owner is set only on this path, so the window stays above this form;
                 // CenterParent centres it on the owner.
-                WRx9BWUlGb.Owner = this;
+                LoggingWindow.Owner = this;
                 // The FormClosed handler is attached on both paths; the same method handles
                 // closing whichever window was created.
-                WRx9BWUlGb.FormClosed += new FormClosedEventHandler(LoggingForm);
-                WRx9BWUlGb.ControlBox = false;
-                WRx9BWUlGb.StartPosition = FormStartPosition.CenterParent;
-                WRx9BWUlGb.Show();
+                LoggingWindow.FormClosed += new FormClosedEventHandler(LoggingForm);
+                LoggingWindow.ControlBox = false;
+                LoggingWindow.StartPosition = FormStartPosition.CenterParent;
+                LoggingWindow.Show();
                 return;
             }
 
-            WRx9BWUlGb = new Logging(orr9FG2S8k, this, e);
-            WRx9BWUlGb.FormClosed += new FormClosedEventHandler(LoggingForm);
-            WRx9BWUlGb.ControlBox = false;
-            WRx9BWUlGb.StartPosition = FormStartPosition.CenterScreen;
-            WRx9BWUlGb.Show();
+            LoggingWindow = new Logging(RegistrySettings, this, e);
+            LoggingWindow.FormClosed += new FormClosedEventHandler(LoggingForm);
+            LoggingWindow.ControlBox = false;
+            LoggingWindow.StartPosition = FormStartPosition.CenterScreen;
+            LoggingWindow.Show();
         }
 
         #endregion Methods
@@ -63,13 +63,13 @@ namespace MbxMigConf
         {
             try
             {
-                w7f9fV9nVV(true);
+                SetSettingsItemPressed(true);
             }
             catch (Exception ex)
             {
-                // A failure in the press effect is reported through L0f4HH7TW1 instead of
+                // A failure in the press effect is reported through ShowErrorStatus instead of
                 // propagating out of the mouse event.
-                L0f4HH7TW1((LangExp(ex)), GG89uprGnE, M8Q9bXg8MV, false, "");
+                ShowErrorStatus((LangExp(ex)), StatusToolTip, StatusMessageLabel, false, "");
             }
         }
 
@@ -77,11 +77,11 @@ namespace MbxMigConf
         {
             try
             {
-                w7f9fV9nVV(false);
+                SetSettingsItemPressed(false);
             }
             catch (Exception ex)
             {
-                L0f4HH7TW1((LangExp(ex)), GG89uprGnE, M8Q9bXg8MV, false, "");
+                ShowErrorStatus((LangExp(ex)), StatusToolTip, StatusMessageLabel, false, "");
             }
         }
         #endregion Event Handlers
@@ -90,11 +90,11 @@ namespace MbxMigConf
 
         protected override void Dispose(bool disposing)
         {
-            // JKu9yiHi1y is disposed only on an explicit Dispose, not from the finalizer; the base
+            // DesignerComponents is disposed only on an explicit Dispose, not from the finalizer; the base
             // class still runs in both cases.
-            if (disposing && (JKu9yiHi1y != null))
+            if (disposing && (DesignerComponents != null))
             {
-                JKu9yiHi1y.Dispose();
+                DesignerComponents.Dispose();
             }
             base.Dispose(disposing);
         }

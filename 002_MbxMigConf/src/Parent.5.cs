@@ -39,7 +39,7 @@ namespace MbxMigConf
         /// Success message. With trayIcon it goes to a balloon of the tray icon, otherwise to the
         /// status label, whose tooltip repeats it.
         /// </summary>
-        private void P4M4Zq0Px3(string text, ToolTip tip, Label label, bool trayIcon, string title)
+        private void ShowSuccessStatus(string text, ToolTip tip, Label label, bool trayIcon, string title)
         {
             WriteStatus(text, tip, label, trayIcon, title, false);
         }
@@ -47,7 +47,7 @@ namespace MbxMigConf
         /// <summary>
         /// Error message, shown the same way in red.
         /// </summary>
-        private void L0f4HH7TW1(string text, ToolTip tip, Label label, bool trayIcon, string title)
+        private void ShowErrorStatus(string text, ToolTip tip, Label label, bool trayIcon, string title)
         {
             WriteStatus(text, tip, label, trayIcon, title, true);
         }
@@ -56,7 +56,7 @@ namespace MbxMigConf
         {
             if (trayIcon)
             {
-                ShowBalloonTip(KOe9zFsJn4, 3000, title, text, error ? ToolTipIcon.Error : ToolTipIcon.Info);
+                ShowBalloonTip(TrayNotifyIcon, 3000, title, text, error ? ToolTipIcon.Error : ToolTipIcon.Info);
                 return;
             }
             label.ForeColor = error ? GetRedColor() : Color.Green;
@@ -73,8 +73,8 @@ namespace MbxMigConf
         /// </summary>
         private void RefreshView()
         {
-            zxL7YSCStf.Text = ServiceRunning("MbxMigrationService") ? "Stop" : "Start";
-            WHO7MYXoZV.Text = ServiceRunning("MbxMigrationService") ? "Stop" : "Run";
+            ServiceStartStopMenuItem.Text = ServiceRunning("MbxMigrationService") ? "Stop" : "Start";
+            ServiceRunStopMenuItem.Text = ServiceRunning("MbxMigrationService") ? "Stop" : "Run";
         }
 
         private static bool ServiceRunning(string name)
@@ -117,12 +117,12 @@ namespace MbxMigConf
         /// <summary>
         /// Hover and press look of the Settings entry (ConfigButton_Mouse*).
         /// </summary>
-        private void qHL9mLSb0G(bool hover)
+        private void SetSettingsItemHover(bool hover)
         {
             mnuFileSettings.Font = new Font(mnuFileSettings.Font, hover ? FontStyle.Bold : FontStyle.Regular);
         }
 
-        private void w7f9fV9nVV(bool pressed)
+        private void SetSettingsItemPressed(bool pressed)
         {
             mnuFileSettings.Checked = pressed;
         }
@@ -138,12 +138,12 @@ namespace MbxMigConf
 
         void SourceForm(object sender, FormClosedEventArgs e)
         {
-            tU79xQwYgj = null;
+            SourceWindow = null;
         }
 
         void TargetForm(object sender, FormClosedEventArgs e)
         {
-            Fmi9K18XQw = null;
+            TargetWindow = null;
         }
 
         /// <summary>

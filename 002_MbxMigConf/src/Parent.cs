@@ -62,7 +62,7 @@ namespace MbxMigConf
                         service.Start();
                         service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                         service.Close();
-                        P4M4Zq0Px3("Migration Monitoring Service process was started.", GG89uprGnE, M8Q9bXg8MV, true, "Migration Monitoring Service");
+                        ShowSuccessStatus("Migration Monitoring Service process was started.", StatusToolTip, StatusMessageLabel, true, "Migration Monitoring Service");
                     }
                     catch (Exception) { }
                     break;
@@ -74,7 +74,7 @@ namespace MbxMigConf
                         service.Stop();
                         service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                         service.Close();
-                        P4M4Zq0Px3("Migration Monitoring Service process was stopped.", GG89uprGnE, M8Q9bXg8MV, true, "Migration Monitoring Service");
+                        ShowSuccessStatus("Migration Monitoring Service process was stopped.", StatusToolTip, StatusMessageLabel, true, "Migration Monitoring Service");
                     }
                     catch (Exception) { }
                     break;
@@ -89,16 +89,16 @@ namespace MbxMigConf
             RefreshView();
 
             // Add the label only if it is not already at the top
-            if (gsp78rqHCB.Items[0].Text != "label")
+            if (TrayContextMenu.Items[0].Text != "label")
             {
                 // Create a new Label control for displaying the message
                 var label = new ToolStripLabel("label");
                 label.Font = new Font(new FontFamily("Verdana"), 9, FontStyle.Bold);
 
                 // Add the Label control at the top of the context menu strip
-                gsp78rqHCB.Items.Insert(0, label);
+                TrayContextMenu.Items.Insert(0, label);
             }
-            KOe9zFsJn4.ContextMenuStrip = gsp78rqHCB;
+            TrayNotifyIcon.ContextMenuStrip = TrayContextMenu;
         }
         private void MbxMigLabel_click(object sender, EventArgs e)
         {
@@ -138,7 +138,7 @@ namespace MbxMigConf
 
         private void mbxmig_tray_icon_MouseDoubleClick(object sender, FormClosedEventArgs e)
         {
-            KOe9zFsJn4.Visible = false;
+            TrayNotifyIcon.Visible = false;
         }
 
         private void Form1_FormClosing(object sender, EventArgs e)
@@ -166,7 +166,7 @@ namespace MbxMigConf
 
             // The tenant is the target Exchange that the preparation below connects to; no setting
             // holds an app id or app secret.
-            MyDialog = new Form2(new string[] { orr9FG2S8k.TargetExchange, "", "", orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.InstallationPath }, orr9FG2S8k, orr9FG2S8k.SourceServerType != 0);
+            MyDialog = new Form2(new string[] { RegistrySettings.TargetExchange, "", "", RegistrySettings.TargetExchangeAdmin, RegistrySettings.TargetExchangeAdminPwd, RegistrySettings.InstallationPath }, RegistrySettings, RegistrySettings.SourceServerType != 0);
             MyDialog.ShowInTaskbar = false;
             MyDialog.StartPosition = FormStartPosition.CenterParent;
 
@@ -174,7 +174,7 @@ namespace MbxMigConf
             // the message goes out and the dialog is never opened.
             if (MyDialog.err)
             {
-                L0f4HH7TW1(MyDialog.errMsg, GG89uprGnE, M8Q9bXg8MV, run, "Run / Stop");
+                ShowErrorStatus(MyDialog.errMsg, StatusToolTip, StatusMessageLabel, run, "Run / Stop");
                 return;
             }
             if (MyDialog.ShowDialog() != DialogResult.OK)
@@ -183,13 +183,13 @@ namespace MbxMigConf
             }
 
             Cursor.Current = Cursors.WaitCursor;
-            mbxmig = new MbxMigOperations(orr9FG2S8k.TargetExchange, orr9FG2S8k.TargetExchangeAdmin, orr9FG2S8k.TargetExchangeAdminPwd, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
+            mbxmig = new MbxMigOperations(RegistrySettings.TargetExchange, RegistrySettings.TargetExchangeAdmin, RegistrySettings.TargetExchangeAdminPwd, RegistrySettings.LogType, RegistrySettings.LogPath);
             status = false;
             // A cloud target (nonzero TargetServerType) has the domain checked online; the
             // on-premises target at index 0 has it checked on its own Exchange.
-            if (orr9FG2S8k.TargetServerType != 0)
+            if (RegistrySettings.TargetServerType != 0)
             {
-                status = mbxmig.AcceptedDomainExistsOnline(MyDialog.acceptedDomain, orr9FG2S8k.TargetMFA != 0);
+                status = mbxmig.AcceptedDomainExistsOnline(MyDialog.acceptedDomain, RegistrySettings.TargetMFA != 0);
             }
             else
             {
@@ -198,23 +198,23 @@ namespace MbxMigConf
 
             if (!status)
             {
-                L0f4HH7TW1("Unable to prepare the migration for this domain.", GG89uprGnE, M8Q9bXg8MV, run, "Run / Stop");
+                ShowErrorStatus("Unable to prepare the migration for this domain.", StatusToolTip, StatusMessageLabel, run, "Run / Stop");
             }
             else
             {
-                db = new SQLite(orr9FG2S8k.InstallationPath, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
-                orr9FG2S8k.AcceptedDomains = db.GetAllAcceptedDomains();
+                db = new SQLite(RegistrySettings.InstallationPath, RegistrySettings.LogType, RegistrySettings.LogPath);
+                RegistrySettings.AcceptedDomains = db.GetAllAcceptedDomains();
                 db.Close();
 
                 domainFound = false;
                 try
                 {
-                    for (int i = 0; i < orr9FG2S8k.AcceptedDomains.Count; i++)
+                    for (int i = 0; i < RegistrySettings.AcceptedDomains.Count; i++)
                     {
                         // The comparison ignores case, so "Contoso.com" and "contoso.com" count as
                         // the same domain. A null AcceptedDomains or domain_name throws here and
                         // is swallowed, leaving domainFound false.
-                        if (MyDialog.acceptedDomain.ToLower() == orr9FG2S8k.AcceptedDomains[i].AcceptedDomain.ToLower())
+                        if (MyDialog.acceptedDomain.ToLower() == RegistrySettings.AcceptedDomains[i].AcceptedDomain.ToLower())
                         {
                             domainFound = true;
                             break;
@@ -226,7 +226,7 @@ namespace MbxMigConf
                 // Only a domain not already listed is added, and only when it has a root path or
                 // the source is not the one at index 0; otherwise the method just disposes and
                 // returns without any message.
-                if (!domainFound && (MyDialog.rootPath != "" || orr9FG2S8k.SourceServerType != 0))
+                if (!domainFound && (MyDialog.rootPath != "" || RegistrySettings.SourceServerType != 0))
                 {
                     // Count stays 1 when AcceptedDomains is null, because reading Length throws
                     // and the catch swallows it. With three stored domains, count becomes 4 and is
@@ -234,14 +234,14 @@ namespace MbxMigConf
                     count = 1;
                     try
                     {
-                        count = orr9FG2S8k.AcceptedDomains.Count + 1;
+                        count = RegistrySettings.AcceptedDomains.Count + 1;
                     }
                     catch (Exception) { }
                     listViewItem = new ListViewItem(new string[]
                     {
                     count.ToString(),
                     MyDialog.acceptedDomain,
-                    (orr9FG2S8k.SourceServerType == 0) ? MyDialog.rootPath : "N/A",
+                    (RegistrySettings.SourceServerType == 0) ? MyDialog.rootPath : "N/A",
                     0.ToString(),
                     0.ToString(),
                     0.ToString(),
@@ -255,15 +255,15 @@ namespace MbxMigConf
                     {
                         // Rows alternate colour by the list's item count before insertion: an even
                         // count (0, 2, ...) gives WhiteSmoke, an odd count gives LightSteelBlue.
-                        listViewItem.BackColor = (n1q9VnSqjN.GetListAcceptedDomainsCount() % 2 == 0) ? Color.WhiteSmoke : Color.LightSteelBlue;
-                        n1q9VnSqjN.ListAcceptedDomainsItemsAdd(listViewItem);
+                        listViewItem.BackColor = (MigrationManagerWindow.GetListAcceptedDomainsCount() % 2 == 0) ? Color.WhiteSmoke : Color.LightSteelBlue;
+                        MigrationManagerWindow.ListAcceptedDomainsItemsAdd(listViewItem);
                     }
                     catch (Exception) { }
-                    sqlite = new SQLite(orr9FG2S8k.InstallationPath, orr9FG2S8k.LogType, orr9FG2S8k.LogPath);
-                    isConfigured = sqlite.AddAcceptedDomain(MyDialog.acceptedDomain, (orr9FG2S8k.SourceServerType == 0) ? MyDialog.rootPath : "N/A");
+                    sqlite = new SQLite(RegistrySettings.InstallationPath, RegistrySettings.LogType, RegistrySettings.LogPath);
+                    isConfigured = sqlite.AddAcceptedDomain(MyDialog.acceptedDomain, (RegistrySettings.SourceServerType == 0) ? MyDialog.rootPath : "N/A");
                     // AcceptedDomains is reloaded after the insert so the cached array matches the
                     // database, including the new domain.
-                    orr9FG2S8k.AcceptedDomains = sqlite.GetAllAcceptedDomains();
+                    RegistrySettings.AcceptedDomains = sqlite.GetAllAcceptedDomains();
                     sqlite.Close();
 
                     comboBoxItem = new ComboBoxItem();
@@ -273,13 +273,13 @@ namespace MbxMigConf
                     comboBoxItem.Value = (count + 1).ToString();
                     try
                     {
-                        n1q9VnSqjN.AcceptedDomainsItemsAdd(comboBoxItem);
+                        MigrationManagerWindow.AcceptedDomainsItemsAdd(comboBoxItem);
                     }
                     catch (Exception) { }
 
                     if (isConfigured)
                     {
-                        P4M4Zq0Px3("Configuration for this domain was saved.", GG89uprGnE, M8Q9bXg8MV, run, "Run / Stop");
+                        ShowSuccessStatus("Configuration for this domain was saved.", StatusToolTip, StatusMessageLabel, run, "Run / Stop");
                     }
                     else
                     {
@@ -288,11 +288,11 @@ namespace MbxMigConf
                         // accepted.
                         try
                         {
-                            n1q9VnSqjN.ListAcceptedDomainsItemsRemove(listViewItem);
-                            n1q9VnSqjN.AcceptedDomainsItemsRemove(comboBoxItem);
+                            MigrationManagerWindow.ListAcceptedDomainsItemsRemove(listViewItem);
+                            MigrationManagerWindow.AcceptedDomainsItemsRemove(comboBoxItem);
                         }
                         catch (Exception) { }
-                        L0f4HH7TW1("Unable to save the configuration for this domain.", GG89uprGnE, M8Q9bXg8MV, run, "Run / Stop");
+                        ShowErrorStatus("Unable to save the configuration for this domain.", StatusToolTip, StatusMessageLabel, run, "Run / Stop");
                     }
                 }
             }
@@ -306,17 +306,17 @@ namespace MbxMigConf
         {
             if (!error)
             {
-                P4M4Zq0Px3(msg, GG89uprGnE, M8Q9bXg8MV, trayIcon, trayTitle);
+                ShowSuccessStatus(msg, StatusToolTip, StatusMessageLabel, trayIcon, trayTitle);
             }
             else
             {
-                L0f4HH7TW1(msg, GG89uprGnE, M8Q9bXg8MV, trayIcon, trayTitle);
+                ShowErrorStatus(msg, StatusToolTip, StatusMessageLabel, trayIcon, trayTitle);
             }
         }
 
         private void settingsHeaderPanel_PaintBorderOnly(object sender, FormClosedEventArgs e)
         {
-            J9691LOFpY = null;
+            AboutWindow = null;
         }
 
         private void LogsBtn_Click(object sender, EventArgs e)
@@ -328,7 +328,7 @@ namespace MbxMigConf
         {
             // The action depends on the current button text, so that text has to match "Stop" or
             // "Run" exactly.
-            if (WHO7MYXoZV.Text == "Stop")
+            if (ServiceRunStopMenuItem.Text == "Stop")
             {
                 try
                 {
@@ -336,11 +336,11 @@ namespace MbxMigConf
                     service.Stop();
                     service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(10000));
                     service.Close();
-                    P4M4Zq0Px3("Migration Monitoring Service process was stopped.", GG89uprGnE, M8Q9bXg8MV, false, "");
+                    ShowSuccessStatus("Migration Monitoring Service process was stopped.", StatusToolTip, StatusMessageLabel, false, "");
                 }
                 catch (Exception) { }
             }
-            else if (WHO7MYXoZV.Text == "Run")
+            else if (ServiceRunStopMenuItem.Text == "Run")
             {
                 try
                 {
@@ -348,7 +348,7 @@ namespace MbxMigConf
                     service.Start();
                     service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(10000));
                     service.Close();
-                    P4M4Zq0Px3("Migration Monitoring Service process was started.", GG89uprGnE, M8Q9bXg8MV, false, "");
+                    ShowSuccessStatus("Migration Monitoring Service process was started.", StatusToolTip, StatusMessageLabel, false, "");
                 }
                 catch (Exception) { }
             }

@@ -19,7 +19,7 @@ namespace MbxMigConf
             // nothing is hidden.
             if (applySettingsThread == null)
             {
-                SckG2t3Tuy42U8UVciF(tmrWorker);
+                StopFormsTimer(tmrWorker);
                 return;
             }
             // A non-null task still running returns early, leaving the hint and the control hidden
@@ -29,7 +29,7 @@ namespace MbxMigConf
                 return;
             }
             // The refresh runs before the field is cleared, so it still sees the finished task.
-            SckG2t3Tuy42U8UVciF(tmrWorker);
+            StopFormsTimer(tmrWorker);
             applySettingsThread = null;
             SetVisible(picTargetProgress, false);
         }
@@ -37,8 +37,8 @@ namespace MbxMigConf
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ToolTip_Popup(object sender, PopupEventArgs e)
         {
-            string text = (string)GetToolTipText(sender as ToolTip, eZjvLf3olhJ32WZKj3X(e));
-            Graphics graphics = (Graphics)CreateControlGraphics(eZjvLf3olhJ32WZKj3X(e));
+            string text = (string)GetToolTipText(sender as ToolTip, GetPopupAssociatedControl(e));
+            Graphics graphics = (Graphics)CreateControlGraphics(GetPopupAssociatedControl(e));
             // The graphics object is disposed in finally so it is released even if measuring or
             // resizing throws.
             try
@@ -52,7 +52,7 @@ namespace MbxMigConf
             {
                 if (graphics != null)
                 {
-                    u2hlhN32yLPuhtV0IAB(graphics);
+                    DisposeDisposable(graphics);
                 }
             }
         }
@@ -233,7 +233,7 @@ namespace MbxMigConf
                 // disposing.
                 if (componentContainer != null)
                 {
-                    u2hlhN32yLPuhtV0IAB(componentContainer);
+                    DisposeDisposable(componentContainer);
                 }
             }
             // The base Dispose runs in both paths so the form's own resources are always released.
