@@ -14,13 +14,13 @@ namespace MbxMigConf
 			MbxMigLib.MbxMigOperations operations;
 			// Text holding a backslash or a comma skips the directory lookup. A comma list is
 			// queued as it stands. Text with a backslash only moves the caret.
-			if (W59lFVeTQeQNTp2VaXI(registrySettings) != 0)
+			if (GetRegistrySourceServerType(registrySettings) != 0)
 			{
 				if (Enumerable.Contains((IEnumerable<char>)txtMailbox.Text, '\\'))
 				{
-					G5T3fEeOg6cKeLRGo3a(txtMailbox, 0);
-					nBUe5ceE940g26Iy0Ad(txtMailbox, OjiVN4eDA3YEOpnf1YI(txtMailbox.Text));
-					ihl8SyeNDR8Ymx2iO9o(txtMailbox);
+					SetSelectionStart(txtMailbox, 0);
+					SetSelectionLength(txtMailbox, GetTextLength(txtMailbox.Text));
+					FocusOnControl(txtMailbox);
 					return;
 				}
 				if (Enumerable.Contains((IEnumerable<char>)txtMailbox.Text, ','))
@@ -29,30 +29,30 @@ namespace MbxMigConf
 					return;
 				}
 			}
-			BapIggm8uM1Yk57Aoc7(uMwEw1mKkqIIugirgcN());
+			SetCursorCurrent(GetCursorWait());
 			operations = new MbxMigLib.MbxMigOperations(registrySettings.SourceExchange, registrySettings.SourceExchangeAdmin, registrySettings.SourceExchangeAdminPwd, registrySettings.LogType, registrySettings.LogPath);
 			int mailboxCount = 0;
 			List<string> mailboxes = new List<string>();
 			bool found = operations.GetAllMailboxes(txtMailbox.Text, lblDomainName.Text, ref mailboxCount, ref mailboxes, IntToBoolean(GetSourceMFA(registrySettings)));
-			BapIggm8uM1Yk57Aoc7(FFmmUheFBPPv4j28PCg());
+			SetCursorCurrent(GetCursorDefault());
 			if (found && mailboxCount > 0)
 			{
 				try
 				{
-					if (!hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
+					if (!IsControlVisible(lstFoundMailboxes))
 					{
-						voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
+						AnimateControl(lstFoundMailboxes, Effect.Slide, 150, 90);
 					}
 				}
 				catch (Exception)
 				{
 				}
-				tIQ0GpmJZmC9RDu7VwK(lstFoundMailboxes, mailboxes);
+				SetListDataSource(lstFoundMailboxes, mailboxes);
 				SetSelectedIndex(lstFoundMailboxes, 0);
-				ihl8SyeNDR8Ymx2iO9o(lstFoundMailboxes);
+				FocusOnControl(lstFoundMailboxes);
 				// Multi-select and the add button are offered only when the flag is set and the
 				// list is showing.
-				if (isDirectorySetup && hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
+				if (isDirectorySetup && IsControlVisible(lstFoundMailboxes))
 				{
 					lstFoundMailboxes.SelectionMode = SelectionMode.MultiExtended;
 					SetControlVisible(btnAddSelectedMailboxes, true);
@@ -64,14 +64,14 @@ namespace MbxMigConf
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void MailboxList_ItemChosen(object sender, EventArgs e)
 		{
-			SetControlText(txtMailbox, eTHN0ummKkddnWeLxL3(lstFoundMailboxes).ToString());
-			G5T3fEeOg6cKeLRGo3a(txtMailbox, OjiVN4eDA3YEOpnf1YI(txtMailbox.Text));
-			nBUe5ceE940g26Iy0Ad(txtMailbox, 0);
+			SetControlText(txtMailbox, GetSelectedValue(lstFoundMailboxes).ToString());
+			SetSelectionStart(txtMailbox, GetTextLength(txtMailbox.Text));
+			SetSelectionLength(txtMailbox, 0);
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
+				if (IsControlVisible(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
+					AnimateControl(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
@@ -90,9 +90,9 @@ namespace MbxMigConf
 		{
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
+				if (IsControlVisible(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
+					AnimateControl(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
@@ -105,9 +105,9 @@ namespace MbxMigConf
 		{
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
+				if (IsControlVisible(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
+					AnimateControl(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
@@ -130,13 +130,13 @@ namespace MbxMigConf
 			// will not round-trip.
 			string text = string.Join((string)GetHiddenString(13006), selected);
 			SetControlText(txtMailbox, text);
-			G5T3fEeOg6cKeLRGo3a(txtMailbox, OjiVN4eDA3YEOpnf1YI(txtMailbox.Text));
-			nBUe5ceE940g26Iy0Ad(txtMailbox, 0);
+			SetSelectionStart(txtMailbox, GetTextLength(txtMailbox.Text));
+			SetSelectionLength(txtMailbox, 0);
 			try
 			{
-				if (hPCdMvmdaMv0TfpDU83(lstFoundMailboxes))
+				if (IsControlVisible(lstFoundMailboxes))
 				{
-					voeh14m1rcE5qPDpVIh(lstFoundMailboxes, Effect.Slide, 150, 90);
+					AnimateControl(lstFoundMailboxes, Effect.Slide, 150, 90);
 				}
 			}
 			catch (Exception)
@@ -155,23 +155,23 @@ namespace MbxMigConf
 			MbxMigLib.SQLite sQLite = new MbxMigLib.SQLite((string)GetInstallationPath(registrySettings), registrySettings.LogType, registrySettings.LogPath);
 			// The count of mailboxes already migrated is read and the connection is closed before
 			// the licence check. An early return below therefore leaves nothing open.
-			int existingCount = JoCg3Wms906Ahf2hkM1(sQLite);
+			int existingCount = DbGetTotalMailboxCount(sQLite);
 			sQLite.Close();
 			try
 			{
 				ElvoTra.Licensing licensing = new ElvoTra.Licensing();
-				if (M4J2aTmNa93BhVihmor(licensing.CheckLicenseKey((string)KWGDXomVtqlCEo5dUX3(registrySettings))))
+				if (ShortToBoolean(licensing.CheckLicenseKey((string)GetRegistryGuid(registrySettings))))
 				{
 					// The limit stays 0 unless the licence reports one. With a limit of 0 the
 					// check below refuses every queue, because the sum is always at least 1.
 					int limit = 0;
-					bool isTrial = M4J2aTmNa93BhVihmor(zxAOA8mispEuNyy3SNL(licensing));
-					bool isExpired = M4J2aTmNa93BhVihmor(Y2JvC8m5iXOy1EhTYse(licensing));
-					enqtx3mOUysNnj1hVZG(licensing);
-					bool isLicensed = M4J2aTmNa93BhVihmor(c3o27RmD1FJDvs959Nd(licensing));
-					if (M4J2aTmNa93BhVihmor(p1vMVemEugTZ3nFerSY(licensing)))
+					bool isTrial = ShortToBoolean(GetIsDemoLicense(licensing));
+					bool isExpired = ShortToBoolean(GetIsDemoExpired(licensing));
+					GetDemoExpiredRemainingDays(licensing);
+					bool isLicensed = ShortToBoolean(GetIsLocallyActivated(licensing));
+					if (ShortToBoolean(GetIsMigrationEnabled(licensing)))
 					{
-						limit = Me8498mnCve3V0kfwYc(licensing);
+						limit = GetMigrationUsers(licensing);
 					}
 					// An expired trial is refused outright, before any limit is compared.
 					if (isTrial && isExpired)

@@ -190,23 +190,23 @@ namespace MbxMigConf
             okButton = new Button();
             tmrMoveThreadPoll = new System.Windows.Forms.Timer(componentContainer);
             tmrProgressPicturePoll = new System.Windows.Forms.Timer(componentContainer);
-            iwxPSFmqVadVnjRBjQk(grpDatabases);
-            iwxPSFmqVadVnjRBjQk(grpOptions);
-            iwxPSFmqVadVnjRBjQk(grpSchedule);
-            dmMSOQmrY16VFx4qktK(picMoveProgress);
-            UOs071mt0t35SyPdTx9(this);
+            SuspendChildControlLayout(grpDatabases);
+            SuspendChildControlLayout(grpOptions);
+            SuspendChildControlLayout(grpSchedule);
+            BeginSupportInit(picMoveProgress);
+            SuspendFormLayout(this);
             // 
             // lblDomainName, lblExchange, lblTenantId (domain, Exchange or domain, tenant)
             // 
             lblDomainName.Location = new Point(12, 9);
             lblDomainName.Size = new Size(220, 13);
-            Fd6l8amZ91YOwmdg4g3(lblDomainName, "lblDomainName");
+            SetControlNameProperty(lblDomainName, "lblDomainName");
             lblExchange.Location = new Point(238, 9);
             lblExchange.Size = new Size(220, 13);
-            Fd6l8amZ91YOwmdg4g3(lblExchange, "lblExchange");
+            SetControlNameProperty(lblExchange, "lblExchange");
             lblTenantId.Location = new Point(464, 9);
             lblTenantId.Size = new Size(220, 13);
-            Fd6l8amZ91YOwmdg4g3(lblTenantId, "lblTenantId");
+            SetControlNameProperty(lblTenantId, "lblTenantId");
             // 
             // lblMailbox, txtMailbox, btnLoadMailboxes, browseButton
             // 
@@ -216,20 +216,20 @@ namespace MbxMigConf
             txtMailbox.Location = new Point(78, 32);
             txtMailbox.Size = new Size(430, 20);
             SetTabIndex(txtMailbox, 0);
-            Fd6l8amZ91YOwmdg4g3(txtMailbox, "txtMailbox");
+            SetControlNameProperty(txtMailbox, "txtMailbox");
             btnLoadMailboxes.Location = new Point(514, 30);
             btnLoadMailboxes.Size = new Size(30, 23);
             btnLoadMailboxes.Text = "...";
             SetTabIndex(btnLoadMailboxes, 1);
             SetUseVisualStyleBackColor(btnLoadMailboxes, true);
-            Fd6l8amZ91YOwmdg4g3(btnLoadMailboxes, "btnLoadMailboxes");
+            SetControlNameProperty(btnLoadMailboxes, "btnLoadMailboxes");
             AddClickHandler(btnLoadMailboxes, new EventHandler(LoadMailboxesButton_Click));
             browseButton.Location = new Point(550, 30);
             browseButton.Size = new Size(134, 23);
             browseButton.Text = "Browse...";
             SetTabIndex(browseButton, 2);
             SetUseVisualStyleBackColor(browseButton, true);
-            Fd6l8amZ91YOwmdg4g3(browseButton, "browseButton");
+            SetControlNameProperty(browseButton, "browseButton");
             AddClickHandler(browseButton, new EventHandler(browseButton_Click));
             // 
             // lstFoundMailboxes (mailbox pick list, slides in under the mailbox box), btnAddSelectedMailboxes
@@ -238,14 +238,14 @@ namespace MbxMigConf
             lstFoundMailboxes.Size = new Size(430, 160);
             lstFoundMailboxes.Visible = false;
             SetFormattingEnabled(lstFoundMailboxes, true);
-            Fd6l8amZ91YOwmdg4g3(lstFoundMailboxes, "lstFoundMailboxes");
+            SetControlNameProperty(lstFoundMailboxes, "lstFoundMailboxes");
             AddDoubleClickHandler(lstFoundMailboxes, new EventHandler(MailboxList_ItemChosen));
             btnAddSelectedMailboxes.Location = new Point(514, 191);
             btnAddSelectedMailboxes.Size = new Size(100, 23);
             btnAddSelectedMailboxes.Text = "Add selected";
             btnAddSelectedMailboxes.Visible = false;
             SetUseVisualStyleBackColor(btnAddSelectedMailboxes, true);
-            Fd6l8amZ91YOwmdg4g3(btnAddSelectedMailboxes, "btnAddSelectedMailboxes");
+            SetControlNameProperty(btnAddSelectedMailboxes, "btnAddSelectedMailboxes");
             AddClickHandler(btnAddSelectedMailboxes, new EventHandler(AddSelectedMailboxes_Click));
             // 
             // chkPrepareOption, chkStartMoveOption (the two move options)
@@ -255,14 +255,14 @@ namespace MbxMigConf
             chkPrepareOption.Text = "Prepare mailbox";
             SetTabIndex(chkPrepareOption, 3);
             SetUseVisualStyleBackColor(chkPrepareOption, true);
-            Fd6l8amZ91YOwmdg4g3(chkPrepareOption, "chkPrepareOption");
+            SetControlNameProperty(chkPrepareOption, "chkPrepareOption");
             AddCheckedChangedHandler(chkPrepareOption, new EventHandler(chkMoveOption_CheckedChanged));
             chkStartMoveOption.Location = new Point(290, 60);
             chkStartMoveOption.Size = new Size(200, 17);
             chkStartMoveOption.Text = "Start move";
             SetTabIndex(chkStartMoveOption, 4);
             SetUseVisualStyleBackColor(chkStartMoveOption, true);
-            Fd6l8amZ91YOwmdg4g3(chkStartMoveOption, "chkStartMoveOption");
+            SetControlNameProperty(chkStartMoveOption, "chkStartMoveOption");
             AddCheckedChangedHandler(chkStartMoveOption, new EventHandler(chkMigrateOption_CheckedChanged));
             // 
             // grpDatabases (databases)
@@ -271,7 +271,7 @@ namespace MbxMigConf
             grpDatabases.Size = new Size(672, 130);
             grpDatabases.Text = "Databases";
             SetGroupBoxTabStop(grpDatabases, false);
-            Fd6l8amZ91YOwmdg4g3(grpDatabases, "grpDatabases");
+            SetControlNameProperty(grpDatabases, "grpDatabases");
             lblTargetDatabases.Location = new Point(6, 22);
             lblTargetDatabases.Size = new Size(120, 13);
             lblTargetDatabases.Text = "Target database:";
@@ -279,7 +279,7 @@ namespace MbxMigConf
             cmbTargetDatabase.Size = new Size(200, 21);
             SetDropDownStyle(cmbTargetDatabase, ComboBoxStyle.DropDownList);
             SetFormattingEnabled(cmbTargetDatabase, true);
-            Fd6l8amZ91YOwmdg4g3(cmbTargetDatabase, "cmbTargetDatabase");
+            SetControlNameProperty(cmbTargetDatabase, "cmbTargetDatabase");
             AddEnterHandler(cmbTargetDatabase, new EventHandler(HideMailboxListOnFocus));
             lblArchiveDatabases.Location = new Point(340, 22);
             lblArchiveDatabases.Size = new Size(120, 13);
@@ -288,38 +288,38 @@ namespace MbxMigConf
             cmbArchiveDatabase.Size = new Size(200, 21);
             SetDropDownStyle(cmbArchiveDatabase, ComboBoxStyle.DropDownList);
             SetFormattingEnabled(cmbArchiveDatabase, true);
-            Fd6l8amZ91YOwmdg4g3(cmbArchiveDatabase, "cmbArchiveDatabase");
+            SetControlNameProperty(cmbArchiveDatabase, "cmbArchiveDatabase");
             lblTargetDatabase.Location = new Point(6, 49);
             lblTargetDatabase.Size = new Size(120, 13);
             lblTargetDatabase.Text = "Target database:";
             txtTargetDatabaseOrBatchName.Location = new Point(132, 46);
             txtTargetDatabaseOrBatchName.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(txtTargetDatabaseOrBatchName, "txtTargetDatabaseOrBatchName");
+            SetControlNameProperty(txtTargetDatabaseOrBatchName, "txtTargetDatabaseOrBatchName");
             AddEnterHandler(txtTargetDatabaseOrBatchName, new EventHandler(HideMailboxListOnFocus));
             lblArchiveDatabase.Location = new Point(340, 49);
             lblArchiveDatabase.Size = new Size(120, 13);
             lblArchiveDatabase.Text = "Archive database:";
             txtArchiveDatabase.Location = new Point(466, 46);
             txtArchiveDatabase.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(txtArchiveDatabase, "txtArchiveDatabase");
+            SetControlNameProperty(txtArchiveDatabase, "txtArchiveDatabase");
             chkPrimaryOnly.Location = new Point(132, 72);
             chkPrimaryOnly.Size = new Size(200, 17);
             chkPrimaryOnly.Text = "Primary mailbox only";
             SetUseVisualStyleBackColor(chkPrimaryOnly, true);
-            Fd6l8amZ91YOwmdg4g3(chkPrimaryOnly, "chkPrimaryOnly");
+            SetControlNameProperty(chkPrimaryOnly, "chkPrimaryOnly");
             AddCheckedChangedHandler(chkPrimaryOnly, new EventHandler(chkManageLocal_CheckedChanged));
             lblOrganizationalUnit.Location = new Point(6, 98);
             lblOrganizationalUnit.Size = new Size(120, 13);
             lblOrganizationalUnit.Text = "Target delivery domain:";
             txtOrganizationalUnit.Location = new Point(132, 95);
             txtOrganizationalUnit.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(txtOrganizationalUnit, "txtOrganizationalUnit");
+            SetControlNameProperty(txtOrganizationalUnit, "txtOrganizationalUnit");
             lblSourceHost.Location = new Point(340, 98);
             lblSourceHost.Size = new Size(120, 13);
             lblSourceHost.Text = "Source host name:";
             txtTargetDatabase.Location = new Point(466, 95);
             txtTargetDatabase.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(txtTargetDatabase, "txtTargetDatabase");
+            SetControlNameProperty(txtTargetDatabase, "txtTargetDatabase");
             AddControl(GetControls(grpDatabases), lblTargetDatabases);
             AddControl(GetControls(grpDatabases), cmbTargetDatabase);
             AddControl(GetControls(grpDatabases), lblArchiveDatabases);
@@ -340,7 +340,7 @@ namespace MbxMigConf
             grpOptions.Size = new Size(672, 75);
             grpOptions.Text = "Options";
             SetGroupBoxTabStop(grpOptions, false);
-            Fd6l8amZ91YOwmdg4g3(grpOptions, "grpOptions");
+            SetControlNameProperty(grpOptions, "grpOptions");
             lblBadItemLimit.Location = new Point(6, 22);
             lblBadItemLimit.Size = new Size(120, 13);
             lblBadItemLimit.Text = "Bad item limit:";
@@ -350,17 +350,17 @@ namespace MbxMigConf
             SetFormattingEnabled(cmbBadItemLimit, true);
             AddComboBoxItems(cmbBadItemLimit.Items, new object[] { "0", "10", "50", "100" });
             cmbBadItemLimit.SelectedIndex = 0;
-            Fd6l8amZ91YOwmdg4g3(cmbBadItemLimit, "cmbBadItemLimit");
+            SetControlNameProperty(cmbBadItemLimit, "cmbBadItemLimit");
             chkAcceptLargeDataLoss.Location = new Point(230, 21);
             chkAcceptLargeDataLoss.Size = new Size(200, 17);
             chkAcceptLargeDataLoss.Text = "Accept large data loss";
             SetUseVisualStyleBackColor(chkAcceptLargeDataLoss, true);
-            Fd6l8amZ91YOwmdg4g3(chkAcceptLargeDataLoss, "chkAcceptLargeDataLoss");
+            SetControlNameProperty(chkAcceptLargeDataLoss, "chkAcceptLargeDataLoss");
             chkSuspendWhenReadyToComplete.Location = new Point(440, 21);
             chkSuspendWhenReadyToComplete.Size = new Size(226, 17);
             chkSuspendWhenReadyToComplete.Text = "Suspend when ready to complete";
             SetUseVisualStyleBackColor(chkSuspendWhenReadyToComplete, true);
-            Fd6l8amZ91YOwmdg4g3(chkSuspendWhenReadyToComplete, "chkSuspendWhenReadyToComplete");
+            SetControlNameProperty(chkSuspendWhenReadyToComplete, "chkSuspendWhenReadyToComplete");
             lblBatchBadItemLimit.Location = new Point(6, 49);
             lblBatchBadItemLimit.Size = new Size(80, 13);
             lblBatchBadItemLimit.Text = "Bad items:";
@@ -368,7 +368,7 @@ namespace MbxMigConf
             txtBatchBadItemLimit.Size = new Size(60, 20);
             txtBatchBadItemLimit.Text = "0";
             SetTextAlign(txtBatchBadItemLimit, HorizontalAlignment.Right);
-            Fd6l8amZ91YOwmdg4g3(txtBatchBadItemLimit, "txtBatchBadItemLimit");
+            SetControlNameProperty(txtBatchBadItemLimit, "txtBatchBadItemLimit");
             lblBatchLargeItemLimit.Location = new Point(160, 49);
             lblBatchLargeItemLimit.Size = new Size(80, 13);
             lblBatchLargeItemLimit.Text = "Large items:";
@@ -376,13 +376,13 @@ namespace MbxMigConf
             txtBatchLargeItemLimit.Size = new Size(60, 20);
             txtBatchLargeItemLimit.Text = "0";
             SetTextAlign(txtBatchLargeItemLimit, HorizontalAlignment.Right);
-            Fd6l8amZ91YOwmdg4g3(txtBatchLargeItemLimit, "txtBatchLargeItemLimit");
+            SetControlNameProperty(txtBatchLargeItemLimit, "txtBatchLargeItemLimit");
             lblBatchArchiveDatabase.Location = new Point(320, 49);
             lblBatchArchiveDatabase.Size = new Size(140, 13);
             lblBatchArchiveDatabase.Text = "Archive target database:";
             txtBatchArchiveDatabase.Location = new Point(466, 46);
             txtBatchArchiveDatabase.Size = new Size(200, 20);
-            Fd6l8amZ91YOwmdg4g3(txtBatchArchiveDatabase, "txtBatchArchiveDatabase");
+            SetControlNameProperty(txtBatchArchiveDatabase, "txtBatchArchiveDatabase");
             AddControl(GetControls(grpOptions), lblBadItemLimit);
             AddControl(GetControls(grpOptions), cmbBadItemLimit);
             AddControl(GetControls(grpOptions), chkAcceptLargeDataLoss);
@@ -400,7 +400,7 @@ namespace MbxMigConf
             grpSchedule.Size = new Size(672, 50);
             grpSchedule.Text = "Schedule";
             SetGroupBoxTabStop(grpSchedule, false);
-            Fd6l8amZ91YOwmdg4g3(grpSchedule, "grpSchedule");
+            SetControlNameProperty(grpSchedule, "grpSchedule");
             lblStartAfter.Location = new Point(6, 23);
             lblStartAfter.Size = new Size(80, 13);
             lblStartAfter.Text = "Start after:";
@@ -410,7 +410,7 @@ namespace MbxMigConf
             SetCustomFormat(dtpStartAfter, "yyyy-MM-dd HH:mm");
             SetShowCheckBox(dtpStartAfter, true);
             SetDateTimePickerChecked(dtpStartAfter, false);
-            Fd6l8amZ91YOwmdg4g3(dtpStartAfter, "dtpStartAfter");
+            SetControlNameProperty(dtpStartAfter, "dtpStartAfter");
             lblCompleteAfter.Location = new Point(340, 23);
             lblCompleteAfter.Size = new Size(100, 13);
             lblCompleteAfter.Text = "Complete after:";
@@ -420,7 +420,7 @@ namespace MbxMigConf
             SetCustomFormat(dtpCompleteAfter, "yyyy-MM-dd HH:mm");
             SetShowCheckBox(dtpCompleteAfter, true);
             SetDateTimePickerChecked(dtpCompleteAfter, false);
-            Fd6l8amZ91YOwmdg4g3(dtpCompleteAfter, "dtpCompleteAfter");
+            SetControlNameProperty(dtpCompleteAfter, "dtpCompleteAfter");
             AddControl(GetControls(grpSchedule), lblStartAfter);
             AddControl(GetControls(grpSchedule), dtpStartAfter);
             AddControl(GetControls(grpSchedule), lblCompleteAfter);
@@ -446,7 +446,7 @@ namespace MbxMigConf
             SetMultiSelect(lvMoveSteps, false);
             SetUseCompatibleStateImageBehavior(lvMoveSteps, false);
             SetListViewView(lvMoveSteps, View.Details);
-            Fd6l8amZ91YOwmdg4g3(lvMoveSteps, "lvMoveSteps");
+            SetControlNameProperty(lvMoveSteps, "lvMoveSteps");
             AddClickHandler(lvMoveSteps, new EventHandler(lsvMoveQueue_Click));
             AddMouseMoveHandler(lvMoveSteps, new MouseEventHandler(lsvMoveQueue_MouseMove));
             // 
@@ -463,10 +463,10 @@ namespace MbxMigConf
             SetGridLines(lvMailboxQueue, true);
             SetUseCompatibleStateImageBehavior(lvMailboxQueue, false);
             SetListViewView(lvMailboxQueue, View.Details);
-            Fd6l8amZ91YOwmdg4g3(lvMailboxQueue, "lvMailboxQueue");
+            SetControlNameProperty(lvMailboxQueue, "lvMailboxQueue");
             lblQueuedMailboxCount.Location = new Point(12, 529);
             lblQueuedMailboxCount.Size = new Size(300, 13);
-            Fd6l8amZ91YOwmdg4g3(lblQueuedMailboxCount, "lblQueuedMailboxCount");
+            SetControlNameProperty(lblQueuedMailboxCount, "lblQueuedMailboxCount");
             // 
             // picMoveProgress (progress picture, shown while the move thread runs)
             // 
@@ -475,7 +475,7 @@ namespace MbxMigConf
             SetPictureBoxSizeMode(picMoveProgress, PictureBoxSizeMode.AutoSize);
             SetPictureBoxTabStop(picMoveProgress, false);
             picMoveProgress.Visible = false;
-            Fd6l8amZ91YOwmdg4g3(picMoveProgress, "picMoveProgress");
+            SetControlNameProperty(picMoveProgress, "picMoveProgress");
             // 
             // btnStartMove (Start), okButton (create the batch)
             // 
@@ -483,13 +483,13 @@ namespace MbxMigConf
             btnStartMove.Size = new Size(123, 23);
             btnStartMove.Text = "Start";
             SetUseVisualStyleBackColor(btnStartMove, true);
-            Fd6l8amZ91YOwmdg4g3(btnStartMove, "btnStartMove");
+            SetControlNameProperty(btnStartMove, "btnStartMove");
             AddClickHandler(btnStartMove, new EventHandler(btnStart_Click));
             okButton.Location = new Point(561, 524);
             okButton.Size = new Size(123, 23);
             okButton.Text = "OK";
             SetUseVisualStyleBackColor(okButton, true);
-            Fd6l8amZ91YOwmdg4g3(okButton, "okButton");
+            SetControlNameProperty(okButton, "okButton");
             AddClickHandler(okButton, new EventHandler(okButton_Click));
             // 
             // tmrMoveThreadPoll (polls the move thread from btnStart_Click), tmrProgressPicturePoll (the other poll)
@@ -528,7 +528,7 @@ namespace MbxMigConf
             BringControlToFront(btnAddSelectedMailboxes);
             AddClickHandler(this, new EventHandler(HideMailboxListOnClick));
             SetFormBorderStyle(this, FormBorderStyle.FixedDialog);
-            UOiyoImkpaAq31At0se(this, false);
+            SetFormMaximizeBox(this, false);
             SetName(this, "Form3");
             ResumeControlLayout(grpDatabases, false);
             ResumeControlLayout(grpOptions, false);
