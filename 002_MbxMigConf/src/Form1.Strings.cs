@@ -1,7 +1,7 @@
 namespace MbxMigConf.Properties
 {
     // Resources.Main.Strings: the link texts of the operations list and the messages of the extra
-    // operation (Form1.11).
+    // operation (Form1.OperationsListEvents).
     internal partial class Resources
     {
         internal static class Main

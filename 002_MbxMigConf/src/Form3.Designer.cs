@@ -7,9 +7,9 @@ using MbxMigLib;
 namespace MbxMigConf
 {
     /// <summary>
-    /// The designer part of Form3: the constructor Form1.7 calls, the
+    /// The designer part of Form3: the constructor Form1.DomainListAndSetup calls, the
     /// control and state fields the other parts use, and InitializeComponent, which creates each
-    /// control and wires the 15 handlers. The layout follows the static wrappers in Form3.10 and
+    /// control and wires the 15 handlers. The layout follows the static wrappers in Form3.DesignerProxyHelpers and
     /// MbxMigLib.Form3.cs (list views, check boxes, date pickers with a check box, a picture box,
     /// two timers).
     /// </summary>
@@ -27,7 +27,7 @@ namespace MbxMigConf
         private System.Threading.Thread moveThread;
         private System.ComponentModel.IContainer componentContainer;
 
-        // Controls used by Form3.cs and Form3.5 to Form3.8.
+        // Controls used by Form3.cs and Form3.MoveToCloud to Form3.BatchAndFileImport.
         private Label lblDomainName;
         private Label lblExchange;
         private Label lblTenantId;
@@ -83,10 +83,10 @@ namespace MbxMigConf
         private Button okButton;
         private System.Windows.Forms.Timer tmrMoveThreadPoll;
         private System.Windows.Forms.Timer tmrProgressPicturePoll;
-        // The 1-based number of the step row Exec added last (Form3.3 nextMailbox updates that row).
+        // The 1-based number of the step row Exec added last (Form3.OnPremisesMove nextMailbox updates that row).
         private TextBox rowNumberTextBox = new TextBox();
 
-        // The two readable naming schemes (Form3.3 nextMailbox, Form3.4 StartMoveForeground) name
+        // The two readable naming schemes (Form3.OnPremisesMove nextMailbox, Form3.MoveFromCloud StartMoveForeground) name
         // the same controls and state; they are declared here as names of the controls above.
         private RegistryValues config => registrySettings;
         private RegistryValues Config => registrySettings;
@@ -110,7 +110,7 @@ namespace MbxMigConf
         private string migrationBatch => registrySettings.TargetDC;
 
         /// <summary>
-        /// Form1.7 RunMigration (directorySetup false: one mailbox, moved by btnStart_Click) and
+        /// Form1.DomainListAndSetup RunMigration (directorySetup false: one mailbox, moved by btnStart_Click) and
         /// RunDirectorySetup (true: a batch of mailboxes, created by okButton_Click).
         /// </summary>
         public Form3(RegistryValues regValues, string szDomain, string szExchange, string szAccessToken, string szTenantId, bool bolDirectorySetup)

@@ -5,7 +5,7 @@ namespace MbxMigConf
 {
     public partial class Form3 : Form
     {
-        // Hidden-string helpers of the three naming schemes (Form3.3, Form3.4, Form3.7); each hands
+        // Hidden-string helpers of the three naming schemes (Form3.OnPremisesMove, Form3.MoveFromCloud, Form3.MailboxPicker); each hands
         // the id on to the obfuscator runtime.
         private static string getText(int id) => LlPTYryf8B2DhuRPoZ.RPYgfl2FdYcpd0paqQ.xSr0Y51Lom(id);
 
@@ -18,7 +18,7 @@ namespace MbxMigConf
         }
 
         /// <summary>
-        /// Proxy wrapper used by RefreshMailboxQueue (Form3.7) for the queued rows' check mark.
+        /// Proxy wrapper used by RefreshMailboxQueue (Form3.MailboxPicker) for the queued rows' check mark.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetListViewItemChecked(object e, bool o)

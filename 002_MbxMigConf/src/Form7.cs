@@ -18,7 +18,7 @@ namespace MbxMigConf
         private MbxMigLib.BatchParameters batchParameters;
         private string mailbox = string.Empty;
         private string batchName = string.Empty;
-        // Set by Form1.10 (edit plan) before ShowDialog; this dialog has no licence control that reads it.
+        // Set by Form1.UserCommands (edit plan) before ShowDialog; this dialog has no licence control that reads it.
         private bool bolLicenseOverride = false;
 
         public Form7(MbxMigLib.RegistryValues regValues, string szAcceptedDomain, string szMailbox, string szBatchName="", bool viewOnly=false, bool bResume=false)

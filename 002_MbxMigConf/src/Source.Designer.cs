@@ -9,20 +9,20 @@ namespace MbxMigConf
 {
     /// <summary>
     /// The lost designer part of the Source form. The form's code names the same control in up to
-    /// three ways (Source.cs readable names, the obfuscated names of Source.2/3/5 and the readable
-    /// names of Source.4); each control is created once and every name the code uses refers to it.
+    /// three ways (Source.cs readable names, the obfuscated names of Source.SettingsLoadSave, Source.Connectivity and Source.LabelsAndDispose and the readable
+    /// names of Source.ValidationAndEvents); each control is created once and every name the code uses refers to it.
     /// The pairs follow from the code: ResetForm and UnlockControls treat the same boxes in the
     /// same order, SaveConfig and ValidateInput check the same fields, and btnSecondary sits
     /// exactly where the constructor puts linkLabel1 (right edge of button1, a third down).
     /// </summary>
     public partial class Source : Form
     {
-        // state (Source.2/5)
+        // state (Source.SettingsLoadSave, Source.LabelsAndDispose)
         private RegistryValues currentSettings;
         private bool hasSavedServer;
         private IContainer formComponents;
 
-        // obfuscated control names (Source.2/3/5)
+        // obfuscated control names (Source.SettingsLoadSave, Source.Connectivity and Source.LabelsAndDispose)
         private ComboBox cmbSourceServerType;
         private Label lblServerTypeText;
         private TextBox txtSourceServer;
@@ -48,7 +48,7 @@ namespace MbxMigConf
         private Label lblUserNameNote;
         private Label lblPasswordNote;
 
-        // readable control names (Source.4)
+        // readable control names (Source.ValidationAndEvents)
         private ComboBox cmbServerType;
         private ComboBox cmbOtherServerType;
         private Label lblServerType;

@@ -1,7 +1,7 @@
 namespace MbxMigConf
 {
     /// <summary>
-    /// Hidden-string lookup that Source.3 calls as StringTable.Get(n). It hands on to the
+    /// Hidden-string lookup that Source.Connectivity calls as StringTable.Get(n). It hands on to the
     /// obfuscator runtime (a stand-in that answers a marker for the id); it decodes nothing.
     /// </summary>
     internal static class StringTable

@@ -10,16 +10,16 @@ namespace MbxMigConf
 {
     /// <summary>
     /// The lost designer part of the Target form, built after the static wrappers in MbxMigConf.cs
-    /// and Target.5 (labels, buttons, check boxes, owner-drawn tool tip, timer, combo box with two
+    /// and Target.ProxyHelpers (labels, buttons, check boxes, owner-drawn tool tip, timer, combo box with two
     /// items). The code names the same control in two ways (Target.cs readable names, the
-    /// obfuscated names of Target.2/3/4); each control is created once and both names refer to it.
+    /// obfuscated names of Target.LoadAndValidate, Target.SaveAndVerify, Target.EventHandlers); each control is created once and both names refer to it.
     /// The pairs follow from the code: LockControls and _uiGoodValues treat the same boxes in the
     /// same order, and FEED sits where ModeComboBox_SelectedIndexChanged moves lnkChangeSettings (right
     /// edge of roomMbExists, a third down).
     /// </summary>
     public partial class Target : Form
     {
-        // state (Target.2/3/4)
+        // state (Target.LoadAndValidate, Target.SaveAndVerify, Target.EventHandlers)
         private RegistryValues targetSettings;
         private bool isAlreadyConfigured;
         private IContainer componentContainer;

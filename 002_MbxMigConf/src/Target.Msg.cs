@@ -1,7 +1,7 @@
 namespace MbxMigConf
 {
     /// <summary>
-    /// Messages of the Target form's save and connection check (Target.3), as their names state
+    /// Messages of the Target form's save and connection check (Target.SaveAndVerify), as their names state
     /// them.
     /// </summary>
     internal static class Msg

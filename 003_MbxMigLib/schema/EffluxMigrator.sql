@@ -1,5 +1,5 @@
 -- Schema of EffluxMigrator.sqlite: the tables and columns that the SQL of the SQLite class
--- (003_MbxMigLib/src/SQLite*.cs, sqlite.3.cs, DBStatements.cs) reads and writes.
+-- (003_MbxMigLib/src/SQLite*.cs, SQLite.RecordUpdates.cs, DBStatements.cs) reads and writes.
 -- Setup: sqlite3 <InstallationPath>/EffluxMigrator.sqlite < EffluxMigrator.sql (safe to run again).
 -- SQL held behind hidden-string ids (GetString(n)) is not known, so the tables it would use are
 -- not here. tbl_migrationData is read as migratorDB.tbl_migrationData: the SQLite constructor
@@ -23,7 +23,7 @@ CREATE TABLE IF NOT EXISTS MoveStatus (
     status TEXT
 );
 
--- sqlite.3.cs
+-- SQLite.RecordUpdates.cs
 CREATE TABLE IF NOT EXISTS MailboxStatus (
     mailbox TEXT,
     sam_account_name TEXT,
@@ -38,7 +38,7 @@ CREATE TABLE IF NOT EXISTS DomainUpdateStatus (
     has_updated INTEGER
 );
 
--- sqlite.3.cs (UpdateBatch) and DBStatements (CreateBatch, GetAllBatches); id is the batch id
+-- SQLite.RecordUpdates.cs (UpdateBatch) and DBStatements (CreateBatch, GetAllBatches); id is the batch id
 -- that CreateBatch returns (last_insert_rowid).
 CREATE TABLE IF NOT EXISTS BatchTable (
     id INTEGER PRIMARY KEY,
@@ -54,7 +54,7 @@ CREATE TABLE IF NOT EXISTS BatchTable (
     move_parameters TEXT
 );
 
--- SQLite.4.cs
+-- SQLite.Lookups.cs
 CREATE TABLE IF NOT EXISTS tblMbxQ (
     szBatch TEXT,
     szMailbox TEXT,
@@ -103,7 +103,7 @@ CREATE TABLE IF NOT EXISTS tbl_Lookups (
     szLookupLong TEXT
 );
 
--- SQLite.6.cs and DBStatements (per-mailbox and per-batch move settings)
+-- SQLite.MoveQueries.cs and DBStatements (per-mailbox and per-batch move settings)
 CREATE TABLE IF NOT EXISTS tbl_migrationData (
     id INTEGER,
     domainName TEXT,

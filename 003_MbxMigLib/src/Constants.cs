@@ -30,7 +30,7 @@ namespace MbxMigLib
     }
 
     /// <summary>
-    /// Commands, member names and messages of the Exchange checks in MbxMigOperations.7.
+    /// Commands, member names and messages of the Exchange checks in MbxMigOperations.DatabasesAndConnectivity.
     /// </summary>
     internal static class AppConstants
     {

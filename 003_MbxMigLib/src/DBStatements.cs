@@ -1,10 +1,10 @@
 namespace MbxMigLib
 {
     /// <summary>
-    /// SQL of SQLite.7. The callers fill the statements with string.Format and pass every text
+    /// SQL of SQLite.BatchesAndSettings. The callers fill the statements with string.Format and pass every text
     /// value through EscapeSqlValue first, so text placeholders stand inside quotes ('{0}') and
     /// numbers stand bare ({1}). Batches are rows of BatchTable; the per-mailbox move settings are
-    /// columns of tbl_migrationData (read back by SQLite.6); a batch belongs to a domain through
+    /// columns of tbl_migrationData (read back by SQLite.MoveQueries); a batch belongs to a domain through
     /// the mailbox rows of BatchList that carry its id.
     /// </summary>
     internal static class DBStatements

@@ -295,7 +295,7 @@ namespace MbxMigLib
             return bRes ? _SystemStatus.Enabled : _SystemStatus.Disabled;
         }
 
-#if DUP_REMOVED // built once, from MbxMigOperations.8.cs
+#if DUP_REMOVED // built once, from MbxMigOperations.DirectoryAccounts.cs
         /// <summary>
         /// Escapes the characters that carry meaning in an LDAP search filter as a backslash plus
         /// two hex digits, so a name is matched literally. Example: "a*b" becomes "a\2ab". Null and

@@ -481,7 +481,7 @@ namespace MbxMigLib
             return isDisableOK;
         }
 
-#if DUP_REMOVED // built once, from MbxMigOperations.8.cs
+#if DUP_REMOVED // built once, from MbxMigOperations.DirectoryAccounts.cs
         // escapes the characters that have a meaning inside an LDAP search filter
         private static String EscapeLdapFilterValue(String value)
         {

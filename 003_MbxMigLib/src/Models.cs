@@ -33,8 +33,8 @@ namespace MbxMigLib
     {
         public string UsageLocation { get; set; }
         public string DefaultUserLicense { get; set; }
-        // The move dialog (Form3.5) adds an address in SmtpDomain and mail-enables under Name; the
-        // migration manager (Form1.10) logs the user's configuration from Source and SourceCloud.
+        // The move dialog (Form3.MoveToCloud) adds an address in SmtpDomain and mail-enables under Name; the
+        // migration manager (Form1.UserCommands) logs the user's configuration from Source and SourceCloud.
         public string SmtpDomain { get; set; } = "";
         public string Name { get; set; } = "";
         public string Source { get; set; } = "";

@@ -1,7 +1,7 @@
 namespace MbxMigLib
 {
     // Settings the move dialog (Form3) and the migration manager's user log and automatic move
-    // (Form1.10) read, loaded as optional values by Form1.CheckLicense. An empty string skips the
+    // (Form1.UserCommands) read, loaded as optional values by Form1.CheckLicense. An empty string skips the
     // step it switches on.
     public partial class RegistryValues
     {

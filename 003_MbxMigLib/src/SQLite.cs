@@ -29,7 +29,7 @@ namespace MbxMigLib
             connection = new SQLiteConnection("Data Source=" + filePath.ToString() + ";Version=3;");
             connection.Open();
 
-            // SQLite.6 reads its table as migratorDB.tbl_migrationData: the same file, attached
+            // SQLite.MoveQueries reads its table as migratorDB.tbl_migrationData: the same file, attached
             // under that name.
             SQLiteCommand attachCmd = new SQLiteCommand(@"ATTACH DATABASE @file AS migratorDB", connection);
             attachCmd.Parameters.AddWithValue("@file", filePath.ToString());

@@ -66,7 +66,7 @@ namespace MbxMig.Tests
 
         private JObject Read(string server) => JObject.Parse(File.ReadAllText(Path.Combine(exchangeDir, server + ".json")));
 
-        // As Form1.7 creates it: the selected domain, the Exchange host, access token and tenant.
+        // As Form1.DomainListAndSetup creates it: the selected domain, the Exchange host, access token and tenant.
         private Form3 Open(bool directorySetup) => new Form3(settings, "example.test", "example.test", "", "", directorySetup);
 
         private static T Field<T>(Form3 form, string name) => (T)typeof(Form3).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
@@ -175,7 +175,7 @@ namespace MbxMig.Tests
             Assert.Equal(new[] { "SMTP:anna@example.test", "smtp:anna@example.org" }, Read("target.example.test")["MailUser"][0]["EmailAddresses"].Select(a => (string)a));
         }
 
-        // Form1.10's automatic move (MigrationEngine 1) with CheckLicenses: only a licensed target user is moved.
+        // Form1.UserCommands's automatic move (MigrationEngine 1) with CheckLicenses: only a licensed target user is moved.
         [Fact]
         public void MoveAutomatic_WithCheckLicenses_MovesOnlyALicensedTargetUser()
         {

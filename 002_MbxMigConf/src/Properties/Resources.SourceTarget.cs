@@ -6,11 +6,11 @@ namespace MbxMigConf.Properties
 {
     internal partial class Resources
     {
-        // Source.3 CheckPreRequisites: result of each prerequisite check.
+        // Source.Connectivity CheckPreRequisites: result of each prerequisite check.
         internal static Bitmap GreenTick => new Bitmap(16, 16);
         internal static Bitmap RedCross => new Bitmap(16, 16);
 
-        // Target.2 CheckTargetConfiguration: whether the target is configured.
+        // Target.LoadAndValidate CheckTargetConfiguration: whether the target is configured.
         internal static Bitmap Configured => new Bitmap(16, 16);
         internal static Bitmap NotConfigured => new Bitmap(16, 16);
     }

@@ -5,8 +5,8 @@ using MbxMigLib;
 namespace MbxMigConf
 {
     /// <summary>
-    /// The names Parent.cs, Parent.2.cs and Parent.3.cs use for the controls and child forms.
-    /// Each one is the control that Parent.Designer.cs creates, or the field MbxMigConf.cs.cs
+    /// The names Parent.cs, Parent.MenuCommands.cs and Parent.ConfigButton.cs use for the controls and child forms.
+    /// Each one is the control that Parent.Designer.cs creates, or the field Parent.Startup.cs
     /// declares, under its other name.
     /// </summary>
     public partial class Parent : System.Windows.Forms.Form
@@ -34,7 +34,7 @@ namespace MbxMigConf
         private bool suppressTrayStatusMessage;
 
         /// <summary>
-        /// MbxMigConf.cs.cs writes the status and the version through statusLabel and infoLabel:
+        /// Parent.Startup.cs writes the status and the version through statusLabel and infoLabel:
         /// they are the designer's lblInfo and lblVersion.
         /// </summary>
         private void PrepareForm()

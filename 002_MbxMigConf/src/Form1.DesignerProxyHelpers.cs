@@ -201,7 +201,7 @@ namespace MbxMigConf
 
         internal static void SetFormName(object e, object o) => ((Control)e).Name = (string)o;
 
-#if DUP_REMOVED // built once, from Form1.14.cs
+#if DUP_REMOVED // built once, from Form1.ControlProxyHelpers.cs
         internal static void SetStartPosition(object e, FormStartPosition o) => ((Form)e).StartPosition = o;
 #endif
 

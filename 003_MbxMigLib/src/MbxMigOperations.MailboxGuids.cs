@@ -341,7 +341,7 @@ namespace MbxMigLib
             return bRes;
         }
 
-#if DUP_REMOVED // built once, from MbxMigOperations.8.cs
+#if DUP_REMOVED // built once, from MbxMigOperations.DirectoryAccounts.cs
         /// <summary>
         /// Escapes the characters that carry meaning inside an LDAP search filter so a mailbox name
         /// cannot widen or break the filter. Null or empty input is returned unchanged.
