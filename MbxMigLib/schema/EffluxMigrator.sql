@@ -1,5 +1,5 @@
 -- Schema of EffluxMigrator.sqlite: the tables and columns that the SQL of the SQLite class
--- (003_MbxMigLib/src/SQLite*.cs, SQLite.RecordUpdates.cs, DBStatements.cs) reads and writes.
+-- (MbxMigLib/src/SQLite*.cs, SQLite.RecordUpdates.cs, DBStatements.cs) reads and writes.
 -- Setup: sqlite3 <InstallationPath>/EffluxMigrator.sqlite < EffluxMigrator.sql (safe to run again).
 -- SQL held behind hidden-string ids (GetString(n)) is not known, so the tables it would use are
 -- not here. tbl_migrationData is read as migratorDB.tbl_migrationData: the SQLite constructor
