@@ -10,7 +10,7 @@ namespace MbxMigConf
     /// The designer part of Form3: the constructor Form1.DomainListAndSetup calls, the
     /// control and state fields the other parts use, and InitializeComponent, which creates each
     /// control and wires the 15 handlers. The layout follows the static wrappers in Form3.DesignerProxyHelpers and
-    /// MbxMigLib.Form3.cs (list views, check boxes, date pickers with a check box, a picture box,
+    /// Form3.LibraryProxyHelpers.cs (list views, check boxes, date pickers with a check box, a picture box,
     /// two timers).
     /// </summary>
     public partial class Form3 : Form

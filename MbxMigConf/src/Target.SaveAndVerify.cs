@@ -249,8 +249,8 @@ namespace MbxMigConf
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnServerTypeSelected(object sender, System.EventArgs e)
         {
-            Target.m state = new Target.m();
-            state.bh = this;
+            Target.ServerTypeJob state = new Target.ServerTypeJob();
+            state.target = this;
             // Choosing type 1 again when it is already the stored type only shows help and starts
             // no new check.
             if (targetSettings.TargetServerType == cmbTargetServerType.SelectedIndex && cmbTargetServerType.SelectedIndex == 1)
@@ -263,7 +263,7 @@ namespace MbxMigConf
             state.serverType = cmbTargetServerType.SelectedIndex;
             // The server type check runs on its own thread so the form stays responsive; the timer
             // polls every 100 ms, presumably to pick up the result.
-            applySettingsThread = new System.Threading.Thread(new System.Threading.ThreadStart(state.bi));
+            applySettingsThread = new System.Threading.Thread(new System.Threading.ThreadStart(state.Run));
             applySettingsThread.Start();
             tmrWorker.Interval = 100;
             tmrWorker.Start();

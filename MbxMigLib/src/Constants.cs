@@ -64,7 +64,7 @@ namespace MbxMigLib
     }
 
     /// <summary>
-    /// Log titles and messages of the LDAP lookups in MbxMigClass.mo.
+    /// Log titles and messages of the LDAP lookups in MbxMigOperations.UserStatus.
     /// </summary>
     internal static class GlobalConstants
     {

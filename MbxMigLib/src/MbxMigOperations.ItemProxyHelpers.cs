@@ -8,7 +8,7 @@ namespace MbxMigLib
 {
     public partial class MbxMigOperations
     {
-		// Cmdlets, parameters and members of the user lookups in MbxMigClass.mo.
+		// Cmdlets, parameters and members of the user lookups in MbxMigOperations.UserStatus.
 		private const string rkstrName_GetUser = "Get-User";
 		private const string rkstrName_GetUserEntra = "Get-User";
 		private const string rkstrName_GetUserForSA = "Get-User";

@@ -12,20 +12,20 @@ namespace MbxMigConf
         /// exception would end the whole program on this thread, so it ends the job and shows its
         /// text instead.
         /// </summary>
-        internal sealed class m
+        internal sealed class ServerTypeJob
         {
-            internal Target bh;
+            internal Target target;
             internal int serverType;
 
-            internal void bi()
+            internal void Run()
             {
                 try
                 {
-                    bh.ApplyTargetSettings(serverType);
+                    target.ApplyTargetSettings(serverType);
                 }
                 catch (System.Exception e)
                 {
-                    bh.ShowErrorToolTip(e.Message, bh.tipMessage, bh.lblTargetMessage);
+                    target.ShowErrorToolTip(e.Message, target.tipMessage, target.lblTargetMessage);
                 }
             }
         }
