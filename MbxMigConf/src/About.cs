@@ -300,7 +300,7 @@ namespace MbxMigConf
             // 
             // aboutInfo
             // 
-            this.aboutInfo.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.aboutInfo.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             this.aboutInfo.Location = new System.Drawing.Point(21, 21);
             this.aboutInfo.Name = "aboutInfo";
             this.aboutInfo.Size = new System.Drawing.Size(402, 378);

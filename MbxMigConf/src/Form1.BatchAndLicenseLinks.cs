@@ -16,7 +16,7 @@ namespace MbxMigConf
             SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
             // Batch parameters are stored as JSON in the database, keyed by batch name and the
             // selected domain. The same object is passed to both the prepare and start calls.
-            BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>((string)database.GetBatchParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString()));
+            BatchParameters batchParameters = JsonConvert.DeserializeObject<BatchParameters>(database.GetBatchParameters(batchNameLabel.Text, domainComboBox.SelectedItem.ToString()));
             MbxMigOperations mbxMigOperations = new MbxMigOperations(MigrationSettings);
             bool prepared = false;
             if (MigrationSettings.MigrationMethod == 0)
@@ -172,7 +172,7 @@ namespace MbxMigConf
         private void DomainSettingsLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             SQLite database = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
-            string domainDetail = (string)database.GetAcceptedDomainDetail(domainComboBox.SelectedItem.ToString());
+            string domainDetail = database.GetAcceptedDomainDetail(domainComboBox.SelectedItem.ToString());
             Form2 domainForm = new Form2(domainComboBox.SelectedItem.ToString(), MigrationSettings, JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(domainDetail));
             domainForm.ShowInTaskbar = false;
             domainForm.StartPosition = FormStartPosition.CenterParent;

@@ -99,7 +99,7 @@ namespace MbxMigConf
                     return;
                 }
             }
-            Form3 form = new Form3(MigrationSettings, domainComboBox.SelectedItem.ToString(), (string)((0 == MigrationSettings.MigType) ? MigrationSettings.MbxExchange : domainComboBox.SelectedItem.ToString()), (string)MigrationSettings.AccessToken, (string)MigrationSettings.TenantID, false);
+            Form3 form = new Form3(MigrationSettings, domainComboBox.SelectedItem.ToString(), (0 == MigrationSettings.MigType) ? MigrationSettings.MbxExchange : domainComboBox.SelectedItem.ToString(), MigrationSettings.AccessToken, MigrationSettings.TenantID, false);
             form.ShowInTaskbar = false;
             form.StartPosition = FormStartPosition.CenterParent;
             form.Text = "Account Setup";
@@ -113,7 +113,7 @@ namespace MbxMigConf
 
         private void RunDirectorySetup()
         {
-            Form3 form = new Form3(MigrationSettings, domainComboBox.SelectedItem.ToString(), (string)((0 == MigrationSettings.MigType) ? MigrationSettings.MbxExchange : domainComboBox.SelectedItem.ToString()), (string)MigrationSettings.AccessToken, (string)MigrationSettings.TenantID, true);
+            Form3 form = new Form3(MigrationSettings, domainComboBox.SelectedItem.ToString(), (0 == MigrationSettings.MigType) ? MigrationSettings.MbxExchange : domainComboBox.SelectedItem.ToString(), MigrationSettings.AccessToken, MigrationSettings.TenantID, true);
             form.ShowInTaskbar = false;
             form.StartPosition = FormStartPosition.CenterParent;
             form.Text = "Active Directory";

@@ -173,7 +173,7 @@ namespace MbxMigConf
 
         private void ListView_DomainSyncStats_MouseMove(object sender, MouseEventArgs e)
         {
-            var hitTest = (ListViewHitTestInfo)acceptedDomainsListView.HitTest(e.Location);
+            var hitTest = acceptedDomainsListView.HitTest(e.Location);
 
             // The hand cursor appears only over the two status columns (8 and 9), and over column
             // 7 only when it is red from a failed query. This assumes every row has at least 10

@@ -126,7 +126,7 @@ namespace MbxMigConf
         private string ItemsAsText(ListView listView, string szSeparator)
         {
             StringBuilder sb = new StringBuilder();
-            System.Collections.IEnumerable rows = listView.SelectedItems.Count > 0 ? (System.Collections.IEnumerable)listView.SelectedItems : listView.Items;
+            System.Collections.IEnumerable rows = listView.SelectedItems.Count > 0 ? listView.SelectedItems : listView.Items;
             foreach (ListViewItem item in rows)
             {
                 string[] cells = new string[item.SubItems.Count];

@@ -167,7 +167,7 @@ namespace MbxMigConf
             try
             {
                 RegistryKey regKey = Registry.LocalMachine;
-                RegistryKey key = (RegistryKey)regKey.OpenSubKey(APPREG);
+                RegistryKey key = regKey.OpenSubKey(APPREG);
 
                 // GetValue returns null for a missing value, and ToString on null throws. The
                 // outer catch then makes CheckLicense return false, so every value read without
@@ -182,7 +182,7 @@ namespace MbxMigConf
                 if (regis.GUID == "")
                 {
                     RegistryKey baseKey = Registry.LocalMachine;
-                    RegistryKey rkey = (RegistryKey)baseKey.OpenSubKey(APPREG, true);
+                    RegistryKey rkey = baseKey.OpenSubKey(APPREG, true);
 
                     Guid productID = Guid.NewGuid();
                     // First...Registration

@@ -192,7 +192,7 @@ namespace MbxMigConf {
                 SetControlsEnabled(true);
                 // number starts at 1 and is incremented after each item, so number - 1 is the
                 // count of lines listed.
-                lblQueuedMailboxCount.Text = string.Format("", (object)(number - 1));
+                lblQueuedMailboxCount.Text = string.Format("", number - 1);
                 if (chkPrepareOption.Checked || chkStartMoveOption.Checked) {
                     btnStartMove.Enabled = true;
                     return;

@@ -16,14 +16,14 @@ namespace MbxMigConf
 			// queued as it stands. Text with a backslash only moves the caret.
 			if (GetRegistrySourceServerType(registrySettings) != 0)
 			{
-				if (Enumerable.Contains((IEnumerable<char>)txtMailbox.Text, '\\'))
+				if (Enumerable.Contains(txtMailbox.Text, '\\'))
 				{
 					SetSelectionStart(txtMailbox, 0);
 					SetSelectionLength(txtMailbox, GetTextLength(txtMailbox.Text));
 					FocusOnControl(txtMailbox);
 					return;
 				}
-				if (Enumerable.Contains((IEnumerable<char>)txtMailbox.Text, ','))
+				if (Enumerable.Contains(txtMailbox.Text, ','))
 				{
 					RefreshMailboxQueue();
 					return;

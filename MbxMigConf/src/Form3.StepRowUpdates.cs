@@ -25,7 +25,7 @@ namespace MbxMigConf
           index
                 });
             }
-            return (ListViewItem)this.lvMoveSteps.Items[index];
+            return this.lvMoveSteps.Items[index];
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace MbxMigLib
 		        }
 		        else
 		        {
-		            DirectoryEntry UserDE = (DirectoryEntry)SearchResult.GetDirectoryEntry();
+		            DirectoryEntry UserDE = SearchResult.GetDirectoryEntry();
 
 		            PropertyCollection UserPropColl = UserDE.Properties;
 
@@ -131,7 +131,7 @@ namespace MbxMigLib
 		            }
 		            else
 		            {
-		                UserDE = (DirectoryEntry)ADsearchResult.GetDirectoryEntry();
+		                UserDE = ADsearchResult.GetDirectoryEntry();
 
 		                PropertyCollection UserPropColl = UserDE.Properties;
 
@@ -210,7 +210,7 @@ namespace MbxMigLib
                     if (logger != null) logger.Log(Logging.actType.SystemOps, "Check mail NICK", String.Format("ERROR Cannot find user {0}", szMailbox), Logging.resType.Information, "User not found");
                     boolReturnCode = false;
                 } else {
-                    DirectoryEntry UserDE = (DirectoryEntry)ADsearchResult.GetDirectoryEntry();
+                    DirectoryEntry UserDE = ADsearchResult.GetDirectoryEntry();
 
                     PropertyCollection UserPropColl = UserDE.Properties;
 

@@ -36,7 +36,7 @@ namespace MbxMigLib
                     : OpenRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), msOnline))
                 {
                     // Create the migration batch
-                    Command command = new Command((string)GetResourceString(18706));
+                    Command command = new Command(GetResourceString(18706));
 
                     command.Parameters.Add("Name", szBatchName);
                     // The user list goes over as ASCII bytes. Any non-ASCII character in a name or
@@ -48,10 +48,10 @@ namespace MbxMigLib
                     if (!msOnline) command.Parameters.Add("TargetDatabase", targetMailboxDatabase);
                     command.Parameters.Add("TargetDeliveryDomain", targetDeliveryDomain);
                     if (!msOnline) command.Parameters.Add("DomainController", domainController);
-                    command.Parameters.Add((string)GetResourceString(18798), szBatchName);
+                    command.Parameters.Add(GetResourceString(18798), szBatchName);
                     // Like the two lines above, this switch-style value is added only when not
                     // online.
-                    if (!msOnline) command.Parameters.Add((string)GetResourceString(18830), true);
+                    if (!msOnline) command.Parameters.Add(GetResourceString(18830), true);
                     if (batchParameters != null)
                     {
                         // Each limit is passed as its original string, and only when StringToInt
@@ -65,15 +65,15 @@ namespace MbxMigLib
                         // with no value.
                         if (GetAutoStart(batchParameters)) command.Parameters.Add("AutoStart");
                         if (StringToInt(GetAutoRetryCount(batchParameters)) > 0)
-                            command.Parameters.Add((string)GetResourceString(18898), GetAutoRetryCount(batchParameters));
+                            command.Parameters.Add(GetResourceString(18898), GetAutoRetryCount(batchParameters));
                         if (GetAutoComplete(batchParameters)) command.Parameters.Add("AutoComplete");
                         string archiveDatabase = (string)GetBatchArchiveDatabase(batchParameters);
                         // The archive database is added only when it is non-empty, differs from
                         // resource 17842 ignoring case, and the target server type is 0. An empty
                         // string or that resource value means no archive database.
-                        if (archiveDatabase != "" && archiveDatabase.ToLower() != ((string)GetResourceString(17842)).ToLower()
+                        if (archiveDatabase != "" && archiveDatabase.ToLower() != GetResourceString(17842).ToLower()
                             && GetTargetServerType(registryValues) == 0)
-                            command.Parameters.Add((string)GetResourceString(18958), archiveDatabase);
+                            command.Parameters.Add(GetResourceString(18958), archiveDatabase);
                         // DateTime.MinValue and DateTime.MaxValue both count as "not set". The
                         // strict comparisons keep either one from being sent as a start time.
                         if (GetBatchStartAfter(batchParameters) > DateTime.MinValue && GetBatchStartAfter(batchParameters) < DateTime.MaxValue)
@@ -89,28 +89,28 @@ namespace MbxMigLib
                     // The request is logged before the result is checked, so this entry appears
                     // whether or not the batch was created.
                     if (logger != null) WriteLog(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                        string.Format((string)GetResourceString(19006), szBatchName, targetMailboxDatabase, targetDeliveryDomain, domainController),
+                        string.Format(GetResourceString(19006), szBatchName, targetMailboxDatabase, targetDeliveryDomain, domainController),
                         Logging.resType.Information);
                     // A null result gets its own status message and log detail (4608). It is kept
                     // apart from an empty result, which uses 19226 and 4514 below. Both count as
                     // failure.
                     if (psObjs == null)
                     {
-                        statusMessage = string.Format((string)GetResourceString(19346), szBatchName);
+                        statusMessage = string.Format(GetResourceString(19346), szBatchName);
                         if (logger != null) WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                            string.Format((string)GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4608));
+                            string.Format(GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4608));
                     }
                     else if (psObjs.Count > 0)
                     {
                         if (logger != null) WriteLog(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                            string.Format((string)GetResourceString(19176), szBatchName, psObjs.Count.ToString()), Logging.resType.Success);
+                            string.Format(GetResourceString(19176), szBatchName, psObjs.Count.ToString()), Logging.resType.Success);
                         rc = true;
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(19226), szBatchName);
+                        statusMessage = string.Format(GetResourceString(19226), szBatchName);
                         if (logger != null) WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                            string.Format((string)GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4514));
+                            string.Format(GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4514));
                     }
                 }
                 else
@@ -130,7 +130,7 @@ namespace MbxMigLib
                 rc = false;
                 statusMessage = e.Message;
                 if (logger != null) WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                    string.Format((string)GetResourceString(19320), szBatchName), Logging.resType.Exception, statusMessage);
+                    string.Format(GetResourceString(19320), szBatchName), Logging.resType.Exception, statusMessage);
             }
 
             // The catch block swallows exceptions, so this close runs on every path, after the
@@ -160,7 +160,7 @@ namespace MbxMigLib
                     : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline))
                 {
                     // Create the migration batch
-                    Command command = new Command((string)GetResourceString(18706));
+                    Command command = new Command(GetResourceString(18706));
 
                     command.Parameters.Add("Name", szBatchName);
                     // ASCII encoding turns non-ASCII characters in the user list into '?'. A null
@@ -171,8 +171,8 @@ namespace MbxMigLib
                     if (!msOnline) command.Parameters.Add("DomainController", domainController);
                     // The batch name is passed a second time, here under the parameter name from
                     // resource 19416 rather than 18798.
-                    command.Parameters.Add((string)GetResourceString(19416), szBatchName);
-                    if (!msOnline) command.Parameters.Add((string)GetResourceString(18830), true);
+                    command.Parameters.Add(GetResourceString(19416), szBatchName);
+                    if (!msOnline) command.Parameters.Add(GetResourceString(18830), true);
                     if (batchParameters != null)
                     {
                         // A limit is sent only when it parses above zero. Otherwise it is left
@@ -183,14 +183,14 @@ namespace MbxMigLib
                             command.Parameters.Add("LargeItemLimit", GetBatchLargeItemLimit(batchParameters));
                         if (GetAutoStart(batchParameters)) command.Parameters.Add("AutoStart");
                         if (StringToInt(GetAutoRetryCount(batchParameters)) > 0)
-                            command.Parameters.Add((string)GetResourceString(18898), GetAutoRetryCount(batchParameters));
+                            command.Parameters.Add(GetResourceString(18898), GetAutoRetryCount(batchParameters));
                         if (GetAutoComplete(batchParameters)) command.Parameters.Add("AutoComplete");
                         string archiveDatabase = (string)GetBatchArchiveDatabase(batchParameters);
                         // The archive database is sent only when it is non-empty, isn't the
                         // resource 17842 value (ignoring case), and the server type is 0.
-                        if (archiveDatabase != "" && archiveDatabase.ToLower() != ((string)GetResourceString(17842)).ToLower()
+                        if (archiveDatabase != "" && archiveDatabase.ToLower() != GetResourceString(17842).ToLower()
                             && GetTargetServerType(registryValues) == 0)
-                            command.Parameters.Add((string)GetResourceString(18958), archiveDatabase);
+                            command.Parameters.Add(GetResourceString(18958), archiveDatabase);
                         // The DateTime extremes mean "not set" and are never sent.
                         if (GetBatchStartAfter(batchParameters) > DateTime.MinValue && GetBatchStartAfter(batchParameters) < DateTime.MaxValue)
                             command.Parameters.Add("StartAfter", GetBatchStartAfter(batchParameters));
@@ -201,26 +201,26 @@ namespace MbxMigLib
                     // Create the migration batch
                     ICollection<PSObject> psObjs = RunCommand(command);
                     if (logger != null) WriteLog(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                        string.Format((string)GetResourceString(19006), szBatchName, targetMailboxDatabase, targetDeliveryDomain, domainController),
+                        string.Format(GetResourceString(19006), szBatchName, targetMailboxDatabase, targetDeliveryDomain, domainController),
                         Logging.resType.Information);
                     // Both a null and an empty result count as failure, each with its own message.
                     if (psObjs == null)
                     {
-                        statusMessage = string.Format((string)GetResourceString(19346), szBatchName);
+                        statusMessage = string.Format(GetResourceString(19346), szBatchName);
                         if (logger != null) WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                            string.Format((string)GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4608));
+                            string.Format(GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4608));
                     }
                     else if (psObjs.Count > 0)
                     {
                         if (logger != null) WriteLog(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                            string.Format((string)GetResourceString(19176), szBatchName, psObjs.Count.ToString()), Logging.resType.Success);
+                            string.Format(GetResourceString(19176), szBatchName, psObjs.Count.ToString()), Logging.resType.Success);
                         rc = true;
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(19226), szBatchName);
+                        statusMessage = string.Format(GetResourceString(19226), szBatchName);
                         if (logger != null) WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                            string.Format((string)GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4514));
+                            string.Format(GetResourceString(19320), szBatchName), Logging.resType.Information, GetResourceString(4514));
                     }
                 }
                 else
@@ -237,7 +237,7 @@ namespace MbxMigLib
                 rc = false;
                 statusMessage = e.Message;
                 if (logger != null) WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(18706),
-                    string.Format((string)GetResourceString(19320), szBatchName), Logging.resType.Exception, statusMessage);
+                    string.Format(GetResourceString(19320), szBatchName), Logging.resType.Exception, statusMessage);
             }
 
             // Reached on every path, so the log is always closed before returning.

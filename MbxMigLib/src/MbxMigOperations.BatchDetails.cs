@@ -23,7 +23,7 @@ namespace MbxMigLib
             bool bRet = false;
 
             statusMessage = string.Empty;
-            WriteLog( (string)GetResourceString( 3292 ) );
+            WriteLog(GetResourceString(3292));
 
             try
             {   //  Setup a command for getting batch info.
@@ -46,26 +46,26 @@ namespace MbxMigLib
                                 if ( batchObject.Members[ "Identity" ].Value == null )
                                     continue;
 
-                                if ( batchObject.Members[ (string)GetResourceString( 5258 ) ].Value == null )
+                                if ( batchObject.Members[GetResourceString(5258)].Value == null )
                                     continue;
 
                                 BatchItem batch = new BatchItem();
 
                                 batch.BatchName = ( batchObject.Members[ "Identity" ].Value.ToString() );
 
-                                batch.Status = ( batchObject.Members[ (string)GetResourceString( 5258 ) ].Value.ToString() );
+                                batch.Status = ( batchObject.Members[GetResourceString(5258)].Value.ToString() );
 
                                 // int.Parse throws on a null value or non-numeric text. That
                                 // exception skips the rest of the loop and goes to the outer
                                 // catch, which sets the result to false while batchList keeps the
                                 // batches already added.
-                                batch.Total = int.Parse( batchObject.Members[ (string)GetResourceString( 8134 ) ].Value.ToString() );
+                                batch.Total = int.Parse( batchObject.Members[GetResourceString(8134)].Value.ToString() );
 
-                                batch.Synced = int.Parse( batchObject.Members[ (string)GetResourceString( 8158 ) ].Value.ToString() );
+                                batch.Synced = int.Parse( batchObject.Members[GetResourceString(8158)].Value.ToString() );
 
-                                batch.Finalized = int.Parse( batchObject.Members[ (string)GetResourceString( 8184 ) ].Value.ToString() );
+                                batch.Finalized = int.Parse( batchObject.Members[GetResourceString(8184)].Value.ToString() );
 
-                                batch.Failed = int.Parse( batchObject.Members[ (string)GetResourceString( 8216 ) ].Value.ToString() );
+                                batch.Failed = int.Parse( batchObject.Members[GetResourceString(8216)].Value.ToString() );
 
                                 // New batches are appended to the caller's list, which is never
                                 // cleared, so calling this again with the same list adds the
@@ -172,7 +172,7 @@ namespace MbxMigLib
                                 }
                                 catch
                                 {
-                                    moveStatusDetail.PercentComplete = (string)GetResourceString( 3198 );
+                                    moveStatusDetail.PercentComplete = GetResourceString(3198);
                                 }
 
                                 try
@@ -261,7 +261,7 @@ namespace MbxMigLib
                     cmd.Parameters.Add( "Identity", szMailbox );
 
                     // A null value adds the parameter as a switch with no argument.
-                    cmd.Parameters.Add( (string)GetResourceString( 8812 ), null );
+                    cmd.Parameters.Add(GetResourceString(8812), null );
 
                     ICollection<PSObject> batchResult = RunCommand( cmd );
                     if ( batchResult != null )
@@ -344,7 +344,7 @@ namespace MbxMigLib
                                 // Only the first result is formatted; the break ignores the rest.
                                 // If either named member is missing or null, the exception ends up
                                 // in the outer catch and an empty string is returned.
-                                sMessages = string.Format( (string)GetResourceString( 8990 ), moveObject.Members[ (string)GetResourceString( 9042 ) ].Value.ToString(), moveObject.Members[ (string)GetResourceString( 9068 ) ].Value.ToString() );
+                                sMessages = string.Format(GetResourceString(8990), moveObject.Members[GetResourceString(9042)].Value.ToString(), moveObject.Members[GetResourceString(9068)].Value.ToString() );
                                 break;
                             }
 

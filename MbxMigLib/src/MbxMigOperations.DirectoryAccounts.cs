@@ -392,7 +392,7 @@ namespace MbxMigLib
         else
         {
           // Define a System.Management.Automation.Runspaces.Command variable to hold a command object.
-          System.Management.Automation.Runspaces.Command objCmd = new System.Management.Automation.Runspaces.Command((string)GetResourceString(11992));
+          System.Management.Automation.Runspaces.Command objCmd = new System.Management.Automation.Runspaces.Command(GetResourceString(11992));
 
           // Add the required values to the command's parameters.
           AddCommandParameter(GetCommandParameters(objCmd), GetResourceString(4382), szMailbox);

@@ -145,7 +145,7 @@ namespace MbxMigLib {
                     PScmd.Parameters.Add("Identity", szMailbox);
                     // The second parameter name is read from a resource string, so the cmdlet's
                     // parameter set depends on that string and not on this code.
-                    PScmd.Parameters.Add((string)GetResourceString(5192), szOrgUnitName);
+                    PScmd.Parameters.Add(GetResourceString(5192), szOrgUnitName);
                     PSOutput = RunCommand(PScmd);
 
                     if (PSOutput != null) {
@@ -195,7 +195,7 @@ namespace MbxMigLib {
                     PScmd.Parameters.Add("Identity", szGroupName);
                     // The group lookup is scoped by the same resource-named parameter as Get-User,
                     // so changing that string affects both checks.
-                    PScmd.Parameters.Add((string)GetResourceString(5192), szOrgUnitName);
+                    PScmd.Parameters.Add(GetResourceString(5192), szOrgUnitName);
                     PSOutput = RunCommand(PScmd);
 
                     if (PSOutput != null) {

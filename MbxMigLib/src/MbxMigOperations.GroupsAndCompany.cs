@@ -31,15 +31,15 @@ namespace MbxMigLib
                     if (!msOnline)
                     {
                         command.Parameters.Add("Name", szGroupName);
-                        command.Parameters.Add((string)GetResourceString(5232), szGroupName);
+                        command.Parameters.Add(GetResourceString(5232), szGroupName);
                         command.Parameters.Add("ManagedBy", szManagedBy);
                         command.Parameters.Add("SamAccountName", szSAMaccoutName);
                         command.Parameters.Add("OrganizationalUnit", szOrgUnitName);
-                        command.Parameters.Add((string)GetResourceString(6526), GetTargetDomainController(registryValues));
+                        command.Parameters.Add(GetResourceString(6526), GetTargetDomainController(registryValues));
                         command.Parameters.Add("Type", szGroupType);
                         command.Parameters.Add("PrimarySmtpAddress", szPrimarySMTPaddress);
                         command.Parameters.Add("RequireSenderAuthenticationEnabled", bSenderAuth);
-                        command.Parameters.Add((string)GetResourceString(6574), false);
+                        command.Parameters.Add(GetResourceString(6574), false);
                     }
                     else
                     {
@@ -66,7 +66,7 @@ namespace MbxMigLib
                         }
                         else
                         {
-                            statusMessage = string.Format((string)GetResourceString(6592), szGroupName);
+                            statusMessage = string.Format(GetResourceString(6592), szGroupName);
                             if (logger != null)
                             {
                                 WriteLogWithMessage(logger, Logging.actType.SystemOps, "New-DistributionGroup", string.Format("Domain [{0}] Group [{1}]", szDomainName, szGroupName), Logging.resType.Information, GetResourceString(4514));
@@ -75,7 +75,7 @@ namespace MbxMigLib
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(6692), szGroupName);
+                        statusMessage = string.Format(GetResourceString(6692), szGroupName);
                         if (logger != null)
                         {
                             WriteLogWithMessage(logger, Logging.actType.SystemOps, "New-DistributionGroup", string.Format("Domain [{0}] Group [{1}]", szDomainName, szGroupName), Logging.resType.Information, GetResourceString(4608));
@@ -132,12 +132,12 @@ namespace MbxMigLib
                     if (!msOnline)
                     {
                         command.Parameters.Add("Identity", szGroupName);
-                        command.Parameters.Add((string)GetResourceString(6526), GetTargetDomainController(registryValues));
+                        command.Parameters.Add(GetResourceString(6526), GetTargetDomainController(registryValues));
                         command.Parameters.Add("Member", szMember);
                         // Set so the member is added even when the connected admin is not listed
                         // as a manager of the group.
                         command.Parameters.Add("BypassSecurityGroupManagerCheck", true);
-                        command.Parameters.Add((string)GetResourceString(6574), false);
+                        command.Parameters.Add(GetResourceString(6574), false);
                     }
                     else
                     {
@@ -160,7 +160,7 @@ namespace MbxMigLib
                         }
                         else
                         {
-                            statusMessage = string.Format((string)GetResourceString(6908), szGroupName);
+                            statusMessage = string.Format(GetResourceString(6908), szGroupName);
                             if (logger != null)
                             {
                                 WriteLogWithMessage(logger, Logging.actType.SystemOps, "Add-DistributionGroupMember", string.Format("Domain [{0}] Group [{1}]", szDomainName, szGroupName), Logging.resType.Information, GetResourceString(4514));
@@ -169,7 +169,7 @@ namespace MbxMigLib
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(7020), szGroupName);
+                        statusMessage = string.Format(GetResourceString(7020), szGroupName);
                         if (logger != null)
                         {
                             WriteLogWithMessage(logger, Logging.actType.SystemOps, "Add-DistributionGroupMember", string.Format("Domain [{0}] Group [{1}]", szDomainName, szGroupName), Logging.resType.Information, GetResourceString(4608));
@@ -211,7 +211,7 @@ namespace MbxMigLib
             // callers must check statusMessage rather than the return value to detect failure.
             string output = "Pending";
             statusMessage = string.Empty;
-            WriteLog((string)GetResourceString(3292));
+            WriteLog(GetResourceString(3292));
             try
             {
                 // The two true arguments are passed to OpenRemoteRunspaceAndImport unnamed here;
@@ -244,7 +244,7 @@ namespace MbxMigLib
                         }
                         else
                         {
-                            statusMessage = string.Format((string)GetResourceString(7210), Array.Empty<object>());
+                            statusMessage = string.Format(GetResourceString(7210), Array.Empty<object>());
                             if (logger != null)
                             {
                                 WriteLogWithMessage(logger, Logging.actType.SystemOps, "Get-OrganizationConfig", "", Logging.resType.Information, GetResourceString(4514));
@@ -253,7 +253,7 @@ namespace MbxMigLib
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(7312), Array.Empty<object>());
+                        statusMessage = string.Format(GetResourceString(7312), Array.Empty<object>());
                         if (logger != null)
                         {
                             WriteLogWithMessage(logger, Logging.actType.SystemOps, "Get-OrganizationConfig", "", Logging.resType.Information, GetResourceString(4608));
@@ -286,7 +286,7 @@ namespace MbxMigLib
                         }
                         else
                         {
-                            statusMessage = string.Format((string)GetResourceString(7458), Array.Empty<object>());
+                            statusMessage = string.Format(GetResourceString(7458), Array.Empty<object>());
                             if (logger != null)
                             {
                                 WriteLogWithMessage(logger, Logging.actType.SystemOps, "Get-MsolAccountSku", "", Logging.resType.Information, GetResourceString(4514));
@@ -295,7 +295,7 @@ namespace MbxMigLib
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(7544), Array.Empty<object>());
+                        statusMessage = string.Format(GetResourceString(7544), Array.Empty<object>());
                         if (logger != null)
                         {
                             WriteLogWithMessage(logger, Logging.actType.SystemOps, "Get-MsolAccountSku", "", Logging.resType.Information, GetResourceString(4608));

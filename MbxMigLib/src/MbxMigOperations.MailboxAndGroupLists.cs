@@ -63,19 +63,19 @@ namespace MbxMigLib
                                 // Entries missing either the display name or the move status value
                                 // are skipped, not failed; the trustee and GUID members read below
                                 // are not checked and a null there throws into the catch.
-                                if (psObject.Members[(string)GetResourceString(5232)].Value == null)
+                                if (psObject.Members[GetResourceString(5232)].Value == null)
                                     continue;
 
-                                if (psObject.Members[(string)GetResourceString(5258)].Value == null)
+                                if (psObject.Members[GetResourceString(5258)].Value == null)
                                     continue;
 
                                 mbxInfo = new MailboxItem();
 
-                                SetMailboxDisplayName(mbxInfo, psObject.Members[(string)GetResourceString(5232)].Value.ToString());
+                                SetMailboxDisplayName(mbxInfo, psObject.Members[GetResourceString(5232)].Value.ToString());
 
-                                SetMailboxMoveStatus(mbxInfo, psObject.Members[(string)GetResourceString(5258)].Value.ToString());
+                                SetMailboxMoveStatus(mbxInfo, psObject.Members[GetResourceString(5258)].Value.ToString());
 
-                                szTrustee = (psObject.Members[(string)GetResourceString(5274)].Value.ToString());
+                                szTrustee = (psObject.Members[GetResourceString(5274)].Value.ToString());
 
                                 // Reduces a distinguished name to its first value: for
                                 // "CN=Sales,OU=East" equalPos is 2 and commaPos is 8, giving
@@ -91,7 +91,7 @@ namespace MbxMigLib
 
                                 SetMailbox2(mbxInfo, szTrustee);
 
-                                SetMailboxGuid(mbxInfo, psObject.Members[(string)GetResourceString(5312)].Value.ToString());
+                                SetMailboxGuid(mbxInfo, psObject.Members[GetResourceString(5312)].Value.ToString());
                                 // Items are appended to the caller's list as they are built, so
                                 // entries added before an exception stay in mailboxList even
                                 // though the method then returns false.
@@ -121,7 +121,7 @@ namespace MbxMigLib
                     {
                         statusMessage = (string)FormatOneValue(GetResourceString(5528), szOrgUnitName);
                         if (logger != null)
-                            logger.Log(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, "Get-ADPermission", (string)FormatOneValue(GetResourceString(5508), szOrgUnitName), Logging.resType.Information, GetResourceString(4608));
                     }
                 }
                 else
@@ -184,7 +184,7 @@ namespace MbxMigLib
                     // adds the domain-based parameter and Filter "*".
                     if(!msOnline)
                     {
-                        execCommand.Parameters.Add((string)GetResourceString(4382), FormatOneValue(GetResourceString(5638), szDomainName));
+                        execCommand.Parameters.Add(GetResourceString(4382), FormatOneValue(GetResourceString(5638), szDomainName));
                         execCommand.Parameters.Add("Filter", "*");
                     }
                     ICollection<PSObject> results = RunCommand(execCommand);
@@ -200,17 +200,17 @@ namespace MbxMigLib
                                 // Every property below is read without a null check; a group
                                 // lacking any of them throws and ends the whole listing through
                                 // the catch, leaving earlier groups in groupList.
-                                SetGroupDisplayName(groupInfo, psObject.Members[(string)GetResourceString(5232)].Value.ToString());
+                                SetGroupDisplayName(groupInfo, psObject.Members[GetResourceString(5232)].Value.ToString());
 
-                                SetGroupSamAccountName(groupInfo, psObject.Members[(string)GetResourceString(5698)].Value.ToString());
+                                SetGroupSamAccountName(groupInfo, psObject.Members[GetResourceString(5698)].Value.ToString());
 
-                                SetGroupManagedBy(groupInfo, psObject.Members[(string)GetResourceString(5730)].Value.ToString());
+                                SetGroupManagedBy(groupInfo, psObject.Members[GetResourceString(5730)].Value.ToString());
 
-                                SetGroupPrimarySmtpAddress(groupInfo, psObject.Members[(string)GetResourceString(4700)].Value.ToString());
+                                SetGroupPrimarySmtpAddress(groupInfo, psObject.Members[GetResourceString(4700)].Value.ToString());
 
-                                SetGroupSenderAuth(groupInfo, ObjectToBool(psObject.Members[(string)GetResourceString(5752)].Value));
+                                SetGroupSenderAuth(groupInfo, ObjectToBool(psObject.Members[GetResourceString(5752)].Value));
 
-                                szGroupType = psObject.Members[(string)GetResourceString(5824)].Value.ToString();
+                                szGroupType = psObject.Members[GetResourceString(5824)].Value.ToString();
 
                                 // The group type string is split at its first comma into scope and
                                 // type; with no comma the whole string becomes the scope and the
@@ -233,7 +233,7 @@ namespace MbxMigLib
                                 TrimString(GetGroupScope(groupInfo));
                                 TrimString(GetGroupType(groupInfo));
 
-                                szIdentityName = psObject.Members[(string)GetResourceString(5274)].Value.ToString();
+                                szIdentityName = psObject.Members[GetResourceString(5274)].Value.ToString();
 
                                 string szGroupIdentity = szIdentityName;
 
@@ -289,7 +289,7 @@ namespace MbxMigLib
                     {
                         statusMessage = "Unable to get Groups for  " + szDomainName;
                         if (logger != null)
-                            logger.Log(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, "Get-ADGroup", "Domain Name " + szDomainName, Logging.resType.Information, GetResourceString(4608));
                     }
 
                 }
@@ -348,7 +348,7 @@ namespace MbxMigLib
                     Command execCommand = new Command("Get-ADGroupMember");
                     // The group is passed by name under a resource-defined parameter name;
                     // GetAllGroups supplies the full distinguished name.
-                    execCommand.Parameters.Add((string)GetResourceString(4382), szGroupName);
+                    execCommand.Parameters.Add(GetResourceString(4382), szGroupName);
 
                     ICollection<PSObject> results = RunCommand(execCommand);
 
@@ -381,14 +381,14 @@ namespace MbxMigLib
                             // then keep their own empty list rather than treating it as an error.
                             statusMessage = (string)FormatOneValue(GetResourceString(6226), szGroupName);
                             if (logger != null)
-                                logger.Log(Logging.actType.SystemOps, (string)GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, GetResourceString(4514));
                         }
                     }
                     else
                     {
                         statusMessage = (string)FormatOneValue(GetResourceString(6338), szGroupName);
                         if (logger != null)
-                            logger.Log(Logging.actType.SystemOps, (string)GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, GetResourceString(6130), (string)FormatOneValue(GetResourceString(6200), szGroupName), Logging.resType.Information, GetResourceString(4608));
                     }
 
                 }

@@ -31,8 +31,8 @@ namespace MbxMigLib
                 // credentials and server from the registry values.
                 if (!mfaEnabled ? OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline) : OpenMfaRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)))
                 {
-                    Command cmd = new Command((string)GetResourceString(9784));
-                    cmd.Parameters.Add((string)GetResourceString(4382), szMailbox);
+                    Command cmd = new Command(GetResourceString(9784));
+                    cmd.Parameters.Add(GetResourceString(4382), szMailbox);
 
                     ICollection<PSObject> mbCollection = RunCommand(cmd);
 
@@ -142,7 +142,7 @@ namespace MbxMigLib
                     // Only the first value of the attribute is returned; if the account exists but
                     // the attribute is empty, indexing throws and the catch records the message,
                     // leaving the result null.
-                    oRes = sr.GetDirectoryEntry().Properties[(string)GetResourceString(14746)][0];
+                    oRes = sr.GetDirectoryEntry().Properties[GetResourceString(14746)][0];
 
                     // log message
                     if (logger != null)
@@ -202,8 +202,8 @@ namespace MbxMigLib
 
                 if (bConnected)
                 {
-                    cmd = new Command((string)GetResourceString(4936));
-                    cmd.Parameters.Add((string)GetResourceString(4382), szMailbox);
+                    cmd = new Command(GetResourceString(4936));
+                    cmd.Parameters.Add(GetResourceString(4382), szMailbox);
                     // The GUID parameter name comes from the caller, so the same command can set
                     // whichever identifier property the caller read from the source.
                     cmd.Parameters.Add(szGUIDname, szGUID);
@@ -296,14 +296,14 @@ namespace MbxMigLib
 
                     // The attribute is written only when it is empty, so an existing value is
                     // never overwritten; the method still reports success in that case.
-                    if (userEntry.Properties[(string)GetResourceString(14746)].Value == null)
+                    if (userEntry.Properties[GetResourceString(14746)].Value == null)
                     {
                         // Make sure that this attribute has not already been set:
                         byte[] x = szGUID as byte[];
 
                         // A non-byte-array GUID becomes null through the "as" cast, so callers
                         // must pass the raw bytes read from the source directory.
-                        userEntry.Properties[(string)GetResourceString(14746)].Add(x);
+                        userEntry.Properties[GetResourceString(14746)].Add(x);
 
                         userEntry.CommitChanges();
                     }

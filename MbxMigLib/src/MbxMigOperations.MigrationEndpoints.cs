@@ -39,7 +39,7 @@ namespace MbxMigLib
                     SecureString passwordString = (SecureString)ToSecureString(GetSourceExchangeAdminPwd(registryValues));
                     PSCredential remoteCredential = new PSCredential((string)GetSourceExchangeAdmin(registryValues), passwordString);
 
-                    Command endpointCommand = new Command((string)GetResourceString(19448));
+                    Command endpointCommand = new Command(GetResourceString(19448));
                     AddCommandParameter(GetCommandParameters(endpointCommand), GetResourceString(1634), szBatchName);
                     // Added with a null value, so it is passed as a switch-style parameter rather
                     // than carrying data.
@@ -148,7 +148,7 @@ namespace MbxMigLib
                     SecureString passwordString = (SecureString)ToSecureString(GetTargetExchangeAdminPwd(registryValues));
                     PSCredential remoteCredential = new PSCredential((string)GetTargetExchangeAdmin(registryValues), passwordString);
 
-                    Command endpointCommand = new Command((string)GetResourceString(19448));
+                    Command endpointCommand = new Command(GetResourceString(19448));
                     AddCommandParameter(GetCommandParameters(endpointCommand), GetResourceString(1634), szBatchName);
                     AddCommandParameter(GetCommandParameters(endpointCommand), GetResourceString(19494), null);
                     AddCommandParameter(GetCommandParameters(endpointCommand), GetResourceString(19534), GetTargetHostName(registryValues));
@@ -235,7 +235,7 @@ namespace MbxMigLib
 
                 if (connected)
                 {
-                    Command psCommand = new Command((string)GetResourceString(19976));
+                    Command psCommand = new Command(GetResourceString(19976));
                     AddCommandParameter(GetCommandParameters(psCommand), GetResourceString(4382), szBatchName);
                     // Passed as an explicit false rather than omitted, so the cmdlet receives the
                     // parameter with that value.

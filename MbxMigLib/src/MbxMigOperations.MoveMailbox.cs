@@ -29,7 +29,7 @@ namespace MbxMigLib
                     SecureString securePwd = (SecureString)ToSecureString(GetSourceExchangeAdminPwd(registryValues));
                     PSCredential credential = new PSCredential((string)GetSourceExchangeAdmin(registryValues), securePwd);
 
-                    Command newMoveRequest = new Command((string)GetResourceString(17320));
+                    Command newMoveRequest = new Command(GetResourceString(17320));
                     object parameters = GetCommandParameters(newMoveRequest);
                     AddCommandParameter(parameters, GetResourceString(4382), szMailbox);
 

@@ -51,11 +51,11 @@ namespace MbxMigLib
                     // passed. A source type other than 0 or 1 adds neither switch.
                     if (GetSourceServerType(registryValues) == 0)
                     {
-                        psCommand.Parameters.Add((string)GetResourceString(17354), null);
+                        psCommand.Parameters.Add(GetResourceString(17354), null);
                     }
                     else if (GetSourceServerType(registryValues) == 1)
                     {
-                        psCommand.Parameters.Add((string)GetResourceString(17370), null);
+                        psCommand.Parameters.Add(GetResourceString(17370), null);
                     }
 
                     // The target database is set only for target type 0. The parameter name
@@ -69,11 +69,11 @@ namespace MbxMigLib
                         }
                         else if (GetSourceServerType(registryValues) == 1)
                         {
-                            psCommand.Parameters.Add((string)GetResourceString(17422), targetMailboxDatabase);
+                            psCommand.Parameters.Add(GetResourceString(17422), targetMailboxDatabase);
                         }
                     }
 
-                    psCommand.Parameters.Add((string)GetResourceString(17466), GetTargetDomainController(registryValues));
+                    psCommand.Parameters.Add(GetResourceString(17466), GetTargetDomainController(registryValues));
                     psCommand.Parameters.Add("Credential", psCredential);
                     psCommand.Parameters.Add("TargetDeliveryDomain", targetDeliveryDomain);
                     psCommand.Parameters.Add("SourceForestGlobalCatalog", sourceHostName);
@@ -87,7 +87,7 @@ namespace MbxMigLib
 
                     if (bSimulate == true)
                     {
-                        psCommand.Parameters.Add((string)GetResourceString(17620), null);
+                        psCommand.Parameters.Add(GetResourceString(17620), null);
                     }
 
                     if (moveParameters != null)
@@ -118,7 +118,7 @@ namespace MbxMigLib
                         {
                             if (GetTargetServerType(registryValues) == 0)
                             {
-                                psCommand.Parameters.Add((string)GetResourceString(17728), null);
+                                psCommand.Parameters.Add(GetResourceString(17728), null);
                             }
                         }
                         else if (AreStringsEqual(ToLowerText(GetLargeItemLimit(moveParameters)), GetResourceString(17636)) || StringToInt(GetLargeItemLimit(moveParameters)) >= 51)
@@ -139,12 +139,12 @@ namespace MbxMigLib
                         // Priority is sent only when both server types are 0.
                         if (GetTargetServerType(registryValues) == 0 && GetSourceServerType(registryValues) == 0)
                         {
-                            psCommand.Parameters.Add((string)GetResourceString(17794), GetPriority(moveParameters));
+                            psCommand.Parameters.Add(GetResourceString(17794), GetPriority(moveParameters));
                         }
 
                         if (GetForceOffline(moveParameters))
                         {
-                            psCommand.Parameters.Add((string)GetResourceString(17814), null);
+                            psCommand.Parameters.Add(GetResourceString(17814), null);
                         }
 
                         // The archive database is skipped when it is empty or matches the resource
@@ -154,11 +154,11 @@ namespace MbxMigLib
                         {
                             if (GetSourceServerType(registryValues) == 0)
                             {
-                                psCommand.Parameters.Add((string)GetResourceString(17908), GetArchiveDatabase(moveParameters));
+                                psCommand.Parameters.Add(GetResourceString(17908), GetArchiveDatabase(moveParameters));
                             }
                             else if (GetSourceServerType(registryValues) == 1)
                             {
-                                psCommand.Parameters.Add((string)GetResourceString(17954), GetArchiveDatabase(moveParameters));
+                                psCommand.Parameters.Add(GetResourceString(17954), GetArchiveDatabase(moveParameters));
                             }
                         }
 
@@ -173,9 +173,9 @@ namespace MbxMigLib
                         // parameters set to false alongside the time.
                         if (IsAfter(GetCompleteAfter(moveParameters), DateTime.MinValue) && IsBefore(GetCompleteAfter(moveParameters), DateTime.MaxValue))
                         {
-                            psCommand.Parameters.Add((string)GetResourceString(16630), false);
-                            psCommand.Parameters.Add((string)GetResourceString(16686), false);
-                            psCommand.Parameters.Add((string)GetResourceString(16724), GetCompleteAfter(moveParameters));
+                            psCommand.Parameters.Add(GetResourceString(16630), false);
+                            psCommand.Parameters.Add(GetResourceString(16686), false);
+                            psCommand.Parameters.Add(GetResourceString(16724), GetCompleteAfter(moveParameters));
                         }
                     }
 
@@ -223,7 +223,7 @@ namespace MbxMigLib
                         statusMessage = (string)FormatOneValue(GetResourceString(18642), szMailbox);
                         if (logger != null)
                         {
-                            logger.Log(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, "New-MoveRequest", "Moving mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4608));
                         }
                     }
                 }
@@ -234,7 +234,7 @@ namespace MbxMigLib
                     statusMessage = (string)GetErrorMessage(powerShellEngine);
                     if (logger != null)
                     {
-                        logger.Log(Logging.actType.SystemOps, (string)GetResourceString(4620), (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
+                        logger.Log(Logging.actType.SystemOps, GetResourceString(4620), (string)GetTargetExchange(registryValues), Logging.resType.Error, statusMessage);
                     }
                 }
             }

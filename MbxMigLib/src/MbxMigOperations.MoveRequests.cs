@@ -39,13 +39,13 @@ namespace MbxMigLib
                     // is updated without a scheduled completion.
                     if (completeAfter > DateTime.MinValue && completeAfter < DateTime.MaxValue)
                     {
-                        move_request.Parameters.Add((string)GetResourceString(16630), false);
-                        move_request.Parameters.Add((string)GetResourceString(16686), false);
+                        move_request.Parameters.Add(GetResourceString(16630), false);
+                        move_request.Parameters.Add(GetResourceString(16686), false);
                         move_request.Parameters.Add("CompleteAfter", completeAfter);
                     }
                     // This resource-named switch goes on every request, scheduled or not, and is
                     // always set to false.
-                    move_request.Parameters.Add((string)GetResourceString(6574), false);
+                    move_request.Parameters.Add(GetResourceString(6574), false);
                     data_returned = RunCommand(move_request);
                     if (logger != null)
                     {
@@ -72,16 +72,16 @@ namespace MbxMigLib
                             statusMessage = "Failed move request for mailbox: " + szMailbox;
                             if (logger != null)
                             {
-                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4514));
                             }
                         }
                     }
                     else
                     {
-                        statusMessage = (string)GetResourceString(16842) + szMailbox;
+                        statusMessage = GetResourceString(16842) + szMailbox;
                         if (logger != null)
                         {
-                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4608));
                         }
                     }
                 }
@@ -144,7 +144,7 @@ namespace MbxMigLib
                     move_request.Parameters.Add("Identity", szMailbox);
                     // No scheduling parameters here; only Identity and the same switch set to
                     // false that every request gets.
-                    move_request.Parameters.Add((string)GetResourceString(6574), false);
+                    move_request.Parameters.Add(GetResourceString(6574), false);
                     data_returned = RunCommand(move_request);
                     if (logger != null)
                     {
@@ -166,19 +166,19 @@ namespace MbxMigLib
                             // Empty and null results use resource messages of their own, separate
                             // from the ones used by Set and Suspend, with the mailbox name
                             // appended.
-                            statusMessage = (string)GetResourceString(16946) + szMailbox;
+                            statusMessage = GetResourceString(16946) + szMailbox;
                             if (logger != null)
                             {
-                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4514));
                             }
                         }
                     }
                     else
                     {
-                        statusMessage = (string)GetResourceString(17040) + szMailbox;
+                        statusMessage = GetResourceString(17040) + szMailbox;
                         if (logger != null)
                         {
-                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4608));
                         }
                     }
                 }
@@ -232,7 +232,7 @@ namespace MbxMigLib
                     move_request = new System.Management.Automation.Runspaces.Command("Suspend-MoveRequest");
                     move_request.Parameters.Add("Identity", szMailbox);
                     // Same switch set to false as on the Set and Resume requests.
-                    move_request.Parameters.Add((string)GetResourceString(6574), false);
+                    move_request.Parameters.Add(GetResourceString(6574), false);
                     data_returned = RunCommand(move_request);
                     if (logger != null)
                     {
@@ -253,19 +253,19 @@ namespace MbxMigLib
                         {
                             // Status texts for the empty and null cases come from resources of
                             // their own, so a caller can tell which operation failed.
-                            statusMessage = (string)GetResourceString(17152) + szMailbox;
+                            statusMessage = GetResourceString(17152) + szMailbox;
                             if (logger != null)
                             {
-                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4514));
+                                logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4514));
                             }
                         }
                     }
                     else
                     {
-                        statusMessage = (string)GetResourceString(17248) + szMailbox;
+                        statusMessage = GetResourceString(17248) + szMailbox;
                         if (logger != null)
                         {
-                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, (string)GetResourceString(4608));
+                            logger.Log(Logging.actType.SystemOps, move_request.CommandText, "Mailbox: " + szMailbox, Logging.resType.Information, GetResourceString(4608));
                         }
                     }
                 }

@@ -27,8 +27,8 @@ namespace MbxMigLib
             {
                 if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)) : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline))
                 {
-                    testCommand = new Command((string)(mfaEnabled ? GetResourceString(12806) : GetResourceString(12856)));
-                    testCommand.Parameters.Add((string)GetResourceString(4382), szMailbox);
+                    testCommand = new Command(mfaEnabled ? GetResourceString(12806) : GetResourceString(12856));
+                    testCommand.Parameters.Add(GetResourceString(4382), szMailbox);
 
                     ICollection<PSObject> resultPerms = RunCommand(testCommand);
 
@@ -38,20 +38,20 @@ namespace MbxMigLib
                         {
                             foreach (PSObject perm in resultPerms)
                             {
-                                szTrustee = GetMemberString(perm, (string)(mfaEnabled ? GetResourceString(12892) : GetResourceString(12910)));
+                                szTrustee = GetMemberString(perm, mfaEnabled ? GetResourceString(12892) : GetResourceString(12910));
 
                                 if (StringStartsWith(ToLowerInvariantText(szTrustee), GetResourceString(12922)))
                                     continue;
 
-                                if (!StringContains(ToLowerInvariantText(GetMemberString(perm, (string)(mfaEnabled ? GetResourceString(12950) : GetResourceString(12978)))), mfaEnabled ? GetResourceString(13010) : GetResourceString(13026)))
+                                if (!StringContains(ToLowerInvariantText(GetMemberString(perm, mfaEnabled ? GetResourceString(12950) : GetResourceString(12978))), mfaEnabled ? GetResourceString(13010) : GetResourceString(13026)))
                                     continue;
 
                                 psGetUser = InvokeScriptFirstResult((string)ConcatThree(GetResourceString(13044), szTrustee, GetResourceString(13078)), mfaEnabled);
 
                                 if (psGetUser != null)
                                 {
-                                    GetMemberString(psGetUser, (string)GetResourceString(5274));
-                                    szIdentity = GetMemberString(psGetUser, (string)GetResourceString(4700));
+                                    GetMemberString(psGetUser, GetResourceString(5274));
+                                    szIdentity = GetMemberString(psGetUser, GetResourceString(4700));
 
                                     if (StringContains(ToLowerInvariantText(szIdentity), ToLowerInvariantText(szDomainName)))
                                     {
@@ -129,8 +129,8 @@ namespace MbxMigLib
             {
                 if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues)) : OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), msOnline))
                 {
-                    testCommand = new Command((string)GetResourceString(13282));
-                    testCommand.Parameters.Add((string)GetResourceString(4382), szMailbox);
+                    testCommand = new Command(GetResourceString(13282));
+                    testCommand.Parameters.Add(GetResourceString(4382), szMailbox);
 
                     ICollection<PSObject> resultPerms = RunCommand(testCommand);
 
@@ -139,21 +139,21 @@ namespace MbxMigLib
                         if (resultPerms.Count > 0)
                         {
                             PSObject psAdUser = InvokeScriptFirstResult((string)ConcatThree(GetResourceString(13328), szMailbox, GetResourceString(13078)), false);
-                            string szDomainMbx = GetMemberString(psAdUser, (string)GetResourceString(5274));
+                            string szDomainMbx = GetMemberString(psAdUser, GetResourceString(5274));
 
                             foreach (PSObject perm in resultPerms)
                             {
-                                string szTrustee = GetMemberString(perm, (string)GetResourceString(12910));
+                                string szTrustee = GetMemberString(perm, GetResourceString(12910));
 
-                                if (!StringContains(ToLowerInvariantText(szTrustee), GetResourceString(13358)) && StringContains(ToLowerInvariantText(GetMemberString(perm, (string)GetResourceString(12950))), GetResourceString(13364)))
+                                if (!StringContains(ToLowerInvariantText(szTrustee), GetResourceString(13358)) && StringContains(ToLowerInvariantText(GetMemberString(perm, GetResourceString(12950))), GetResourceString(13364)))
                                 {
                                     PSObject psGetUser = InvokeScriptFirstResult((string)ConcatThree(GetResourceString(13044), szTrustee, GetResourceString(13078)), false);
 
                                     if (psGetUser != null)
                                     {
-                                        GetMemberString(psGetUser, (string)GetResourceString(5274));
-                                        string szMbxAddress = GetMemberString(psGetUser, (string)GetResourceString(4700));
-                                        String szIdentity = GetMemberString(psGetUser, (string)GetResourceString(5274));
+                                        GetMemberString(psGetUser, GetResourceString(5274));
+                                        string szMbxAddress = GetMemberString(psGetUser, GetResourceString(4700));
+                                        String szIdentity = GetMemberString(psGetUser, GetResourceString(5274));
 
                                         using (DirectoryEntry deObject = GetDEObject(szDomainMbx))
                                         {
@@ -238,8 +238,8 @@ namespace MbxMigLib
             {
                 if (OpenRemoteRunspace((string)GetSourceExchangeAdmin(registryValues), (string)GetSourceExchangeAdminPwd(registryValues), (string)GetSourceExchange(registryValues), false))
                 {
-                    getEXOMailbox = new Command((string)GetResourceString(9784));
-                    getEXOMailbox.Parameters.Add((string)GetResourceString(4382), szMailbox);
+                    getEXOMailbox = new Command(GetResourceString(9784));
+                    getEXOMailbox.Parameters.Add(GetResourceString(4382), szMailbox);
 
                     resultOutput = RunCommand(getEXOMailbox);
 
@@ -247,17 +247,17 @@ namespace MbxMigLib
                     {
                         if (resultOutput.Count > 0)
                         {
-                            getEXOMailbox = new Command((string)GetResourceString(13658));
-                            getEXOMailbox.Parameters.Add((string)GetResourceString(4382), szMailbox);
-                            getEXOMailbox.Parameters.Add((string)GetResourceString(6574), false);
+                            getEXOMailbox = new Command(GetResourceString(13658));
+                            getEXOMailbox.Parameters.Add(GetResourceString(4382), szMailbox);
+                            getEXOMailbox.Parameters.Add(GetResourceString(6574), false);
 
                             RunCommand(getEXOMailbox);
 
-                            getEXOMailbox = new Command((string)GetResourceString(4666));
-                            getEXOMailbox.Parameters.Add((string)GetResourceString(4382), szMailbox);
+                            getEXOMailbox = new Command(GetResourceString(4666));
+                            getEXOMailbox.Parameters.Add(GetResourceString(4382), szMailbox);
 
                             strSM = szMailbox;
-                            getEXOMailbox.Parameters.Add((string)GetResourceString(4700), strSM);
+                            getEXOMailbox.Parameters.Add(GetResourceString(4700), strSM);
 
                             nAtPos = IndexOfChar(szMailbox, '@');
 
@@ -266,7 +266,7 @@ namespace MbxMigLib
                             else
                                 strDecSM = szMailbox;
 
-                            getEXOMailbox.Parameters.Add((string)GetResourceString(4740), strDecSM);
+                            getEXOMailbox.Parameters.Add(GetResourceString(4740), strDecSM);
 
                             RunCommand(getEXOMailbox);
 

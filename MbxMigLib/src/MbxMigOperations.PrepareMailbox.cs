@@ -40,7 +40,7 @@ namespace MbxMigLib
                 cred = new PSCredential(szAdmin, (SecureString)ToSecureString(szPassword));
                 modcmd = new Command("Connect-MsolService");
                 modcmd.Parameters.Add("Credential", cred);
-                modcmd.Parameters.Add((string)GetResourceString(20496), szURI);
+                modcmd.Parameters.Add(GetResourceString(20496), szURI);
                 psObjects = RunCommand(modcmd);
             }
 
@@ -103,13 +103,13 @@ namespace MbxMigLib
             script = string.Concat(script, GetResourceString(20938), GetTargetExchangeAdminPwd(registryValues), GetResourceString(3946));
             script = string.Concat(script, GetResourceString(21042));
 
-            contactScript = string.Format((string)GetResourceString(21262), GetResourceString(21698), szMailbox, GetSourceDC(registryValues), GetTargetDomainController(registryValues), szRootOU);
+            contactScript = string.Format(GetResourceString(21262), GetResourceString(21698), szMailbox, GetSourceDC(registryValues), GetTargetDomainController(registryValues), szRootOU);
             script = string.Concat(script, contactScript);
 
             if (ConnectRemoteSession((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)))
             {
                 if (logger != null)
-                    WriteLog(logger, Logging.actType.SystemOps, GetResourceString(21748), string.Format((string)GetResourceString(21782), GetResourceString(21698), szMailbox, GetSourceDC(registryValues), GetTargetDomainController(registryValues), szRootOU), Logging.resType.Information);
+                    WriteLog(logger, Logging.actType.SystemOps, GetResourceString(21748), string.Format(GetResourceString(21782), GetResourceString(21698), szMailbox, GetSourceDC(registryValues), GetTargetDomainController(registryValues), szRootOU), Logging.resType.Information);
 
                 if (RunScript(script))
                     success = true;
@@ -163,26 +163,26 @@ namespace MbxMigLib
             {
                 if (mfaEnabled ? OpenMfaRemoteRunspace(userName, password, cloudUserName) : OpenRemoteRunspaceAndImport(userName, password, cloudUserName, true, true))
                 {
-                    modcmd = new Command((string)GetResourceString(15934));
+                    modcmd = new Command(GetResourceString(15934));
                     modcmd.Parameters.Add("DomainName", szDomainName);
                     psObjects = RunCommand(modcmd);
 
                     if (psObjects == null)
                     {
-                        statusMessage = string.Format((string)GetResourceString(16124), szDomainName);
+                        statusMessage = string.Format(GetResourceString(16124), szDomainName);
                         if (logger != null)
-                            WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format((string)GetResourceString(7702), szDomainName), Logging.resType.Information, GetResourceString(4608));
+                            WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format(GetResourceString(7702), szDomainName), Logging.resType.Information, GetResourceString(4608));
                     }
                     else if (psObjects.Count <= 0)
                     {
-                        statusMessage = string.Format((string)GetResourceString(16030), szDomainName);
+                        statusMessage = string.Format(GetResourceString(16030), szDomainName);
                         if (logger != null)
-                            WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format((string)GetResourceString(7702), szDomainName), Logging.resType.Information, GetResourceString(4514));
+                            WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format(GetResourceString(7702), szDomainName), Logging.resType.Information, GetResourceString(4514));
                     }
                     else
                     {
                         if (logger != null)
-                            WriteLog(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format((string)GetResourceString(15974), szDomainName, psObjects.Count.ToString()), Logging.resType.Success);
+                            WriteLog(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format(GetResourceString(15974), szDomainName, psObjects.Count.ToString()), Logging.resType.Success);
 
                         success = true;
                     }
@@ -202,7 +202,7 @@ namespace MbxMigLib
                 statusMessage = ex.Message;
 
                 if (logger != null)
-                    WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format((string)GetResourceString(7702), szDomainName), Logging.resType.Exception, statusMessage);
+                    WriteLogWithMessage(logger, Logging.actType.SystemOps, GetResourceString(15934), string.Format(GetResourceString(7702), szDomainName), Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null)
@@ -238,15 +238,15 @@ namespace MbxMigLib
                     if (RunCommand(cmd) != null)
                     {
                         if (logger != null)
-                            WriteLog(logger, Logging.actType.SystemOps, "New-Msoluser", string.Format((string)GetResourceString(7702), szMailbox), Logging.resType.Success);
+                            WriteLog(logger, Logging.actType.SystemOps, "New-Msoluser", string.Format(GetResourceString(7702), szMailbox), Logging.resType.Success);
 
                         success = true;
                     }
                     else
                     {
-                        statusMessage = string.Format((string)GetResourceString(22458), szMailbox);
+                        statusMessage = string.Format(GetResourceString(22458), szMailbox);
                         if (logger != null)
-                            WriteLogWithMessage(logger, Logging.actType.SystemOps, "New-Msoluser", string.Format((string)GetResourceString(7702), szMailbox), Logging.resType.Information, GetResourceString(4608));
+                            WriteLogWithMessage(logger, Logging.actType.SystemOps, "New-Msoluser", string.Format(GetResourceString(7702), szMailbox), Logging.resType.Information, GetResourceString(4608));
                     }
                 }
                 else
@@ -263,7 +263,7 @@ namespace MbxMigLib
                 statusMessage = ex.Message;
 
                 if (logger != null)
-                    WriteLogWithMessage(logger, Logging.actType.SystemOps, "New-Msoluser", string.Format((string)GetResourceString(7702), szMailbox), Logging.resType.Exception, statusMessage);
+                    WriteLogWithMessage(logger, Logging.actType.SystemOps, "New-Msoluser", string.Format(GetResourceString(7702), szMailbox), Logging.resType.Exception, statusMessage);
             }
 
             if (logger != null)

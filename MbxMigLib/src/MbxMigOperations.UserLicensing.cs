@@ -47,7 +47,7 @@ namespace MbxMigLib
                 // ********************
                 if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspaceAndImport((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), true, true))
                 {
-                    cpCommand = new Command((string)GetResourceString(7606));
+                    cpCommand = new Command(GetResourceString(7606));
 
                     AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7634), szMailbox);
                     AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7672), szUsageLocation);
@@ -152,14 +152,14 @@ namespace MbxMigLib
                 // ********************
                 if (OpenRemoteRunspaceAndImport((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), true, true))
                 {
-                    cpCommand = new Command((string)GetResourceString(7784));
+                    cpCommand = new Command(GetResourceString(7784));
 
                     AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7634), szMailbox);
                     // The password is passed only as a command parameter. It is never included in
                     // the log entries or the status message.
                     AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7828), szMailboxPwd);
                     // The flag is boxed so the parameter carries a real Boolean rather than text.
-                    AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7854), (object)bChangePasswordNextLogon);
+                    AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7854), bChangePasswordNextLogon);
 
                     // Same success rule as SetUsageLocation: only a null result counts as failure.
                     if (RunCommand(cpCommand) != null)
@@ -246,7 +246,7 @@ namespace MbxMigLib
                 // ********************
                 if (mfaEnabled ? OpenMfaRemoteRunspace((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues)) : OpenRemoteRunspaceAndImport((string)GetTargetExchangeAdmin(registryValues), (string)GetTargetExchangeAdminPwd(registryValues), (string)GetTargetExchange(registryValues), true, true))
                 {
-                    cpCommand = new Command((string)GetResourceString(7962));
+                    cpCommand = new Command(GetResourceString(7962));
 
                     AddCommandParameter(GetCommandParameters(cpCommand), GetResourceString(7634), szMailbox);
                     // The licence value is passed through exactly as supplied. Nothing here checks
@@ -328,7 +328,7 @@ namespace MbxMigLib
             // outcome, never a stale one.
             this.statusMessage = string.Empty;
 
-            WriteLog((string)GetResourceString(3292));
+            WriteLog(GetResourceString(3292));
 
             try
             {
@@ -339,7 +339,7 @@ namespace MbxMigLib
                 {
                     // The batch query takes no parameters and returns every batch the target
                     // holds.
-                    Command cpCommand = new Command((string)GetResourceString(8094));
+                    Command cpCommand = new Command(GetResourceString(8094));
 
                     {
                         ICollection<PSObject> objColl;
@@ -370,26 +370,26 @@ namespace MbxMigLib
                                             // the name and status members have values. Results
                                             // lacking either are skipped silently, with no log
                                             // entry.
-                                            if (GetMemberValue(currentObj.Members[(string)GetResourceString(4382)]) != null && GetMemberValue(currentObj.Members[(string)GetResourceString(5258)]) != null)
+                                            if (GetMemberValue(currentObj.Members[GetResourceString(4382)]) != null && GetMemberValue(currentObj.Members[GetResourceString(5258)]) != null)
                                             {
                                                 batch = new BatchItem();
 
-                                                SetBatchName(batch, GetMemberValue(currentObj.Members[(string)GetResourceString(4382)]).ToString());
+                                                SetBatchName(batch, GetMemberValue(currentObj.Members[GetResourceString(4382)]).ToString());
 
-                                                SetBatchStatus(batch, GetMemberValue(currentObj.Members[(string)GetResourceString(5258)]).ToString());
+                                                SetBatchStatus(batch, GetMemberValue(currentObj.Members[GetResourceString(5258)]).ToString());
 
                                                 // Total and the three counts below are read without
                                                 // a null check, unlike name and status. A missing
                                                 // count member throws here, and the outer catch
                                                 // returns false. Any batches already appended to
                                                 // batchList stay in it.
-                                                SetBatchTotal(batch, StringToInt(GetMemberValue(currentObj.Members[(string)GetResourceString(8134)]).ToString()));
+                                                SetBatchTotal(batch, StringToInt(GetMemberValue(currentObj.Members[GetResourceString(8134)]).ToString()));
 
-                                                SetBatchSynced(batch, StringToInt(GetMemberValue(currentObj.Members[(string)GetResourceString(8158)]).ToString()));
+                                                SetBatchSynced(batch, StringToInt(GetMemberValue(currentObj.Members[GetResourceString(8158)]).ToString()));
 
-                                                SetBatchFinalized(batch, StringToInt(GetMemberValue(currentObj.Members[(string)GetResourceString(8184)]).ToString()));
+                                                SetBatchFinalized(batch, StringToInt(GetMemberValue(currentObj.Members[GetResourceString(8184)]).ToString()));
 
-                                                SetBatchFailed(batch, StringToInt(GetMemberValue(currentObj.Members[(string)GetResourceString(8216)]).ToString()));
+                                                SetBatchFailed(batch, StringToInt(GetMemberValue(currentObj.Members[GetResourceString(8216)]).ToString()));
 
                                                 // batchList is appended to, never cleared. A caller
                                                 // reusing the same list across calls gets the

@@ -92,7 +92,7 @@ namespace MbxMigLib
                 // The escaped value fills both placeholders of the filter, so an escaped '*' or
                 // '(' in the name cannot widen or break either clause.
                 search.Filter = String.Format(LDAP_FLTR_UPN, szEscapedMailbox, szEscapedMailbox);
-                SearchResult result = (SearchResult)search.FindOne();
+                SearchResult result = search.FindOne();
                 // No match is not an error: the status message is set and the result is Disabled,
                 // with the by-ref outputs left as passed in.
                 if (result == null)

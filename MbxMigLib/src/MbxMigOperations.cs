@@ -54,8 +54,8 @@ namespace MbxMigLib
             registryValues = regValues;
 
             // Grab values
-            logPath = (string)registryValues.LogPath;
-            logType = (string)registryValues.LogType;
+            logPath = registryValues.LogPath;
+            logType = registryValues.LogType;
 
             statusMessage = String.Empty;
         }

@@ -363,14 +363,14 @@ namespace MbxMigLib
             string query;
             SQLiteCommand command;
             lastError = string.Empty;
-            LogStatus((string)GetString(3292));
+            LogStatus(GetString(3292));
 
             try
             {
                 // The first statement runs before the loop with no arguments. Each database is
                 // then upserted by name, so entries missing from the list are handled only by what
                 // this opening statement does.
-                query = string.Format((string)GetString(44166), Array.Empty<object>());
+                query = string.Format(GetString(44166), Array.Empty<object>());
                 command = new SQLiteCommand(query, connection);
                 command.ExecuteScalar();
                 command.Dispose();
@@ -379,14 +379,14 @@ namespace MbxMigLib
                     // The existence check and the update match on the lowered name, but the insert
                     // below stores the name as given. A mixed-case name therefore stays as
                     // inserted, and later checks rely on the query comparing it in lower case.
-                    query = string.Format((string)GetString(44258),
+                    query = string.Format(GetString(44258),
                         EscapeSqlText(database.MailboxDatabase.ToLower()));
                     command = new SQLiteCommand(query, connection);
                     int existingCount = Convert.ToInt32(command.ExecuteScalar());
                     command.Dispose();
                     if (existingCount > 0)
                     {
-                        query = string.Format((string)GetString(44546),
+                        query = string.Format(GetString(44546),
                             database.DatabaseSize, Convert.ToInt32(database.IsMounted),
                             EscapeSqlText(database.MailboxDatabase.ToLower()));
                     }
@@ -394,7 +394,7 @@ namespace MbxMigLib
                     {
                         // The insert argument order is name, size, mounted, while the update's
                         // order is size, mounted, name. Each array must match its own query.
-                        query = string.Format((string)GetString(44800),
+                        query = string.Format(GetString(44800),
                             EscapeSqlText(database.MailboxDatabase), database.DatabaseSize,
                             Convert.ToInt32(database.IsMounted));
                     }
@@ -409,9 +409,9 @@ namespace MbxMigLib
 
                 if (LogObj != null)
                 {
-                    LogObj.Log(Logging.actType.DatabaseOps, (string)GetString(45006), "",
+                    LogObj.Log(Logging.actType.DatabaseOps, GetString(45006), "",
                         Logging.resType.Success,
-                        string.Format((string)GetString(45050), mailboxDatabases.Count));
+                        string.Format(GetString(45050), mailboxDatabases.Count));
                 }
 
                 result = true;
@@ -421,7 +421,7 @@ namespace MbxMigLib
                 lastError = ex.Message;
                 if (LogObj != null)
                 {
-                    LogObj.Log(Logging.actType.DatabaseOps, (string)GetString(45006), "",
+                    LogObj.Log(Logging.actType.DatabaseOps, GetString(45006), "",
                         Logging.resType.Exception,
                         lastError);
                 }

@@ -205,7 +205,7 @@ namespace MbxMigLib
                     cmd = new SQLiteCommand(String.Format("SELECT szJob,szJobStatus,szTag FROM tblMailboxJobs " +
                                                           "WHERE uiRetryCount = {0} AND szMailbox = @mailbox", i), connection);
                     cmd.Parameters.AddWithValue("@mailbox", szMailbox.ToLower());
-                    SQLiteDataReader r = (SQLiteDataReader)cmd.ExecuteReader();
+                    SQLiteDataReader r = cmd.ExecuteReader();
                     /* If a record is returned then we have a job */
                     if (r.Read()) {
                         /* create a new job item to return */

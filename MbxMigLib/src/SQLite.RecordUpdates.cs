@@ -31,7 +31,7 @@ namespace MbxMigLib
 
                 // Runs after the flag has been read, so the value returned is the one from before
                 // this statement.
-                SQLiteCommand statusCmd = new SQLiteCommand(string.Format((string)GetString(29600), EscapeSqlText(szDomainName.ToLower())), connection);
+                SQLiteCommand statusCmd = new SQLiteCommand(string.Format(GetString(29600), EscapeSqlText(szDomainName.ToLower())), connection);
                 statusCmd.ExecuteScalar();
                 statusCmd.Dispose();
             }
@@ -72,7 +72,7 @@ namespace MbxMigLib
                 SQLiteCommand sqlMBXCmd = new SQLiteCommand(MBXsql, connection);
                 sqlMBXCmd.Parameters.AddWithValue("@mailbox", szMailbox.ToLower());
 
-                SQLiteDataReader dr = (SQLiteDataReader)sqlMBXCmd.ExecuteReader();
+                SQLiteDataReader dr = sqlMBXCmd.ExecuteReader();
                 // The result of Read is ignored. When no row matches, reading a column throws, and
                 // the catch turns that into a false return with lastError set.
                 dr.Read();
@@ -102,28 +102,28 @@ namespace MbxMigLib
                     cntTotalMBX = Convert.ToInt32(scnt.ExecuteScalar());
                     scnt.Dispose();
 
-                    SQLiteCommand scmd = new SQLiteCommand(string.Format((string)GetString(30914), systemStatus), connection);
+                    SQLiteCommand scmd = new SQLiteCommand(string.Format(GetString(30914), systemStatus), connection);
                     cntNewUsers = Convert.ToInt32(scmd.ExecuteScalar());
                     scmd.Dispose();
 
                     // A null or empty detail, or one that matches the resource string compared
                     // here, stores an empty detail instead of a formatted one. The null check must
                     // stay before ToLower.
-                    if (moveStatusDetail == null || moveStatusDetail.ToLower() == (string)GetString(31108) || moveStatusDetail == "") mve_stus_det = "";
-                    else mve_stus_det = string.Format((string)GetString(31052), moveStatusDetail);
+                    if (moveStatusDetail == null || moveStatusDetail.ToLower() == GetString(31108) || moveStatusDetail == "") mve_stus_det = "";
+                    else mve_stus_det = string.Format(GetString(31052), moveStatusDetail);
 
                     string mbxSQL;
                     // The statement is picked by which of the SAM account and display name are
                     // empty, and an empty one is left out of the arguments. Only "" counts as
                     // empty here; null is not.
                     if (szSAMaccount == "" && szDisplayName == "")
-                        mbxSQL = string.Format((string)GetString(31120), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
+                        mbxSQL = string.Format(GetString(31120), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
                     else if (szSAMaccount == "")
-                        mbxSQL = string.Format((string)GetString(31342), EscapeSqlText(szDisplayName), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
+                        mbxSQL = string.Format(GetString(31342), EscapeSqlText(szDisplayName), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
                     else if (szDisplayName == "")
-                        mbxSQL = string.Format((string)GetString(31606), EscapeSqlText(szSAMaccount), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
+                        mbxSQL = string.Format(GetString(31606), EscapeSqlText(szSAMaccount), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
                     else
-                        mbxSQL = string.Format((string)GetString(31876), EscapeSqlText(szSAMaccount), EscapeSqlText(szDisplayName), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
+                        mbxSQL = string.Format(GetString(31876), EscapeSqlText(szSAMaccount), EscapeSqlText(szDisplayName), cntTotalMBX, cntNewUsers, EscapeSqlText(mve_stus_det), EscapeSqlText(szMailbox.ToLower()));
 
                     SQLiteCommand dcmd = new SQLiteCommand(mbxSQL, connection);
                     dcmd.ExecuteNonQuery();
@@ -163,14 +163,14 @@ namespace MbxMigLib
             bool res = false;
 
             lastError = String.Empty;
-            LogStatus((string)GetString(3292));
+            LogStatus(GetString(3292));
 
             try
             {
                 string szSQLSelect = "SELECT status,totalcnt,syncedcnt,finalizedcnt,failedcnt FROM BatchTable WHERE batch_name = @batch";
                 SQLiteCommand sqlSelectCmd = new SQLiteCommand(szSQLSelect, connection);
                 sqlSelectCmd.Parameters.AddWithValue("@batch", szBatchName.ToLower());
-                SQLiteDataReader sqlBdR = (SQLiteDataReader)sqlSelectCmd.ExecuteReader();
+                SQLiteDataReader sqlBdR = sqlSelectCmd.ExecuteReader();
                 // With no row for the batch, reading a column throws and the method returns false
                 // without updating.
                 sqlBdR.Read();
@@ -208,7 +208,7 @@ namespace MbxMigLib
 
                     // Runs only after the batch row was written. The batch name is lower-cased and
                     // quoted here to match the parameter above.
-                    SQLiteCommand bcmd = new SQLiteCommand(string.Format((string)GetString(33372), EscapeSqlText(szBatchName.ToLower())), connection);
+                    SQLiteCommand bcmd = new SQLiteCommand(string.Format(GetString(33372), EscapeSqlText(szBatchName.ToLower())), connection);
                     bcmd.ExecuteScalar();
                     bcmd.Dispose();
                 }
@@ -241,7 +241,7 @@ namespace MbxMigLib
                 SQLiteCommand sqlMBXCmd = new SQLiteCommand(MBXsql, connection);
                 sqlMBXCmd.Parameters.AddWithValue("@mailbox", szMailbox.ToLower());
 
-                SQLiteDataReader dr = (SQLiteDataReader)sqlMBXCmd.ExecuteReader();
+                SQLiteDataReader dr = sqlMBXCmd.ExecuteReader();
                 dr.Read();
 
                 bool updateMade = false;
@@ -265,7 +265,7 @@ namespace MbxMigLib
 
                     // Only the count and the mailbox name are passed, so any other columns are
                     // left to the resource statement.
-                    string mbxSQL = string.Format((string)GetString(34214), mbxCount, EscapeSqlText(szMailbox.ToLower()));
+                    string mbxSQL = string.Format(GetString(34214), mbxCount, EscapeSqlText(szMailbox.ToLower()));
                     SQLiteCommand mcmd = new SQLiteCommand(mbxSQL, connection);
                     mcmd.ExecuteNonQuery();
                     mcmd.Dispose();

@@ -122,7 +122,7 @@ namespace MbxMigLib
                 var sqlite_cmd = new SQLiteCommand(@"PRAGMA table_info(" + tableName + ")", connection);
                 bRes = false;
 
-                using (sqliteDatareader = (SQLiteDataReader)sqlite_cmd.ExecuteReader())
+                using (sqliteDatareader = sqlite_cmd.ExecuteReader())
                 {
                     while (sqliteDatareader.Read())
                     {
@@ -177,7 +177,7 @@ namespace MbxMigLib
                 var sqlite_cmd = new SQLiteCommand(@"PRAGMA table_info(" + tableName + ")", connection);
                 bRes = false;
 
-                using (sqliteDatareader = (SQLiteDataReader)sqlite_cmd.ExecuteReader())
+                using (sqliteDatareader = sqlite_cmd.ExecuteReader())
                 {
                     while (sqliteDatareader.Read())
                     {
@@ -287,7 +287,7 @@ namespace MbxMigLib
                 var sqlite_cmd = new SQLiteCommand(@"SELECT moveStatus FROM BatchList WHERE domainName = @domainName AND isComplete = 0", connection);
                 sqlite_cmd.Parameters.AddWithValue("@domainName", szDomainName.ToLower());
 
-                using (sqliteDatareader = (SQLiteDataReader)sqlite_cmd.ExecuteReader())
+                using (sqliteDatareader = sqlite_cmd.ExecuteReader())
                 {
                     while (sqliteDatareader.Read())
                     {

@@ -26,7 +26,7 @@ namespace System.Management.Automation
         public PSMemberInfoCollection<PSMemberInfo> Members { get; }
 
         // The wrapped list of a multi-valued property; an organisation object is its own base.
-        public object BaseObject => items != null ? (object)items : this;
+        public object BaseObject => items != null ? items : this;
 
         // Like PowerShell: a list joins its items with spaces; an object shows its Identity when it
         // has one, otherwise its members as @{Name=Value; ...}.

@@ -292,7 +292,7 @@ namespace System.Management.Automation
         }
 
         private static IEnumerable<JToken> Values(object value) =>
-            value == null ? Enumerable.Empty<JToken>() : ToJson(value) is JArray items ? (IEnumerable<JToken>)items : new[] { ToJson(value) };
+            value == null ? Enumerable.Empty<JToken>() : ToJson(value) is JArray items ? items : new[] { ToJson(value) };
 
         // A credential is stored as its user name; a password is not stored at all.
         private static JToken ToJson(object value)

@@ -23,7 +23,7 @@ namespace MbxMigService
                 int syncPriority = 0, syncTime = 0;
                 using(Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine)
                 {
-                    using (Microsoft.Win32.RegistryKey syncKey = (Microsoft.Win32.RegistryKey)regKey.OpenSubKey(@"SOFTWARE\Efflux"))
+                    using (Microsoft.Win32.RegistryKey syncKey = regKey.OpenSubKey(@"SOFTWARE\Efflux"))
                     {
                         // A missing key or value that can't be converted falls back to 0, which
                         // selects the 30-second interval.

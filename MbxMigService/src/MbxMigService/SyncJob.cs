@@ -30,7 +30,7 @@ namespace MbxMigService
 
             try
             {
-                strEncrypted = (string)CryptoHelper.Encrypt((string)objValue, strRegKeyName);
+                strEncrypted = CryptoHelper.Encrypt((string)objValue, strRegKeyName);
             }
             catch
             {
@@ -50,7 +50,7 @@ namespace MbxMigService
 
             try
             {
-                strDecrypted = (string)CryptoHelper.Decrypt((string)objValue, strRegKeyName);
+                strDecrypted = CryptoHelper.Decrypt((string)objValue, strRegKeyName);
             }
             catch
             {
@@ -126,9 +126,9 @@ namespace MbxMigService
             try
             {
                 RegistryKey rKeyLocalMachine = Registry.LocalMachine;
-                RegistryKey rKeyInstallPath = (RegistryKey)rKeyLocalMachine.OpenSubKey(APPREG);
+                RegistryKey rKeyInstallPath = rKeyLocalMachine.OpenSubKey(APPREG);
 
-                strLastSyncRun = (string)(Convert.ToString(rKeyInstallPath.GetValue("LastSyncRun")));
+                strLastSyncRun = Convert.ToString(rKeyInstallPath.GetValue("LastSyncRun"));
 
                 rKeyInstallPath.Close();
                 rKeyLocalMachine.Close();
@@ -151,7 +151,7 @@ namespace MbxMigService
             try
             {
                 RegistryKey rKeyLocalMachine = Registry.LocalMachine;
-                RegistryKey rKeyInstallPath = (RegistryKey)rKeyLocalMachine.OpenSubKey(APPREG, true);
+                RegistryKey rKeyInstallPath = rKeyLocalMachine.OpenSubKey(APPREG, true);
 
                 DateTime dtNow = DateTime.UtcNow;
 
@@ -651,7 +651,7 @@ namespace MbxMigService
 
                                     if (bolSendOnBehalf | bolSendAs | bolFullAccess)
                                     {
-                                        string strBatchName = (string)sqlObj.GetMailboxBatch(strMailbox, strDomain);
+                                        string strBatchName = sqlObj.GetMailboxBatch(strMailbox, strDomain);
                                         List<MailboxDependencyItem> colDependencies = new List<MailboxDependencyItem>();
 
                                         foreach (MailboxDependencyItem TrusteeItem in colTrustees)
@@ -851,7 +851,7 @@ namespace MbxMigService
                                         // The domain detail is stored as JSON. If it deserializes
                                         // to null, usage location and license are skipped but the
                                         // job is still completed.
-                                        AcceptedDomainDetailItem DomainDetailObj = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>((string)sqlObj.GetAcceptedDomainDetail(strDomain));
+                                        AcceptedDomainDetailItem DomainDetailObj = JsonConvert.DeserializeObject<AcceptedDomainDetailItem>(sqlObj.GetAcceptedDomainDetail(strDomain));
 
                                         if (DomainDetailObj != null)
                                         {
@@ -883,7 +883,7 @@ namespace MbxMigService
                                     // update status
                                     sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
 
-                                    string strSAMAccountName = (string)sqlObj.GetSAMaccountName(strMailbox, strDomain);
+                                    string strSAMAccountName = sqlObj.GetSAMaccountName(strMailbox, strDomain);
                                     string strUserInfo = "";
 
                                     // If no SAM account name is stored, it is looked up by UPN
@@ -979,7 +979,7 @@ namespace MbxMigService
                 XmlDocument xmlDoc = new XmlDocument();
                 XmlNode elReport = xmlDoc.CreateNode(XmlNodeType.Element, "FullAccessPermResiduals", "");
                 XmlNode elDomains = xmlDoc.CreateNode(XmlNodeType.Element, LookupString(1948), "");
-                XmlAttribute atName = (XmlAttribute)xmlDoc.CreateAttribute("name");
+                XmlAttribute atName = xmlDoc.CreateAttribute("name");
 
                 atName.Value = LookupString(1982);
                 elDomains.Attributes.Append(atName);
@@ -1037,7 +1037,7 @@ namespace MbxMigService
             try
             {
                 RegistryKey rKeyLocalMachine = Registry.LocalMachine;
-                RegistryKey rKeyAppReg = (RegistryKey)rKeyLocalMachine.OpenSubKey(APPREG, true);
+                RegistryKey rKeyAppReg = rKeyLocalMachine.OpenSubKey(APPREG, true);
 
                 // DB reset check
                 try
@@ -1074,7 +1074,7 @@ namespace MbxMigService
             try
             {
                 RegistryKey rKeyLocalMachine = Registry.LocalMachine;
-                RegistryKey rKeyAppReg = (RegistryKey)rKeyLocalMachine.OpenSubKey(APPREG);
+                RegistryKey rKeyAppReg = rKeyLocalMachine.OpenSubKey(APPREG);
 
                 RV.ReleaseDate = rKeyAppReg.GetValue("ReleaseDate").ToString();
 
@@ -1090,7 +1090,7 @@ namespace MbxMigService
                 if (RV.GUID == "")
                 {
                     RegistryKey rKeyAppReg2 = Registry.LocalMachine;
-                    RegistryKey rKeyAppReg3 = (RegistryKey)rKeyAppReg2.OpenSubKey(APPREG, true);
+                    RegistryKey rKeyAppReg3 = rKeyAppReg2.OpenSubKey(APPREG, true);
 
                     // generate GUID 1st time, save to reg
                     Guid _GUID = Guid.NewGuid();
