@@ -218,17 +218,17 @@ namespace MbxMigLib
         /// <summary>
         ///  Initializes a remote runspace to connect to the target host, unless one exists already
         /// </summary>
-        /// <param name="target">  Target of the connection </param>
         /// <param name="user">    Username for connection </param>
         /// <param name="pwd">    Password for connection </param>
-        /// <param name="SkipCACheck"> Bool for skipping the Certificate Authority Check </param>
+        /// <param name="server">  Server of the connection </param>
+        /// <param name="msOnline"> true for a connection to the online service </param>
         /// <returns>           Bool value indicating the result of this action </returns>
-        private bool OpenRemoteRunspace(string target, string user, string pwd, bool SkipCACheck = false)
+        private bool OpenRemoteRunspace(string user, string pwd, string server, bool msOnline = false)
         {
 
             bool result = false;
 
-            // An existing engine is reused as is. The target, credentials and SkipCACheck passed
+            // An existing engine is reused as is. The server, credentials and msOnline passed
             // in are then ignored, and statusMessage is left unchanged.
             if (powerShellEngine != null)
             {
@@ -237,7 +237,7 @@ namespace MbxMigLib
             else
             {
                 powerShellEngine = new HCRemotePowerShellEngine();
-                result = powerShellEngine.InitializeRemoteRunspace(target, user, pwd, SkipCACheck);
+                result = powerShellEngine.InitializeRemoteRunspace(user, pwd, server, msOnline);
                 statusMessage = powerShellEngine.ErrorMsg;
             }
             return result;
@@ -245,9 +245,9 @@ namespace MbxMigLib
         }
 
         /// <summary>
-        /// Same reuse rule as the overload above, but without the certificate-check flag.
+        /// Same reuse rule as the overload above, but without the online flag.
         /// </summary>
-        private bool OpenRemoteRunspace(string target, string user, string pwd)
+        private bool OpenRemoteRunspace(string user, string pwd, string server)
         {
             bool b = false;
 
@@ -258,7 +258,7 @@ namespace MbxMigLib
             else
             {
                 powerShellEngine = new HCRemotePowerShellEngine();
-                b = powerShellEngine.InitializeRemoteRunspace(target, user, pwd);
+                b = powerShellEngine.InitializeRemoteRunspace(user, pwd, server);
                 statusMessage = powerShellEngine.ErrorMsg;
             }
 
@@ -268,12 +268,12 @@ namespace MbxMigLib
         /// <summary>
         ///  Initializes a remote runspace and calls ImportPSSession, unless a runspace exists already
         /// </summary>
-        /// <param name="target">  Target of the connection </param>
         /// <param name="user">    Username for connection </param>
         /// <param name="pwd">    Password for connection </param>
-        /// <param name="SkipCACheck"> Bool for skipping the Certificate Authority Check </param>
+        /// <param name="server">  Server of the connection </param>
+        /// <param name="msOnline"> true for a connection to the online service </param>
         /// <returns>           Bool value indicating the result of this action </returns>
-        private bool OpenRemoteRunspaceAndImport(string target, string user, string pwd, bool SkipCACheck = false, bool UseSSl = false)
+        private bool OpenRemoteRunspaceAndImport(string user, string pwd, string server, bool msOnline = false, bool connectOnline = false)
         {
 
             bool result = false;
@@ -287,7 +287,7 @@ namespace MbxMigLib
             else
             {
                 powerShellEngine = new HCRemotePowerShellEngine();
-                result = powerShellEngine.InitializeRemoteRunspaceAndImport(target, user, pwd, SkipCACheck, UseSSl);
+                result = powerShellEngine.InitializeRemoteRunspaceAndImport(user, pwd, server, msOnline, connectOnline);
                 statusMessage = powerShellEngine.ErrorMsg;
             }
             return result;
