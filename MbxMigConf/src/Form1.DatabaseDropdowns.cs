@@ -48,9 +48,9 @@ namespace MbxMigConf
             int completed = 0;
             int running = 0;
             int queued = 0;
-            int failed = 0;
+            int prepared = 0;
             List<MailboxItem> mbi = new List<MailboxItem>();
-            _sqlite.GetAllMoveMailboxes(domainComboBox.SelectedItem.ToString(), "", 0, ref total, ref completed, ref running, ref queued, ref failed, ref mbi, batchNameLabel.Text);
+            _sqlite.GetAllMoveMailboxes(domainComboBox.SelectedItem.ToString(), "", 0, ref total, ref prepared, ref running, ref queued, ref completed, ref mbi, batchNameLabel.Text);
             // All store reads happen before this point, so the store is closed before any list is
             // rebuilt.
             _sqlite.Close();

@@ -54,14 +54,14 @@ namespace MbxMigConf
         {
             try
             {
-                // The placeholder MsgSelect in the first row's second column counts as no
+                // The placeholder MsgSelect in the selected row's second column counts as no
                 // selection and is passed as "".
-                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
             }
             catch (Exception)
             {
-                // Reading the first row can throw, for example when the list is empty; the view is
-                // then refreshed with no selection.
+                // Reading the selected row can throw, for example when no row is selected; the view
+                // is then refreshed with no selection.
                 UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, "");
             }
         }
@@ -77,12 +77,12 @@ namespace MbxMigConf
                 {
                     return;
                 }
-                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
             }
             catch (Exception)
             {
-                // Same length rule as above, so a failed read of the first row never refreshes for
-                // one to three characters.
+                // Same length rule as above, so a failed read of the selected row never refreshes
+                // for one to three characters.
                 if (mailboxSearchTextBox.Text.Length > 3 || mailboxSearchTextBox.Text.Length == 0)
                 {
                     UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, "");
@@ -99,7 +99,7 @@ namespace MbxMigConf
             {
                 SQLite sqlite = new SQLite(MigrationSettings.InstallationPath, MigrationSettings.LogType, MigrationSettings.LogPath);
                 sqlite.SetBatchMoveDatabase(batchNameLabel.Text, domainComboBox.SelectedItem.ToString(), ((ComboBoxItem)moveDatabaseComboBox.SelectedItem).Value.ToString());
-                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                 sqlite.Close();
             }
             catch (Exception)
@@ -146,14 +146,14 @@ namespace MbxMigConf
         private void editProfileLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             // A placeholder or empty profile name is passed as "". The fifth argument is true only
-            // while the link reads LinkPrev. The focused row of the operations list must exist.
-            Form7 form7 = new Form7(MigrationSettings, domainComboBox.SelectedItem.ToString(), mailboxListView.FocusedItem.SubItems[1].Text, batchNameLabel.Text == Resources.Main.Strings.MsgSelect || batchNameLabel.Text == "" ? "" : batchNameLabel.Text, editProfileLinkLabel.Text == Resources.Main.Strings.LinkPrev ? true : false, false);
+            // while the link reads LinkPrev. With no focused row in the operations list the mailbox is "".
+            Form7 form7 = new Form7(MigrationSettings, domainComboBox.SelectedItem.ToString(), mailboxListView.FocusedItem?.SubItems[1].Text ?? "", batchNameLabel.Text == Resources.Main.Strings.MsgSelect || batchNameLabel.Text == "" ? "" : batchNameLabel.Text, editProfileLinkLabel.Text == Resources.Main.Strings.LinkPrev ? true : false, false);
             form7.ShowInTaskbar = false;
             form7.StartPosition = FormStartPosition.CenterParent;
             if (form7.ShowDialog() == DialogResult.OK)
             {
                 // The views are refreshed only when the dialog returns OK.
-                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.Items[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.Items[0].SubItems[1].Text);
+                UpdateMigrationJobs(mailboxSearchTextBox.Text, moveStatusFilterComboBox.SelectedIndex, migrationBatchListView.SelectedItems[0].SubItems[1].Text == Resources.Main.Strings.MsgSelect ? "" : migrationBatchListView.SelectedItems[0].SubItems[1].Text);
                 LoadBatches();
             }
         }

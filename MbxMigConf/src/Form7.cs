@@ -128,8 +128,8 @@ namespace MbxMigConf
                         // "None" entry.
                         cboxTargetDatabase.Items.Add(cb);
                         // If the stored target name matches no mounted database,
-                        // cboxTargetDatabase keeps no selection, and the cast of SelectedItem on
-                        // save then has nothing to read.
+                        // cboxTargetDatabase keeps no selection, and a save then leaves the stored
+                        // target as it is.
                         if (String.Equals(s.ToLower(), db.MailboxDatabase.ToString().ToLower()))
                         {
                             cboxTargetDatabase.SelectedIndex = cboxTargetDatabase.Items.Count - 1;
@@ -389,9 +389,9 @@ namespace MbxMigConf
                 moveParameters.BadItemLimit = tboxBadItemLimit.Text;
                 moveParameters.LargeItemLimit = tboxLargeItemLimit.Text;
                 moveParameters.AllowLargeItems = chkAllowLargeItems.Checked;
-                // Priority must have a selection here. A stored value outside the list leaves
-                // SelectedItem null.
-                moveParameters.Priority = cboxPriority.SelectedItem.ToString();
+                // With no priority selected (none stored, or a stored value outside the list) the
+                // priority is saved empty.
+                moveParameters.Priority = Convert.ToString(cboxPriority.SelectedItem);
                 moveParameters.ForceOffline = chkForceOffline.Checked;
                 moveParameters.ChangePasswordAtNextLogon = chkChangePW.Checked;
 
@@ -401,7 +401,7 @@ namespace MbxMigConf
                 }
                 else
                 {
-                    moveParameters.ArchiveDatabase = ((ComboBoxItem)cboxArchiveDestination.SelectedItem).Value.ToString();
+                    moveParameters.ArchiveDatabase = Convert.ToString(((ComboBoxItem)cboxArchiveDestination.SelectedItem)?.Value);
                 }
 
                 if (dBegin.Checked)
@@ -425,7 +425,7 @@ namespace MbxMigConf
                 }
 
                 rvps.SetMailboxMoveParameters(mailbox, acceptedDomain, JsonConvert.SerializeObject(moveParameters));
-                rvps.SetMailboxMoveDatabase(mailbox, acceptedDomain, ((ComboBoxItem)cboxTargetDatabase.SelectedItem).Value.ToString());
+                if (cboxTargetDatabase.SelectedItem != null) rvps.SetMailboxMoveDatabase(mailbox, acceptedDomain, ((ComboBoxItem)cboxTargetDatabase.SelectedItem).Value.ToString());
             }
             else
             {
@@ -516,7 +516,7 @@ namespace MbxMigConf
                 }
 
                 rvps.SetBatchMoveParameters(batchName, acceptedDomain, JsonConvert.SerializeObject(batchParameters));
-                rvps.SetBatchMoveDatabase(batchName, acceptedDomain, ((ComboBoxItem)cboxTargetDatabase.SelectedItem).Value.ToString());
+                if (cboxTargetDatabase.SelectedItem != null) rvps.SetBatchMoveDatabase(batchName, acceptedDomain, ((ComboBoxItem)cboxTargetDatabase.SelectedItem).Value.ToString());
             }
 
             rvps.Close();

@@ -118,6 +118,19 @@ namespace MbxMig.Tests
             ((Button)Field(form, "button1")).PerformClick();
         }
 
+        // Form7's Save, as its button runs it; an error is added to seen.
+        private static void Save(Form dialog, System.Collections.Generic.List<string> seen)
+        {
+            try
+            {
+                typeof(Form7).GetMethod("btnStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+            }
+            catch (TargetInvocationException e)
+            {
+                seen.Add(e.InnerException.Message);
+            }
+        }
+
         [Fact]
         public void FileOpen_ShowsTheStoresDomains()
         {
@@ -169,6 +182,52 @@ namespace MbxMig.Tests
             });
         }
 
+        // A job with no status whose moves are all completed may take more mailboxes; the
+        // refresh that selects its stored database keeps the job's mailboxes listed.
+        [Fact]
+        public void BatchDetails_AJobWhoseMovesAreAllCompleted_OffersToAddMailboxes()
+        {
+            Open(form =>
+            {
+                MoveDialogTests.Scalar(store, "UPDATE BatchTable SET status = ''");
+                MoveDialogTests.Scalar(store, "UPDATE tbl_migrationData SET mailboxState = 4, targetDatabase = 'DB01'");
+                ShowBatch(form);
+
+                Assert.True(((LinkLabel)Field(form, "addMailboxesLinkLabel")).Enabled);
+                Assert.Equal(new[] { "ann@example.test" }, List(form, "mailboxListView").Items.Cast<ListViewItem>().Select(item => item.SubItems[1].Text));
+            });
+        }
+
+        // Edit profile opens the job's plan whether or not a mailbox row has the focus; its Save
+        // keeps a stored target database that is not mounted.
+        [Fact]
+        public void EditProfile_WithNoMailboxFocused_SavesTheJobsPlan_KeepingAnUnmountedTarget()
+        {
+            Open(form =>
+            {
+                MoveDialogTests.Scalar(store, "UPDATE tbl_migrationData SET targetDatabase = 'DB09'");
+                ShowBatch(form);
+                var seen = new System.Collections.Generic.List<string>();
+
+                using (Dismiss(dialog =>
+                {
+                    seen.Add(dialog.GetType().Name);
+                    if (dialog is Form7)
+                    {
+                        ((TextBox)Field(dialog, "tboxAutoRetryCount")).Text = "2";
+                        ((TextBox)Field(dialog, "tboxMaxMigrations")).Text = "5";
+                        ((TextBox)Field(dialog, "tboxIncrementalSyncs")).Text = "1";
+                        Save(dialog, seen);
+                    }
+                }))
+                    typeof(Form1).GetMethod("editProfileLink_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+
+                Assert.Equal(new[] { "Form7" }, seen);
+                Assert.Contains("\"MaxMigrations\":\"5\"", (string)MoveDialogTests.Scalar(store, "SELECT batchParmId FROM tbl_migrationData WHERE id = 1"));
+                Assert.Equal("DB09", MoveDialogTests.Scalar(store, "SELECT targetDatabase FROM tbl_migrationData WHERE id = 1"));
+            });
+        }
+
         private static MenuItem MailboxMenu(Form1 form, int item)
         {
             return ((ContextMenu)Field(form, "mailboxContextMenu")).MenuItems[item];
@@ -187,6 +246,34 @@ namespace MbxMig.Tests
                     MailboxMenu(form, 10).PerformClick();
 
                 Assert.Equal("7", badItemLimit);
+            });
+        }
+
+        // Edit item on a mailbox with no stored move settings: Save stores the settings chosen.
+        [Fact]
+        public void EditItem_OnAMailboxWithNoStoredSettings_SavesItsMoveSettings()
+        {
+            Open(form =>
+            {
+                MoveDialogTests.Scalar(store, "UPDATE tbl_migrationData SET moveParmId = ''");
+                ShowBatch(form);
+                List(form, "mailboxListView").Items[0].Selected = true;
+                var seen = new System.Collections.Generic.List<string>();
+
+                using (Dismiss(dialog =>
+                {
+                    seen.Add(dialog.GetType().Name);
+                    if (dialog is Form7)
+                    {
+                        ((TextBox)Field(dialog, "tboxBadItemLimit")).Text = "9";
+                        ((TextBox)Field(dialog, "tboxLargeItemLimit")).Text = "4";
+                        Save(dialog, seen);
+                    }
+                }))
+                    typeof(Form1).GetMethod("TaskMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new MenuItem("Edit item"), EventArgs.Empty });
+
+                Assert.Equal(new[] { "Form7" }, seen);
+                Assert.Contains("\"BadItemLimit\":\"9\"", (string)MoveDialogTests.Scalar(store, "SELECT moveParmId FROM tbl_migrationData WHERE id = 1"));
             });
         }
 
