@@ -91,8 +91,8 @@ namespace MbxMigConf {
                     newMoveCount++;
                 }
             }
-            // Moves are queued only when CreateBatch returns a positive id; otherwise the batch is
-            // not filled, but the dialog still closes with OK.
+            // Moves are queued only when CreateBatch returns a positive id; otherwise the store's
+            // error is shown and the dialog stays open.
             int batchId = database.CreateBatch(lblDomainName.Text, GetMoveOption(), newMoveCount, GetTargetDatabaseValue(cmbTargetDatabase.SelectedIndex), JsonConvert.SerializeObject(currentBatchParameters));
             if (batchId > 0) {
                 foreach (ListViewItem item in lvMailboxQueue.Items) {
@@ -104,6 +104,11 @@ namespace MbxMigConf {
                         database.AddMailbox(mailbox, lblDomainName.Text, GetTargetDatabaseValue(cmbTargetDatabase.SelectedIndex), _MoveStatus.Queued, JsonConvert.SerializeObject(null), batchId);
                     }
                 }
+            }
+            else {
+                MessageBox.Show(database.GetError());
+                database.Close();
+                return;
             }
             database.Close();
             DialogResult = DialogResult.OK;
@@ -125,7 +130,7 @@ namespace MbxMigConf {
                 string content = reader.ReadToEnd();
                 lvMailboxQueue.Items.Clear();
                 // Splits on CRLF only, so a file with bare LF endings becomes one line, and a
-                // trailing CRLF adds an empty entry that counts toward the limit and is listed.
+                // trailing CRLF adds an empty entry that counts toward the limit but is not listed.
                 string[] lines = content.Split(new string[] { "\r\n" }, StringSplitOptions.None);
                 SQLite database = new SQLite(registrySettings.InstallationPath, registrySettings.LogType, registrySettings.LogPath);
                 int moveCount = database.GetTotalMailboxCount();
@@ -184,6 +189,9 @@ namespace MbxMigConf {
                 }
                 int number = 1;
                 foreach (string line in lines) {
+                    if (line == "") {
+                        continue;
+                    }
                     ListViewItem item = new ListViewItem(new string[] { number.ToString(), line.ToString() });
                     item.Checked = false;
                     lvMailboxQueue.Items.Add(item);

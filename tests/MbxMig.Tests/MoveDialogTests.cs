@@ -142,15 +142,45 @@ namespace MbxMig.Tests
         {
             using (Form3 form = Open(true))
             {
-                Field<TextBox>(form, "txtMailbox").Text = "anna";
-                Call(form, "LoadMailboxesButton_Click");
-                Call(form, "MailboxList_ItemChosen");
-                foreach (string box in new[] { "txtTargetDatabaseOrBatchName", "txtArchiveDatabase", "txtBatchArchiveDatabase", "txtBatchBadItemLimit", "txtBatchLargeItemLimit" })
-                    Field<TextBox>(form, box).Text = box == "txtTargetDatabaseOrBatchName" ? "Wave1" : "10";
+                FillBatch(form);
                 Call(form, "okButton_Click");
                 Assert.Equal(DialogResult.OK, form.DialogResult);
             }
             Assert.Equal("anna@example.test", Scalar(settings.InstallationPath, "SELECT emailAddress FROM BatchList JOIN BatchTable ON BatchTable.id = BatchList.batchId WHERE move_parameters LIKE '%Wave1%'"));
+        }
+
+        // A batch the store cannot take is reported, and the dialog stays open.
+        [Fact]
+        public void DirectorySetup_ABatchTheStoreRefuses_IsReported()
+        {
+            Scalar(settings.InstallationPath, "DROP TABLE BatchTable");
+            bool told = false;
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 };
+            answer.Tick += (sender, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Modal);
+                if (box == null) return;
+                told = true;
+                box.Close();
+            };
+            using (Form3 form = Open(true))
+            {
+                FillBatch(form);
+                answer.Start();
+                Call(form, "okButton_Click");
+                answer.Dispose();
+                Assert.NotEqual(DialogResult.OK, form.DialogResult);
+            }
+            Assert.True(told);
+        }
+
+        private static void FillBatch(Form3 form)
+        {
+            Field<TextBox>(form, "txtMailbox").Text = "anna";
+            Call(form, "LoadMailboxesButton_Click");
+            Call(form, "MailboxList_ItemChosen");
+            foreach (string box in new[] { "txtTargetDatabaseOrBatchName", "txtArchiveDatabase", "txtBatchArchiveDatabase", "txtBatchBadItemLimit", "txtBatchLargeItemLimit" })
+                Field<TextBox>(form, box).Text = box == "txtTargetDatabaseOrBatchName" ? "Wave1" : "10";
         }
     
 
