@@ -16,7 +16,7 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(25402), szDomainName.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(25402), EscapeSqlText(szDomainName.ToLower())), connection);
                 nAcceptedDomainID = Convert.ToInt32(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
 
@@ -24,7 +24,7 @@ namespace MbxMigLib
                 nMoveStatus = Convert.ToInt32(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
 
-                sqlCmd = new SQLiteCommand(string.Format(GetString(26216), new object[] { nAcceptedDomainID, szMailbox, szMailboxDatabase, nMoveStatus, null, szBatchName.ToLower() }), connection);
+                sqlCmd = new SQLiteCommand(string.Format(GetString(26216), new object[] { nAcceptedDomainID, EscapeSqlText(szMailbox), EscapeSqlText(szMailboxDatabase), nMoveStatus, null, EscapeSqlText(szBatchName.ToLower()) }), connection);
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
@@ -60,11 +60,11 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(25402), szDomainName.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(25402), EscapeSqlText(szDomainName.ToLower())), connection);
                 nAcceptedDomainID = Convert.ToInt32(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
 
-                sqlCmd = new SQLiteCommand(string.Format(GetString(26826), szMailbox, nAcceptedDomainID), connection);
+                sqlCmd = new SQLiteCommand(string.Format(GetString(26826), EscapeSqlText(szMailbox), nAcceptedDomainID), connection);
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
@@ -98,14 +98,14 @@ namespace MbxMigLib
 
             try
             {
-                string szQry = string.Format(GetString(27008), szDomainName.ToLower());
+                string szQry = string.Format(GetString(27008), EscapeSqlText(szDomainName.ToLower()));
 
                 SQLiteCommand sqlCmd = new SQLiteCommand(szQry, connection);
                 nCount = Convert.ToInt32(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
 
-                if (nCount <= 0) szQry = string.Format(GetString(27596), szDomainName, szRootOU);
-                else szQry = string.Format(GetString(27364), szRootOU, szDomainName.ToLower());
+                if (nCount <= 0) szQry = string.Format(GetString(27596), EscapeSqlText(szDomainName), EscapeSqlText(szRootOU));
+                else szQry = string.Format(GetString(27364), EscapeSqlText(szRootOU), EscapeSqlText(szDomainName.ToLower()));
 
                 sqlCmd = new SQLiteCommand(szQry, connection);
                 sqlCmd.ExecuteScalar();
@@ -140,7 +140,7 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(27880), szDomainName.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(27880), EscapeSqlText(szDomainName.ToLower())), connection);
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
 
@@ -176,7 +176,7 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(28124), szDomainName.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(28124), EscapeSqlText(szDomainName.ToLower())), connection);
                 nCount = Convert.ToInt32(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
                 if (nCount > 0)
@@ -218,7 +218,7 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(28524), szMailbox.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(28524), EscapeSqlText(szMailbox.ToLower())), connection);
                 nCount = Convert.ToInt32(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
                 if (nCount > 0)
@@ -256,7 +256,7 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(28800), szMailbox.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(28800), EscapeSqlText(szMailbox.ToLower())), connection);
 
                 sqlCmd.ExecuteScalar();
                 sqlCmd.Dispose();
@@ -293,7 +293,7 @@ namespace MbxMigLib
 
             try
             {
-                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(29004), szMailbox.ToLower()), connection);
+                SQLiteCommand sqlCmd = new SQLiteCommand(string.Format(GetString(29004), EscapeSqlText(szMailbox.ToLower())), connection);
                 szResult = Convert.ToString(sqlCmd.ExecuteScalar());
                 sqlCmd.Dispose();
 
