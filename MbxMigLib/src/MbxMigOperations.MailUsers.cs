@@ -210,15 +210,14 @@ namespace MbxMigLib
                 {
                     objCommand = new Command("Set-User");
                     objCommand.Parameters.Add("Identity", szMailbox);
-                    // The parameter is passed as a boolean false. Success is then judged only by
-                    // whether the command wrote any output.
+                    // The parameter is passed as a boolean false. Set-User writes no output, so
+                    // success is judged by the command's errors.
                     objCommand.Parameters.Add("UsePreferMessageFormat", false);
-                    psResults = RunCommand(objCommand);
+                    psResults = powerShellEngine.PipelineInvokeRemotePS(objCommand, out string szErrors);
                     if (psResults != null)
                     {
-                        // If the cmdlet completes without emitting objects, this branch reports
-                        // the account as not found even when the change may have been applied.
-                        if (psResults.Count > 0)
+                        // Any error, such as an unknown identity, reports the account as not found.
+                        if (szErrors == "")
                         {
                             bResult = true;
                             if (logger != null)
