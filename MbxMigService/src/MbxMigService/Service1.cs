@@ -49,7 +49,7 @@ namespace MbxMigService
                 // gives 1800000 ms. The first run comes after 1 second.
                 syncTimer = new System.Threading.Timer(tmrCB, null, 1000, (syncPriority == 0) ? ((syncTime == 0) ? 30000 : 1800000) : 1800000);
             }
-            catch { }
+            catch { throw; }
         }
 
         protected override void OnStop()

@@ -16,6 +16,7 @@ namespace MbxMigService
     {
         private MbxMigLib.RegistryValues RV = new MbxMigLib.RegistryValues();
         private bool bolSyncReady = true;
+        private readonly object syncLock = new object();
 
         public const string APPREG = @"SOFTWARE\EffluxMigrator";
 
@@ -66,53 +67,66 @@ namespace MbxMigService
 
         public void DoSync(Object stateObject) 
         {
-            bool bolDBReset = false;
-
-            // load settings from registry
-            if (!LoadRegistryValues())
-            {
-                //event log
-                WriteEventLog(LookupString(170), EventLogEntryType.Information);
-
-                return;
-            }
-
-            if (!CheckResetFlag(ref bolDBReset))
-            {
-                //event log
-                WriteEventLog(LookupString(234), EventLogEntryType.Information);
-
-                return;
-            }
-
-            // Processing only continues when CheckResetFlag reports a reset.
-            if (!bolDBReset)
+            // A run that starts while the previous one is still going is skipped, so it neither
+            // reloads the settings nor clears the domain list under that run.
+            if (!System.Threading.Monitor.TryEnter(syncLock))
             {
                 return;
             }
-
-            //get all accepted domain list
             try
             {
-                SQLite sqlObj = new SQLite(RV.InstallationPath, RV.LogType, RV.LogPath);
+                bool bolDBReset = false;
 
-                // The domain list is cleared and then refetched. If the fetch throws, the list
-                // stays empty and no processing happens in this run.
-                RV.AcceptedDomains.Clear(); //clear memory first;
+                // load settings from registry
+                if (!LoadRegistryValues())
+                {
+                    //event log
+                    WriteEventLog(LookupString(170), EventLogEntryType.Information);
 
-                RV.AcceptedDomains = sqlObj.GetAllAcceptedDomains();
+                    return;
+                }
 
-                sqlObj.Close();
+                if (!CheckResetFlag(ref bolDBReset))
+                {
+                    //event log
+                    WriteEventLog(LookupString(234), EventLogEntryType.Information);
 
+                    return;
+                }
+
+                // Processing only continues when CheckResetFlag reports a reset.
+                if (!bolDBReset)
+                {
+                    return;
+                }
+
+                //get all accepted domain list
+                try
+                {
+                    SQLite sqlObj = new SQLite(RV.InstallationPath, RV.LogType, RV.LogPath);
+
+                    // The domain list is cleared and then refetched. If the fetch throws, the list
+                    // stays empty and no processing happens in this run.
+                    RV.AcceptedDomains.Clear(); //clear memory first;
+
+                    RV.AcceptedDomains = sqlObj.GetAllAcceptedDomains();
+
+                    sqlObj.Close();
+
+                }
+                catch
+                {
+                }
+
+                // start synchronization & batch job process
+                if ((RV.AcceptedDomains != null) && (RV.AcceptedDomains.Count > 0))
+                {
+                    ProcessAcceptedDomains();
+                }
             }
-            catch
+            finally
             {
-            }
-
-            // start synchronization & batch job process
-            if ((RV.AcceptedDomains != null) && (RV.AcceptedDomains.Count > 0))
-            {
-                ProcessAcceptedDomains();
+                System.Threading.Monitor.Exit(syncLock);
             }
         }    
 
@@ -816,33 +830,39 @@ namespace MbxMigService
                                 {
                                     // update status
                                     sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Running, tmpJobItem.JobStatusDetail, "");
+                                    bool bolGUIDUpdated = true;
 
                                     if (RV.SourceServerType == 0)
                                     {
                                         object objMailboxGUID = MbxMigOperationsObj.GetExchangeMailboxGUID(strMailbox, strDomain);
-                                        MbxMigOperationsObj2.CheckAndUpdateMailboxGUIDex(strDomain, strMailbox, objMailboxGUID, LookupString(1388), RV.TargetMFA == 0 ? false : true, true, false);
+                                        bolGUIDUpdated = MbxMigOperationsObj2.CheckAndUpdateMailboxGUIDex(strDomain, strMailbox, objMailboxGUID, LookupString(1388), RV.TargetMFA == 0 ? false : true, true, false);
                                     }
                                     else if (RV.SourceServerType == 1)
                                     {
                                         object objMailboxGUID = MbxMigOperationsObj.GetExchangeMailboxGUIDEx(strMailbox, strDomain, LookupString(1388), true, RV.SourceMFA == 0 ? false : true);
                                         object objArchiveGUID = MbxMigOperationsObj.GetExchangeMailboxGUIDEx(strMailbox, strDomain, LookupString(1416), true, RV.SourceMFA == 0 ? false : true);
 
-                                        MbxMigOperationsObj2.CheckAndUpdateMailboxGUIDex(strDomain, strMailbox, objMailboxGUID, LookupString(1388), false, false, false);
+                                        bolGUIDUpdated = MbxMigOperationsObj2.CheckAndUpdateMailboxGUIDex(strDomain, strMailbox, objMailboxGUID, LookupString(1388), false, false, false);
 
                                         // The archive GUID is only applied when the source
                                         // returned one, because mailboxes without an archive give
                                         // null.
                                         if (objArchiveGUID != null)
                                         {
-                                            MbxMigOperationsObj2.CheckAndUpdateMailboxGUIDex(strDomain, strMailbox, objArchiveGUID, LookupString(1416), false, false, false);
+                                            bolGUIDUpdated &= MbxMigOperationsObj2.CheckAndUpdateMailboxGUIDex(strDomain, strMailbox, objArchiveGUID, LookupString(1416), false, false, false);
                                         }
 
                                         // For a type 1 source, the user is disabled after its
                                         // GUIDs have been copied.
-                                        MbxMigOperationsObj2.DisableUser(strMailbox, strDomain);
+                                        if (bolGUIDUpdated) MbxMigOperationsObj2.DisableUser(strMailbox, strDomain);
                                     }
 
-                                    if (RV.TargetServerType == 0)
+                                    // A GUID that could not be set on the target fails the job.
+                                    if (!bolGUIDUpdated)
+                                    {
+                                        sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Failure, MbxMigOperationsObj2.GetError(), "");
+                                    }
+                                    else if (RV.TargetServerType == 0)
                                     {
                                         sqlObj.UpdateMailboxJob(strMailbox, strDomain, _JobStatus.Success, LookupString(1442), "");
                                     }
