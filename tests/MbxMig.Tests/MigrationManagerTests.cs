@@ -118,17 +118,28 @@ namespace MbxMig.Tests
             ((Button)Field(form, "button1")).PerformClick();
         }
 
-        // Form7's Save, as its button runs it; an error is added to seen.
-        private static void Save(Form dialog, System.Collections.Generic.List<string> seen)
+        // Opens Form7 through open, types each box's text into it and saves it as its button does;
+        // returns the dialogs seen, with any error the save raised.
+        private static System.Collections.Generic.List<string> SaveInForm7(Action open, params string[] boxAndText)
         {
-            try
+            var seen = new System.Collections.Generic.List<string>();
+            using (Dismiss(dialog =>
             {
-                typeof(Form7).GetMethod("btnStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
-            }
-            catch (TargetInvocationException e)
-            {
-                seen.Add(e.InnerException.Message);
-            }
+                seen.Add(dialog.GetType().Name);
+                if (!(dialog is Form7)) return;
+                for (int i = 0; i < boxAndText.Length; i += 2)
+                    ((TextBox)Field(dialog, boxAndText[i])).Text = boxAndText[i + 1];
+                try
+                {
+                    typeof(Form7).GetMethod("btnStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                }
+                catch (TargetInvocationException e)
+                {
+                    seen.Add(e.InnerException.Message);
+                }
+            }))
+                open();
+            return seen;
         }
 
         [Fact]
@@ -207,20 +218,8 @@ namespace MbxMig.Tests
             {
                 MoveDialogTests.Scalar(store, "UPDATE tbl_migrationData SET targetDatabase = 'DB09'");
                 ShowBatch(form);
-                var seen = new System.Collections.Generic.List<string>();
-
-                using (Dismiss(dialog =>
-                {
-                    seen.Add(dialog.GetType().Name);
-                    if (dialog is Form7)
-                    {
-                        ((TextBox)Field(dialog, "tboxAutoRetryCount")).Text = "2";
-                        ((TextBox)Field(dialog, "tboxMaxMigrations")).Text = "5";
-                        ((TextBox)Field(dialog, "tboxIncrementalSyncs")).Text = "1";
-                        Save(dialog, seen);
-                    }
-                }))
-                    typeof(Form1).GetMethod("editProfileLink_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null });
+                var seen = SaveInForm7(() => typeof(Form1).GetMethod("editProfileLink_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, null }),
+                    "tboxAutoRetryCount", "2", "tboxMaxMigrations", "5", "tboxIncrementalSyncs", "1");
 
                 Assert.Equal(new[] { "Form7" }, seen);
                 Assert.Contains("\"MaxMigrations\":\"5\"", (string)MoveDialogTests.Scalar(store, "SELECT batchParmId FROM tbl_migrationData WHERE id = 1"));
@@ -258,19 +257,8 @@ namespace MbxMig.Tests
                 MoveDialogTests.Scalar(store, "UPDATE tbl_migrationData SET moveParmId = ''");
                 ShowBatch(form);
                 List(form, "mailboxListView").Items[0].Selected = true;
-                var seen = new System.Collections.Generic.List<string>();
-
-                using (Dismiss(dialog =>
-                {
-                    seen.Add(dialog.GetType().Name);
-                    if (dialog is Form7)
-                    {
-                        ((TextBox)Field(dialog, "tboxBadItemLimit")).Text = "9";
-                        ((TextBox)Field(dialog, "tboxLargeItemLimit")).Text = "4";
-                        Save(dialog, seen);
-                    }
-                }))
-                    typeof(Form1).GetMethod("TaskMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new MenuItem("Edit item"), EventArgs.Empty });
+                var seen = SaveInForm7(() => typeof(Form1).GetMethod("TaskMenuItem_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new MenuItem("Edit item"), EventArgs.Empty }),
+                    "tboxBadItemLimit", "9", "tboxLargeItemLimit", "4");
 
                 Assert.Equal(new[] { "Form7" }, seen);
                 Assert.Contains("\"BadItemLimit\":\"9\"", (string)MoveDialogTests.Scalar(store, "SELECT moveParmId FROM tbl_migrationData WHERE id = 1"));
